@@ -1,0 +1,40 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Height and weight step.
+/// </summary>
+public class NewAccount2_1Screen : MonoBehaviour
+{
+    [SerializeField] private Dropdown dpheight, dpWeight;
+
+    private bool isMale = true;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        MyUtils.AddDataDropdown(dpheight, 120, 220, false);
+        MyUtils.AddDataDropdown(dpWeight, 30, 150, false);
+
+        // Index 45 gives 165 and index 35 gives 65, assuming the options run up from the start
+        // values with no blank entry.
+        dpheight.value = 45;
+        dpWeight.value = 35;
+    }
+    public int GetHeight()
+    {
+        int number = 0;
+        // Without options this returns 0 instead of indexing an empty list.
+        if (dpheight.options.Count > 0)
+            Int32.TryParse(dpheight.options[dpheight.value].text, out number);
+        return number;
+    }
+    public int GetWeight()
+    {
+        int number = 0;
+        if (dpWeight.options.Count > 0)
+            Int32.TryParse(dpWeight.options[dpWeight.value].text, out number);
+        return number;
+    }
+}
