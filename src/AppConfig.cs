@@ -6,7 +6,7 @@ public static class AppConfig
 {
     public static bool DEMO_MODE = false;
     public static bool USE_MAP_BOX = true;
-    public static async UniRx.Async.UniTask Load()
+    public static async UniTask Load()
     {
         var filePath = Path.Combine(UnityEngine.Application.streamingAssetsPath, "app_config.cfg");
         if (File.Exists(filePath))

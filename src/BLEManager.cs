@@ -5,7 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using ArduinoBluetoothAPI;
 using BluetoothDevicesAPI;
-using BluetoothDevicesAPI.AFB6119;
+using CommandInfo = BluetoothDevicesAPI.AFB6119.CommandInfo;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 
@@ -15,6 +15,13 @@ using UnityEngine;
 public class BLEManager : SingletonMonoBehaviour<BLEManager>
 {
     public bool IsDemo;
+
+    public enum CONNECTION_STATUS
+    {
+        CONNECTION_STATUS_NOT_CONNECT = 0,
+        CONNECTION_STATUS_CHECKING = 1,
+        CONNECTION_STATUS_CONNECTED = 2
+    }
 
     [SuppressMessage("ReSharper", "InconsistentNaming")]
     private BluetoothDevicesManager

@@ -132,7 +132,7 @@ public class BikePlayer : MonoBehaviour
     MinimapPlayers MapComponent;
     MapFollowLocalPlayer Map;
     PositionPlayerOnMapComponent posComponent;
-    ModelPlayerComponent modelPlayer;
+    internal ModelPlayerComponent modelPlayer;
     public InfomationComponent info;
     CourseDataEncoder dataCourse;
     public PlayerController controller;

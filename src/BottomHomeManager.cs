@@ -57,7 +57,7 @@ public class BottomHomeManager : MonoBehaviour
                 StartCoroutine(FadeController.Instance.ScreenTransit(activeScreen,
                     _screenManager.playerDetailScreen,
                     true));
-                _screenManager.OpenPlayerDetailScreen();
+                _screenManager.OpenPlayerDetailScreen(true);
                 activeScreen = _screenManager.playerDetailScreen;
                 isGarage = false;
                 ShowHidePlayerImage(true);

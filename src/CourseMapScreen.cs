@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using jp.co.galvivio.Application.RoomManagement;
-using Networking.Api;
+using static Networking.Api;
 using Newtonsoft.Json;
 using UniRx;
 using UniRx.Async;
@@ -75,7 +75,7 @@ public class CourseMapScreen : MonoBehaviour
     [SerializeField] protected Text textSlopeMax;
     [SerializeField] protected UIScrollBase scroll;
     [SerializeField] protected OnlineMapsComponent map;
-    [SerializeField] protected MapboxComponent mapbox;
+    [SerializeField] protected internal MapboxComponent mapbox;
     [SerializeField] protected DownloadScreen downloadScreenPrefab;
     [SerializeField] protected CaptureScreen capture;
     [SerializeField] protected Button btnDownload;
@@ -95,7 +95,7 @@ public class CourseMapScreen : MonoBehaviour
     [SerializeField] protected OnOffToggle npcToggle;
     [SerializeField] protected UIScrollBase scrollGhost;
 
-    protected UIItemListGhost currentGhostSelectItem;
+    protected internal UIItemListGhost currentGhostSelectItem;
     protected UIItemListPlayer currentPlayerSelectItem;
     //Keep reference to Download screen
     protected DownloadScreen downloadScreen;
@@ -110,9 +110,9 @@ public class CourseMapScreen : MonoBehaviour
     [SerializeField] protected Text textStartTime;
     [SerializeField] protected Image overviewImage;
 
-    protected List<ItemDataBase> m_bestResultList = new();
-    protected List<GhostInfo> m_npcList = new();
-    protected List<UserInfo> m_sharePlayerList = new();
+    protected internal List<ItemDataBase> m_bestResultList = new();
+    protected internal List<GhostInfo> m_npcList = new();
+    protected internal List<UserInfo> m_sharePlayerList = new();
     protected readonly int FREE_COURSE_ID = 81;
    
 
@@ -432,7 +432,7 @@ public class CourseMapScreen : MonoBehaviour
     {
         Debug.LogError("Click Back Button");
         gameObject.SetActive(false);
-        SingletonMonoBehaviour<ScreenManager>.Instance.OpenHomeScreen();
+        SingletonMonoBehaviour<ScreenManager>.Instance.OpenHomeScreen(true);
     }
     
 

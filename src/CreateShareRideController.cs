@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UniRx.Async;
+using System;
 
 /// <summary>
 /// Panel for creating a new share ride or editing the focused one; isCreateSR selects which mode

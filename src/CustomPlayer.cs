@@ -148,6 +148,12 @@ public class CustomPlayer : MonoBehaviour
         fm_bikeFrameMeshRenderer.material.SetColor("_MainColor", color);
     }
 
+    // Which rig SetupPlayer or ChangeGender chose last.
+    public bool isModelMale()
+    {
+        return isMale;
+    }
+
     public void ChangeGender(bool isMale)
     {
         this.isMale = isMale;

@@ -6,7 +6,7 @@ using System.IO;
 using System.Threading;
 using UniRx.Async;
 using jp.co.galvivio.Application.RoomManagement;
-using Networking.Api;
+using static Networking.Api;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -87,7 +87,7 @@ public class DownloadScreen : MonoBehaviour
   }
 
 
-  public void SetupScreen(CourseInfo course, Texture2D texture)
+  public void SetupScreen(CourseInfo course, Texture2D texture = null)
   {
     if (course == null) return;
     courseInfo = course;

@@ -7,8 +7,8 @@ using System.Runtime.CompilerServices;
 using UniRx;
 using UniRx.Async;
 using jp.co.galvivio.Application.RoomManagement;
-using jp.co.galvivio.Application.RoomManagement.WorldRoom;
-using Networking.Api;
+using static jp.co.galvivio.Application.RoomManagement.WorldRoom;
+using static Networking.Api;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Net;
 using UniRx.Async;
 using jp.co.galvivio.Application.RoomManagement;
-using Networking.Api;
+using static Networking.Api;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;

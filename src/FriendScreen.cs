@@ -3,7 +3,7 @@ using System.Linq;
 using DG.Tweening;
 using Galvivio.UI.Home;
 using Networking;
-using Networking.Api;
+using static Networking.Api;
 using UniRx.Async;
 using UnityEngine;
 using UnityEngine.UI;

@@ -27,10 +27,10 @@ public class GMOPaymentController : MonoBehaviour, IPayment
     /// </summary>
     public async UniTask<PaymentInfo> Payment(object data)
     {
-        if (data is Networking.Schemas.PostSubscriptionRegisterRequest.PostObject)
+        if (data is PostSubscriptionRegisterRequest.PostObject)
         {
             var result = await Networking.Api.Store.RegisterSubscription(
-                (Networking.Schemas.PostSubscriptionRegisterRequest.PostObject)data);
+                (PostSubscriptionRegisterRequest.PostObject)data);
             return result;
         }
 

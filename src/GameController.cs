@@ -865,7 +865,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
 		// An invalid helmet entry falls back to helmet id 1.
 		int helmetId = helmet.IsValid ? helmet.Id : 1;
 		var helmetMaterial = AssetModels.Instance.GetCharacterAvatarAsset(helmetId).HelmetMaterial;
-		customPlayer.SetupPlayer(SkinColor: false);
+		customPlayer.SetupPlayer(isRegister: false);
 		customPlayer.SetupPlayerWithHelmet(helmetMaterial);
 	}
 

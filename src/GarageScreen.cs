@@ -1,7 +1,7 @@
 using System.Linq;
 using UniRx.Async;
-using JCL;
-using Networking.Api;
+using WELVOVEX;
+using static Networking.Api;
 using RBLib.CoreMono;
 using UnityEngine;
 using UnityEngine.SceneManagement;

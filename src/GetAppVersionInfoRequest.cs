@@ -18,7 +18,7 @@ public class GetAppVersionInfoRequest : RequestBase<GetAppVersionInfoRequest.Pos
         {
             return new ResponceObject()
             {
-                appVersion = JsonConvert.DeserializeObject<JCL.AppVersionInfo>(Data != "{}" ? Data : string.Empty),
+                appVersion = JsonConvert.DeserializeObject<WELVOVEX.AppVersionInfo>(Data != "{}" ? Data : string.Empty),
             };
         }
     }
@@ -31,6 +31,6 @@ public class GetAppVersionInfoRequest : RequestBase<GetAppVersionInfoRequest.Pos
     [Serializable]
     public class ResponceObject
     {
-        public JCL.AppVersionInfo appVersion;
+        public WELVOVEX.AppVersionInfo appVersion;
     }
 }

@@ -107,6 +107,12 @@ public class Course
     public int day;
     public int joinNumber;
     public int[] musicId;
+    public bool isFavorite;
+    public MissionPlayer[] missions;
+    public string createdAt;
+    public string slopeType;
+    public string streamVideo180;
+    public int? ghostPriorityId;
 }
 
 /// <summary>
@@ -134,6 +140,8 @@ public class ShareRideCourse
     public UIItemListCourse uiItem;
     public Players[] players;
     public bool isUserRegisted; //現在のユーザがエントリーしてるかどうかのフラグ
+    public bool isUserJoined;
+    public UserInfo userHost;
 }
 
 /// <summary>

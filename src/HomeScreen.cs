@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using jp.co.galvivio.Application.RoomManagement;
-using Networking.Api;
+using static Networking.Api;
 using UniRx.Async;
 using Unity.VectorTile;
 using UnityEngine;
@@ -11,7 +11,7 @@ using Zenject;
 using DataOffLine;
 using static Networking.Api.User;
 using RBLib.Utils;
-using JCL;
+using WELVOVEX;
 using DummyInitProject;
 
 /// <summary>
@@ -35,6 +35,8 @@ public class HomeScreen : MonoBehaviour
     [SerializeField]
     private Button btnTraining;
     private CustomPlayer customPlayer;
+    // The home model, for the screens that restyle it (PlayerInforSR).
+    public static CustomPlayer cusPlayer;
 
 
     [SerializeField]
@@ -199,7 +201,7 @@ public class HomeScreen : MonoBehaviour
     {
         // Null materials and isShowBicycle false; what this does to the model is up to
         // SetupPlayer. Throws if ShowPlayer has not run yet, since customPlayer is only set there.
-        customPlayer.SetupPlayer(null, null, isReverse: false, isRacingRider: false, isShowBicycle: false);
+        customPlayer.SetupPlayer(null, null, isRegister: false);
     }
     public void ShowPlayer()
     {
@@ -227,7 +229,8 @@ public class HomeScreen : MonoBehaviour
         Material helmetMaterial = AssetModels.Instance.GetCharacterAvatarAsset(helmetId).HelmetMaterial;
 
         customPlayer = player.GetComponent<CustomPlayer>();
-        customPlayer.SetupPlayer(shirtMaterial, bikeMaterial, isReverse: false, isRacingRider: false, isShowBicycle: true);
+        cusPlayer = customPlayer;
+        customPlayer.SetupPlayer(shirtMaterial, bikeMaterial, isRegister: false);
         customPlayer.SetupPlayerWithHelmet(helmetMaterial);
         customPlayer.SetAlpha(CustomPlayer.RendererMode.Normal, 1f);
 

@@ -1,5 +1,5 @@
 using jp.co.galvivio.Application.VideoCall;
-using Networking.Api;
+using static Networking.Api;
 using UnityEngine;
 using UnityEngine.UI;
 using DataOffLine;

@@ -1,6 +1,6 @@
 using UniRx.Async;
 using jp.co.galvivio.Application.RoomManagement;
-using JCL;
+using WELVOVEX;
 using System;
 using System.Threading;
 using UnityEngine;

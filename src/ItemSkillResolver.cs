@@ -111,7 +111,7 @@ public class ItemSkillResolver
         synchronizingObject.Complete();
     }
 
-    public async UniTask PlayEffect(string effectPath, float time, System.Threading.CancellationToken ct = default)
+    public async UniTask PlayEffect(string effectPath, float time = 0.75f, System.Threading.CancellationToken ct = default)
     {
         Debug.Log("PlayEffect: " + effectPath);
         // Throws if the path has no pool, for example when called before loading finishes or with

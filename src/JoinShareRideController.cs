@@ -202,7 +202,7 @@ public class JoinShareRideController : MonoBehaviour
         string roomName = "SHARE_RIDE_" + RuntimeData.currentFocusShareRide.id;
         Debug.Log(RuntimeData.user.info.nickname);
         Debug.Log(RuntimeData.user.info.userId);
-        RuntimeData.user.type = (int)ClientType.PLAYER;
+        RuntimeData.user.type = (int)Networking.Api.ClientType.PLAYER;
         var options = new Dictionary<string, object>() {
                     { "name", RuntimeData.user.info.nickname},
                     { "userId", RuntimeData.user.info.userId},

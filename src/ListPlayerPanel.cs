@@ -65,6 +65,9 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
     private GameObject PlayerListMark;
     public PlayerItem pl;
     public Text header;
+    // Raised when the local rider moves up past another rider; the message names the one passed.
+    public event System.Action<MessageData> OnPlayerOverTake;
+    private int lastLocalRank;
 
     private void OnEnable()
     {
@@ -131,12 +134,41 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
         }
 
 
+        CheckOverTake();
+
         // The rank view is pushed only every 10th frame to limit the work.
         if (Time.frameCount % 10 == 0)
         {
             if (currentPlayer)
                 GameController.Instance.UpdateRankView(currentPlayer.player.rank, playerItems.Count);
         }
+    }
+
+    private void CheckOverTake()
+    {
+        if (localPlayer == null || localPlayer.player == null)
+            return;
+        int rankNow = localPlayer.player.rank;
+        if (lastLocalRank > 0 && rankNow > 0 && rankNow < lastLocalRank)
+        {
+            var passed = playerItems.Find(x => x != localPlayer && x.player != null && x.player.rank == rankNow + 1);
+            if (passed != null)
+            {
+                OnPlayerOverTake?.Invoke(new MessageData
+                {
+                    type = MessageDataType.PLAYER_OVERTAKE.ToString(),
+                    overTakedPlayerName = passed.player.name,
+                    data = new MessagePlayerData
+                    {
+                        userId = (int)localPlayer.player.userId,
+                        name = localPlayer.player.name,
+                        rank = rankNow,
+                        distance = localPlayer.player.distance
+                    }
+                });
+            }
+        }
+        lastLocalRank = rankNow;
     }
 
     public void OnOffPWR(bool status)

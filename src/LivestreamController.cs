@@ -1,4 +1,4 @@
-using Networking.Api;
+using static Networking.Api;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -172,7 +172,7 @@ public class LivestreamController : MonoBehaviour
     this.BackToTop.onClick.AddListener(new UnityAction(this.BacktoTopScene));
     this.btnBackToTop.onClick.AddListener(new UnityAction(this.BacktoTopScene));
     jp.co.galvivio.Application.RoomManagement.RoomManager.OnLiveRoomReady += new Action(this.OnLiveChatReady);
-    this._roomManager = jp.co.galvivio.Application.RoomManagement.SingletonMonoBehaviour<jp.co.galvivio.Application.RoomManagement.RoomManager>.Instance;
+    this._roomManager = SingletonMonoBehaviour<jp.co.galvivio.Application.RoomManagement.RoomManager>.Instance;
     this._roomManager.LiveRoom.OnReceivedChat += new System.Action<jp.co.galvivio.Application.RoomManagement.ChatMessage>(this.OnReceivedLiveChat);
     this.BtnSendChat.onClick.AddListener(new UnityAction(this.SendChatToServer));
     // Hiding chat centres the video between anchors 0.13 and 0.87, which is 74% of the width.
@@ -757,7 +757,7 @@ public class LivestreamController : MonoBehaviour
   {
     if (string.IsNullOrWhiteSpace(this.ChatContents.text))
       return;
-    jp.co.galvivio.Application.RoomManagement.SingletonMonoBehaviour<jp.co.galvivio.Application.RoomManagement.RoomManager>.Instance.LiveRoom.Send("sendChat", (object) new
+    SingletonMonoBehaviour<jp.co.galvivio.Application.RoomManagement.RoomManager>.Instance.LiveRoom.Send("sendChat", (object) new
     {
       content = this.ChatContents.text
     });
@@ -899,7 +899,7 @@ public class LivestreamController : MonoBehaviour
     PlayerPrefs.SetInt("SELECTED_BICYCLE", RuntimeData.user.info.garage.useBicycleId);
     PlayerPrefs.SetString("BICYCLE_COLOR", RuntimeData.user.info.garage.bicycleFrameColor);
     PlayerPrefs.Save();
-    jp.co.galvivio.Application.RoomManagement.SingletonMonoBehaviour<jp.co.galvivio.Application.RoomManagement.RoomManager>.Instance.GameRoom.Send(jp.co.galvivio.Application.RoomManagement.RoomConfig.SyncMessage.READY.ToString());
+    SingletonMonoBehaviour<jp.co.galvivio.Application.RoomManagement.RoomManager>.Instance.GameRoom.Send(jp.co.galvivio.Application.RoomManagement.RoomConfig.SyncMessage.READY.ToString());
     SceneManager.LoadScene("GameScene");
   }
 

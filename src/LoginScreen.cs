@@ -1,14 +1,12 @@
 using DIG.UI.UIAdaptive;
 using DIG.UI.UIAdaptiveTween;
-using Networking.Api;
-using Networking.Api.Response;
+using static Networking.Api;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UniRx.Async;
-using Networking.Api.Models;
 using RBLib;
 using UnityEngine;
 using UnityEngine.Networking;

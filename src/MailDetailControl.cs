@@ -43,7 +43,7 @@ public class MailDetailControl : MonoBehaviour
     protected virtual async UniTask receivedPoint(int point, int c_mail ,int page)
     {
         btnReceivePoint.gameObject.SetActive(false);
-        bool isSuccess = await Networking.Api.User.PutMailInfo(new Model.Response.PutMailRequest.PutObject
+        bool isSuccess = await Networking.Api.User.PutMailInfo(new PutMailRequest.PutObject
         {
             ReadOnly = false
         }, c_mail);

@@ -1,6 +1,4 @@
-using Networking.Api;
-using Networking.Api.Models;
-using Networking.Api.Response;
+using static Networking.Api;
 using System.Collections.Generic;
 using UniRx.Async;
 using UnityEngine;
@@ -42,7 +40,7 @@ public class MailScreen : MonoBehaviour
         GetMail().Forget();
     }
 
-    public async virtual UniRx.Async.UniTask readAllMain()
+    public async virtual UniTask readAllMain()
     {
         loadScreen.SetActive(true);
 
@@ -81,7 +79,7 @@ public class MailScreen : MonoBehaviour
             NotiText.text = $"{point}Pointが受け取りました";
             NotiPanel.SetActive(true);
             FindObjectOfType<TemplateScreen>().updateData();
-            await UniRx.Async.UniTask.Delay(System.TimeSpan.FromMilliseconds(2000));
+            await UniTask.Delay(System.TimeSpan.FromMilliseconds(2000));
             NotiPanel.SetActive(false);
         }
         
@@ -138,13 +136,13 @@ public class MailScreen : MonoBehaviour
         }
     }
 
-    private async UniRx.Async.UniTask readMail(int mailid)
+    private async UniTask readMail(int mailid)
     {
         await sendMailFeedback(true, mailid);
         await GetMail();
     }
 
-    protected async virtual UniRx.Async.UniTask sendMailFeedback(bool isReadOnly, int index)
+    protected async virtual UniTask sendMailFeedback(bool isReadOnly, int index)
     {
         var result = await User.PutMailInfo(new PutMailRequest.PutObject()
         {
@@ -174,7 +172,7 @@ public class MailScreen : MonoBehaviour
         GetMail().Forget();
     }
 
-    public async virtual UniRx.Async.UniTask GetMail()
+    public async virtual UniTask GetMail()
     {
         RuntimeData.mails = await User.GetMailInfo(30, page);
 

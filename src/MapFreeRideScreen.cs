@@ -1,6 +1,6 @@
 using jp.co.galvivio.Application.RoomManagement;
 using jp.co.galvivio.Application.Networking.CustomApi;
-using Networking.Api;
+using static Networking.Api;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ public class MapFreeRideScreen : CourseMapScreen
 {
     [SerializeField] protected Button btnRace;
     [SerializeField] protected Button btnDemo;
-    [SerializeField] private GameObject loading;
+    [SerializeField] public GameObject loading;
     [SerializeField] CreateShareRideController _createShareRideController;
     [SerializeField] Button btnCreateSR;
     [SerializeField] Button btnEditSR;
@@ -152,7 +152,7 @@ public class MapFreeRideScreen : CourseMapScreen
         }
     }
 
-    private async UniTask CancelRegisterSR()
+    public async UniTask CancelRegisterSR()
     {
        await ShareRide.LeaveShareRide(RuntimeData.currentFocusShareRide.id);
         RuntimeData.currentFocusShareRide.isUserRegisted = false;
@@ -161,7 +161,7 @@ public class MapFreeRideScreen : CourseMapScreen
         LoadShareRideCourse(RuntimeData.currentSRIndex).Forget();
     }
 
-    private async UniTask RegisterSR()
+    public async UniTask RegisterSR()
     {
         await ShareRide.JoinShareRide(RuntimeData.currentFocusShareRide.id);
         RuntimeData.currentFocusShareRide.isUserRegisted = true;
@@ -698,5 +698,28 @@ public class MapFreeRideScreen : CourseMapScreen
     {
         templateScreen.txtRegistedCount.transform.parent.gameObject.SetActive(true);
         templateScreen.txtHostCount.transform.parent.gameObject.SetActive(true);
+    }
+
+    /// <summary>
+    /// Shows the loading overlay over the map and returns once it has faded in.
+    /// </summary>
+    public async UniTask ShowQuickLoad()
+    {
+        bool shown = false;
+        StartCoroutine(FadeController.Instance.ScreenFadeIn(loading, 0, () => shown = true));
+        await UniTask.WaitUntil(() => shown);
+    }
+
+    public System.Collections.IEnumerator HideQuickLoad()
+    {
+        yield return FadeController.Instance.ScreenFadeOut(loading, true);
+    }
+
+    /// <summary>
+    /// The course list of the map, hidden while a course's detail panel covers it.
+    /// </summary>
+    public void ShowMenuShareRide(bool show)
+    {
+        scroll.gameObject.SetActive(show);
     }
 }

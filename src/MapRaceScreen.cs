@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Networking;
-using Networking.Api;
+using static Networking.Api;
 using UniRx.Async;
 using UnityEngine;
 using UnityEngine.Events;

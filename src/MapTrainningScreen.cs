@@ -4,7 +4,7 @@ using IW;
 using jp.co.galvivio.Application.RoomManagement;
 using Mapbox.VectorTile.ExtensionMethods;
 using Networking;
-using Networking.Api;
+using static Networking.Api;
 using Newtonsoft.Json;
 using RBLib.ExtensionMethods;
 using System;
@@ -24,7 +24,7 @@ using UnityEngine.UI;
 /// </summary>
 public class MapTrainningScreen : CourseMapScreen
 {
-    [SerializeField] private GameObject loading;
+    [SerializeField] public GameObject loading;
     [SerializeField] protected Button btnRace;
     [SerializeField] protected Button btnRaceWithGhost;
     private bool hasDownloadCourse = false;
@@ -640,5 +640,28 @@ public class MapTrainningScreen : CourseMapScreen
 
         scroll.ListItems.Clear();
         TrainingInitData(ListSort);
+    }
+
+    /// <summary>
+    /// Shows the loading overlay over the map and returns once it has faded in.
+    /// </summary>
+    public async UniTask ShowQuickLoad()
+    {
+        bool shown = false;
+        StartCoroutine(FadeController.Instance.ScreenFadeIn(loading, 0, () => shown = true));
+        await UniTask.WaitUntil(() => shown);
+    }
+
+    public System.Collections.IEnumerator HideQuickLoad()
+    {
+        yield return FadeController.Instance.ScreenFadeOut(loading, true);
+    }
+
+    /// <summary>
+    /// The course list of the map, hidden while a course's detail panel covers it.
+    /// </summary>
+    public void ShowMenuTraining(bool show)
+    {
+        scroll.gameObject.SetActive(show);
     }
 }

@@ -1,4 +1,4 @@
-using JCL;
+using WELVOVEX;
 using UnityEngine;
 using Zenject;
 

@@ -114,6 +114,22 @@ public class MissionScreen : MonoBehaviour
         gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// Selects the row of a mission as a click on it would; an id that is not listed selects
+    /// nothing.
+    /// </summary>
+    public void TransitToMission(int missionId)
+    {
+        for (int i = 0; i < scrollDaily.ListItems.Count; i++)
+        {
+            if (scrollDaily.ListItems[i].CurrentData is MissionPlayer mission && mission.missionId == missionId)
+            {
+                OnClickItemDaily(i);
+                return;
+            }
+        }
+    }
+
     public void UpdatePoint()
     {
         // N0 adds thousands separators for the current culture, e.g. 12345 becomes "12,345".

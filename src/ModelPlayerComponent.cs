@@ -136,9 +136,9 @@ public class ModelPlayerComponent : MonoBehaviour
     {
         // The local rider is always set up with isMale false, and gender is ignored for it.
         if (biker.IsLocal)
-            customPlayer.SetupPlayer(null, null, isMale: false);
+            customPlayer.SetupPlayer(null, null, isRegister: false);
         else
-            customPlayer.SetupPlayer(null, null, isMale: true, isFemale);
+            customPlayer.SetupPlayer(null, null, isRegister: true, isFemale);
         // Animator and controller are fetched again because SetupPlayer may replace the child
         // model.
         animator = currentModel.GetComponentInChildren<Animator>();
@@ -180,12 +180,12 @@ public class ModelPlayerComponent : MonoBehaviour
             var helmetId = masterStoreHelmet.IsValid ? masterStoreHelmet.Id : 1;
             var helmetMaterial = AssetModels.Instance.GetCharacterAvatarAsset(helmetId).HelmetMaterial;
 
-            customPlayer.SetupPlayer(bodyMaterial, bikeMaterial, isMale: false);
+            customPlayer.SetupPlayer(bodyMaterial, bikeMaterial, isRegister: false);
             customPlayer.SetupPlayerWithHelmet(helmetMaterial);
         }
         else
         {
-            customPlayer.SetupPlayer(bodyMaterial, bikeMaterial, isMale: true, gender != 1);
+            customPlayer.SetupPlayer(bodyMaterial, bikeMaterial, isRegister: true, gender != 1);
             if (!biker.IsLocal)
                 bgPlayerName.gameObject.SetActive(true);
         }
@@ -236,7 +236,7 @@ public class ModelPlayerComponent : MonoBehaviour
             var bikeMaterial = AssetModels.Instance.GetCharacterAvatarAsset(currentBicycleIndex).BikeMaterial;
 
 
-            customPlayer.SetupPlayer(bodyMaterial, bikeMaterial, isMale: true, gender != 1);
+            customPlayer.SetupPlayer(bodyMaterial, bikeMaterial, isRegister: true, gender != 1);
 
             if (string.Compare(currentBicycleColor, "string") != 0 && string.Compare(currentBicycleColor, "a") != 0)
             {

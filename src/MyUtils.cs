@@ -6,7 +6,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class MyUtils
+public static class MyUtils
 {
     /// <summary>
     /// Flattens start onto the destination's height first, so only horizontal separation counts;
@@ -110,7 +110,7 @@ public class MyUtils
     /// Lists only the units from the largest present one down to the last non-zero one; 3660 gives
     /// "1h 1m" and 86400 gives "1d". Middle zeros still show, as in "1h 0m 5s".
     /// </summary>
-    public static string ConvertSecoundToTime(int seconds)
+    public static string ConvertSecoundToTime(this int seconds)
     {
         TimeSpan t = TimeSpan.FromSeconds((double)seconds);
         string timeText = "";
@@ -539,7 +539,7 @@ public class MyUtils
     /// Always returns a texture; when the file is missing it is the blank 1x1 placeholder, named
     /// after the path's file name.
     /// </summary>
-    public static async UniRx.Async.UniTask<Texture2D> GetTextureFromLocalFile(string path, IProgress<float> progress = null)
+    public static async UniTask<Texture2D> GetTextureFromLocalFile(string path, IProgress<float> progress = null)
     {
         var tex = new Texture2D(1, 1);
         if (System.IO.File.Exists(path))
@@ -556,5 +556,31 @@ public class MyUtils
         }
 
         return tex;
+    }
+
+    /// <summary>
+    /// Cuts text longer than maxLength characters; with addDots the cut text ends in "...".
+    /// </summary>
+    public static string TruncateText(string text, int maxLength, bool addDots)
+    {
+        if (string.IsNullOrEmpty(text) || text.Length <= maxLength)
+            return text ?? "";
+        return text.Substring(0, maxLength) + (addDots ? "..." : "");
+    }
+
+    /// <summary>
+    /// Metres to kilometres, capped at max metres so the figure fits its label.
+    /// </summary>
+    public static double GetValidDistance(double meters, double max)
+    {
+        return Math.Min(meters, max) / 1000d;
+    }
+
+    /// <summary>
+    /// A course length in metres as km with two decimals; 12345 gives "12.35 km".
+    /// </summary>
+    public static string FormatCourseLength(this float meters)
+    {
+        return (meters / 1000f).ToString("N2") + " km";
     }
 }

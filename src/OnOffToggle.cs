@@ -28,4 +28,13 @@ public class OnOffToggle : MonoBehaviour
         // Fires after the swap, so listeners read the new isOn.
         isValueChange?.Invoke();
     }
+
+    /// <summary>
+    /// Back to off without raising isValueChange, as a screen does when it opens.
+    /// </summary>
+    public void SetDefault()
+    {
+        off.gameObject.SetActive(true);
+        on.gameObject.SetActive(false);
+    }
 }

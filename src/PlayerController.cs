@@ -9,6 +9,14 @@ using Cysharp.Threading.Tasks;
 //Player controller is for instantiate player and update player state
 public class PlayerController : MonoBehaviour
 {
+	// The three lanes of the road, left to right; lane lists and lane changes index them.
+	public enum BikeLane
+	{
+		Lane0,
+		Lane1,
+		Lane2
+	}
+
 	#region Public API
 
 	public BikePlayer CurrentBikePlayer => bikePlayer;
@@ -18,32 +26,32 @@ public class PlayerController : MonoBehaviour
 	/// Each item type keeps its own slot, so items of different types stack in the sent speed. A
 	/// second item of the same type replaces the first. Other item types are ignored.
 	/// </summary>
-	public void SetItemPercentSpeed (float percentSpeed, JCL.MasterItemType masterItemType)
+	public void SetItemPercentSpeed (float percentSpeed, WELVOVEX.MasterItemType masterItemType)
 	{
 		switch (masterItemType)
 		{
-			case JCL.MasterItemType.Boost:
+			case WELVOVEX.MasterItemType.Boost:
 				boostPercentSpeed = percentSpeed;
 				break;
-			case JCL.MasterItemType.SlowDown:
+			case WELVOVEX.MasterItemType.SlowDown:
 				slowDownPercentSpeed = percentSpeed;
 				break;
-			case JCL.MasterItemType.SlowDown1st:
+			case WELVOVEX.MasterItemType.SlowDown1st:
 				slowDown1stPercentSpeed = percentSpeed;
 				break;
 		}
 	}
-	public void ResetItemPercentSpeed (JCL.MasterItemType masterItemType)
+	public void ResetItemPercentSpeed (WELVOVEX.MasterItemType masterItemType)
 	{
 		switch (masterItemType)
 		{
-			case JCL.MasterItemType.Boost:
+			case WELVOVEX.MasterItemType.Boost:
 				boostPercentSpeed = 0;
 				break;
-			case JCL.MasterItemType.SlowDown:
+			case WELVOVEX.MasterItemType.SlowDown:
 				slowDownPercentSpeed = 0;
 				break;
-			case JCL.MasterItemType.SlowDown1st:
+			case WELVOVEX.MasterItemType.SlowDown1st:
 				slowDown1stPercentSpeed = 0;
 				break;
 		}

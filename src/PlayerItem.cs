@@ -52,6 +52,8 @@ public class PlayerItem : MonoBehaviour
 
     const float NORMAL_DISTANCE = 7.0f;
     const float FADE_DISTANCE = 5f;
+    // The distance at which riders have faded out, as UpdateDistanceLocal last worked it out.
+    public static float CurrentNormalDistance = NORMAL_DISTANCE;
     [SerializeField] bool _isHost;
 
     public bool IsHost { get => _isHost; }
@@ -177,7 +179,7 @@ public class PlayerItem : MonoBehaviour
     {
         this.player = player;
 
-        nickname.text = player.name;
+        SetNamePlayer(player.name);
 
         if (speed != null)
         {
@@ -340,6 +342,16 @@ public class PlayerItem : MonoBehaviour
         GetComponent<Image>().sprite = spriteUnselect;
     }
 
+    protected virtual void SetNamePlayer(string name)
+    {
+        nickname.text = name;
+    }
+
+    protected virtual void SetColorNamePlayer(Color32 color)
+    {
+        nickname.color = color;
+    }
+
     public void SetHostShareRide()
     {
         GetComponent<Image>().sprite = spriteHostShareRide;
@@ -354,6 +366,7 @@ public class PlayerItem : MonoBehaviour
 
         // Example with ViewForPlayer z = 0: fade = (7 - 0 - 0.1) / 3 * 2 = 4.6 and minimize = 2.3.
         // A distance of 5.75 then gives alpha 0.5, and 6.9 or more gives 0.
+        CurrentNormalDistance = NORMAL_DISTANCE - GameController.Instance.ViewForPlayer.localPosition.z - 0.1f;
         float fadeDistance = (NORMAL_DISTANCE - GameController.Instance.ViewForPlayer.localPosition.z - 0.1f) / 3f * 2f;
         float minimizeDistance = fadeDistance / 2f;
         if (distance - playerModel.offset.z >= fadeDistance)

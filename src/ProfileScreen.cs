@@ -494,7 +494,7 @@ public class ProfileScreen : MonoBehaviour
         return temptList;
     }
 
-    public async UniRx.Async.UniTask SaveData(string url = null)
+    public async UniTask SaveData(string url = null)
     {
         string urlI = url != null ? url : RuntimeData.user.info.iconUrl;
 

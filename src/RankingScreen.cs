@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UniRx.Async;
-using Networking.Api;
+using static Networking.Api;
 using UnityEngine;
 using Zenject;
 

@@ -224,7 +224,7 @@ public class RegisterScreen : MonoBehaviour
 
     protected virtual async UniTask EmailCheck(string email)
     {
-        bool? emailExists = await  Networking.Api.Auth.EmailCheck(new PostEmailVerifyRequest.PostObject()
+        string emailExists = await  Networking.Api.Auth.EmailCheck(new PostEmailVerifyRequest.PostObject()
         {
             Email = email
         });

@@ -1,6 +1,6 @@
 using DG.Tweening;
 using jp.co.galvivio.Application.RoomManagement;
-using Networking.Api;
+using static Networking.Api;
 using Newtonsoft.Json;
 using RBLib.ExtensionMethods;
 using System;

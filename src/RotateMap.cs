@@ -115,7 +115,7 @@ public class SequenceRunner : ISequence
     //first sequence
     private ISequence _root;
 
-    public SequenceRunner(ISequence[] sequences)
+    public SequenceRunner(params ISequence[] sequences)
     {
         _sequences = sequences;
     }

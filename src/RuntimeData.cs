@@ -46,6 +46,16 @@ public static class RuntimeData
     public static SoundAdmin[] soundAdmins;
     public static Plan[] subscriptionPlans;
     public static int currentSRIndex;
+    public static float joinRoomTrackingTime;
+    public static ShareRideInfo shareRideInfo;
+
+    /// <summary>
+    /// Values of UserData.type.
+    /// </summary>
+    public static class UserType
+    {
+        public const int Online = 0;
+    }
     /// <summary>
     /// Each check overwrites the last; platforms not listed give Platforms.None.
     /// </summary>

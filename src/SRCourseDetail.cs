@@ -166,8 +166,8 @@ public class SRCourseDetail : MonoBehaviour
         mapSR.SetActive(true);
         SetScreenDefault();
         scrollSRDes.verticalNormalizedPosition = 1f;
-        // Shares the controller's list instance, so changes made there show up here.
-        m_sharePlayerList                      = srController.m_sharePlayerList;
+        // Built from the controller's list of riders each time the panel opens.
+        m_sharePlayerList                      = srController.m_sharePlayerList.Select(x => new ShareRidePlayer { playerInfo = new RecordPlayerInfo { userId = x.userId, nickname = x.nickname, iconId = x.iconId, iconUrl = x.iconUrl, introduction = x.introduction }, shareRideInfo = x }).ToList();
     }
 
     /// <summary>
@@ -415,7 +415,7 @@ public class SRCourseDetail : MonoBehaviour
         await UniTask.Delay(TimeSpan.FromSeconds(.2));
         screenCG.alpha = 1;
         StartCoroutine(
-            FadeController.Instance.ScreenFadeOut(srController.loading, noMask: false));
+            FadeController.Instance.ScreenFadeOut(srController.loading, isBlockClick: true));
         srController.loading.SetActive(false);
     }
 

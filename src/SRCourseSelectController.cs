@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Networking.Api;
+using static Networking.Api;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;

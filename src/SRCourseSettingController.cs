@@ -1,5 +1,5 @@
 using System;
-using Networking.Api;
+using static Networking.Api;
 using RBLib;
 using UnityEngine;
 using UnityEngine.Events;

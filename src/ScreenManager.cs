@@ -12,16 +12,16 @@ public class ScreenManager : SingletonMonoBehaviour<ScreenManager>
 {
     [SerializeField] private TemplateScreen templateScreen;
     [SerializeField] private GameObject connectDeviceScreen;
-    [SerializeField] private GameObject connectDevicePopup;
+    [SerializeField] internal GameObject connectDevicePopup;
     [SerializeField] private GameObject homeScreen;
     [SerializeField] private GameObject changePasswordScreen;
-    [SerializeField] private GameObject playerDetailScreen;
+    [SerializeField] internal GameObject playerDetailScreen;
     [SerializeField] private GameObject profileScreen;
     [SerializeField] private GameObject mailScreen;
     [SerializeField] private GameObject friendScreen;
     [SerializeField] private GameObject requestFriendScreen;
     [SerializeField] private GameObject searchPlayerScreen;
-    [SerializeField] private GameObject missionScreen;
+    [SerializeField] internal GameObject missionScreen;
     
     /// <summary>
     /// Null-conditional on a UnityEngine.Object skips Unity's destroyed-object check, so a
@@ -32,13 +32,13 @@ public class ScreenManager : SingletonMonoBehaviour<ScreenManager>
     public GameObject checkDataScreen;
     
     [SerializeField] private GameObject optionScreen;
-    [SerializeField] private GameObject garageScreen;
+    [SerializeField] internal GameObject garageScreen;
 
     [SerializeField] private GameObject freerideScreen;
     [SerializeField] private GameObject raceScreen;
     [SerializeField] private GameObject eventScreen;
     [SerializeField] private GameObject trainingScreen;
-    [SerializeField] private GameObject storeScreen;
+    [SerializeField] internal GameObject storeScreen;
     
     public StoreScreen StoreScreen => storeScreen != null ? storeScreen.GetComponent<StoreScreen>() : null;
     

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using jp.co.galvivio.Application.RoomManagement;
-using Networking.Api;
+using static Networking.Api;
 using RuntimeDataSpace;
 using UniRx.Async;
 using UnityEngine;

@@ -2,6 +2,7 @@ using jp.co.galvivio.Application.RoomManagement;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using JCL_teamSelEmb = WELVOVEX_teamSelEmb;
 
 /// <summary>
 /// Variant that uses fixed team buttons and a fading team emblem and loads GameScene.

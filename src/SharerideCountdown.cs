@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using UniRx.Async;
-using Networking.Api;
+using static Networking.Api;
 using UniRx;
 using System;
 

@@ -1,3 +1,4 @@
+using OniUI;
 using UnityEngine;
 using UnityEngine.UI;
 

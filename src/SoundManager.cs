@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
 using Cysharp.Threading.Tasks;
-using Networking.Api;
+using static Networking.Api;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -43,6 +43,29 @@ public class SoundManager : MonoBehaviour
     public bool isDefault = true;
     
     public static bool ENABLE_FEATURE = true;
+
+    // Indexes into musicClips, effectClips and bicycleRunClips, in the order the inspector fills them.
+    public enum Song
+    {
+        BGM_Top = 1
+    }
+
+    public static class BackgroundMusic
+    {
+        public const int Home = (int)Song.BGM_Top;
+        public const int SelectCharacter = 2;
+    }
+
+    public static class Sound
+    {
+        public const int SELECT = 1;
+    }
+
+    public static class SoundType
+    {
+        public const int HEART_BEAT = 2;
+        public const int BICYCLE_RUN = 0;
+    }
 
     /// <summary>
     /// Comparison that returns -1, 0 or 1 at random, so List.Sort gives a shuffled order. It is not
@@ -356,6 +379,35 @@ public class SoundManager : MonoBehaviour
         EffectsSource.Play();
     }
 
+
+    /// <summary>
+    /// The tap sound of buttons and toggles.
+    /// </summary>
+    public void Play()
+    {
+        Play(SeClipPath.SE_TAP);
+    }
+
+    /// <summary>
+    /// A scene without that clip plays nothing.
+    /// </summary>
+    public void Play(SeClipPath clip)
+    {
+        if ((int)clip < effectClips.Length)
+            Play((int)clip);
+    }
+
+    /// <summary>
+    /// Starts the next track of the current playlist now instead of on a later Update.
+    /// </summary>
+    public void PlayBackgroundMusic()
+    {
+        if (curListSoundSetting.Count <= 0) return;
+        isStop = false;
+        MusicSource.clip = GetClip();
+        MusicSource.loop = false;
+        MusicSource.Play();
+    }
 
     public void PlayBackgroundMusic(int index)
     {

@@ -13,7 +13,7 @@ public class SpecialItemStore : UIStoreItemBase
         base.SetData(data, index);
         if (btnClick)
         {
-            StoreData<JCL.MasterItem> castData = data as StoreData<JCL.MasterItem>;
+            StoreData<WELVOVEX.MasterItem> castData = data as StoreData<WELVOVEX.MasterItem>;
             m_txtName.text = castData.name;
             if (m_txtPrice != null) m_txtPrice.text = castData.price.ToString();
             // Owned quantity is looked up by id in the user's garage; a missing list or missing
@@ -32,7 +32,7 @@ public class SpecialItemStore : UIStoreItemBase
     {
         // Reads the data last passed to SetData, so this must run after SetData has been called at
         // least once.
-        StoreData<JCL.MasterItem> castData = CurrentData as StoreData<JCL.MasterItem>;
+        StoreData<WELVOVEX.MasterItem> castData = CurrentData as StoreData<WELVOVEX.MasterItem>;
         var quantity = RuntimeData.user.info.garage.items?.FirstOrDefault(x => x.id == castData.id)?.quantity ?? 0;
         m_txtAmount.text = $"x{quantity}";
     }

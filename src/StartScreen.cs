@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using AddressableUtils.Preset;
 using jp.co.galvivio.Application.RoomManagement;
 using Galvivio.BigData;
-using Networking.Api;
+using static Networking.Api;
 using UniRx.Async;
 using Zenject;
 

@@ -3,7 +3,8 @@ using System.Linq;
 using System.Threading;
 using DG.Tweening;
 using WELVOVEX;
-using Networking.Api;
+using static Networking.Api;
+using Networking;
 using UI.Garage;
 using UniRx.Async;
 using UnityEngine;
@@ -45,6 +46,8 @@ public class StoreScreen : MonoBehaviour, IDisposable
     [SerializeField] Button m_buyHelmetButton;
     [SerializeField] Button m_buyItemButton;
     [SerializeField] Button m_buyPointButton;
+    // The main view with the category buttons.
+    [SerializeField] GameObject m_mainStore;
     
     [SerializeField] Text m_pointTextInMain;
     [SerializeField] Text m_pointTextInBicycle;
@@ -694,6 +697,14 @@ public class StoreScreen : MonoBehaviour, IDisposable
     /// Unselects every tab and then restores helmet, bicycle and shirt visuals and badges, in that
     /// order.
     /// </summary>
+    /// <summary>
+    /// Brings back the main view while a category panel fades out.
+    /// </summary>
+    public void ShowMainStore()
+    {
+        StartCoroutine(FadeController.Instance.ScreenFadeIn(m_mainStore));
+    }
+
     public void Unselect()
     {
         m_currentBicycleItemSelected?.UnSelect();

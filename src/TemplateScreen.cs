@@ -14,6 +14,9 @@ using Sprite = UnityEngine.Sprite;
 /// </summary>
 public class TemplateScreen : MonoBehaviour
 {
+    // The screen titles once lived here; they are the top-level ScreenName now.
+    public class ScreenName : global::ScreenName { }
+
     [SerializeField]
     private Text txtNickname;
 
@@ -114,15 +117,15 @@ public class TemplateScreen : MonoBehaviour
     {
         btnMail.onClick.AddListener(() =>
         {
-            SingletonMonoBehaviour<ScreenManager>.Instance.OpenMailboxScreen();
+            SingletonMonoBehaviour<ScreenManager>.Instance.OpenMailboxScreen(true);
         });
         btnFriend.onClick.AddListener(() =>
         {
-            SingletonMonoBehaviour<ScreenManager>.Instance.OpenFriendScreen();
+            SingletonMonoBehaviour<ScreenManager>.Instance.OpenFriendScreen(true);
         });
         btnSetting.onClick.AddListener(() =>
         {
-            SingletonMonoBehaviour<ScreenManager>.Instance.OpenOptionScreen();
+            SingletonMonoBehaviour<ScreenManager>.Instance.OpenOptionScreen(true);
         });
         btnHome.onClick.AddListener(() =>
         {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using jp.co.galvivio.Application.RoomManagement;
-using Networking.Api;
+using static Networking.Api;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;

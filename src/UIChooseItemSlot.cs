@@ -1,5 +1,5 @@
 using System;
-using JCL;
+using WELVOVEX;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -51,9 +51,9 @@ public class ChooseSkillItemData : ItemDataBase
     /// The item is fixed when the row is built, but amount stays writable so the stock count can
     /// change later.
     /// </summary>
-    public readonly JCL.MasterItem masterItem;
+    public readonly WELVOVEX.MasterItem masterItem;
 
-    public ChooseSkillItemData(JCL.MasterItem masterItem, int amount)
+    public ChooseSkillItemData(WELVOVEX.MasterItem masterItem, int amount)
     {
         this.masterItem = masterItem;
         this.amount = amount;

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Networking.Api;
+using static Networking.Api;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx.Async;
@@ -156,7 +156,7 @@ public class UIItemEventSlide : MonoBehaviour
     async UniTask RegisterEvent()
     {
         var res = await Networking.Api.Event.RegisterEvent(new PostRegisterCourseRequest.PostObject { CourseId = RuntimeData.curentFocusCourse.id });
-        if (res.isSuccessful)
+        if (res.Item1)
         {
             btnRegister.GetComponentInChildren<Text>().text = "やめる";
             btnRegister.onClick.RemoveAllListeners();
@@ -178,7 +178,7 @@ public class UIItemEventSlide : MonoBehaviour
     async UniTask CancelRegister()
     {
         var res = await Networking.Api.Event.CancelRegisterEvent(new PostRegisterCourseRequest.PostObject { CourseId = RuntimeData.curentFocusCourse.id });
-        if (res.isSuccessful)
+        if (res.Item1)
         {
             btnRegister.GetComponentInChildren<Text>().text = "参加する";
             btnRegister.onClick.RemoveAllListeners();

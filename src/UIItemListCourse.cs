@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,6 +11,40 @@ public class UIItemListCourse : UIScrollItemBase
     public Text Time;
     public Text startTime;
     public string CourseName => text?.text ?? string.Empty;
+    [SerializeField] private Image thumbnail;
+    [SerializeField] private Image avatar;
+    // Set with the row's course: its thumbnail and, for a share ride, the host's icon.
+    public string ThumbnailUrl;
+    public string AvatarUrl;
+
+    public Task LoadAvatar()
+    {
+        return LoadImage(AvatarUrl, avatar);
+    }
+
+    public Task LoadThumbanil()
+    {
+        return LoadImage(ThumbnailUrl, thumbnail);
+    }
+
+    /// <summary>
+    /// Completes when the image is shown; with no address there is nothing to wait for.
+    /// </summary>
+    private Task LoadImage(string url, Image target)
+    {
+        if (string.IsNullOrEmpty(url))
+            return Task.CompletedTask;
+        var done = new TaskCompletionSource<bool>();
+        SingletonMonoBehaviour<DownloadImageManager>.Instance.LoadImage(url, (imgSprite, param) =>
+        {
+            if (target != null && imgSprite != null)
+            {
+                target.sprite = imgSprite;
+            }
+            done.TrySetResult(true);
+        }, ImageAction.CROP, 256, 256, CacheType.Temp);
+        return done.Task;
+    }
 
     public void SetText(string textStr)
     {

@@ -15,6 +15,8 @@ public class UIItemListGhost : UIScrollItemBase
     [SerializeField] private Color FocusingNumberColor = Color.black;
     [SerializeField] private Text NumberText;
     [SerializeField] private Image FocusingIcon;
+    [SerializeField] private Image RankImage;
+    [SerializeField] private GameObject VIPStar;
     public           string  Name         => txtName.text;
     public           string  Time         => txtTime.text;
     public           Sprite  AvatarSprite => avatar.sprite;
@@ -104,5 +106,75 @@ public class UIItemListGhost : UIScrollItemBase
         }
 
         this.IsSelected = true;
+    }
+
+    /// <summary>
+    /// Same as SetGhostData(ResultGame), with onLoaded called once the avatar is in place. Whether
+    /// the list has a priority ghost shows through SetVIPStar, which the caller sets next.
+    /// </summary>
+    public void SetGhostData(ResultGame ghost, bool hasPriorityGhost, Action onLoaded)
+    {
+        this.txtTime.text = MyUtils.ConvertSecoundToTime((int) ghost.time / 1000, true) ?? "";
+        this.txtName.text = ghost.playerName;
+        LoadAvatar(ghost.iconUrl, ghost.iconId, onLoaded);
+        this.NumberText.text = (this.myIndex + 1).ToString();
+    }
+
+    public void SetGhostData(GhostInfo ghost, bool hasPriorityGhost, Action onLoaded)
+    {
+        this.txtTime.text = MyUtils.ConvertSecoundToTime(ghost.time / 1000, true) ?? "";
+        this.txtName.text = ghost.displayName;
+        LoadAvatar(ghost.iconUrl, ghost.iconId, onLoaded);
+        this.NumberText.text = (this.myIndex + 1).ToString();
+    }
+
+    /// <summary>
+    /// A course record: the rider's best time (milliseconds) and profile.
+    /// </summary>
+    public void SetGhostData(PlayerRecord record, Action onLoaded)
+    {
+        this.txtTime.text = MyUtils.ConvertSecoundToTime(record.time / 1000, true) ?? "";
+        this.txtName.text = record.player.nickname;
+        LoadAvatar(record.player.iconUrl, record.player.iconId, onLoaded);
+        this.NumberText.text = (this.myIndex + 1).ToString();
+    }
+
+    public void SetNumberText(int number)
+    {
+        this.NumberText.text = number.ToString();
+    }
+
+    /// <summary>
+    /// The rider's rank badge; null hides it.
+    /// </summary>
+    public void SetRankSprite(Sprite rankSprite)
+    {
+        RankImage.sprite = rankSprite;
+        RankImage.gameObject.SetActive(rankSprite != null);
+    }
+
+    public void SetVIPStar(bool show)
+    {
+        VIPStar.SetActive(show);
+    }
+
+    private void LoadAvatar(string iconUrl, int iconId, Action onLoaded)
+    {
+        if (iconUrl != null && iconUrl != "")
+        {
+            SingletonMonoBehaviour<DownloadImageManager>.Instance.LoadImage(iconUrl, (imgSprite, param) =>
+            {
+                if (this.avatar != null && imgSprite != null)
+                {
+                    this.avatar.sprite = imgSprite;
+                }
+                onLoaded?.Invoke();
+            }, ImageAction.CROP, 64, 64, CacheType.Temp);
+        }
+        else
+        {
+            this.avatar.sprite = AssetModels.Instance.UserIconList[(iconId >= AssetModels.Instance.UserIconList.Count) ? 0 : iconId];
+            onLoaded?.Invoke();
+        }
     }
 }

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
-using JCL;
+using WELVOVEX;
 
 /// <summary>
 /// Skill button in the ride HUD. It shows the stock, runs the item's skill and shows the countdown

@@ -81,12 +81,13 @@ public class UIPopupBase : MonoBehaviour
         }
     }
 
-    public virtual void SetTitle(string text)
+    public virtual UIPopupBase SetTitle(string text)
     {
         if (title)
         {
             title.text = text;
         }
+        return this;
     }
 
     public virtual void HideShowButtonYes(bool isShow)
@@ -107,6 +108,12 @@ public class UIPopupBase : MonoBehaviour
     public void SetMessageFontSize(int fontSize)
     {
         message.fontSize = fontSize;
+    }
+
+    // The message's font size.
+    public void SetFont(int fontSize)
+    {
+        SetMessageFontSize(fontSize);
     }
 
     private void OnDestroy()

@@ -61,4 +61,20 @@ public class UIPopupYesNo : UIPopupBase
     {
         buttonNo.gameObject.SetActive(isShow);
     }
+
+    public void SetTitleColor(Color color)
+    {
+        title.color = color;
+    }
+
+    // Widens or narrows the message box; its height stays.
+    public void SetTextBoxWidth(float width)
+    {
+        message.rectTransform.sizeDelta = new Vector2(width, message.rectTransform.sizeDelta.y);
+    }
+
+    public void SetColorButtonNo(Color color)
+    {
+        buttonNo.image.color = color;
+    }
 }

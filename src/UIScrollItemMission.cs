@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Networking.Api;
+using static Networking.Api;
 using UniRx.Async;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using DG.Tweening;
 using WELVOVEX;
-using Networking.Api;
+using static Networking.Api;
 using UniRx;
 using UniRx.Async;
 using UnityEngine;
@@ -33,14 +33,14 @@ public class UpdateScreen : MonoBehaviour
 
     private CancellationTokenSource m_cancellationTokenSource;
 
-    private const string ASSET_URL = "http://203.0.113.10";
-    private const string WIN_STORE_URL = "https://media.example/build/VRoad_{0}_win.zip";
-    private const string MAC_STORE_URL = "https://media.example/build/VRoad_{0}_mac.zip";
+    private static readonly string ASSET_URL = Networking.ApiStreamingAssetsConfig.Get("assetUrl");
+    private static readonly string WIN_STORE_URL = Networking.ApiStreamingAssetsConfig.Get("winUpdateUrl");
+    private static readonly string MAC_STORE_URL = Networking.ApiStreamingAssetsConfig.Get("macUpdateUrl");
     private const string ANDROID_STORE_URL = "https://play.google.com/store/apps/details?id=YOUR_ANDROID_APP_ID";
     private const string IOS_STORE_URL = "https://itunes.apple.com/app/idYOUR_IOS_APP_ID";
 
-    private const string STG_WIN_STORE_URL = "https://staging-media.example/build/VRoad_{0}_win.zip";
-    private const string STG_MAC_STORE_URL = "https://staging-media.example/build/VRoad_{0}_mac.zip";
+    private static readonly string STG_WIN_STORE_URL = Networking.ApiStreamingAssetsConfig.Get("winUpdateUrl");
+    private static readonly string STG_MAC_STORE_URL = Networking.ApiStreamingAssetsConfig.Get("macUpdateUrl");
     private const string STG_ANDROID_STORE_URL = "https://play.google.com/store/apps/details?id=YOUR_STAGING_ANDROID_APP_ID";
     private const string STG_IOS_STORE_URL = "https://itunes.apple.com/app/idYOUR_STAGING_IOS_APP_ID";
 

@@ -1,3 +1,4 @@
+using OniUI;
 using System.Collections.Generic;
 using System.Linq;
 using AsyncOperationLoader;

@@ -87,6 +87,7 @@ namespace ArduinoBluetoothAPI
                 if (syncDataThread == null)
                 {
                     syncDataThread = new Thread(SyncData);
+                    syncDataThread.IsBackground = true;
                     syncDataThread.Start();
                 }
             }
@@ -584,6 +585,7 @@ namespace ArduinoBluetoothAPI
                 OnScanEnded?.Invoke(instances[instanceIndex], listDevices);
                 scanThread = null;
             });
+            scanThread.IsBackground = true;
             scanThread.Start();
             return true;
         }
@@ -1064,6 +1066,7 @@ namespace ArduinoBluetoothAPI
 
                 connectThread = null;
             });
+            connectThread.IsBackground = true;
             connectThread.Start();
         }
 
@@ -1240,9 +1243,9 @@ namespace ArduinoBluetoothAPI
             _closed = true;
             Impl.Quit();
 
-            if (scanThread != null) scanThread.Abort();
-            if (connectThread != null) connectThread.Abort();
-            if (syncDataThread != null) syncDataThread.Abort();
+            // Thread.Abort throws on .NET: the threads of this instance end at their next check
+            // of its cancellation token.
+            _cts.Cancel();
             this.isConnected = false;
         }
 

@@ -29,7 +29,7 @@ namespace Networking
 
 			public static async UniTask<ShareRideCourse[] > GetShareRideUserId(int id)
 			{
-				WELVOVEX.GetShareRideRequest req = Api.CreateRequest<WELVOVEX.GetShareRideRequest> ("GET");
+				GetShareRideRequest req = Api.CreateRequest<GetShareRideRequest> ("GET");
 				req.AddParam ("userId",id);
 				await req.Send ();
 				if (req.ErrorMessage == null) {
@@ -68,7 +68,7 @@ namespace Networking
 
 			public static async UniTask<ShareRideCourse[] > GetShareRideMode()
 			{
-				WELVOVEX.GetShareRideRequest req = Api.CreateRequest<WELVOVEX.GetShareRideRequest> ("GET");
+				GetShareRideRequest req = Api.CreateRequest<GetShareRideRequest> ("GET");
 				// The large take is meant to return every open share ride, newest first.
 				req.AddParam ("take", 999999);
 				req.AddParam ("status", 0);

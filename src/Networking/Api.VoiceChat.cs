@@ -17,7 +17,7 @@ namespace Networking
 				// Uses its own domain instead of the shared Config, so it does not follow
 				// environment switching.
 				PostCreateVoiceChatRoomRequest req = Api.CreateRequest<PostCreateVoiceChatRoomRequest> ("POST", new ApiConfig {
-					Domain = "http://voicechat.example:2600/"
+					Domain = ApiStreamingAssetsConfig.Get ("voiceChatDomain")
 				});
 				req.SetPostData (postData);
 				await req.Send ();

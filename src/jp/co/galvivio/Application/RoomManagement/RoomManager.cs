@@ -92,7 +92,7 @@ namespace jp.co.galvivio.Application.RoomManagement
         /// Because this is async void, an exception thrown by Attach cannot be caught by the
         /// caller. _room and RoomManager.Instance.GameRoom must both be set before this runs.
         /// </summary>
-        public async void Attach(JCLVoiceCallController voiceCallController)
+        public async void Attach(WELVOVEXVoiceCallController voiceCallController)
         {
             await voiceCallController.Attach(_room);
             Debug.LogError($"Attach controller success - sesssion Id: { _room.SessionId} - hostID: { RoomManager.Instance.GameRoom.HostId}");

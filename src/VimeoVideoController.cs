@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using UnityEngine;
+using Vimeo;
+
+/// <summary>
+/// Loads the archive video list into RuntimeData (videos and their thumbnails, index-aligned) and
+/// plays a chosen video through the manager. The list is the account's published videos; it ships
+/// as StreamingAssets/vimeo_archive.json.
+/// </summary>
+public class VimeoVideoController : MonoBehaviour
+{
+    private const string ARCHIVE_FILE = "vimeo_archive.json";
+
+    public VimeoManager manager;
+
+    private class ArchiveVideo : VimeoVideo
+    {
+        public string thumbnail;
+    }
+
+    public void GetVideos()
+    {
+        string path = Path.Combine(Application.streamingAssetsPath, ARCHIVE_FILE);
+        var videos = File.Exists(path)
+            ? JsonConvert.DeserializeObject<List<ArchiveVideo>>(File.ReadAllText(path)) ?? new List<ArchiveVideo>()
+            : new List<ArchiveVideo>();
+        RuntimeData.ArchiveVideos = videos.ConvertAll<VimeoVideo>(x => x);
+        RuntimeData.ArchiveThumbnail = videos.ConvertAll(x => x.thumbnail ?? "");
+        manager.OnGotData?.Invoke();
+    }
+
+    public void LoadVideo(string url)
+    {
+        manager.LoadVideo(url);
+    }
+}

@@ -1,0 +1,42 @@
+// Stand-in for UnityEngine rendering components: Renderer, MeshRenderer, MeshFilter, Mesh (state only, nothing drawn).
+using System;
+
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		public bool enabled { get; set; } = true;
+		public bool isVisible => enabled && gameObject.activeInHierarchy;
+		public Material material { get => m_Material ??= new Material(); set => m_Material = value; }
+		public Material sharedMaterial { get => material; set => material = value; }
+		public Material[] materials { get => new[] { material }; set => m_Material = value != null && value.Length > 0 ? value[0] : null; }
+		public Material[] sharedMaterials { get => materials; set => materials = value; }
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
+		Material m_Material;
+	}
+	public class MeshRenderer : Renderer { }
+	public sealed class MeshFilter : Component
+	{
+		public Mesh mesh { get => m_Mesh ??= new Mesh(); set => m_Mesh = value; }
+		public Mesh sharedMesh { get => mesh; set => mesh = value; }
+		Mesh m_Mesh;
+	}
+	public sealed class Mesh : Object
+	{
+		public Vector3[] vertices { get; set; } = new Vector3[0];
+		public int[] triangles { get; set; } = new int[0];
+		public Vector2[] uv { get; set; } = new Vector2[0];
+		public Vector3[] normals { get; set; } = new Vector3[0];
+		public Color[] colors { get; set; } = new Color[0];
+		public int vertexCount => vertices.Length;
+		public Bounds bounds { get; set; }
+		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; normals = new Vector3[0]; colors = new Color[0]; }
+		public void RecalculateNormals() { }
+		public void RecalculateBounds() { }
+		public void SetVertices(System.Collections.Generic.List<Vector3> v) => vertices = v.ToArray();
+		public void SetTriangles(int[] t, int submesh) => triangles = t;
+		public void SetUVs(int channel, System.Collections.Generic.List<Vector2> v) => uv = v.ToArray();
+	}
+}
