@@ -152,6 +152,8 @@ namespace Host
         {
             var matches = Visible().Where(g => ("/" + PathOf(g)).EndsWith("/" + path, StringComparison.Ordinal)).ToList();
             if (matches.Count == 0) throw new InvalidOperationException("no active object at " + path);
+            // Copies of one prefab under one parent (stacked popups): the last is drawn on top.
+            if (matches.Count > 1 && matches.Select(PathOf).Distinct().Count() == 1) return matches[matches.Count - 1];
             if (matches.Count > 1)
                 throw new InvalidOperationException(path + " is ambiguous: " + string.Join(", ", matches.Select(PathOf)));
             return matches[0];

@@ -7,5 +7,6 @@ public class UserRankInstaller : MonoInstaller
     {
         // Created on first injection, one instance per container.
         Container.BindInterfacesAndSelfTo<UserRankResolver>().AsSingle();
+        Container.BindInterfacesAndSelfTo<UserRankLevelResolver>().AsSingle();
     }
 }

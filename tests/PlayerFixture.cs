@@ -10,18 +10,17 @@ namespace Tests
     [CollectionDefinition("player", DisableParallelization = true)]
     public class PlayerCollection { }
 
-    /// <summary>Starts the host's player on fresh folders: a temporary persistent data folder, and a copy of
-    /// StreamingAssets whose server settings point at the given loopback port.</summary>
+    /// <summary>Starts the host's player on a fresh persistent data folder, with the game's server settings
+    /// pointing at a loopback port of this test run (the settings are read once a process).</summary>
     public static class PlayerFixture
     {
-        public static Player Start(TextWriter output, int serverPort)
+        static readonly string Root = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+        public static readonly int ServerPort = PointSettingsAtFreePort();
+
+        public static Player Start(TextWriter output)
         {
-            var root = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-            var assets = Path.Combine(root, "StreamingAssets");
-            CopyFolder(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"), assets);
-            ServerSettings.PointAt(assets, serverPort);
-            Environment.SetEnvironmentVariable("GAME_STREAMING_ASSETS_PATH", assets);
-            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", Path.Combine(root, "persistent"));
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", Path.Combine(Root, Guid.NewGuid().ToString("N")));
             UnityEngine.EngineHost.Reset();
             // The frame loop runs the game's continuations itself, not xunit's context.
             System.Threading.SynchronizationContext.SetSynchronizationContext(null);
@@ -30,24 +29,18 @@ namespace Tests
             return player;
         }
 
-        public static int FreePort()
+        static int PointSettingsAtFreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
+            Directory.CreateDirectory(Root);
+            var shipped = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "api_config.json"));
+            var settings = Path.Combine(Root, "api_config.json");
+            File.WriteAllText(settings, shipped.Replace("127.0.0.1:5080", "127.0.0.1:" + port));
+            Environment.SetEnvironmentVariable("GAME_API_CONFIG", settings);
             return port;
-        }
-
-        static void CopyFolder(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                var target = Path.Combine(to, Path.GetRelativePath(from, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
         }
     }
 }

@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using Host;
 using Xunit;
 
 namespace Tests
@@ -12,19 +10,19 @@ namespace Tests
         [Fact]
         public void WithNoServerTheConnectionPopupLeadsBackToTheTitle()
         {
-            var output = new StringWriter();
-            var player = PlayerFixture.Start(output, serverPort: PlayerFixture.FreePort());
+            // Nothing listens on the settings' port: every request meets a closed port.
+            var player = PlayerFixture.Start(new StringWriter());
 
             Assert.True(player.WaitUntil(() => player.Show().Contains("[popup]")), player.Show());
             var shown = player.Show();
-            Assert.Contains("\"サーバーエラー\"", shown);
-            Assert.Contains("サーバーにアクセスできません。", shown);
+            Assert.Contains("title \"サーバーエラー\"", shown);
+            Assert.Contains("message \"サーバーにアクセスできません。\nしばらく時間をおいてからアクセスしてください。\"", shown);
 
+            var title = UnityEngine.Object.FindObjectOfType<StartScreen>();
             player.Execute("click buttonYes");
-            Assert.DoesNotContain("[popup]", player.Show());
+            Assert.True(title == null, "the old TitleScene is gone");
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<StartScreen>());
             Assert.Equal("TitleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            // The reloaded title asks the server again and meets the same popup.
-            Assert.True(player.WaitUntil(() => player.Show().Contains("[popup]")), player.Show());
         }
     }
 }

@@ -8,8 +8,7 @@ namespace AddressableUtils.Preset
 {
     /// <summary>
     /// Starts Addressables and tells which asset build this player carries (BuildInfo, shipped in
-    /// StreamingAssets/Addressables/build_info.json). The catalog in use is the one of that build
-    /// until UpdateRemoteCatalogAsync switches to another asset hash.
+    /// StreamingAssets/Addressables/build_info.json).
     /// </summary>
     public static class AddressableManager
     {
@@ -24,15 +23,9 @@ namespace AddressableUtils.Preset
 
         public static AddressableBuildInfo BuildInfo => buildInfo ??= ReadBuildInfo();
 
-        /// <summary>
-        /// The asset hash whose catalog is loaded.
-        /// </summary>
-        public static string CatalogHash { get; private set; }
-
         public static async UniTask InitializeAsync()
         {
             await Addressables.InitializeAsync().Task;
-            CatalogHash = BuildInfo.AssetHash;
         }
 
         /// <summary>
@@ -45,7 +38,6 @@ namespace AddressableUtils.Preset
             {
                 Debug.LogWarning($"[AddressableManager] no remote catalog for {assetHash}; using {BuildInfo.AssetHash}");
             }
-            CatalogHash = assetHash;
             return UniTask.CompletedTask;
         }
 

@@ -19,7 +19,6 @@ namespace WELVOVEX
         public float Value;
         public int ItemSkillId;
         public bool UseMany;
-        public int Price;
         public bool IsValid => Id > 0;
     }
 
@@ -91,7 +90,6 @@ namespace WELVOVEX
         public int Id;
         public int MasterCharacterId;
         public string Name;
-        public string ModelPath;
         public string BodyMaterialPath;
         public string BikeMaterialPath;
         public string IconPath;

@@ -1,11 +1,9 @@
 namespace AsyncOperationLoader.Operation
 {
     /// <summary>
-    /// A running load as the loaders report it.
+    /// A running load as the loaders report it (named by files that alias it over Unity's).
     /// </summary>
     public abstract class AsyncOperation
     {
-        public abstract bool isDone { get; }
-        public abstract float progress { get; }
     }
 }
