@@ -15,6 +15,9 @@ namespace Host
             // LoginScreen.Awake takes the background image from the first child.
             Node("BG", title, typeof(Image));
             var titleBG = Node("titleBG", title, typeof(Image));
+            // The cover over the title until its background has been downloaded.
+            var titleBGLoading = Node("titleBGLoading", title, typeof(Image));
+            titleBGLoading.GetComponent<Image>().sprite = Sprite.Create(new Texture2D(8, 8) { name = "loading" }, new Rect(0, 0, 8, 8), Vector2.zero);
             var loading = Node("loading", title, typeof(Image));
             loading.SetActive(false);
 
@@ -51,6 +54,7 @@ namespace Host
             Set(start, "loginPanel", loginPanel);
             Set(start, "loading", loading);
             Set(start, "titleBG", titleBG.GetComponent<Image>());
+            Set(start, "titleBGLoading", titleBGLoading);
             var remember = Node("rememberMePanel", title);
             Set(start, "txtNickName", Node("txtNickName", remember, typeof(Text)).GetComponent<Text>());
             Set(start, "imgIcon", Node("imgIcon", remember, typeof(Image)).GetComponent<Image>());

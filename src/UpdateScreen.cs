@@ -66,6 +66,8 @@ public class UpdateScreen : MonoBehaviour
         });
         switch (appVersionInfo.mode)
         {
+            // A newer application release than this build: like Force, Update opens the store for it.
+            case UpdateMode.Version:
             case UpdateMode.Force:
                 txtContent.text = appVersionInfo.content;
                 this.btnUpdate.onClick.AddListener(() =>

@@ -1,0 +1,69 @@
+// Stands in for the game's REST server: its in-memory store, seeded from a plain data file (data.json).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Http;
+
+namespace GameServer
+{
+    /// <summary>
+    /// The seeded data as JSON nodes in the client's field names: riders, courses, store items (avatars,
+    /// bicycles, helmets, specialItems), missions, rankingPoints, appVersions, topImages. Endpoints read and
+    /// change it; a test may change it too through List.
+    /// </summary>
+    public class Store
+    {
+        readonly JsonObject data;
+        // Access token -> rider id; a new sign-in supersedes the rider's earlier token.
+        readonly Dictionary<string, int> riderIdByToken = new Dictionary<string, int>();
+
+        public string DataFile { get; }
+
+        public Store(string dataFile)
+        {
+            DataFile = Path.GetFullPath(dataFile);
+            data = JsonNode.Parse(File.ReadAllText(DataFile)).AsObject();
+        }
+
+        /// <summary>A collection of the data (created empty when the file has none).</summary>
+        public JsonArray List(string name)
+        {
+            if (data[name] is JsonArray list) return list;
+            data[name] = list = new JsonArray();
+            return list;
+        }
+
+        /// <summary>
+        /// The release record of an environment and platform: the one of that asset version, or else the latest
+        /// (the last in the file); null when there is none.
+        /// </summary>
+        public JsonObject AppVersion(string environment, string platform, string assetVersion)
+        {
+            return List("appVersions").OfType<JsonObject>().LastOrDefault(v =>
+                (string)v["environment"] == environment && (string)v["platform"] == platform &&
+                (assetVersion == null || (string)v["assetVersion"] == assetVersion));
+        }
+
+        /// <summary>Gives the rider a new access token; the rider's earlier tokens stop working.</summary>
+        public string IssueToken(JsonObject rider)
+        {
+            var id = (int)rider["userId"];
+            foreach (var old in riderIdByToken.Where(t => t.Value == id).Select(t => t.Key).ToList())
+                riderIdByToken.Remove(old);
+            var token = Guid.NewGuid().ToString("N");
+            riderIdByToken[token] = id;
+            return token;
+        }
+
+        /// <summary>The rider of the request's Bearer token; null when the token is missing, unknown or superseded.</summary>
+        public JsonObject RiderOf(HttpRequest request)
+        {
+            var header = (string)request.Headers.Authorization;
+            if (header == null || !header.StartsWith("Bearer ")) return null;
+            if (!riderIdByToken.TryGetValue(header.Substring("Bearer ".Length).Trim(), out var id)) return null;
+            return List("riders").OfType<JsonObject>().FirstOrDefault(r => (int)r["userId"] == id);
+        }
+    }
+}
