@@ -194,7 +194,8 @@ public class ConnectDeviceScreen : MonoBehaviour
         }
 
         // Unsubscribing stops the long-lived BLEManager from calling handlers on this destroyed
-        // screen.
+        // screen. When the program ends the manager may go first.
+        if (SingletonMonoBehaviour<BLEManager>.Instance == null) return;
         SingletonMonoBehaviour<BLEManager>.Instance.OnGetListDevices -= ShowListDevices;
         SingletonMonoBehaviour<BLEManager>.Instance.OnFoundDevice -= AddDevice;
         SingletonMonoBehaviour<BLEManager>.Instance.OnGetConnectionStatus -= OnGetConnectionStatus;

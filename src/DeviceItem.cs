@@ -46,6 +46,8 @@ public class DeviceItem : UIScrollItemBase
                     case (int)BLEManager.CONNECTION_STATUS.CONNECTION_STATUS_CONNECTED:
                         SingletonMonoBehaviour<BLEManager>.Instance.DisconnectDevice(deviceData.deviceName);
                         ((ConnectedDeviceData)CurrentData).isConnected = (int)BLEManager.CONNECTION_STATUS.CONNECTION_STATUS_NOT_CONNECT;
+                        // The removed device reports no status change, so the row leaves the connected list itself.
+                        SingletonMonoBehaviour<BLEManager>.Instance.AddOrRemoveConnectedDevice((ConnectedDeviceData)CurrentData, (int)BLEManager.CONNECTION_STATUS.CONNECTION_STATUS_NOT_CONNECT);
                         connectButtonBG.sprite = spriteBtnYellow;
                         break;
                     default:

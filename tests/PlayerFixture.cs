@@ -21,9 +21,8 @@ namespace Tests
         public static Player Start(TextWriter output)
         {
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", Path.Combine(Root, Guid.NewGuid().ToString("N")));
+            // Also makes this thread the main thread: the frame loop runs the game's continuations, not xunit.
             UnityEngine.EngineHost.Reset();
-            // The frame loop runs the game's continuations itself, not xunit's context.
-            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             var player = new Player(output);
             player.Start();
             return player;

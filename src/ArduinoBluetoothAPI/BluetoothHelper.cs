@@ -31,7 +31,12 @@ namespace ArduinoBluetoothAPI
         private static Dictionary<string, UInt16> deviceAppearance = new Dictionary<string, UInt16>();
         private static Dictionary<string, int> deviceRSSI = new Dictionary<string, int>();
         private static Dictionary<string, string> deviceSServc = new Dictionary<string, string>();
-        protected static Dictionary<int, BluetoothHelper> instances = new Dictionary<int, BluetoothHelper>();
+        // Concurrent: the sync thread walks it while the main thread adds and removes instances.
+        protected static ConcurrentDictionary<int, BluetoothHelper> instances = new ConcurrentDictionary<int, BluetoothHelper>();
+        // Guards listDevices (fed from the main thread, read by the connect thread) and openHelpers.
+        private static readonly object listLock = new object();
+        // Helpers not yet closed: the sync thread serves them all, and the backend quits with the last.
+        private static int openHelpers;
         protected static int numbInstances = 0;
         private static Thread scanThread;
         private static Thread connectThread;
@@ -82,13 +87,17 @@ namespace ArduinoBluetoothAPI
             else
             {
                 // One sync thread serves all instances because the thread field is static. Later
-                // instances reuse it, and its loop exits on the first instance's cancellation
-                // token.
-                if (syncDataThread == null)
+                // instances reuse it, and its loop exits once its first instance is cancelled and
+                // every helper is closed.
+                lock (listLock)
                 {
-                    syncDataThread = new Thread(SyncData);
-                    syncDataThread.IsBackground = true;
-                    syncDataThread.Start();
+                    openHelpers++;
+                    if (syncDataThread == null)
+                    {
+                        syncDataThread = new Thread(SyncData);
+                        syncDataThread.IsBackground = true;
+                        syncDataThread.Start();
+                    }
                 }
             }
         }
@@ -129,7 +138,7 @@ namespace ArduinoBluetoothAPI
             var newInstance = new BluetoothHelper();
             newInstance.setDeviceName(deviceName);
             newInstance.setInstanceIndex(newKey);
-            instances.Add(newKey, newInstance);
+            instances[newKey] = newInstance;
             numbInstances++;
             return instances[newKey];
         }
@@ -202,23 +211,28 @@ namespace ArduinoBluetoothAPI
 
         public static void ClearListDevices()
         {
-            listDevices.Clear();
+            lock (listLock) listDevices.Clear();
         }
 
         public static void FeedDevice(BluetoothDevice device)
         {
-            listDevices.AddLast(device);
+            lock (listLock) listDevices.AddLast(device);
         }
 
         public static void RemoveDevice(BluetoothDevice device)
         {
-            listDevices.Remove(device);
+            lock (listLock) listDevices.Remove(device);
         }
 
 
         public static BluetoothDevice CheckDeviceWithSameIdExist(BluetoothDevice device)
         {
-            return listDevices.FirstOrDefault((item) => item.DeviceID == device.DeviceID);
+            lock (listLock) return listDevices.FirstOrDefault((item) => item.DeviceID == device.DeviceID);
+        }
+
+        private static List<BluetoothDevice> ListDevicesSnapshot()
+        {
+            lock (listLock) return listDevices.ToList();
         }
 
         /// <summary>
@@ -779,7 +793,14 @@ namespace ArduinoBluetoothAPI
             {
                 if (_ct.IsCancellationRequested)
                 {
-                    return;
+                    lock (listLock)
+                    {
+                        if (openHelpers == 0)
+                        {
+                            syncDataThread = null;
+                            return;
+                        }
+                    }
                 }
 
                 // There are two 25 ms sleeps per pass, so each pass sends at most one queued write
@@ -956,7 +977,7 @@ namespace ArduinoBluetoothAPI
 
                 {
                     bool f = false;
-                    foreach (BluetoothDevice i in listDevices)
+                    foreach (BluetoothDevice i in ListDevicesSnapshot())
                     {
                         Debug.LogError("listDevices - id: " + i.DeviceID + " - name: " + i.DeviceName);
                         // An instance with no id adopts the id of the first listed device with the
@@ -1192,7 +1213,7 @@ namespace ArduinoBluetoothAPI
             Debug.Log("Disconnect: " + getDeviceId());
             // The instance leaves the registry, but its field index stays set. Callbacks that look
             // up instances[instanceIndex] afterwards throw KeyNotFoundException.
-            instances.Remove(instanceIndex);
+            instances.TryRemove(instanceIndex, out _);
         }
 
         public void WriteCharacteristic(BluetoothHelperCharacteristic characteristic, byte[] value)
@@ -1236,12 +1257,17 @@ namespace ArduinoBluetoothAPI
 
         public void Close()
         {
-            // Close runs once per instance. It quits the native layer and aborts the static
-            // threads, which affects every instance.
+            // Close runs once per instance. It ends this instance's connection; the native layer
+            // quits with the last open instance, so closing one device leaves the others connected.
             if (_closed) return;
             Debug.LogError("Close! " + _closed);
             _closed = true;
-            Impl.Quit();
+            if (getDeviceId() != "") Impl.Disconnect(getDeviceId());
+            lock (listLock)
+            {
+                if (Application.platform != RuntimePlatform.Android) openHelpers--;
+                if (openHelpers == 0) Impl.Quit();
+            }
 
             // Thread.Abort throws on .NET: the threads of this instance end at their next check
             // of its cancellation token.

@@ -92,7 +92,7 @@ namespace ArduinoBluetoothAPI
         {
             if (IsAndroid) return ImplAndroid.PollService(out service, block);
             if (IsMac) return MacOSBle.PollService(out service);
-            string uuid = Adapter.PollService();
+            string uuid = Adapter.PollService(block);
             service = new Service { uuid = uuid ?? "unkowned" };
             return uuid == null ? ScanStatus.FINISHED : ScanStatus.AVAILABLE;
         }
@@ -108,7 +108,7 @@ namespace ArduinoBluetoothAPI
         {
             if (IsAndroid) return ImplAndroid.PollCharacteristic(out characteristic, block);
             if (IsMac) return MacOSBle.PollCharacteristic(out characteristic);
-            string uuid = Adapter.PollCharacteristic();
+            string uuid = Adapter.PollCharacteristic(block);
             characteristic = new Characteristic { uuid = uuid ?? "unkowned" };
             return uuid == null ? ScanStatus.FINISHED : ScanStatus.AVAILABLE;
         }

@@ -25,14 +25,14 @@ namespace BluetoothDevicesAPI
 
 		/// <summary>
 		/// Entry i matches flag bit i, so the order of this table is the wire order of the optional
-		/// fields. Entries 1 and 3 only consume their bytes so that later fields stay aligned.
+		/// fields. Bits 1 and 3 (balance reference, torque source) carry no field, so they consume no bytes.
 		/// </summary>
 		private ParameterInfo[] paramsList =
             {
 				new ParameterInfo {index = INDEX_PEDAL_POWER_BALANCE,	present = 0x00000001, is_present = false, mul = 0.5f,	type = VAL_TYPE.UINT8,  name="PedalPowerBalance" },
-                new ParameterInfo {index = INDEX_BIT01,                 present = 0x00000001, is_present = false, mul = 0.0f,	type = VAL_TYPE.UINT16, name="None" },
+                new ParameterInfo {index = INDEX_BIT01,                 present = 0x00000001, is_present = false, mul = 0.0f,	type = VAL_TYPE.NONE,   name="None" },
 				new ParameterInfo {index = INDEX_ACCUMULATED_TORQUE,    present = 0x00000001, is_present = false, mul = 0.03125f,type = VAL_TYPE.UINT16, name="AccumulatedTorque" },
-				new ParameterInfo {index = INDEX_BIT03,                 present = 0x00000001, is_present = false, mul = 0.0f,	type = VAL_TYPE.UINT16, name="None" },
+				new ParameterInfo {index = INDEX_BIT03,                 present = 0x00000001, is_present = false, mul = 0.0f,	type = VAL_TYPE.NONE,   name="None" },
 				new ParameterInfo {index = INDEX_WHEEL_REVOLUTION_DATA, present = 0x00000001, is_present = false, mul = 1.0f,	type = VAL_TYPE.ARR6B,  name="WheelRevolutionData" },
 				new ParameterInfo {index = INDEX_CRANK_REVOLUTION_DATA, present = 0x00000001, is_present = false, mul = 1.0f,	type = VAL_TYPE.ARR4B,  name="CrankRevolutionData"},
 				new ParameterInfo {index = INDEX_EXTREME_FORCE_MAGNITUDES,  present = 0x00000001, is_present = false, mul = 1.0f,  type = VAL_TYPE.ARR4B,  name="ExtremeForceMagnitudes" },

@@ -37,7 +37,7 @@ namespace BluetoothDevicesAPI
 			new ParameterInfo {index = INDEX_RESISTANCE_LEVEL,      present = 0x00000001, is_present = false, mul = 1.0f, type = VAL_TYPE.INT16,  name="ResistanceLevel" },
 			new ParameterInfo {index = INDEX_INSTANTANEOUS_POWER,   present = 0x00000001, is_present = false, mul = 1.0f, type = VAL_TYPE.INT16,  name="InstantaneousPower" },
 			new ParameterInfo {index = INDEX_AVERAGE_POWER,         present = 0x00000001, is_present = false, mul = 1.0f, type = VAL_TYPE.INT16,  name="AveragePower" },
-			new ParameterInfo {index = INDEX_EXPENDED_ENERGY,       present = 0x00000001, is_present = false, mul = 1.0f, type = VAL_TYPE.UINT16, name="ExpendedEnergy" },
+			new ParameterInfo {index = INDEX_EXPENDED_ENERGY,       present = 0x00000001, is_present = false, mul = 1.0f, type = VAL_TYPE.ARR5B,  name="ExpendedEnergy" }, // total u16, per hour u16, per minute u8
 			new ParameterInfo {index = INDEX_HEART_RATE,            present = 0x00000001, is_present = false, mul = 1.0f, type = VAL_TYPE.UINT8,  name="HeartRate" },
 			new ParameterInfo {index = INDEX_METABOLIC_EQUIVALENT,  present = 0x00000001, is_present = false, mul = 1.0f, type = VAL_TYPE.UINT8,  name="MetabolicEquivalent" },
 			new ParameterInfo {index = INDEX_ELAPSED_TIME,          present = 0x00000001, is_present = false, mul = 1.0f, type = VAL_TYPE.UINT16, name="ElapsedTime" }, 
@@ -118,7 +118,8 @@ namespace BluetoothDevicesAPI
 		public int GetTotalEnergy()
 		{
 			uint found = INDEX_EXPENDED_ENERGY;
-			return (int)(paramsList[found].value * paramsList[found].mul);
+			// The total is the first 16 bits of the 5-byte field.
+			return (int)((paramsList[found].value & 0xffff) * paramsList[found].mul);
 		}
 
 		public int GetElapsedTime()

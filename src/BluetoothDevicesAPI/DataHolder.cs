@@ -6,6 +6,7 @@ namespace BluetoothDevicesAPI
 	/// Turns cumulative revolution counts and their last event times into revolutions per minute.
 	/// resolution is the event time's ticks per second (1024, or 2048 for a power meter's wheel).
 	/// Counts and times are 16-bit on the wire and wrap; the average covers the last few events.
+	/// Notifications append on the Bluetooth sync thread while the game reads the average: both lock.
 	/// </summary>
 	public class DataHolder
 	{
@@ -20,6 +21,7 @@ namespace BluetoothDevicesAPI
 		private uint lastRevolutions;
 		private uint lastTime;
 		private int idle;
+		private readonly object gate = new object();
 
 		public DataHolder(int resolution)
 		{
@@ -27,6 +29,11 @@ namespace BluetoothDevicesAPI
 		}
 
 		public void Append(uint revolutions, uint time)
+		{
+			lock (gate) AppendLocked(revolutions, time);
+		}
+
+		private void AppendLocked(uint revolutions, uint time)
 		{
 			if (!hasLast)
 			{
@@ -55,12 +62,20 @@ namespace BluetoothDevicesAPI
 
 		public void Reset()
 		{
-			intervals.Clear();
-			hasLast = false;
-			idle = 0;
+			lock (gate)
+			{
+				intervals.Clear();
+				hasLast = false;
+				idle = 0;
+			}
 		}
 
 		public float GetAverage()
+		{
+			lock (gate) return AverageLocked();
+		}
+
+		private float AverageLocked()
 		{
 			if (idle >= IDLE_LIMIT)
 				return 0f;

@@ -25,10 +25,12 @@ namespace BluetoothDevicesAPI
 	}
 
 	/// <summary>
-	/// Wire types of characteristic fields; ARR*B are opaque byte groups of that length.
+	/// Wire types of characteristic fields; ARR*B are opaque byte groups of that length, NONE a flag
+	/// bit that carries no field.
 	/// </summary>
 	public enum VAL_TYPE
 	{
+		NONE,
 		UINT8,
 		UINT16,
 		UINT24,
@@ -36,6 +38,7 @@ namespace BluetoothDevicesAPI
 		INT16,
 		ARR3B,
 		ARR4B,
+		ARR5B,
 		ARR6B
 	}
 
@@ -71,6 +74,7 @@ namespace BluetoothDevicesAPI
 				case VAL_TYPE.ARR3B: return 3;
 				case VAL_TYPE.UINT32: return 4;
 				case VAL_TYPE.ARR4B: return 4;
+				case VAL_TYPE.ARR5B: return 5;
 				case VAL_TYPE.ARR6B: return 6;
 				default: return 0;
 			}

@@ -63,13 +63,14 @@ namespace GameServer
             Endpoints.MapAll(app, store);
             app.MapFallback(() => Endpoints.Error(404, "Not Found"));
 
-            app.StartAsync().GetAwaiter().GetResult();
+            // Off the caller's synchronization context: the game's frame loop runs that one, not this wait.
+            Task.Run(() => app.StartAsync()).GetAwaiter().GetResult();
             return new Server(app, store, port);
         }
 
         public void WaitForShutdown() => app.WaitForShutdown();
 
-        public void Dispose() => DisposeAsync().AsTask().GetAwaiter().GetResult();
+        public void Dispose() => Task.Run(() => DisposeAsync().AsTask()).GetAwaiter().GetResult();
 
         public async ValueTask DisposeAsync()
         {

@@ -56,9 +56,12 @@ namespace UnityEngine
 		}
 
 		// Tests: destroys everything (DontDestroyOnLoad objects too), drops pending loads, coroutines, Invokes and
-		// cached Resources, clears the quit flag. Registered scenes/prefabs and the player loop stay.
+		// cached Resources, clears the quit flag. Registered scenes/prefabs and the player loop stay. The calling
+		// thread becomes the main thread, with the frame loop's context.
 		public static void Reset()
 		{
+			s_Context.threadId = Environment.CurrentManagedThreadId;
+			SynchronizationContext.SetSynchronizationContext(s_Context);
 			Engine.Reset();
 			SceneManager.Reset();
 			Resources.Reset();

@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Linq;
+using BleAdapter;
+using BluetoothDevicesAPI;
+using Host;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The device popup of HomeScene against the stand-in adapter's simulated FTMS bike and AFB6119
+    /// (stubs/BleAdapter/devices.json). HomeScene is loaded directly: signing in comes with issue 4.</summary>
+    [Collection("player")]
+    public class BleTests
+    {
+        const string Bike = "FTMS Indoor Bike";
+        const string BikeId = "f0:71:0e:00:00:01";
+        const string Afb = "AFB6119";
+        const string AfbId = "af:b6:11:90:00:02";
+
+        static Player OpenDevicePopup(bool devices = true)
+        {
+            var player = PlayerFixture.Start(new StringWriter());
+            Adapter.Load(devices ? Path.Combine(AppContext.BaseDirectory, "devices.json") : null);
+            SceneManager.LoadScene("HomeScene");
+            player.Wait(0.5f);
+            player.Execute("click btnMenu");
+            player.Execute("click btnSettingDevice");
+            return player;
+        }
+
+        static string Button(Player player, string device) => player.Show().Split('\n')
+            .FirstOrDefault(l => l.Contains("/" + device + "/btnClick/Text")) ?? "";
+
+        static void Connect(Player player, string device)
+        {
+            Assert.True(player.WaitUntil(() => Button(player, device).Contains("\"接続\"")), player.Show());
+            player.Execute("click " + device + "/btnClick");
+            Assert.True(player.WaitUntil(() => Button(player, device).Contains("\"接続済\"")), player.Show());
+        }
+
+        static bool Connected(string device) => BLEManager.Instance.connectedDevices.Any(d => d.deviceName == device);
+
+        [Fact]
+        public void ScanListsEachSimulatedDevice()
+        {
+            var player = OpenDevicePopup();
+            Assert.True(player.WaitUntil(() => player.Show().Contains("content/" + Afb + "/text")), player.Show());
+            var shown = player.Show();
+            Assert.Contains("content/" + Bike + "/text \": " + Bike + "\"", shown);
+            Assert.Contains("content/" + Bike + "/btnClick/Text \"接続\"", shown);
+        }
+
+        [Fact]
+        public void WithNoDeviceTheEndOfTheScanShowsThePopup()
+        {
+            var player = OpenDevicePopup(devices: false);
+            // The scan runs two minutes or until the screen is left; leaving ends it too.
+            player.Execute("click btnFinishScreen");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("デバイスは検出されませんでした。")), player.Show());
+            Assert.Contains("title \"デバイス設定\"", player.Show());
+        }
+
+        [Fact]
+        public void ConnectGoesThroughCheckingToConnected()
+        {
+            var player = OpenDevicePopup();
+            Assert.True(player.WaitUntil(() => Button(player, Bike).Contains("\"接続\"")), player.Show());
+            player.Execute("click " + Bike + "/btnClick");
+            Assert.True(player.WaitUntil(() => Button(player, Bike).Contains("\"接続中\"")), player.Show());
+            Assert.True(player.WaitUntil(() => Button(player, Bike).Contains("\"接続済\"")), player.Show());
+            Assert.True(Connected(Bike));
+            Assert.True(Adapter.IsConnected(BikeId));
+        }
+
+        [Fact]
+        public void ReadingsComeFromTheBikesNotifications()
+        {
+            var player = OpenDevicePopup();
+            Connect(player, Bike);
+            var ble = BLEManager.Instance;
+            // LoopGetData starts after 10 s, then polls each second.
+            Assert.True(player.WaitUntil(() => ble.GetHeartRate() > 0, 15f));
+            Assert.Equal(140f, ble.GetHeartRate());
+            Assert.Equal(25.5f, ble.GetCycleSpeed(), 3);
+            // Crank revolution data wins over the instantaneous cadence: an average over event times.
+            Assert.InRange(ble.GetCadence(), 89.5f, 90.5f);
+            // Power adds watts / 1000 each poll.
+            ble.ResetData();
+            Assert.True(player.WaitUntil(() => ble.GetWatt().HasValue, 3f));
+            Assert.Equal(0.2f, ble.GetWatt().Value, 4);
+        }
+
+        [Fact]
+        public void TrainerCommandsReachFff2AsUartFrames()
+        {
+            var player = OpenDevicePopup();
+            Connect(player, Afb);
+            BLEManager.Instance.StartInBikeDoor();
+            BLEManager.Instance.StopInBikeDoor();
+            BLEManager.Instance.SetResistanceLevelInBikeDoor(7, 2);
+
+            var tx = new CharcUartTXDraralin();
+            tx.SetStart();
+            tx.SetStop();
+            tx.ClearSportMode();
+            tx.SetSportData(7, 2);
+            tx.GetSportData();
+            var expected = Enumerable.Range(0, 5).Select(_ => { tx.GetPendingCommand(out uint _, out var frame); return frame; }).ToList();
+            var request = expected[4];
+            expected.RemoveAt(4);
+
+            // Status polls add sport-data requests between the commands: they are left out.
+            byte[][] Sent() => Adapter.Writes().Where(w => w.DeviceId == AfbId && w.Characteristic == Adapter.Uuid("FFF2"))
+                .Select(w => w.Value).Where(v => !v.SequenceEqual(request)).ToArray();
+            Assert.True(player.WaitUntil(() => Sent().Length >= 4));
+            Assert.Equal(expected, Sent());
+        }
+
+        [Fact]
+        public void DisconnectLeavesTheConnectedListAndTheOtherDevice()
+        {
+            var player = OpenDevicePopup();
+            Connect(player, Bike);
+            Connect(player, Afb);
+
+            player.Execute("click " + Bike + "/btnClick");
+            Assert.True(player.WaitUntil(() => Button(player, Bike).Contains("\"接続\"") && !Adapter.IsConnected(BikeId)), player.Show());
+            Assert.False(Connected(Bike));
+            Assert.True(Connected(Afb));
+            Assert.True(Adapter.IsConnected(AfbId));
+            Assert.Contains("/" + Afb + "/btnClick/Text \"接続済\"", player.Show());
+
+            // Leaving the program closes every helper: OnDestroy does not throw and the last one quits the radio.
+            UnityEngine.EngineHost.Reset();
+            Assert.False(Adapter.IsConnected(AfbId));
+        }
+    }
+}
