@@ -453,6 +453,8 @@ public class LoginScreen : MonoBehaviour
                 Debug.Log("HHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHHH " + (RuntimeData.user.info.iconUrl != ""));
 
                 PlayerPrefs.SetString("AvaIconPath", RuntimeData.user.info.iconUrl);
+                // The icon is this rider's, not the one saved by the previous sign-in (LoadToTop saves it again).
+                PlayerPrefs.SetInt("ICON_INDEX", RuntimeData.user.info.iconId);
                 await remoteResourceResolver.LoadAvatarIcon();
 
                 loading.SetActive(false);

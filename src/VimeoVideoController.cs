@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -22,6 +23,13 @@ public class VimeoVideoController : MonoBehaviour
 
     public void GetVideos()
     {
+        StartCoroutine(LoadArchive());
+    }
+
+    // The list arrives on a later frame, as the Vimeo API's answer would; OnGotData tells it.
+    private IEnumerator LoadArchive()
+    {
+        yield return null;
         string path = Path.Combine(Application.streamingAssetsPath, ARCHIVE_FILE);
         var videos = File.Exists(path)
             ? JsonConvert.DeserializeObject<List<ArchiveVideo>>(File.ReadAllText(path)) ?? new List<ArchiveVideo>()

@@ -23,6 +23,9 @@ namespace Tests
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", Path.Combine(Root, Guid.NewGuid().ToString("N")));
             // Also makes this thread the main thread: the frame loop runs the game's continuations, not xunit.
             UnityEngine.EngineHost.Reset();
+            // The program builds one ErrorResolver, which stays subscribed; so does one per earlier start here.
+            typeof(Networking.RequestBase).GetField("OnServerError", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(null, null);
             var player = new Player(output);
             player.Start();
             return player;

@@ -15,7 +15,10 @@ namespace Colyseus.Server
 		internal static readonly JsonSerializerSettings Json = new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore };
 		internal static readonly JsonSerializer JsonSerializer = JsonSerializer.Create(Json);
 
-		private static readonly Dictionary<string, Func<RoomHandler>> definitions = new Dictionary<string, Func<RoomHandler>>();
+		private static readonly Dictionary<string, Func<RoomHandler>> definitions = new Dictionary<string, Func<RoomHandler>>
+		{
+			["WORLDROOM"] = () => new WorldRoomHandler(),
+		};
 		private static readonly List<RoomHandler> rooms = new List<RoomHandler>();
 		private static int nextId;
 		private static RoomServerPump pump;
