@@ -69,7 +69,9 @@ namespace BleAdapter
 
         private static readonly object gate = new object();
         private static List<Peripheral> peripherals = new List<Peripheral>();
-        private static readonly Queue<Peripheral> adverts = new Queue<Peripheral>();
+        // The advertisements of this scan session; like the air, every scanning thread hears each one once.
+        private static readonly List<Peripheral> adverts = new List<Peripheral>();
+        private static readonly Dictionary<int, int> heard = new Dictionary<int, int>();
         private static readonly Queue<string> services = new Queue<string>();
         private static readonly Queue<string> characteristics = new Queue<string>();
         private static readonly HashSet<string> connected = new HashSet<string>();
@@ -129,7 +131,8 @@ namespace BleAdapter
                 EnsureLoaded();
                 scanning = true;
                 adverts.Clear();
-                foreach (var p in peripherals) adverts.Enqueue(p);
+                heard.Clear();
+                adverts.AddRange(peripherals);
                 Monitor.PulseAll(gate);
             }
         }
@@ -149,8 +152,16 @@ namespace BleAdapter
         {
             lock (gate)
             {
-                if (adverts.Count == 0 && scanning && block) Monitor.Wait(gate, 50);
-                return adverts.Count > 0 ? adverts.Dequeue() : null;
+                var thread = Environment.CurrentManagedThreadId;
+                heard.TryGetValue(thread, out var next);
+                if (next >= adverts.Count && scanning && block)
+                {
+                    Monitor.Wait(gate, 50);
+                    heard.TryGetValue(thread, out next);
+                }
+                if (next >= adverts.Count) return null;
+                heard[thread] = next + 1;
+                return adverts[next];
             }
         }
 
