@@ -89,7 +89,7 @@ namespace Tests
             Assert.True(player.WaitUntil(() => Scene() == "TopScene"), player.Show());
             Assert.Equal("[1]", PlayerPrefs.GetString("BicycleStoreItemContainer"));
 
-            player = Relaunch(player);
+            player = PlayerFixture.Relaunch(player);
             Assert.True(player.WaitUntil(() => player.Show().Contains("rememberMePanel/btnChangeAccount")), player.Show());
             player.Execute("click btnChangeAccount");
             LogIn(player, "rider2@example.com", "password2");
@@ -106,7 +106,7 @@ namespace Tests
             LogIn(player, "rider2@example.com", "password2");
             Assert.True(player.WaitUntil(() => Scene() == "TopScene"), player.Show());
 
-            player = Relaunch(player);
+            player = PlayerFixture.Relaunch(player);
             Assert.True(player.WaitUntil(() => player.Show().Contains("rememberMePanel/txtNickName \"ライダー2\"")), player.Show());
             player.Execute("click btnStart");
             Assert.True(player.WaitUntil(() => Scene() == "TopScene"), player.Show());
@@ -119,13 +119,13 @@ namespace Tests
             Assert.Equal("LiveStreamScene", Scene());
 
             // Without remember-me the next launch neither greets the rider nor fills the fields.
-            player = Relaunch(player);
+            player = PlayerFixture.Relaunch(player);
             Assert.True(player.WaitUntil(() => player.Show().Contains("rememberMePanel/btnChangeAccount")), player.Show());
             player.Execute("click btnChangeAccount");
             player.Execute("click toggleRememberMe");
             LogIn(player, "rider2@example.com", "password2");
             Assert.True(player.WaitUntil(() => Scene() == "TopScene"), player.Show());
-            player = Relaunch(player);
+            player = PlayerFixture.Relaunch(player);
             Assert.True(player.WaitUntil(() => player.Show().Contains("notRememberMePanel/btnLogin [button]")), player.Show());
             player.Execute("click notRememberMePanel/btnLogin");
             Assert.Contains("loginPanel/inputUserID [input] \"\"", player.Show());
@@ -188,15 +188,5 @@ namespace Tests
         }
 
         static string Scene() => SceneManager.GetActiveScene().name;
-
-        /// <summary>Quits the player and launches the program again on the same persistent data.</summary>
-        static Player Relaunch(Player player)
-        {
-            player.Stop();
-            EngineHost.Reset();
-            var next = new Player(new StringWriter());
-            next.Start();
-            return next;
-        }
     }
 }

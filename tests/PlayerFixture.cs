@@ -21,6 +21,18 @@ namespace Tests
         public static Player Start(TextWriter output)
         {
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", Path.Combine(Root, Guid.NewGuid().ToString("N")));
+            return Launch(output);
+        }
+
+        /// <summary>Quits the player and launches the program again on the same persistent data.</summary>
+        public static Player Relaunch(Player player)
+        {
+            player.Stop();
+            return Launch(new StringWriter());
+        }
+
+        static Player Launch(TextWriter output)
+        {
             // Also makes this thread the main thread: the frame loop runs the game's continuations, not xunit.
             UnityEngine.EngineHost.Reset();
             // The program builds one ErrorResolver, which stays subscribed; so does one per earlier start here.

@@ -45,7 +45,7 @@ namespace Tests
             PlayerPrefs.SetString("USER_ID", "rider1@example.com");
             PlayerPrefs.SetString("NICKNAME", "ライダー1");
             PlayerPrefs.SetInt("REMEMBER_ME", 1);
-            player = Relaunch(player);
+            player = PlayerFixture.Relaunch(player);
             Assert.True(player.WaitUntil(() => player.Show().Contains("rememberMePanel/txtNickName \"ライダー1\"")), player.Show());
             Assert.DoesNotContain("loginPanel/btnLogin", player.Show());
             player.Execute("click btnChangeAccount");
@@ -53,7 +53,7 @@ namespace Tests
 
             // Without remember-me the launch offers the login button instead.
             PlayerPrefs.SetInt("REMEMBER_ME", 0);
-            player = Relaunch(player);
+            player = PlayerFixture.Relaunch(player);
             Assert.True(player.WaitUntil(() => player.Show().Contains("notRememberMePanel/btnLogin [button]")), player.Show());
             Assert.DoesNotContain("rememberMePanel/txtNickName", player.Show());
             player.Execute("click notRememberMePanel/btnLogin");
@@ -82,7 +82,7 @@ namespace Tests
                 Assert.Equal((long)bundle["size"], new FileInfo(Path.Combine(assets, (string)bundle["path"])).Length);
 
             // The next launch finds the hash downloaded and asks nothing.
-            player = Relaunch(player);
+            player = PlayerFixture.Relaunch(player);
             Assert.True(player.WaitUntil(() => player.Show().Contains("notRememberMePanel/btnLogin [button]")), player.Show());
             Assert.DoesNotContain("updatePanel/", player.Show());
         }
@@ -128,16 +128,6 @@ namespace Tests
             Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Title/loginPanel/btnLogin [button]")), player.Show());
             Assert.Contains("Canvas/VersionText \"Ver. 1.0.0\"", player.Show());
             Assert.DoesNotContain("updatePanel/", player.Show());
-        }
-
-        /// <summary>Quits the player and launches the program again on the same persistent data.</summary>
-        static Player Relaunch(Player player)
-        {
-            player.Stop();
-            EngineHost.Reset();
-            var next = new Player(new StringWriter());
-            next.Start();
-            return next;
         }
     }
 }
