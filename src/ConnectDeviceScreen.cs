@@ -127,6 +127,8 @@ public class ConnectDeviceScreen : MonoBehaviour
     {
         Debug.LogError(
             $"AddDevice:{device.GenericCategory}, Name: {device.DeviceName}, {device.DeviceID}, {device.Appearance}, {device.Rssi}");
+         // A connected device is already listed from the start of the scan.
+         if (lstDeviceData.Exists(d => ((ConnectedDeviceData)d).deviceName == device.DeviceName)) return;
          var deviceData = new ConnectedDeviceData(device.DeviceName,device.Category, device.GenericCategory,device.DeviceAddress);
          lstDeviceData.Add(deviceData);
          deviceScroll.AddItem(deviceData);

@@ -14,7 +14,7 @@ public class ErrorResolver
     private const string USER_FAIL_PASS = "ユーザ名またはパスワードは正しくありません。";
     private static bool noInternet;
     public List<int> listErrorCode = new List<int>();
-    public int CurrentErrorCode { get; private set; }
+    public int CurrentErrorCode { get; set; }
 
     public ErrorResolver()
     {
@@ -58,9 +58,9 @@ public class ErrorResolver
                     "別の端末でログインされました。タイトル画面に戻ります。",
                     () =>
                     {
+                        // The code stays 401 until the reloaded title has read it (StartScreen.Start).
                         listErrorCode.RemoveAt(listErrorCode.Count - 1);
                         SceneManager.LoadScene("TitleScene");
-                        CurrentErrorCode = 0;
                     })
                 .SetTitle("エラー");
         }
@@ -119,9 +119,9 @@ public class ErrorResolver
                 .SetTitle("サーバーエラー");
         }
 
-        // JSON deserialization errors are neither shown nor recorded. Every other error records
-        // its code even when no popup was opened.
-        if (message.Contains("JsonConvert")) return;
+        // JSON deserialization errors and the sign-in's own failures (LoginScreen shows those) are
+        // neither shown nor recorded. Every other error records its code.
+        if (message.Contains("JsonConvert") || message.Contains(USER_NOT_EXITS) || message.Contains(USER_FAIL_PASS)) return;
         CurrentErrorCode = code;
         listErrorCode.Add(CurrentErrorCode);
     }

@@ -57,6 +57,7 @@ public class StartScreen : MonoBehaviour
 	    // through the change-account listener.
 	    if (_errorResolver.CurrentErrorCode == 401)
 	    {
+	        _errorResolver.CurrentErrorCode = 0;
 	        Init();
 	        btnChangeAccount.onClick.Invoke();
 	        loading.SetActive(false);

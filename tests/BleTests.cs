@@ -48,7 +48,8 @@ namespace Tests
             var player = OpenDevicePopup();
             Assert.True(player.WaitUntil(() => player.Show().Contains("content/" + Afb + "/text")), player.Show());
             var shown = player.Show();
-            Assert.Contains("content/" + Bike + "/text \": " + Bike + "\"", shown);
+            // The category of the advertised appearance (0x0480), then the name.
+            Assert.Contains("content/" + Bike + "/text \"Cycling: " + Bike + "\"", shown);
             Assert.Contains("content/" + Bike + "/btnClick/Text \"接続\"", shown);
         }
 
@@ -72,6 +73,15 @@ namespace Tests
             Assert.True(player.WaitUntil(() => Button(player, Bike).Contains("\"接続済\"")), player.Show());
             Assert.True(Connected(Bike));
             Assert.True(Adapter.IsConnected(BikeId));
+
+            // A new scan lists the connected bike once, as connected, and the other device again.
+            // The ended scan's thread stops the radio on its way out; a human's click comes later than that.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("btnScan [button]") && !Adapter.Scanning), player.Show());
+            player.Execute("click btnScan");
+            // The bike advertises before the AFB6119: once that is listed, so would a second bike row be.
+            Assert.True(player.WaitUntil(() => Button(player, Afb).Contains("\"接続\"")), player.Show());
+            Assert.Single(player.Show().Split('\n'), l => l.Contains("/" + Bike + "/btnClick/Text"));
+            Assert.Contains("\"接続済\"", Button(player, Bike));
         }
 
         [Fact]

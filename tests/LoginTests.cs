@@ -73,6 +73,15 @@ namespace Tests
             Assert.True(player.WaitUntil(() => player.Show().Contains("[popup]")), player.Show());
             Assert.Contains("PopupOnlyOK(Clone)/message \"このユーザは存在しません。\"", player.Show());
             Assert.Equal("TitleScene", Scene());
+            player.Execute("click buttonYes");
+
+            // The refused sign-ins leave later server errors their own popups: the title, loaded again with the
+            // server gone, cannot reach it.
+            server.Dispose();
+            SceneManager.LoadScene("TitleScene");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("[popup]")), player.Show());
+            Assert.Contains("PopupOnlyOK(Clone)/message \"サーバーにアクセスできません。", player.Show());
+            Assert.DoesNotContain("サーバーエラーが発生しました。", player.Show());
         }
 
         [Fact]
@@ -168,9 +177,11 @@ namespace Tests
             Assert.Contains("PopupOnlyOK(Clone)/title \"エラー\"", shown);
             Assert.Contains("PopupOnlyOK(Clone)/message \"別の端末でログインされました。タイトル画面に戻ります。\"", shown);
 
+            // The reloaded title reads the 401 and opens the login panel, not the remember-me panel.
             player.Execute("click buttonYes");
             Assert.Equal("TitleScene", Scene());
-            Assert.True(player.WaitUntil(() => player.Show().Contains("rememberMePanel/btnStart [button]")), player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Title/loginPanel/btnLogin [button]")), player.Show());
+            Assert.DoesNotContain("rememberMePanel/btnStart", player.Show());
         }
 
         static Player AtLoginPanel()

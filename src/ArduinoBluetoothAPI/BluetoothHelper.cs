@@ -323,6 +323,7 @@ namespace ArduinoBluetoothAPI
                                                 DeviceID = device.DeviceID,
                                                 DeviceName = device.DeviceName,
                                                 DeviceAddress = device.DeviceAddress,
+                                                Category = device.Category,
                                                 GenericCategory = device.GenericCategory,
                                                 Rssi = device.Rssi,
                                                 Appearance = device.Appearance,

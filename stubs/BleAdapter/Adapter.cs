@@ -65,6 +65,8 @@ namespace BleAdapter
         // A discovery step waits for the radio this long, as a real peripheral answers.
         private const int RoundTripMs = 40;
         private const double NotifySeconds = 1.0;
+        // A radio hears a peripheral at its first advertising event after the scan starts, never at once.
+        private const double AdvertisingSeconds = 0.1;
         private const double WheelMeters = 2.096;
 
         private static readonly object gate = new object();
@@ -79,6 +81,7 @@ namespace BleAdapter
         private static readonly Queue<Packet> inbox = new Queue<Packet>();
         private static readonly List<Packet> writes = new List<Packet>();
         private static bool scanning;
+        private static long scanStarted;
         private static bool loaded;
         private static string error = "Ok";
 
@@ -130,6 +133,7 @@ namespace BleAdapter
             {
                 EnsureLoaded();
                 scanning = true;
+                scanStarted = Stopwatch.GetTimestamp();
                 adverts.Clear();
                 heard.Clear();
                 adverts.AddRange(peripherals);
@@ -154,16 +158,19 @@ namespace BleAdapter
             {
                 var thread = Environment.CurrentManagedThreadId;
                 heard.TryGetValue(thread, out var next);
-                if (next >= adverts.Count && scanning && block)
+                if ((next >= adverts.Count || !Advertised()) && scanning && block)
                 {
                     Monitor.Wait(gate, 50);
                     heard.TryGetValue(thread, out next);
                 }
-                if (next >= adverts.Count) return null;
+                if (next >= adverts.Count || !Advertised()) return null;
                 heard[thread] = next + 1;
                 return adverts[next];
             }
         }
+
+        private static bool Advertised() =>
+            (double)(Stopwatch.GetTimestamp() - scanStarted) / Stopwatch.Frequency >= AdvertisingSeconds;
 
         // Connects and queues the device's services; an unknown device sets the error.
         public static void ScanServices(string deviceId)

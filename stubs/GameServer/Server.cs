@@ -72,8 +72,13 @@ namespace GameServer
 
         public void Dispose() => Task.Run(() => DisposeAsync().AsTask()).GetAwaiter().GetResult();
 
+        bool disposed;
+
+        // A test may stop the server before its using block ends.
         public async ValueTask DisposeAsync()
         {
+            if (disposed) return;
+            disposed = true;
             await app.StopAsync();
             await app.DisposeAsync();
         }
