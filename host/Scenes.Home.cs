@@ -10,8 +10,80 @@ namespace Host
         {
             var canvas = UIScene();
 
-            // Devices (issue 5): the BLEManager is one of the long-lived managers above.
+            // Devices: the BLEManager is one of the long-lived managers above.
             DeviceSettings(canvas);
+            Shell(canvas);
+        }
+
+        /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the
+        /// others closed until their button opens them; the header and the bottom bar.</summary>
+        static void Shell(GameObject canvas)
+        {
+            var screens = canvas.GetComponentInChildren<ScreenManager>(true);
+            GameObject Screen(string field, string name, params System.Type[] components)
+            {
+                var screen = Node(name, canvas, components);
+                screen.SetActive(false);
+                if (field != null) Set(screens, field, screen);
+                return screen;
+            }
+
+            var home = Node("homeScreen", canvas, typeof(HomeScreen));
+            Set(screens, "homeScreen", home);
+            Set(home.GetComponent<HomeScreen>(), "btnFreeRideMode", Label(Node("btnFreeRideMode", home, typeof(Button)), "btnFreeRideMode").GetComponent<Button>());
+            home.transform.Find("btnFreeRideMode").gameObject.SetActive(false);
+
+            Screen("changePasswordScreen", "changePasswordScreen", typeof(ChangePasswordScreen));
+            Screen("playerDetailScreen", "playerDetailScreen", typeof(PlayerInformationController));
+            Screen("profileScreen", "profileScreen", typeof(ProfileScreen));
+            Screen("mailScreen", "mailScreen", typeof(MailScreen));
+            Screen("friendScreen", "friendScreen", typeof(FriendScreen));
+            Screen("requestFriendScreen", "requestFriendScreen", typeof(RequestFriendScreen));
+            Screen("searchPlayerScreen", "searchPlayerScreen", typeof(SearchPlayerScreen));
+            Screen("missionScreen", "missionScreen", typeof(MissionScreen));
+            screens.checkDataScreen = Screen(null, "checkDataScreen");
+            Screen("optionScreen", "optionScreen", typeof(OptionCanvas));
+            Screen("garageScreen", "garageScreen", typeof(GarageScreen));
+            Screen("storeScreen", "storeScreen", typeof(StoreScreen));
+            Screen("license", "license", typeof(LicenseControl));
+            Screen("connectDeviceScreen", "connectDeviceScreen");
+            Screen("freerideScreen", "freerideScreen", typeof(MapFreeRideScreen));
+            Screen("raceScreen", "raceScreen", typeof(CanvasGroup), typeof(MapRaceScreen));
+            Screen("eventScreen", "eventScreen", typeof(CanvasGroup), typeof(MapEventScreen));
+            Screen("trainingScreen", "trainingScreen", typeof(MapTrainningScreen));
+
+            Header(screens);
+            // The friend list's request badge stands on the menu's friend entry, which is shown while the friend
+            // screen is closed; its count text is read from the first preload on.
+            var requests = Node("TxtCountFr", canvas.transform.Find("Menu").gameObject);
+            Node("count", requests, typeof(Text));
+            Set(Object.FindObjectOfType<FriendScreen>(true), "TxtCountFr", requests);
+        }
+
+        /// <summary>The header (TemplateScreen): mail, friend, setting and back-to-top buttons each in the group
+        /// that the header shows or hides.</summary>
+        static void Header(ScreenManager screens)
+        {
+            var header = Node("templateScreen", screens.gameObject, typeof(TemplateScreen));
+            var template = header.GetComponent<TemplateScreen>();
+            Set(screens, "templateScreen", template);
+            foreach (var button in new[] { "btnMail", "btnFriend", "btnSetting", "btnBackTop" })
+                Set(template, button, Label(Node(button, Node(button + "Group", header), typeof(Button)), button).GetComponent<Button>());
+            foreach (var button in new[] { "btnHome", "btnMenu", "btnBackToTop" })
+                Set(template, button, Label(Node(button, header, typeof(Button)), button).GetComponent<Button>());
+            // The mail and friend badges: a count text under each.
+            foreach (var badge in new[] { "txtNumberMail", "txtNumberMailSubmenu", "txtNumberFriend", "txtNumberFriendSubmenu" })
+            {
+                var node = Node(badge, header);
+                Node("count", node, typeof(Text));
+                node.SetActive(false);
+                Set(template, badge, node);
+            }
+            Set(template, "TopPanel", Node("TopPanel", header, typeof(OnStartListenerComponent)));
+            // The share-ride panels of the map screens' header, closed in home.
+            var shareRide = Node("createSRController", header, typeof(CreateShareRideController));
+            shareRide.SetActive(false);
+            Set(template, "createSRController", shareRide.GetComponent<CreateShareRideController>());
         }
 
         /// <summary>The device popup (ScreenManager.connectDevicePopup: ConnectDeviceScreen and its DeviceItem
@@ -21,10 +93,6 @@ namespace Host
             var camera = Node("Main Camera", null, typeof(Camera));
             camera.tag = "MainCamera";
             var screens = Node("ScreenManager", canvas, typeof(ScreenManager)).GetComponent<ScreenManager>();
-            // The header (TemplateScreen) needs the signed-in rider and the master data, which the home
-            // screens bring (issue 4); until it joins the scene, ScreenManager holds an inert copy.
-            EngineHost.RegisterPrefab("UI/TemplateScreen", () => Node("templateScreen", null, typeof(TemplateScreen)));
-            Set(screens, "templateScreen", Resources.Load<GameObject>("UI/TemplateScreen").GetComponent<TemplateScreen>());
 
             var popup = Node("connectDevicePopup", canvas, typeof(ConnectDeviceScreen));
             var screen = popup.GetComponent<ConnectDeviceScreen>();

@@ -91,15 +91,15 @@ public class HomeScreen : MonoBehaviour
 
 
     /// <summary>
-    /// Runs on every enable, so returning to this screen refetches user info and places in this
-    /// order before history; history is fire-and-forget, so RuntimeData.history may still be the
-    /// old value when stats are drawn.
+    /// Runs on every enable, so returning to this screen refetches user info, places and the home
+    /// images in this order before history; the stats are drawn once the history is in.
     /// </summary>
     private async void OnEnable()
     {
         RoomManager.mode = RoomMode.Mode.NoSelect;
         await User.GetUserInfo();
         await Places.GetPlaces();
+        await GetImage();
         GetHistory(RuntimeData.user.info.userId).Forget();
     }
 
@@ -138,6 +138,7 @@ public class HomeScreen : MonoBehaviour
     {
         RuntimeData.history = await Networking.Api.Courses.GetResultHistory(userId);
         Debug.Log(RuntimeData.history.Length);
+        GetTodayRecords();
     }
 
     /// <summary>

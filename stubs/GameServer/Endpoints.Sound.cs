@@ -15,14 +15,7 @@ namespace GameServer
             app.MapGet("/api/music/app/all", (HttpRequest request) =>
             {
                 if (store.RiderOf(request) == null) return Unauthorized();
-                var music = new JsonArray();
-                foreach (var song in store.List("music").OfType<JsonObject>())
-                {
-                    var answer = song.DeepClone().AsObject();
-                    answer["path"] = Absolute(request, (string)song["path"]);
-                    music.Add(answer);
-                }
-                return Json(music);
+                return Json(WithAddresses(request, store.List("music"), "path"));
             });
         }
     }

@@ -25,9 +25,11 @@ namespace GameServer
             app.MapGet("/api/update/lastest", (string environment = null, string platform = null, string assetVersion = null) =>
                 Json(store.AppVersion(environment, platform, assetVersion)?.DeepClone() ?? new JsonObject()));
 
-            // No token: the title screen asks before anyone signs in. Image paths become this server's addresses.
+            // No token: the title screen asks before anyone signs in (and MaintenanceTracking polls it, so maintenance
+            // answers 503 here). Image paths become this server's addresses.
             app.MapGet("/api/images/top/display", (HttpRequest request) =>
             {
+                if (store.Maintenance) return Error(503, "Service Unavailable");
                 var images = new JsonArray();
                 foreach (var image in store.List("topImages").OfType<JsonObject>())
                 {

@@ -109,6 +109,19 @@ namespace GameServer
 
         public static IResult Unauthorized() => Error(401, "Unauthorized");
 
+        /// <summary>A collection's records with one path field turned into this server's address.</summary>
+        public static JsonArray WithAddresses(HttpRequest request, JsonArray list, string field)
+        {
+            var answers = new JsonArray();
+            foreach (var record in list.OfType<JsonObject>())
+            {
+                var answer = record.DeepClone().AsObject();
+                answer[field] = Absolute(request, (string)record[field]);
+                answers.Add(answer);
+            }
+            return answers;
+        }
+
         /// <summary>An address of this server for a path the data holds (images, files).</summary>
         public static string Absolute(HttpRequest request, string path) =>
             string.IsNullOrEmpty(path) || path.Contains("://") ? path : request.Scheme + "://" + request.Host + "/" + path.TrimStart('/');

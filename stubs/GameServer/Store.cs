@@ -10,8 +10,8 @@ namespace GameServer
 {
     /// <summary>
     /// The seeded data as JSON nodes in the client's field names: riders, courses, store items (avatars,
-    /// bicycles, helmets, specialItems), missions, rankingPoints, appVersions, topImages. Endpoints read and
-    /// change it; a test may change it too through List.
+    /// bicycles, helmets, specialItems), missions, rankingPoints, appVersions, topImages, places, results,
+    /// adImages, reservations. Endpoints read and change it; a test may change it too through List.
     /// </summary>
     public class Store
     {
@@ -21,10 +21,14 @@ namespace GameServer
 
         public string DataFile { get; }
 
+        /// <summary>Under maintenance api/images/top/display answers 503 (data.json "maintenance"; a test may set it).</summary>
+        public bool Maintenance { get; set; }
+
         public Store(string dataFile)
         {
             DataFile = Path.GetFullPath(dataFile);
             data = JsonNode.Parse(File.ReadAllText(DataFile)).AsObject();
+            Maintenance = (bool?)data["maintenance"] ?? false;
         }
 
         /// <summary>A collection of the data (created empty when the file has none).</summary>

@@ -7,14 +7,19 @@ namespace UnityEngine
 	{
 		public bool enabled { get; set; } = true;
 		public bool isVisible => enabled && gameObject.activeInHierarchy;
-		public Material material { get => m_Material ??= new Material(); set => m_Material = value; }
+		// Unity keeps one material a slot: material is the first, materials a copy of all.
+		public Material material
+		{
+			get { if (m_Materials == null || m_Materials.Length == 0) m_Materials = new Material[1]; return m_Materials[0] ??= new Material(); }
+			set { if (m_Materials == null || m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
+		}
 		public Material sharedMaterial { get => material; set => material = value; }
-		public Material[] materials { get => new[] { material }; set => m_Material = value != null && value.Length > 0 ? value[0] : null; }
+		public Material[] materials { get { var _ = material; return (Material[])m_Materials.Clone(); } set => m_Materials = (Material[])value?.Clone(); }
 		public Material[] sharedMaterials { get => materials; set => materials = value; }
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
 		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
-		Material m_Material;
+		Material[] m_Materials;
 	}
 	public class MeshRenderer : Renderer { }
 	public sealed class MeshFilter : Component
