@@ -35,14 +35,16 @@ namespace Host
 
             Screen("changePasswordScreen", "changePasswordScreen", typeof(ChangePasswordScreen));
             Screen("playerDetailScreen", "playerDetailScreen", typeof(PlayerInformationController));
-            Screen("profileScreen", "profileScreen", typeof(ProfileScreen));
+            // ProfileScreen uses the image picker on its own object.
+            Screen("profileScreen", "profileScreen", typeof(ImagePicker), typeof(ProfileScreen));
             Screen("mailScreen", "mailScreen", typeof(MailScreen));
             Screen("friendScreen", "friendScreen", typeof(FriendScreen));
             Screen("requestFriendScreen", "requestFriendScreen", typeof(RequestFriendScreen));
             Screen("searchPlayerScreen", "searchPlayerScreen", typeof(SearchPlayerScreen));
             Screen("missionScreen", "missionScreen", typeof(MissionScreen));
             screens.checkDataScreen = Screen(null, "checkDataScreen");
-            Screen("optionScreen", "optionScreen", typeof(OptionCanvas));
+            var option = Screen("optionScreen", "optionScreen", typeof(OptionCanvas));
+            Set(option.GetComponent<OptionCanvas>(), "btnGiftCode", Label(Node("btnGiftCode", option, typeof(Button)), "招待コード").GetComponent<Button>());
             Screen("garageScreen", "garageScreen", typeof(GarageScreen));
             Screen("storeScreen", "storeScreen", typeof(StoreScreen));
             Screen("license", "license", typeof(LicenseControl));
@@ -53,11 +55,37 @@ namespace Host
             Screen("trainingScreen", "trainingScreen", typeof(MapTrainningScreen));
 
             Header(screens);
+            BottomBar(canvas, home);
             // The friend list's request badge stands on the menu's friend entry, which is shown while the friend
             // screen is closed; its count text is read from the first preload on.
             var requests = Node("TxtCountFr", canvas.transform.Find("Menu").gameObject);
             Node("count", requests, typeof(Text));
             Set(Object.FindObjectOfType<FriendScreen>(true), "TxtCountFr", requests);
+        }
+
+        /// <summary>The bottom bar (BottomHomeManager): a button with its HomeButtomItem for each full screen; home is
+        /// the main screen it returns to.</summary>
+        static void BottomBar(GameObject canvas, GameObject home)
+        {
+            var bar = Node("bottomHome", canvas, typeof(BottomHomeManager));
+            var manager = bar.GetComponent<BottomHomeManager>();
+            var bottom = Node("bottom", bar);
+            Set(manager, "bottom", bottom.GetComponent<RectTransform>());
+            foreach (var button in new[] { "btnHome", "btnPlayer", "btnMission", "btnDeviceSetting", "btnStore", "btnGarage" })
+            {
+                var node = Label(Node(button, bottom, typeof(Image), typeof(Button), typeof(HomeButtomItem)), button);
+                Set(node.GetComponent<HomeButtomItem>(), "_image", node.GetComponent<Image>());
+                Set(node.GetComponent<HomeButtomItem>(), "text", node.GetComponentInChildren<Text>());
+                Set(manager, button, node.GetComponent<Button>());
+                Set(manager, "item" + button.Substring(3), node.GetComponent<HomeButtomItem>());
+            }
+            Set(manager, "main", home);
+            foreach (var hidden in new[] { "Blur", "image1", "image2", "image3" })
+            {
+                var node = Node(hidden, bar);
+                node.SetActive(false);
+                Set(manager, hidden, node);
+            }
         }
 
         /// <summary>The header (TemplateScreen): mail, friend, setting and back-to-top buttons each in the group
@@ -118,6 +146,16 @@ namespace Host
             var panel = Node("menu", menu.gameObject);
             var deviceSetting = Label(Node("btnSettingDevice", panel, typeof(Button)), "デバイス設定");
             EngineHost.AddPersistentListener(deviceSetting.GetComponent<Button>().onClick, menu, nameof(Menu.OpenSettingDeviceScreen));
+            foreach (var (button, text, method) in new[]
+            {
+                ("btnSetting", "設定", nameof(Menu.OpenOptionScreen)),
+                ("btnChangePassword", "パスワード変更", nameof(Menu.OpenChangePasswordScreen)),
+                ("btnProfile", "プロフィール", nameof(Menu.OpenProfileScreen)),
+                ("btnMission", "ミッション", nameof(Menu.OpenMissionScreen)),
+                ("btnFriend", "フレンド", nameof(Menu.OpenFriendScreen)),
+                ("btnMail", "メール", nameof(Menu.OpenMailScreen)),
+            })
+                EngineHost.AddPersistentListener(Label(Node(button, panel, typeof(Button)), text).GetComponent<Button>().onClick, menu, method);
             panel.SetActive(false);
             Set(menu, "menu", panel);
         }

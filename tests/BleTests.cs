@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The device popup of HomeScene against the stand-in adapter's simulated FTMS bike and AFB6119
-    /// (stubs/BleAdapter/devices.json). HomeScene is loaded directly: signing in comes with issue 4.</summary>
+    /// (stubs/BleAdapter/devices.json). HomeScene is loaded directly, with a blank rider.</summary>
     [Collection("player")]
     public class BleTests
     {
@@ -23,6 +23,8 @@ namespace Tests
         {
             var player = PlayerFixture.Start(new StringWriter());
             Adapter.Load(devices ? Path.Combine(AppContext.BaseDirectory, "devices.json") : null);
+            // HomeScene comes after a sign-in: a blank rider stands for it (no server here).
+            RuntimeData.user = new UserData { info = new UserInfo() };
             SceneManager.LoadScene("HomeScene");
             player.Wait(0.5f);
             player.Execute("click btnMenu");

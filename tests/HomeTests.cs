@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.Json.Nodes;
 using Host;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -24,6 +25,9 @@ namespace Tests
             Assert.Contains("Canvas/homeScreen/TotalRaceCount \"120.5 Km\"", shown);
             Assert.Contains("Canvas/homeScreen/TotalTimeSpent \"300 Min\"", shown);
             Assert.Contains("Canvas/homeScreen/textNickname \"ライダー2\"", shown);
+            // Store items and owned gear the rider has not looked at yet (the worn ones count as seen).
+            Assert.True(player.Find("homeScreen/newStoreItemBadge").activeSelf);
+            Assert.True(player.Find("homeScreen/newGarageItemBadge").activeSelf);
             // A test rider gets the free ride button.
             Assert.Contains("Canvas/homeScreen/btnFreeRideMode [button]", shown);
             Assert.Contains("templateScreen/txtNickname \"ライダー2\"", shown);
@@ -33,16 +37,67 @@ namespace Tests
         }
 
         [Fact]
-        public void TheHeaderCountsUnreadMailAndUnansweredInvitesAndHidesTheFreeRideButton()
+        public void TheHeaderShowsTheRiderAndItsButtonsOpenTheirScreensOrGoBackToTop()
+        {
+            using var server = ServerFixture.Start();
+            // 98 more unanswered invites for rider 1: 99 in all, which the badges cap.
+            var invites = server.Store.List("friendRequests");
+            for (var i = 0; i < 98; i++)
+                invites.Add(JsonNode.Parse("{\"id\":" + (100 + i) + ",\"userId\":2,\"receivedId\":1,\"status\":0,\"mailId\":3,\"createdDate\":\"2024-06-02T03:30:00Z\"}"));
+            var player = AtHome("rider1@example.com", "password1");
+
+            Assert.True(player.WaitUntil(() => player.Show().Contains("templateScreen/txtNumberFriend/count \"+99\"")), player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("templateScreen/txtNumberMail/count \"2\"")), player.Show());
+            var shown = player.Show();
+            Assert.Contains("templateScreen/txtNickname \"ライダー1\"", shown);
+            Assert.Contains("templateScreen/point \"1,000\"", shown);
+            Assert.Contains("templateScreen/txtLevel \"1\"", shown);
+            Assert.DoesNotContain("btnFreeRideMode", shown);
+
+            player.Execute("click btnMailGroup/btnMail");
+            Assert.True(player.Find("Canvas/mailScreen").activeSelf);
+            player.Execute("click btnSettingGroup/btnSetting");
+            Assert.True(player.Find("Canvas/optionScreen").activeSelf);
+            player.Execute("click btnBackTop");
+            Assert.Equal("TopScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void TheBottomBarSwitchesTheFullScreenAndBackHome()
+        {
+            using var server = ServerFixture.Start();
+            var player = AtHome("rider1@example.com", "password1");
+            var home = player.Find("Canvas/homeScreen");
+
+            player.Execute("click bottom/btnGarage");
+            Assert.True(player.WaitUntil(() => !home.activeSelf && FadeController.Instance.Blocker.activeSelf == false), player.Show());
+            Assert.True(player.Find("Canvas/garageScreen").activeSelf);
+            Assert.True(player.Find("Canvas/bottomHome/Blur").activeSelf);
+
+            player.Execute("click bottom/btnStore");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/storeScreen/") && !player.Show().Contains("Canvas/garageScreen/")), player.Show());
+
+            player.Execute("click bottom/btnHome");
+            Assert.True(player.WaitUntil(() => home.activeSelf && !player.Show().Contains("Canvas/storeScreen/") && !FadeController.Instance.Blocker.activeSelf), player.Show());
+        }
+
+        [Fact]
+        public void TheMenuOpensEachOfItsScreens()
         {
             using var server = ServerFixture.Start();
             var player = AtHome("rider1@example.com", "password1");
 
-            Assert.True(player.WaitUntil(() => player.Show().Contains("templateScreen/txtNumberFriend/count \"1\"")), player.Show());
-            Assert.True(player.WaitUntil(() => player.Show().Contains("templateScreen/txtNumberMail/count \"2\"")), player.Show());
-            Assert.DoesNotContain("btnFreeRideMode", player.Show());
-            player.Execute("click btnBackTop");
-            Assert.Equal("TopScene", SceneManager.GetActiveScene().name);
+            foreach (var (button, screen) in new[]
+            {
+                ("btnSettingDevice", "connectDevicePopup"), ("btnSetting", "optionScreen"), ("btnChangePassword", "changePasswordScreen"),
+                ("btnProfile", "profileScreen"), ("btnMission", "missionScreen"), ("btnFriend", "friendScreen"), ("btnMail", "mailScreen"),
+            })
+            {
+                player.Execute("click btnMenu");
+                player.Execute("click menu/" + button);
+                Assert.True(player.Find("Canvas/" + screen).activeSelf, button);
+                Assert.False(player.Show().Contains("Canvas/Menu/menu/"), "the menu closes");
+            }
         }
 
         static Player AtHome(string email, string password)
