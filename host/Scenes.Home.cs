@@ -13,6 +13,7 @@ namespace Host
             // Devices: the BLEManager is one of the long-lived managers above.
             DeviceSettings(canvas);
             Shell(canvas);
+            HomeEvents(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the
@@ -112,6 +113,12 @@ namespace Host
             var shareRide = Node("createSRController", header, typeof(CreateShareRideController));
             shareRide.SetActive(false);
             Set(template, "createSRController", shareRide.GetComponent<CreateShareRideController>());
+            foreach (var panel in new[] { "createSRPanel", "settingPanel", "selectPanel", "joinSRPanel" })
+            {
+                var node = Node(panel, header);
+                node.SetActive(false);
+                Set(template, panel, node);
+            }
         }
 
         /// <summary>The device popup (ScreenManager.connectDevicePopup: ConnectDeviceScreen and its DeviceItem

@@ -33,9 +33,9 @@ public class EventPanel : MonoBehaviour
         {
             imgBoxs[numImg].gameObject.SetActive(false);
             numImg++;
-            // The end limit depends on which source is shown: the local adverts or the online
-            // list.
-            if (imgCurrent.enabled ? numImg >= listAdvert.Count - 1 : numImg >= (list.Length - 1))
+            // The end limit follows the source shown: the local adverts when there are no online
+            // images, otherwise the online list.
+            if (list.Length == 0 ? numImg >= listAdvert.Count - 1 : numImg >= (list.Length - 1))
             {
                 btnNext.gameObject.SetActive(false);
             }
@@ -54,7 +54,7 @@ public class EventPanel : MonoBehaviour
             {
                 btnPrev.gameObject.SetActive(false);
             }
-            if (imgCurrent.enabled ? numImg < listAdvert.Count - 1 : numImg < (list.Length - 1))
+            if (list.Length == 0 ? numImg < listAdvert.Count - 1 : numImg < (list.Length - 1))
             {
                 btnNext.gameObject.SetActive(true);
             }

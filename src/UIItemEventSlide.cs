@@ -112,19 +112,15 @@ public class UIItemEventSlide : MonoBehaviour
         return false;
     }
     /// <summary>
-    /// Remaining time is computed only from hour, minute and second fields, so the date is ignored.
-    /// For example, a start at 10:30:00 with a current time of 09:00:00 gives 5400 s. The display
-    /// shows only the largest whole unit: hours, then minutes, then seconds.
+    /// Remaining time runs to the start, date included: a start at 10:30:00 the next day with a
+    /// current time of 09:00:00 gives 91800 s. The display shows only the largest whole unit:
+    /// hours, then minutes, then seconds.
     /// </summary>
     IEnumerator CountdownTime(string Time)
     {
         var devideTime = WorldTimeAPI.Instance.GetCurrentDateTime().ToUniversalTime();
         var resetTime = WorldTimeAPI.Instance.ParseDateTime(Time);
-        var hourRemain = resetTime.Hour - devideTime.Hour;
-        var minRemain = resetTime.Minute - devideTime.Minute;
-        var secRemain = resetTime.Second - devideTime.Second;
-
-        var totalSecond = secRemain + minRemain * 60 + hourRemain * 3600;
+        var totalSecond = (int)(resetTime - devideTime).TotalSeconds;
 
         while (totalSecond > 0)
         {
@@ -144,8 +140,8 @@ public class UIItemEventSlide : MonoBehaviour
             }
 
         }
-        // The button is disabled when the countdown reaches zero, or at once if the start time has
-        // already passed in the day.
+        // The button is disabled when the countdown reaches zero, or at once if the start has
+        // already passed.
         btnRegister.interactable = false;
     }
 

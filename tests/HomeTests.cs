@@ -58,6 +58,11 @@ namespace Tests
             Assert.True(player.Find("Canvas/mailScreen").activeSelf);
             player.Execute("click btnSettingGroup/btnSetting");
             Assert.True(player.Find("Canvas/optionScreen").activeSelf);
+            // With no share-ride panel open, back-to-home loads home afresh.
+            var home = player.Find("Canvas/homeScreen");
+            player.Execute("click btnBackToHome");
+            Assert.True(home == null, "home is loaded again");
+            Assert.Equal("HomeScene", SceneManager.GetActiveScene().name);
             player.Execute("click btnBackTop");
             Assert.Equal("TopScene", SceneManager.GetActiveScene().name);
         }
@@ -100,7 +105,8 @@ namespace Tests
             }
         }
 
-        static Player AtHome(string email, string password)
+        /// <summary>Signs the rider in on the title and rides to HomeScene.</summary>
+        internal static Player AtHome(string email, string password)
         {
             var player = PlayerFixture.Start(new StringWriter());
             Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Title/loginPanel/btnLogin [button]")), player.Show());
