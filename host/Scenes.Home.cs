@@ -14,6 +14,7 @@ namespace Host
             DeviceSettings(canvas);
             Shell(canvas);
             HomeEvents(canvas);
+            HomeNotices(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the

@@ -373,6 +373,8 @@ public class LoginScreen : MonoBehaviour
     void OnClickLogin()
     {
         loading.SetActive(true);
+        // As the quick start and the password reset do: the world room brings the notices.
+        jp.co.galvivio.Application.RoomManagement.RoomManager.QuickConnect("WORLDROOM", null, jp.co.galvivio.Application.RoomManagement.Room.WORLD_ROOM);
 
         SendLogin(inputUserID.text, inputPassword.text).Forget();
     }

@@ -1,6 +1,6 @@
 // Stands in for the game's REST server: what the home screens ask for (the places along the courses, a rider's
-// ride results, the ad banners, the events and races the signed-in rider registered for, the registered count
-// of a course, registering and cancelling).
+// ride results, the ad banners, the number of courses, the events and races the signed-in rider registered for,
+// the registered count of a course, registering and cancelling).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -61,6 +61,10 @@ namespace GameServer
                 if (store.RiderOf(request) == null) return Unauthorized();
                 return Json(WithAddresses(request, store.List("adImages"), "url"));
             });
+
+            // The bare number of courses.
+            app.MapGet("/api/course/count", (HttpRequest request) =>
+                store.RiderOf(request) == null ? Unauthorized() : Json(JsonValue.Create(store.List("courses").Count)));
 
             // The courses of a type (1 events, 2 races) the signed-in rider registered for, soonest first.
             foreach (var type in new[] { 1, 2 })
