@@ -147,13 +147,17 @@ namespace Host
             throw new InvalidOperationException(path + " is neither a button nor a toggle");
         }
 
-        /// <summary>The active object whose name path ends with the given path (a unique tail).</summary>
+        /// <summary>The active object whose name path ends with the given path (a unique tail); PATH#N is the Nth of
+        /// copies that share one path (the rows of a list), counted as `show` lists them.</summary>
         public GameObject Find(string path)
         {
+            var hash = path.LastIndexOf('#');
+            var nth = hash > 0 && int.TryParse(path.Substring(hash + 1), out var n) ? n : 0;
+            if (nth > 0) path = path.Substring(0, hash);
             var matches = Visible().Where(g => ("/" + PathOf(g)).EndsWith("/" + path, StringComparison.Ordinal)).ToList();
             if (matches.Count == 0) throw new InvalidOperationException("no active object at " + path);
             // Copies of one prefab under one parent (stacked popups): the last is drawn on top.
-            if (matches.Count > 1 && matches.Select(PathOf).Distinct().Count() == 1) return matches[matches.Count - 1];
+            if (matches.Count >= nth && matches.Select(PathOf).Distinct().Count() == 1) return matches[(nth > 0 ? nth : matches.Count) - 1];
             if (matches.Count > 1)
                 throw new InvalidOperationException(path + " is ambiguous: " + string.Join(", ", matches.Select(PathOf)));
             return matches[0];

@@ -15,6 +15,7 @@ namespace Host
             Shell(canvas);
             HomeEvents(canvas);
             HomeNotices(canvas);
+            HomeStore(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the

@@ -21,8 +21,7 @@ public class StoreScreen : MonoBehaviour, IDisposable
     /// <summary>
     /// Point balance shown on every tab; setting Value re-renders all six point labels at once.
     /// </summary>
-    // Starts at the rider's points: the header follows this value while the store has not opened yet.
-    readonly ReactiveProperty<int> m_pointProperty = new ReactiveProperty<int>(RuntimeData.user.info.point);
+    readonly ReactiveProperty<int> m_pointProperty = new ReactiveProperty<int>();
     public IReadOnlyReactiveProperty<int> PointProperty => m_pointProperty;
 
     [Inject] readonly ConfigDataManager m_configDataManager;

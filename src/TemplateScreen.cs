@@ -254,13 +254,15 @@ public class TemplateScreen : MonoBehaviour
         rankingPointResolver.RankLevelReactiveProperty.Subscribe(UpdateLevel);
         
         // Points follow the store's live value only when a store screen exists; otherwise the text
-        // keeps the value read above. Only the main point text is updated, not the template.
+        // keeps the value read above. The store's value before it opens is skipped, so the text
+        // keeps the value read above until the store sets one. Only the main point text is
+        // updated, not the template.
         if (SingletonMonoBehaviour<ScreenManager>.Instance.StoreScreen != null)
         {
             SingletonMonoBehaviour<ScreenManager>.Instance.StoreScreen.PointProperty.Subscribe(pointValue =>
             {
                 point.text = pointValue.ToString("N0");
-            });
+            }, true);
         }
     }
 

@@ -1,0 +1,72 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        /// <summary>The store (StoreScreen): its main view with a button for each category, which opens that category's
+        /// panel (ControllCateItemStore, whose back button returns to the main view) with its list, buy button and
+        /// labels.</summary>
+        static void HomeStore(GameObject canvas)
+        {
+            var screen = canvas.transform.Find("storeScreen").gameObject;
+            var store = screen.GetComponent<StoreScreen>();
+            var main = Node("mainStore", screen);
+            Set(store, "m_mainStore", main);
+            Set(store, "m_pointTextInMain", Node("point", main, typeof(Text)).GetComponent<Text>());
+            foreach (var (tab, panelName, scroll, row, buy, price, point) in new[]
+            {
+                ("m_framButton", "bicyclePanel", "m_frameBicycleScroll", typeof(BicycleItemStore), "m_buyBicycleButton", "m_priceTextBuyBicycle", "m_pointTextInBicycle"),
+                ("m_shirtButton", "avatarPanel", "m_avatarStoreScroll", typeof(ShirtItemStore), "m_buyAvatarButton", "m_priceTextBuyAvatar", "m_pointTextInShirt"),
+                ("m_helmetButton", "helmetPanel", "m_helmetStoreScroll", typeof(HelmetItemStore), "m_buyHelmetButton", "m_priceTextBuyHelmet", "m_pointTextInHelmet"),
+                ("m_itemButton", "itemPanel", "m_specialItemStoreScroll", typeof(SpecialItemStore), "m_buyItemButton", "m_priceTextBuySpecialItem", "m_pointTextInSpecialItem"),
+                ("m_pointStoreButton", "pointPanel", "m_pointItemStoreScroll", typeof(PointStoreItem), "m_buyPointButton", "m_priceTextBuyPointItem", "m_pointTextInPointStore"),
+            })
+            {
+                var button = Label(Node(tab, main, typeof(Button)), tab);
+                Node("NewBadge", button).SetActive(false);
+                Set(store, tab, button.GetComponent<Button>());
+
+                var panel = Node(panelName, screen, typeof(ControllCateItemStore));
+                var category = panel.GetComponent<ControllCateItemStore>();
+                Set(category, "_storeScreen", store);
+                Set(category, "btnBack", Label(Node("btnBack", panel, typeof(Button)), "戻る").GetComponent<Button>());
+                var list = Node("list", panel, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
+                Set(list, "content", Node("content", list.gameObject).transform);
+                Set(list, "itemPrefab", StoreRowPrefab(row));
+                Set(store, scroll, list);
+                Set(store, buy, Label(Node("btnBuy", panel, typeof(Button)), "購入").GetComponent<Button>());
+                Set(store, price, Node("price", panel, typeof(Text)).GetComponent<Text>());
+                Set(store, point, Node("point", panel, typeof(Text)).GetComponent<Text>());
+                panel.SetActive(false);
+                // The category button shows its panel in place of the main view.
+                EngineHost.AddPersistentListener(button.GetComponent<Button>().onClick, panel, nameof(GameObject.SetActive), true);
+                EngineHost.AddPersistentListener(button.GetComponent<Button>().onClick, main, nameof(GameObject.SetActive), false);
+            }
+        }
+
+        /// <summary>A store row: the selection frame first (UIStoreItemBase lights its first child), the thumbnail, the
+        /// new badge, the row's button and the texts its type fills.</summary>
+        static UIScrollItemBase StoreRowPrefab(Type row)
+        {
+            EngineHost.RegisterPrefab("UI/" + row.Name, () =>
+            {
+                var item = Node(row.Name, null, row);
+                var component = item.GetComponent(row);
+                Node("selected", item, typeof(Image));
+                Set(component, "m_thumb", Node("thumb", item, typeof(Image)).GetComponent<Image>());
+                var badge = Node("NewBadge", item);
+                badge.SetActive(false);
+                Set(component, "m_newBadge", badge);
+                Set(component, "btnClick", Node("btnClick", item, typeof(Button)).GetComponent<Button>());
+                foreach (var text in new[] { "m_txtName", "m_txtAmount", "m_txtPrice" })
+                    if (row.GetField(text, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
+                        Set(component, text, Node(text.Substring(5), item, typeof(Text)).GetComponent<Text>());
+                return item;
+            });
+            return Resources.Load<GameObject>("UI/" + row.Name).GetComponent<UIScrollItemBase>();
+        }
+    }
+}
