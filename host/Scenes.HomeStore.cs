@@ -45,6 +45,19 @@ namespace Host
                 EngineHost.AddPersistentListener(button.GetComponent<Button>().onClick, panel, nameof(GameObject.SetActive), true);
                 EngineHost.AddPersistentListener(button.GetComponent<Button>().onClick, main, nameof(GameObject.SetActive), false);
             }
+
+            // The payment page of a point pack: the web view, shown once its page has loaded, and its close button.
+            Set(store, "paymentCanvasWebViewPrefab", Node("paymentWebView", screen, typeof(Vuplex.WebView.CanvasWebViewPrefab)).GetComponent<Vuplex.WebView.CanvasWebViewPrefab>());
+            var view = Node("paymentCanvasWebView", screen, typeof(RawImage)).GetComponent<RawImage>();
+            view.enabled = false;
+            Set(store, "paymentCanvasWebView", view);
+            var close = Label(Node("btnClosePaymentWebView", screen, typeof(Button)), "閉じる");
+            EngineHost.AddPersistentListener(close.GetComponent<Button>().onClick, store, nameof(StoreScreen.ClosePayment));
+            close.SetActive(false);
+            Set(store, "btnClosePaymentWebView", close);
+            var loading = Node("paymentLoading", screen);
+            loading.SetActive(false);
+            Set(store, "paymentLoading", loading);
         }
 
         /// <summary>A store row: the selection frame first (UIStoreItemBase lights its first child), the thumbnail, the

@@ -37,7 +37,7 @@ public class PointStoreItem : UIStoreItemBase
 
     public void UpdateQuantity()
     {
-        StoreData<WELVOVEX.MasterItem> data = (StoreData<WELVOVEX.MasterItem>)CurrentData;
+        StoreData<WELVOVEX.MasterStorePoint> data = (StoreData<WELVOVEX.MasterStorePoint>)CurrentData;
         // Shows "x0" when the garage has no item list or no item with this id.
         var userItem = RuntimeData.user.info.garage.items?.FirstOrDefault(x => x.id == data.id);
 
