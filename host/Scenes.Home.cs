@@ -16,6 +16,7 @@ namespace Host
             HomeEvents(canvas);
             HomeNotices(canvas);
             HomeStore(canvas);
+            HomeGarage(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the

@@ -60,6 +60,50 @@ namespace Host
             Set(store, "paymentLoading", loading);
         }
 
+        /// <summary>The garage (GarageScreen): a button for each kind of owned gear, which opens that kind's panel with
+        /// its list and back button; the bicycle's description, the frame colour bar (ColorFade), and the close button,
+        /// which saves the changes and goes home.</summary>
+        static void HomeGarage(GameObject canvas)
+        {
+            var screen = canvas.transform.Find("garageScreen").gameObject;
+            var garage = screen.GetComponent<GarageScreen>();
+            var main = Node("mainGarage", screen);
+            foreach (var (tab, panelName, scroll, row) in new[]
+            {
+                ("m_framButton", "bicyclePanel", "m_frameBicycleScroll", typeof(BicycleItemStore)),
+                ("m_shirtButton", "avatarPanel", "m_avatarStoreScroll", typeof(ShirtItemStore)),
+                ("m_helmetButton", "helmetPanel", "m_helmetStoreScroll", typeof(HelmetItemStore)),
+                ("m_itemButton", "itemPanel", "m_specialItemStoreScroll", typeof(SpecialItemStore)),
+            })
+            {
+                var button = Label(Node(tab, main, typeof(Button)), tab);
+                Node("NewBadge", button).SetActive(false);
+                Set(garage, tab, button.GetComponent<Button>());
+                var panel = Node(panelName, screen);
+                var back = Label(Node("btnBack", panel, typeof(Button)), "戻る");
+                Set(garage, tab + "Back", back.GetComponent<Button>());
+                var list = Node("list", panel, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
+                Set(list, "content", Node("content", list.gameObject).transform);
+                Set(list, "itemPrefab", StoreRowPrefab(row));
+                Set(garage, scroll, list);
+                panel.SetActive(false);
+                EngineHost.AddPersistentListener(button.GetComponent<Button>().onClick, panel, nameof(GameObject.SetActive), true);
+                EngineHost.AddPersistentListener(button.GetComponent<Button>().onClick, main, nameof(GameObject.SetActive), false);
+                EngineHost.AddPersistentListener(back.GetComponent<Button>().onClick, panel, nameof(GameObject.SetActive), false);
+                EngineHost.AddPersistentListener(back.GetComponent<Button>().onClick, main, nameof(GameObject.SetActive), true);
+            }
+            Set(garage, "descriptionText", Node("description", screen, typeof(Text)).GetComponent<Text>());
+            var colour = Node("colorBar", canvas.transform.Find("garageScreen/bicyclePanel").gameObject, typeof(ColorFade));
+            Set(colour.GetComponent<ColorFade>(), "slider", Node("slider", colour, typeof(Slider)).GetComponent<Slider>());
+            Set(colour.GetComponent<ColorFade>(), "garageScreen", garage);
+            Set(garage, "CF", colour.GetComponent<ColorFade>());
+            var close = Label(Node("btnClose", screen, typeof(Button)), "閉じる");
+            Set(garage, "btnClose", close.GetComponent<Button>());
+            // Closing goes home as the bottom bar's home button does.
+            var home = canvas.transform.Find("bottomHome/bottom/btnHome").GetComponent<Button>();
+            EngineHost.AddPersistentListener(close.GetComponent<Button>().onClick, home, nameof(Button.Press));
+        }
+
         /// <summary>A store row: the selection frame first (UIStoreItemBase lights its first child), the thumbnail, the
         /// new badge, the row's button and the texts its type fills.</summary>
         static UIScrollItemBase StoreRowPrefab(Type row)

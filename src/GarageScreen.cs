@@ -435,13 +435,13 @@ public class GarageScreen : MonoBehaviour
             // helmet below are sent only when they differ from the equipped id.
             if (storeBicycle.id != RuntimeData.user.info.garage.useBicycleId)
             {
-                // A currentBikeColor of -1 means no colour was picked, and the literal "string" is
-                // sent in place of a number.
+                // A currentBikeColor of -1 means no colour was picked, and the saved colour is sent
+                // again so that it is kept.
                 if ((await Customize.ChangeBicycle(new PutCustomizeBicycleRequest.PutObject
                     {
                         Id = storeBicycle.id,
                         FrameChangeState = 0, 
-                        FrameColor = currentBikeColor == -1 ? "string" : currentBikeColor.ToString()
+                        FrameColor = currentBikeColor == -1 ? RuntimeData.user.info.garage.bicycleFrameColor : currentBikeColor.ToString()
                     })).Item1)
                     Debug.Log("Change Bicycle Successfully");
                 else Debug.Log("Change Bicycle Failed");
@@ -452,7 +452,7 @@ public class GarageScreen : MonoBehaviour
                     {
                         Id = storeBicycle.id,
                         FrameChangeState = 0, 
-                        FrameColor = currentBikeColor == -1 ? "string" : currentBikeColor.ToString()
+                        FrameColor = currentBikeColor == -1 ? RuntimeData.user.info.garage.bicycleFrameColor : currentBikeColor.ToString()
                     })).Item1)
                     Debug.Log("Change Bicycle Successfully");
                 else Debug.Log("Change Bicycle Failed");
