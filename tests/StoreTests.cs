@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.Json.Nodes;
+using Cysharp.Threading.Tasks;
 using Host;
 using Xunit;
 
@@ -34,6 +35,8 @@ namespace Tests
             // Back to the main view; the list built again keeps the cleared badge.
             player.Execute("click bicyclePanel/btnBack");
             Assert.True(player.WaitUntil(() => player.Show().Contains("mainStore/m_framButton [button]")), player.Show());
+            // Bicycle 3 is still new, so the category keeps its badge.
+            Assert.True(player.Find("mainStore/m_framButton/NewBadge").activeSelf);
             player.Execute("click m_framButton");
             Assert.True(player.WaitUntil(() => Rows(player) == 3), player.Show());
             Assert.False(Badge(player, 2));
@@ -70,9 +73,13 @@ namespace Tests
             var rider = server.Store.List("riders").OfType<JsonObject>().First();
             Assert.Equal(500, (int)rider["point"]);
 
-            // 1,200 is more than the 500 left.
+            // 1,200 is more than the 500 left: the button is disabled, and the server refuses such a buy too.
             player.Execute("click " + Bicycles + "/btnClick#3");
             Assert.Contains("bicyclePanel/btnBuy [button disabled]", player.Show());
+            var refused = Networking.Api.Customize.BuyBicycle(new PutBuyBicycleRequest.PutObject { Id = 3 });
+            Assert.True(player.WaitUntil(() => refused.Status.IsCompleted()));
+            Assert.Equal(System.Tuple.Create(false, "ポイントが不足しています。"), refused.GetAwaiter().GetResult());
+            Assert.Equal(500, (int)rider["point"]);
         }
 
         [Fact]
