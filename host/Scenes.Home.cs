@@ -38,7 +38,10 @@ namespace Host
             home.transform.Find("btnFreeRideMode").gameObject.SetActive(false);
 
             Screen("changePasswordScreen", "changePasswordScreen", typeof(ChangePasswordScreen));
-            Screen("playerDetailScreen", "playerDetailScreen", typeof(PlayerInformationController));
+            // The player detail screen's way to the garage (PlayerDetailScreen.OpenGarage).
+            var detail = Screen("playerDetailScreen", "playerDetailScreen", typeof(PlayerInformationController), typeof(PlayerDetailScreen));
+            EngineHost.AddPersistentListener(Label(Node("btnGarage", detail, typeof(Button)), "ガレージ").GetComponent<Button>().onClick,
+                detail.GetComponent<PlayerDetailScreen>(), nameof(PlayerDetailScreen.OpenGarage));
             // ProfileScreen uses the image picker on its own object.
             Screen("profileScreen", "profileScreen", typeof(ImagePicker), typeof(ProfileScreen));
             Screen("mailScreen", "mailScreen", typeof(MailScreen));
