@@ -17,6 +17,9 @@ namespace Host
             HomeNotices(canvas);
             HomeStore(canvas);
             HomeGarage(canvas);
+            HomeRanking(canvas);
+            HomeMission(canvas);
+            HomeSocial(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the

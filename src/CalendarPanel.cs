@@ -13,6 +13,7 @@ public class CalendarPanel : MonoBehaviour
 
     private void OnEnable()
     {
+        InitCalendar();
     }
 
     public void InitCalendar()

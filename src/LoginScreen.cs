@@ -434,6 +434,8 @@ public class LoginScreen : MonoBehaviour
                                   Networking.Api.Store.GetHelmetStoreList(),
                                   Networking.Api.Store.GetSubscriptionPlanList(),
                                   Networking.Api.User.GetUserInfo());
+            // As a claimed reward does: the missions that the mission screen and home read.
+            await UIScrollItemMission.GetDailyMissions();
 
             Debug.Log("ALLLLLLLLLLLLLLLLLLLLLLLLLLL " + PlayerPrefs.GetString("AvaIconPath", ""));
 

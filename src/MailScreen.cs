@@ -44,11 +44,11 @@ public class MailScreen : MonoBehaviour
     {
         loadScreen.SetActive(true);
 
-        bool isReadOnly = true;
         int point = 0;
 
         foreach (var mail in mails)
         {
+            bool isReadOnly = true;
             if (mail.status == 0)
             {
                 if (mail.point == 1)
@@ -122,11 +122,6 @@ public class MailScreen : MonoBehaviour
 
     protected virtual void OnClickItem(int index)
     {
-        if (mails[index].status == 0)
-        {
-            sendMailFeedback(true, mails[index].id).Forget();
-        }
-
         MailDetail.GetComponent<MailDetailControl>().SetMailContent(mails[index].title, mails[index].senderName, mails[index].content, mails[index].id, mails[index].pointReceiptStatus == 0 ? false : true, page, mails[index].pointNumber);
         MailDetail.SetActive(true);
 
@@ -202,7 +197,7 @@ public class MailScreen : MonoBehaviour
 
     private void CreateData()
     {
-        PageText.text = string.Format("{0}-{1}/{2}行", page + 1, mails.Count, totalMail);
+        PageText.text = string.Format("{0}-{1}/{2}行", page + 1, page + mails.Count, totalMail);
         //page check
 
         if (totalMail <= 30)

@@ -30,7 +30,9 @@ public class UIScrollItemMission : UIScrollItemBase
             //COMPLETED ボタンを設定できる状態とする
             if (player.status == MissionStatus.COMPLETED)
             {
+                this.btnClaimPrize.gameObject.SetActive(true);
                 this.btnClaimPrize.interactable = true;
+                this.btnClaimPrize.onClick.RemoveAllListeners();
                 this.btnClaimPrize.onClick.AddListener(() => ClaimRewardDaily(player.missionId).Forget());
             }
             //ボタンを設定できない状態
@@ -66,13 +68,7 @@ public class UIScrollItemMission : UIScrollItemBase
             this.btnClaimPrize.gameObject.SetActive(false);
             hasPress = false;
             await User.GetUserInfo();
-            var uncompleted = await Mission.GetDailyMissionPlayer(MissionStatus.UNCOMPLETED);
-            var completed   = await Mission.GetDailyMissionPlayer(MissionStatus.COMPLETED);
-            var finished    = await Mission.GetDailyMissionPlayer(MissionStatus.FINISHED);
-            RuntimeData.dailyPlayerMissions = new MissionPlayer[uncompleted.Length + completed.Length + finished.Length];
-            uncompleted.CopyTo(RuntimeData.dailyPlayerMissions, 0);
-            completed.CopyTo(RuntimeData.dailyPlayerMissions, uncompleted.Length);
-            finished.CopyTo(RuntimeData.dailyPlayerMissions, uncompleted.Length + completed.Length);
+            await GetDailyMissions();
             this.GetComponentInParent<MissionScreen>().UpdatePoint();
             FindObjectOfType<TemplateScreen>().updateData();
             this.DeleteMission();
@@ -81,11 +77,25 @@ public class UIScrollItemMission : UIScrollItemBase
         hasPress = false;
     }
     
+    /// <summary>
+    /// Reads the player's missions into RuntimeData.dailyPlayerMissions: UNCOMPLETED, then COMPLETED, then FINISHED.
+    /// </summary>
+    public static async UniTask GetDailyMissions()
+    {
+        var uncompleted = await Mission.GetDailyMissionPlayer(MissionStatus.UNCOMPLETED);
+        var completed   = await Mission.GetDailyMissionPlayer(MissionStatus.COMPLETED);
+        var finished    = await Mission.GetDailyMissionPlayer(MissionStatus.FINISHED);
+        RuntimeData.dailyPlayerMissions = new MissionPlayer[uncompleted.Length + completed.Length + finished.Length];
+        uncompleted.CopyTo(RuntimeData.dailyPlayerMissions, 0);
+        completed.CopyTo(RuntimeData.dailyPlayerMissions, uncompleted.Length);
+        finished.CopyTo(RuntimeData.dailyPlayerMissions, uncompleted.Length + completed.Length);
+    }
+
     private void DeleteMission()
     {
         this.gameObject.SetActive(false);
             this.btnClaimPrize.gameObject.SetActive(true);
-            this.btnClaimPrize.GetComponentInChildren<Text>().text = "済み";
+            this.btnClaimPrize.GetComponentInChildren<Text>(true).text = "済み";
             this.btnClaimPrize.interactable = false;
     }
 }

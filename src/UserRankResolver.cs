@@ -126,6 +126,7 @@ public class UserRankResolver : IRankingResolver
         m_rankPoint = rankPoint;
         var rankLevel = GetRank();
         m_rankLevelReactiveProperty.Value = rankLevel;
+        LoadAsset(GetRankImagePath(rankPoint));
         
         Debug.Log("Rank: " + rankLevel);
     }

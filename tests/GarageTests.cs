@@ -26,10 +26,11 @@ namespace Tests
             player.Execute("click garageScreen/btnClose");
             Assert.True(player.WaitUntil(() => (int)Rider(server, 2)["bicycleId"] == 1 && RuntimeData.user.info.garage.useBicycleId == 1), player.Show());
             Assert.Equal("0.1", (string)Rider(server, 2)["bicycleFrameColor"]);
-            Assert.True(player.Find("Canvas/homeScreen").activeSelf);
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/homeScreen/")), player.Show());
 
             // Opened again on the bicycle panel it was closed on, moving the colour bar chooses a colour, which the
             // next close saves.
+            Assert.True(player.WaitUntil(() => !FadeController.Instance.Blocker.activeSelf), player.Show());
             player.Execute("click bottom/btnGarage");
             Assert.True(player.WaitUntil(() => player.Show().Contains(Bicycles + "/Name \"ロードバイク2\"")), player.Show());
             player.Find("colorBar/slider").GetComponent<UnityEngine.UI.Slider>().value = 0.7f;
@@ -58,7 +59,8 @@ namespace Tests
         {
             var player = HomeTests.AtHome(email, password);
             player.Execute("click bottom/btnGarage");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("mainGarage/m_framButton [button]")), player.Show());
+            // The fade from home ends before a rider's next click.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("mainGarage/m_framButton [button]") && !FadeController.Instance.Blocker.activeSelf), player.Show());
             return player;
         }
     }

@@ -136,7 +136,7 @@ namespace Tests
         {
             var player = HomeTests.AtHome("rider1@example.com", "password1");
             player.Execute("click bottom/btnStore");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("mainStore/m_framButton [button]")), player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("mainStore/m_framButton [button]") && !FadeController.Instance.Blocker.activeSelf), player.Show());
             return player;
         }
 

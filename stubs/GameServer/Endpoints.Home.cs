@@ -1,5 +1,5 @@
 // Stands in for the game's REST server: what the home screens ask for (the places along the courses, a rider's
-// ride results, the ad banners, the number of courses, the events and races the signed-in rider registered for,
+// ride results, the ad banners, the courses and their number, the events and races the signed-in rider registered for,
 // the registered count of a course, registering and cancelling).
 using System;
 using System.Globalization;
@@ -65,6 +65,17 @@ namespace GameServer
             // The bare number of courses.
             app.MapGet("/api/course/count", (HttpRequest request) =>
                 store.RiderOf(request) == null ? Unauthorized() : Json(JsonValue.Create(store.List("courses").Count)));
+
+            // The courses of a type (1 events, 2 races, 3 training; all without it), the first `take` of them.
+            app.MapGet("/api/course", (HttpRequest request, int? take, int? type) =>
+            {
+                if (store.RiderOf(request) == null) return Unauthorized();
+                var courses = new JsonArray();
+                foreach (var course in store.List("courses").OfType<JsonObject>()
+                    .Where(c => type == null || (int)c["type"] == type).Take(take ?? int.MaxValue))
+                    courses.Add(CourseAnswer(request, course));
+                return Json(courses);
+            });
 
             // The courses of a type (1 events, 2 races) the signed-in rider registered for, soonest first.
             foreach (var type in new[] { 1, 2 })

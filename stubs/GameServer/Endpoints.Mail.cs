@@ -1,8 +1,11 @@
-// Stands in for the game's REST server: the reads of the signed-in rider's mailbox (api/mailbox, a page of
-// mails newest first; api/mailbox/count) and friends (api/friend, the friend list; api/friend/request, the
-// requests the rider sent; api/friend/invite, the requests the rider received), as the home shell makes them
-// when it starts. The data: mails (the client's Mail per rider), friendRequests ({id, userId: sender,
-// receivedId, status: 0 pending, mailId, createdDate}) and friendships ({userId, friendId}, either way round).
+// Stands in for the game's REST server: the signed-in rider's mailbox (api/mailbox, a page of mails newest
+// first; api/mailbox/count; api/mailbox/{mailId}, one mail; PUT api/mailbox/{id}, read it, or with readOnly
+// false also receive its points, credited once) and friends (api/friend, the friend list; api/friend/request,
+// the requests the rider sent, and POST to send one, which mails the rider asked; api/friend/invite, the
+// requests the rider received; PUT api/friend/agree and disagree answer the invite of the rider `receivedId`),
+// and the player search (api/players?keyword=, riders whose nickname or username holds the keyword). The data:
+// mails (the client's Mail per rider), friendRequests ({id, userId: sender, receivedId, status: 0 pending,
+// 1 agreed, 2 refused, mailId, createdDate}) and friendships ({userId, friendId}, either way round).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -38,6 +41,44 @@ namespace GameServer
                 var rider = store.RiderOf(request);
                 return rider == null ? Unauthorized() : Json(JsonValue.Create(MailsOf(store, rider).Count()));
             });
+
+            // One of the rider's mails by its mailId (a friend invite's mail), as the client's inviteInfo.
+            app.MapGet("/api/mailbox/{mailId:int}", (HttpRequest request, int mailId) =>
+            {
+                var rider = store.RiderOf(request);
+                if (rider == null) return Unauthorized();
+                var mail = MailsOf(store, rider).FirstOrDefault(m => (int)m["mailId"] == mailId);
+                return mail == null ? Error(404, "Not Found") : Json(mail.DeepClone());
+            });
+
+            // Marks the mail read; with readOnly false its points, if any are still unreceived, go to the rider once.
+            app.MapPut("/api/mailbox/{id:int}", async (HttpRequest request, int id) =>
+            {
+                var rider = store.RiderOf(request);
+                if (rider == null) return Unauthorized();
+                var body = await Body(request);
+                var mail = MailsOf(store, rider).FirstOrDefault(m => (int)m["id"] == id);
+                if (body == null || mail == null) return Error(404, "Not Found");
+                mail["status"] = 1;
+                if (body["readOnly"]?.GetValue<bool>() == false && (int)mail["point"] == 1 && (int)mail["pointReceiptStatus"] == 0)
+                {
+                    rider["point"] = (int)NumberOf(rider["point"]) + (int)NumberOf(mail["pointNumber"]);
+                    mail["pointReceiptStatus"] = 1;
+                }
+                return Json(new JsonObject());
+            });
+
+            // A bare array of the client's UserInfo: the riders whose nickname or username holds the keyword.
+            app.MapGet("/api/players", (HttpRequest request, string keyword) =>
+            {
+                var rider = store.RiderOf(request);
+                if (rider == null) return Unauthorized();
+                var found = store.List("riders").OfType<JsonObject>()
+                    .Where(r => !string.IsNullOrEmpty(keyword) && new[] { "nickname", "username" }
+                        .Any(key => ((string)r[key] ?? "").Contains(keyword, StringComparison.OrdinalIgnoreCase)))
+                    .Select(r => (JsonNode)Profile(r));
+                return Json(new JsonArray(found.ToArray()));
+            });
         }
 
         static void MapFriend(IEndpointRouteBuilder app, Store store)
@@ -70,7 +111,57 @@ namespace GameServer
                 var rider = store.RiderOf(request);
                 return rider == null ? Unauthorized() : Json(FriendRequests(store, "receivedId", (int)rider["userId"], "userId"));
             });
+
+            // Sends a request to the rider `receivedId` (once while it is pending) with a mail in that rider's mailbox.
+            app.MapPost("/api/friend/request", async (HttpRequest request) =>
+            {
+                var rider = store.RiderOf(request);
+                if (rider == null) return Unauthorized();
+                var body = await Body(request);
+                var other = body?["receivedId"] == null ? null : RiderById(store, (int)body["receivedId"]);
+                if (other == null) return Error(404, "Not Found");
+                var requests = store.List("friendRequests");
+                if (PendingRequest(store, (int)rider["userId"], (int)other["userId"]) == null)
+                {
+                    var mails = store.List("mails");
+                    var mailId = mails.OfType<JsonObject>().Select(m => Math.Max((int)m["id"], (int)m["mailId"])).DefaultIfEmpty(0).Max() + 1;
+                    var now = DateTimeOffset.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
+                    mails.Add(new JsonObject
+                    {
+                        ["id"] = mailId, ["userId"] = other["userId"]?.DeepClone(), ["mailId"] = mailId,
+                        ["senderName"] = rider["nickname"]?.DeepClone(), ["senderIconId"] = rider["iconId"]?.DeepClone(),
+                        ["title"] = "フレンド申請", ["content"] = rider["nickname"] + "さんからフレンド申請が届きました。",
+                        ["status"] = 0, ["emailDate"] = now, ["point"] = 0, ["pointNumber"] = 0, ["pointReceiptStatus"] = 0,
+                    });
+                    requests.Add(new JsonObject
+                    {
+                        ["id"] = requests.OfType<JsonObject>().Select(r => (int)r["id"]).DefaultIfEmpty(0).Max() + 1,
+                        ["userId"] = rider["userId"]?.DeepClone(), ["receivedId"] = other["userId"]?.DeepClone(),
+                        ["status"] = 0, ["mailId"] = mailId, ["createdDate"] = now,
+                    });
+                }
+                return Json(new JsonObject());
+            });
+
+            // Answers the pending invite from the rider `receivedId`: agreeing makes the two friends.
+            foreach (var (path, status) in new[] { ("agree", 1), ("disagree", 2) })
+                app.MapPut("/api/friend/" + path, async (HttpRequest request) =>
+                {
+                    var rider = store.RiderOf(request);
+                    if (rider == null) return Unauthorized();
+                    var body = await Body(request);
+                    var invite = body?["receivedId"] == null ? null : PendingRequest(store, (int)body["receivedId"], (int)rider["userId"]);
+                    if (invite == null) return Error(404, "Not Found");
+                    invite["status"] = status;
+                    if (status == 1)
+                        store.List("friendships").Add(new JsonObject { ["userId"] = invite["userId"]?.DeepClone(), ["friendId"] = rider["userId"]?.DeepClone() });
+                    return Json(new JsonObject());
+                });
         }
+
+        static JsonObject PendingRequest(Store store, int from, int to) =>
+            store.List("friendRequests").OfType<JsonObject>()
+                .FirstOrDefault(r => (int)r["userId"] == from && (int)r["receivedId"] == to && (int)r["status"] == 0);
 
         static IEnumerable<JsonObject> MailsOf(Store store, JsonObject rider) =>
             store.List("mails").OfType<JsonObject>().Where(m => (int)m["userId"] == (int)rider["userId"]);
