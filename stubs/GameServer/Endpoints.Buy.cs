@@ -142,7 +142,7 @@ namespace GameServer
             // The page the client's web view opens for a code: no payment can be made here, it never moves on.
             app.MapGet("/api/transaction/payment", (string access_token = null, string code = null) =>
             {
-                var rider = RiderOfToken(store, access_token);
+                var rider = store.RiderOfToken(access_token);
                 if (rider == null) return Unauthorized();
                 var payment = PaymentOf(store, code);
                 if (payment == null || (int?)payment["userId"] != (int?)rider["userId"]) return Error(404, "Not Found");
@@ -157,7 +157,7 @@ namespace GameServer
 
             // Where the web view would land after a completed payment: a blank page; it credits nothing.
             app.MapGet("/api/transaction/success", (string access_token = null) =>
-                RiderOfToken(store, access_token) == null
+                store.RiderOfToken(access_token) == null
                     ? Unauthorized()
                     : Results.Content("<!DOCTYPE html><html><head><meta charset=\"utf-8\"></head><body></body></html>", "text/html; charset=utf-8"));
         }
@@ -170,7 +170,7 @@ namespace GameServer
         {
             var payment = PaymentOf(store, code);
             if (payment == null || (string)payment["status"] != "pending") return false;
-            var rider = store.List("riders").OfType<JsonObject>().FirstOrDefault(r => (int?)r["userId"] == (int?)payment["userId"]);
+            var rider = store.Rider((int)payment["userId"]);
             if (rider == null) return false;
             rider["point"] = (int)NumberOf(rider["point"]) + (int)NumberOf(payment["points"]);
             payment["status"] = "paid";
@@ -180,15 +180,6 @@ namespace GameServer
         static JsonObject PaymentOf(Store store, string code) =>
             string.IsNullOrEmpty(code) ? null
                 : store.List(PaymentCodes).OfType<JsonObject>().FirstOrDefault(p => (string)p["code"] == code);
-
-        /// <summary>The rider of an access token given in the query (the payment pages); null when it is not valid.</summary>
-        static JsonObject RiderOfToken(Store store, string token)
-        {
-            if (string.IsNullOrEmpty(token)) return null;
-            var probe = new DefaultHttpContext();
-            probe.Request.Headers.Authorization = "Bearer " + token;
-            return store.RiderOf(probe.Request);
-        }
 
         /// <summary>A whole number of the body (a JSON number, or a number as text); null otherwise.</summary>
         static int? BuyIntOf(JsonNode node)

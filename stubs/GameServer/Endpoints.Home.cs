@@ -31,7 +31,7 @@ namespace GameServer
                 var signedIn = store.RiderOf(request);
                 if (signedIn == null) return Unauthorized();
                 var id = userId ?? (int)signedIn["userId"];
-                var rider = store.List("riders").OfType<JsonObject>().FirstOrDefault(r => (int)r["userId"] == id);
+                var rider = store.Rider(id);
                 var results = new JsonArray();
                 foreach (var result in store.List("results").OfType<JsonObject>()
                     .Where(r => (int)r["userId"] == id && (courseId == null || (int)r["courseId"] == courseId))

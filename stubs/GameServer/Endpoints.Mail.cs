@@ -92,7 +92,7 @@ namespace GameServer
                 var friends = store.List("friendships").OfType<JsonObject>()
                     .Select(f => (int)f["userId"] == id ? (int?)f["friendId"] : (int)f["friendId"] == id ? (int?)f["userId"] : null)
                     .Where(other => other != null)
-                    .Select(other => RiderById(store, other.Value))
+                    .Select(other => store.Rider(other.Value))
                     .Where(other => other != null)
                     .Select(other => (JsonNode)RequestUser(other, asFriend: true));
                 return Json(new JsonArray(friends.ToArray()));
@@ -118,7 +118,7 @@ namespace GameServer
                 var rider = store.RiderOf(request);
                 if (rider == null) return Unauthorized();
                 var body = await Body(request);
-                var other = body?["receivedId"] == null ? null : RiderById(store, (int)body["receivedId"]);
+                var other = body?["receivedId"] == null ? null : store.Rider((int)body["receivedId"]);
                 if (other == null) return Error(404, "Not Found");
                 var requests = store.List("friendRequests");
                 if (PendingRequest(store, (int)rider["userId"], (int)other["userId"]) == null)
@@ -166,9 +166,6 @@ namespace GameServer
         static IEnumerable<JsonObject> MailsOf(Store store, JsonObject rider) =>
             store.List("mails").OfType<JsonObject>().Where(m => (int)m["userId"] == (int)rider["userId"]);
 
-        static JsonObject RiderById(Store store, int id) =>
-            store.List("riders").OfType<JsonObject>().FirstOrDefault(r => (int)r["userId"] == id);
-
         /// <summary>The friend requests whose `side` is the rider, each with the rider on the `other` side as `user`.</summary>
         static JsonArray FriendRequests(Store store, string side, int riderId, string other)
         {
@@ -176,7 +173,7 @@ namespace GameServer
             foreach (var entry in store.List("friendRequests").OfType<JsonObject>().Where(r => (int)r[side] == riderId))
             {
                 var item = entry.DeepClone().AsObject();
-                var user = RiderById(store, (int)entry[other]);
+                var user = store.Rider((int)entry[other]);
                 item["user"] = user == null ? null : RequestUser(user);
                 answer.Add(item);
             }

@@ -16,7 +16,7 @@ namespace GameServer
             app.MapGet("/api/players/{id:int}", (HttpRequest request, int id) =>
             {
                 if (store.RiderOf(request) == null) return Unauthorized();
-                var rider = store.List("riders").OfType<JsonObject>().FirstOrDefault(r => (int)r["userId"] == id);
+                var rider = store.Rider(id);
                 if (rider == null) return Error(404, "Not Found");
                 var profile = Profile(rider);
                 profile.Remove("email");

@@ -66,8 +66,14 @@ namespace GameServer
         {
             var header = (string)request.Headers.Authorization;
             if (header == null || !header.StartsWith("Bearer ")) return null;
-            if (!riderIdByToken.TryGetValue(header.Substring("Bearer ".Length).Trim(), out var id)) return null;
-            return List("riders").OfType<JsonObject>().FirstOrDefault(r => (int)r["userId"] == id);
+            return RiderOfToken(header.Substring("Bearer ".Length).Trim());
         }
+
+        /// <summary>The rider of an access token (a Bearer token, or one a page takes in its query); null as for RiderOf.</summary>
+        public JsonObject RiderOfToken(string token) =>
+            token != null && riderIdByToken.TryGetValue(token, out var id) ? Rider(id) : null;
+
+        /// <summary>The rider with that userId; null when there is none.</summary>
+        public JsonObject Rider(int id) => List("riders").OfType<JsonObject>().FirstOrDefault(r => (int)r["userId"] == id);
     }
 }
