@@ -18,6 +18,9 @@ namespace GameServer
         readonly JsonObject data;
         // Access token -> rider id; a new sign-in supersedes the rider's earlier token.
         readonly Dictionary<string, int> riderIdByToken = new Dictionary<string, int>();
+        // E-mail address -> the last code "mailed" to it (sign-up and password reset).
+        readonly Dictionary<string, string> mailedCodes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        readonly Random random = new Random();
 
         public string DataFile { get; }
 
@@ -75,5 +78,20 @@ namespace GameServer
 
         /// <summary>The rider with that userId; null when there is none.</summary>
         public JsonObject Rider(int id) => List("riders").OfType<JsonObject>().FirstOrDefault(r => (int)r["userId"] == id);
+
+        /// <summary>
+        /// "Mails" a new six-digit code to an address: no mail is sent; the server's log shows it and
+        /// MailedCode keeps it for the page that checks it.
+        /// </summary>
+        public string MailCode(string email)
+        {
+            var code = random.Next(0, 1000000).ToString("D6");
+            mailedCodes[email] = code;
+            Console.WriteLine($"mail to {email}: code {code}");
+            return code;
+        }
+
+        /// <summary>The last code mailed to the address; null when none was.</summary>
+        public string MailedCode(string email) => mailedCodes.TryGetValue(email ?? "", out var code) ? code : null;
     }
 }
