@@ -131,8 +131,8 @@ public class ProfileScreen : MonoBehaviour
             }
         }, true);
 
-        // Index 0 is the default icon until the player picks another.
-        currentIndexSelect = 0;
+        // The rider's icon until the player picks another.
+        currentIndexSelect = RuntimeData.user.info.iconId;
         var avatarIconAssetList = AssetModels.Instance.UserIconList;
         var iconDatas = avatarIconAssetList.Select(x => new ItemDataIcon(x)).ToList<ItemDataBase>();
 
@@ -510,7 +510,7 @@ public class ProfileScreen : MonoBehaviour
             Height = int.Parse(height.captionText.text),
             Introduction = PR.text,
             Gender = gender.captionText.text == "男性" ? 1 : 0,
-            NationalityId = 0,
+            NationalityId = RuntimeData.user.info.nationalityId,
             Title = "a",
             IconId = GetIcon(),
             IconURL = urlI
