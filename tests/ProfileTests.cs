@@ -102,15 +102,18 @@ namespace Tests
             var player = HomeTests.AtHome("rider1@example.com", "password1");
             player.Execute("click btnMenu");
             player.Execute("click menu/btnProfile");
-            // The last year of the list is this one, whose 31 December is still to come (but on that day).
-            var years = player.Find("profileScreen/year").GetComponent<UnityEngine.UI.Dropdown>().options.Count;
-            player.Execute("select year " + (years - 1));
-            player.Execute("select month 12");
-            player.Execute("select day 31");
-            player.Execute("click applyChange");
-            Assert.Contains("PopupOnlyOK(Clone)/message \"将来の日付は設定できません\"", player.Show());
-            player.Execute("click buttonYes");
-            Assert.Equal("1990-04-01", (string)server.Store.Rider(1)["birthDay"]);
+            // The last year of the list is this one, whose 31 December is still to come, but on that day.
+            if (System.DateTime.Today.DayOfYear < new System.DateTime(System.DateTime.Today.Year, 12, 31).DayOfYear)
+            {
+                var years = player.Find("profileScreen/year").GetComponent<UnityEngine.UI.Dropdown>().options.Count;
+                player.Execute("select year " + (years - 1));
+                player.Execute("select month 12");
+                player.Execute("select day 31");
+                player.Execute("click applyChange");
+                Assert.Contains("PopupOnlyOK(Clone)/message \"将来の日付は設定できません\"", player.Show());
+                player.Execute("click buttonYes");
+                Assert.Equal("1990-04-01", (string)server.Store.Rider(1)["birthDay"]);
+            }
 
             player.Execute("select year 1");
             player.Execute("type weight 70");
