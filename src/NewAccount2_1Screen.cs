@@ -17,10 +17,9 @@ public class NewAccount2_1Screen : MonoBehaviour
         MyUtils.AddDataDropdown(dpheight, 120, 220, false);
         MyUtils.AddDataDropdown(dpWeight, 30, 150, false);
 
-        // Index 45 gives 165 and index 35 gives 65, assuming the options run up from the start
-        // values with no blank entry.
-        dpheight.value = 45;
-        dpWeight.value = 35;
+        // Index 46 gives 165 and index 36 gives 65; index 0 is the blank entry.
+        dpheight.value = 46;
+        dpWeight.value = 36;
     }
     public int GetHeight()
     {
