@@ -31,7 +31,8 @@ namespace Host
             loginPanel.SetActive(false);
 
             var webview = Node("WebviewObj", title);
-            Node("btnCloseWebView", webview, typeof(Button));
+            var closeWebView = Label(Node("btnCloseWebView", webview, typeof(Button)), "閉じる");
+            EngineHost.AddPersistentListener(closeWebView.GetComponent<Button>().onClick, login, nameof(LoginScreen.CloseWebView));
             Node("webView", webview, typeof(Vuplex.WebView.CanvasWebViewPrefab));
             webview.SetActive(false);
             Set(login, "WebviewObj", webview);
@@ -42,9 +43,13 @@ namespace Host
                 Node("panel_0", resetPW, typeof(PW_Getmail)),
                 Node("panel_1", resetPW, typeof(PW_Getmail)),
                 Node("panel_2", resetPW, typeof(PW_GetPassword)),
+                // The last panel: the password has been changed, the sign-in follows.
+                Node("panel_3", resetPW),
             };
             for (var i = 1; i < panels.Count; i++) panels[i].SetActive(false);
             Set(resetPW.GetComponent<ForgetPasswordScreen>(), "listPanel", panels);
+            // The send button's label turns to 再発行 at the new-password panel.
+            Set(resetPW.GetComponent<ForgetPasswordScreen>(), "SendRequest", Label(Node("SendRequest", resetPW, typeof(Button)), "送信").GetComponent<Button>());
             Set(resetPW.GetComponent<ForgetPasswordScreen>(), "loading", loading);
             resetPW.SetActive(false);
             Set(login, "resetPWPanel", resetPW);

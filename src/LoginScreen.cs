@@ -123,9 +123,9 @@ public class LoginScreen : MonoBehaviour
 
         canvasWebViewPrefab = WebviewObj.GetComponentInChildren<CanvasWebViewPrefab>(true);
 
-        string fbLink = Config.Domain + "/api/facebook";
-        string twLink = Config.Domain + "/api/twitter";
-        string ggLink = Config.Domain + "/api/google";
+        string fbLink = Config.Domain + "api/facebook";
+        string twLink = Config.Domain + "api/twitter";
+        string ggLink = Config.Domain + "api/google";
 
         btnCloseWebView = WebviewObj.GetComponentInChildren<Button>(true).gameObject;
 
@@ -325,7 +325,7 @@ public class LoginScreen : MonoBehaviour
     {
         PageUrl = string.Empty;
         string CurrentPage = canvasWebViewPrefab.WebView.Url;
-        string CheckURL = Config.Domain + "/api/health?token=";
+        string CheckURL = Config.Domain + "api/health?token=";
 
         if (CurrentPage.Contains(CheckURL))
         {
@@ -353,6 +353,8 @@ public class LoginScreen : MonoBehaviour
 
     protected async virtual UniTask OnClickSocial(string url)
     {
+        // The Twitter button sets it again after this call.
+        isTwitterLogin = false;
         OpenWebView();
         WebLoadImage.SetActive(true);
 

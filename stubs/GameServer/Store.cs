@@ -59,9 +59,24 @@ namespace GameServer
             var id = (int)rider["userId"];
             foreach (var old in riderIdByToken.Where(t => t.Value == id).Select(t => t.Key).ToList())
                 riderIdByToken.Remove(old);
-            var token = Guid.NewGuid().ToString("N");
+            var token = Jwt(rider);
             riderIdByToken[token] = id;
             return token;
+        }
+
+        /// <summary>
+        /// A JWT-shaped token: its payload holds what the client reads of it (id, role, email, iat, exp); the
+        /// unsigned last part is a fresh id, so that each sign-in gets its own token.
+        /// </summary>
+        static string Jwt(JsonObject rider)
+        {
+            var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            string Part(JsonObject json) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(json.ToJsonString()))
+                .TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            return Part(new JsonObject { ["alg"] = "none", ["typ"] = "JWT" }) + "." + Part(new JsonObject
+            {
+                ["id"] = (int)rider["userId"], ["role"] = "user", ["email"] = (string)rider["email"], ["iat"] = now, ["exp"] = now + 86400,
+            }) + "." + Guid.NewGuid().ToString("N");
         }
 
         /// <summary>The rider of the request's Bearer token; null when the token is missing, unknown or superseded.</summary>
