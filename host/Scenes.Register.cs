@@ -72,17 +72,5 @@ namespace Host
                 Set(register, button, node.GetComponent<Button>());
             }
         }
-
-        /// <summary>A preset icon row (UIScrollItem): its button's graphic shows the selection.</summary>
-        static UIScrollItemBase IconRowPrefab()
-        {
-            EngineHost.RegisterPrefab("UI/UIScrollItem", () =>
-            {
-                var item = Node("UIScrollItem", null, typeof(UIScrollItem));
-                Set(item.GetComponent<UIScrollItem>(), "btnClick", Node("btnClick", item, typeof(Image), typeof(Button)).GetComponent<Button>());
-                return item;
-            });
-            return Resources.Load<GameObject>("UI/UIScrollItem").GetComponent<UIScrollItemBase>();
-        }
     }
 }

@@ -123,7 +123,7 @@ namespace Tests
             player.Execute("click btnNext");
             player.Execute("click btnNext");
             player.Execute("type inputNickname " + nickname);
-            player.Execute("click UIScrollItem(Clone)/btnClick#3");
+            player.Execute("click UIScrollItem(Clone)#3");
             player.Execute("click btnNext");
             Assert.True(player.WaitUntil(() => player.Show().Contains("newAccount4_avatar/list/content/ShirtItemStore(Clone)")), player.Show());
             player.Execute("click btnNext");
