@@ -100,6 +100,9 @@ namespace Host
                 case "select":
                 {
                     var (path, index) = SplitLast(rest);
+                    // A slider is moved to the value given.
+                    var slider = Find(path).GetComponent<Slider>();
+                    if (slider != null) { slider.value = float.Parse(index, System.Globalization.CultureInfo.InvariantCulture); break; }
                     var dropdown = Find(path).GetComponent<Dropdown>();
                     if (dropdown == null) throw new InvalidOperationException(path + " is not a dropdown");
                     dropdown.value = int.Parse(index);

@@ -20,6 +20,7 @@ namespace Host
             HomeRanking(canvas);
             HomeMission(canvas);
             HomeSocial(canvas);
+            HomeOption(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the

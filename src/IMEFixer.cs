@@ -42,7 +42,7 @@ public class IMEFixer : MonoBehaviour
         get
         {
             // Unknown IDs fall back to 1080.
-            int resolutionID = PlayerPrefs.GetInt("VIDEO_1080", 0);
+            int resolutionID = PlayerPrefs.GetInt("VIDEO_RESOLUTION", 0);
             int resolution;
             switch(resolutionID)
             {

@@ -113,9 +113,12 @@ namespace Tests
             player.Execute("type inputUserID " + email);
             player.Execute("type inputPassword " + password);
             player.Execute("click loginPanel/btnLogin");
-            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "TopScene"), player.Show());
+            // The top screen shows the rider from its Start on, which is where Ride starts listening.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Top/playerName \"")), player.Show());
             player.Execute("click btnRide");
             Assert.Equal("HomeScene", SceneManager.GetActiveScene().name);
+            // Likewise home's buttons listen from the Starts of its first frame, in which the header shows the rider.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("templateScreen/txtNickname \"")), player.Show());
             return player;
         }
     }

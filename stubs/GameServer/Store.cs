@@ -93,5 +93,12 @@ namespace GameServer
 
         /// <summary>The last code mailed to the address; null when none was.</summary>
         public string MailedCode(string email) => mailedCodes.TryGetValue(email ?? "", out var code) ? code : null;
+
+        /// <summary>Ends every access token of the rider (signed out, or the account deleted): they answer 401.</summary>
+        public void RevokeTokens(int riderId)
+        {
+            foreach (var token in riderIdByToken.Where(t => t.Value == riderId).Select(t => t.Key).ToList())
+                riderIdByToken.Remove(token);
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application and PlayerPrefs: platform, paths, quit/OpenURL, log events; prefs in a JSON file.
+// Stand-in for UnityEngine.Application and PlayerPrefs: platform, paths, quit, OpenURL (printed and recorded), log events; prefs in a JSON file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +16,7 @@ namespace UnityEngine
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		internal static bool s_QuitRequested;
+		internal static readonly List<string> s_OpenedURLs = new List<string>();
 
 		public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
 		public static bool isEditor => false;
@@ -74,7 +75,7 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 			EngineHost.RaiseQuit();
 		}
-		public static void OpenURL(string url) => Console.Out.WriteLine("OpenURL: " + url);
+		public static void OpenURL(string url) { s_OpenedURLs.Add(url); Console.Out.WriteLine("OpenURL: " + url); }
 		public static bool CanStreamedLevelBeLoaded(string levelName) => true;
 	}
 

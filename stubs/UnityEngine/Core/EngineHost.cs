@@ -27,6 +27,8 @@ namespace UnityEngine
 		public static event Action<Scene> SceneBuilt;
 		public static event Action Quit;
 		public static bool QuitRequested => Application.s_QuitRequested;
+		// The addresses Application.OpenURL was asked to open, oldest first (nothing is fetched).
+		public static IReadOnlyList<string> OpenedURLs => Application.s_OpenedURLs;
 		internal static void RaiseSceneBuilt(Scene s) => SceneBuilt?.Invoke(s);
 		internal static void RaiseQuit() => Quit?.Invoke();
 
@@ -56,7 +58,7 @@ namespace UnityEngine
 		}
 
 		// Tests: destroys everything (DontDestroyOnLoad objects too), drops pending loads, coroutines, Invokes and
-		// cached Resources, clears the quit flag. Registered scenes/prefabs and the player loop stay. The calling
+		// cached Resources, clears the quit flag and the opened addresses. Registered scenes/prefabs and the player loop stay. The calling
 		// thread becomes the main thread, with the frame loop's context.
 		public static void Reset()
 		{
@@ -67,6 +69,7 @@ namespace UnityEngine
 			Resources.Reset();
 			lock (s_Pollers) s_Pollers.Clear();
 			Application.s_QuitRequested = false;
+			Application.s_OpenedURLs.Clear();
 		}
 
 		public static void Frame(float deltaTime)
