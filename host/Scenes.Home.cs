@@ -21,6 +21,7 @@ namespace Host
             HomeMission(canvas);
             HomeSocial(canvas);
             HomeProfile(canvas);
+            HomeOption(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the

@@ -56,11 +56,9 @@ namespace GameServer
         /// <summary>Gives the rider a new access token; the rider's earlier tokens stop working.</summary>
         public string IssueToken(JsonObject rider)
         {
-            var id = (int)rider["userId"];
-            foreach (var old in riderIdByToken.Where(t => t.Value == id).Select(t => t.Key).ToList())
-                riderIdByToken.Remove(old);
+            RevokeTokens((int)rider["userId"]);
             var token = Jwt(rider);
-            riderIdByToken[token] = id;
+            riderIdByToken[token] = (int)rider["userId"];
             return token;
         }
 
@@ -108,5 +106,12 @@ namespace GameServer
 
         /// <summary>The last code mailed to the address; null when none was.</summary>
         public string MailedCode(string email) => mailedCodes.TryGetValue(email ?? "", out var code) ? code : null;
+
+        /// <summary>Ends every access token of the rider (signed out, or the account deleted): they answer 401.</summary>
+        public void RevokeTokens(int riderId)
+        {
+            foreach (var token in riderIdByToken.Where(t => t.Value == riderId).Select(t => t.Key).ToList())
+                riderIdByToken.Remove(token);
+        }
     }
 }
