@@ -139,7 +139,8 @@ namespace Tests
             player.Execute("type inputUserID rider1@example.com");
             player.Execute("type inputPassword password1");
             player.Execute("click loginPanel/btnLogin");
-            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "TopScene"), player.Show());
+            // The top screen shows the rider from its Start on, which is where Ride starts listening.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Top/playerName \"")), player.Show());
             return player;
         }
 
