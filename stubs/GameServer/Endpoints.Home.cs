@@ -148,6 +148,8 @@ namespace GameServer
         {
             var answer = course.DeepClone().AsObject();
             answer["imageUrl"] = Absolute(request, (string)course["imageUrl"]);
+            answer["mapUrl"] = Absolute(request, "courses/" + (int)course["id"] + "/map.json");
+            answer.Remove("points");
             var now = DateTime.UtcNow;
             foreach (var (offset, date) in new[] { ("startInSeconds", "startDate"), ("endInSeconds", "endDate") })
             {
