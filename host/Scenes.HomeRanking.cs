@@ -57,7 +57,10 @@ namespace Host
                 for (var day = 0; day < 7; day++)
                 {
                     var cell = Node("day" + day, calendar.weeks[week].gameObject);
-                    Node("Text", Node("content", cell, typeof(Image), typeof(Button)), typeof(Text));
+                    var content = Node("content", cell, typeof(Image), typeof(Button));
+                    // The button's target graphic, as the editor sets it: the calendar colours the days before the cells wake.
+                    content.GetComponent<Button>().image = content.GetComponent<Image>();
+                    Node("Text", content, typeof(Text));
                 }
             }
             EngineHost.RegisterPrefab("UI/EventMaker", () => Node("eventMaker", null, typeof(Image)));

@@ -99,13 +99,13 @@ public class EventMapScreen : MonoBehaviour
     {
       btnRegister.interactable = false;
       btnRegister.GetComponent<Image>().color = Color.gray;
-      btnRegister.GetComponentInChildren<Text>().color = Color.gray;
+      btnRegister.GetComponentInChildren<Text>(true).color = Color.gray;
     }
     else
     {
       btnRegister.interactable = true;
       btnRegister.GetComponent<Image>().color = Color.white;
-      btnRegister.GetComponentInChildren<Text>().color = Color.white;
+      btnRegister.GetComponentInChildren<Text>(true).color = Color.white;
     }
 
     textNumberPlayer.text =
@@ -147,13 +147,13 @@ public class EventMapScreen : MonoBehaviour
     {
       btnRegister.interactable = false;
       btnRegister.GetComponent<Image>().color = Color.gray;
-      btnRegister.GetComponentInChildren<Text>().color = Color.gray;
+      btnRegister.GetComponentInChildren<Text>(true).color = Color.gray;
     }
     else
     {
       btnRegister.interactable = true;
       btnRegister.GetComponent<Image>().color = Color.white;
-      btnRegister.GetComponentInChildren<Text>().color = Color.white;
+      btnRegister.GetComponentInChildren<Text>(true).color = Color.white;
     }
 
     textNumberPlayer.text =

@@ -102,7 +102,7 @@ namespace GameServer
                     ? Unauthorized()
                     : Json(JsonValue.Create(store.List("reservations").OfType<JsonObject>().Count(r => (int)r["courseId"] == id))));
 
-            // Registers the signed-in rider for {courseId}; DELETE with the same body cancels. Each answers the registration.
+            // Registers the signed-in rider for {courseId} (403 once its playerNumber riders are registered); DELETE with the same body cancels. Each answers the registration.
             app.MapPost("/api/players/course-reserved", async (HttpRequest request) =>
             {
                 var rider = store.RiderOf(request);
@@ -111,6 +111,7 @@ namespace GameServer
                 if (courseId == null) return Error(400, "Bad Request");
                 if (Course(store, courseId.Value) == null) return Error(404, "Course not found");
                 if (Reservation(store, rider, courseId.Value) != null) return Error(400, "Already registered for this course");
+                if (store.List("reservations").OfType<JsonObject>().Count(r => (int)r["courseId"] == courseId) >= (int?)Course(store, courseId.Value)["playerNumber"]) return Error(403, "The course is full");
                 var reservation = new JsonObject { ["courseId"] = courseId.Value, ["userId"] = rider["userId"]?.DeepClone() };
                 store.List("reservations").Add(reservation);
                 return Json(reservation.DeepClone(), 201);
