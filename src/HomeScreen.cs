@@ -101,7 +101,7 @@ public class HomeScreen : MonoBehaviour
         await Places.GetPlaces();
         await GetImage();
         GetHistory(RuntimeData.user.info.userId).Forget();
-        FindObjectOfType<EventSlideShow>().Init(RuntimeData.registeredEvents = await Networking.Api.Event.GetRegisteredEvents());
+        FindObjectOfType<EventSlideShow>(true).Init(RuntimeData.registeredEvents = await Networking.Api.Event.GetRegisteredEvents());
     }
 
     private void Start()
