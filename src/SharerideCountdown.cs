@@ -89,7 +89,7 @@ public class SharerideCountdown : MonoBehaviour
         }
         secondsLeft -= ((int)secondsLeft / 3600) * 3600;
         timeText += (((int)secondsLeft / 60).ToString("00")) + ":";
-        timeText += (secondsLeft % 60).ToString("00");
+        timeText += ((int)secondsLeft % 60).ToString("00");
 
         countdownText.text = timeText;
     }

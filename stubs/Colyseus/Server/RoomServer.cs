@@ -18,6 +18,7 @@ namespace Colyseus.Server
 		private static readonly Dictionary<string, Func<RoomHandler>> definitions = new Dictionary<string, Func<RoomHandler>>
 		{
 			["WORLDROOM"] = () => new WorldRoomHandler(),
+			[ShareRideLobbyHandler.Prefix + "*"] = () => new ShareRideLobbyHandler(),
 		};
 		private static readonly List<RoomHandler> rooms = new List<RoomHandler>();
 		private static int nextId;
@@ -27,7 +28,8 @@ namespace Colyseus.Server
 
 		public static IReadOnlyList<RoomHandler> Rooms => rooms;
 
-		// Rooms of this name are made by factory; a name with no definition gets a plain RoomHandler.
+		// Rooms of this name are made by factory (a name ending in * stands for every name it begins); a name with no
+		// definition gets a plain RoomHandler.
 		public static void Define(string roomName, Func<RoomHandler> factory) => definitions[roomName] = factory;
 
 		internal static RoomHandler Find(string roomName, string roomId) =>
@@ -36,7 +38,9 @@ namespace Colyseus.Server
 		internal static RoomHandler Create(string roomName)
 		{
 			if (string.IsNullOrEmpty(roomName)) throw new ArgumentException("no room name given");
-			var handler = definitions.TryGetValue(roomName, out var factory) ? factory() : new RoomHandler();
+			var factory = definitions.TryGetValue(roomName, out var named) ? named
+				: definitions.FirstOrDefault(d => d.Key.EndsWith("*") && roomName.StartsWith(d.Key.TrimEnd('*'))).Value;
+			var handler = factory != null ? factory() : new RoomHandler();
 			handler.RoomName = roomName;
 			handler.RoomId = $"{roomName}-{++nextId}";
 			rooms.Add(handler);

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Colyseus.Server;
+using jp.co.galvivio.Application.RoomManagement;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Tests
+{
+    [Collection("player")]
+    public class ShareLobbyTests
+    {
+        public ShareLobbyTests(ITestOutputHelper output) { }
+
+        [Fact]
+        public void TheLobbyRelaysReadyAndCountsDownToTheRideThatTheReadyRiderJoins()
+        {
+            using var server = ServerFixture.Start();
+            Book(server);
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+            var lobby = EnterLobby(player);
+
+            Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備中\"")), player.Show());
+            var shown = player.Show();
+            Assert.Contains("joinSRPanel/txtListPlayer \"参加予約者一覧 (2/10)\"", shown);
+            Assert.Contains("/state \"入室待ち\"", shown);
+            Assert.Contains("joinSRPanel/btnCancel/Text \"参加取り消し\"", shown);
+
+            player.Execute("click btnReady");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備完了\"")), player.Show());
+            Assert.Contains("joinSRPanel/btnReady/Text \"解除\"", player.Show());
+            Assert.False(player.Find("joinSRPanel/btnCancel").GetComponent<UnityEngine.UI.Button>().interactable);
+
+            lobby.StartAt = DateTime.UtcNow.AddSeconds(2);
+            Assert.True(player.WaitUntil(() => RoomManager.mode == 6 && RoomManager.Instance.GameRoom.RoomName == "SHARE_RIDE_1"), player.Show());
+            Assert.Contains(RoomServer.Rooms, r => r.RoomName == "SHARE_RIDE_1" && r.Clients.Count == 1);
+        }
+
+        [Fact]
+        public void ARiderNotReadyIsRemindedThenSentOutOfTheLobbyAtTheStart()
+        {
+            using var server = ServerFixture.Start();
+            Book(server);
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+            var lobby = EnterLobby(player);
+            Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備中\"")), player.Show());
+
+            lobby.StartAt = DateTime.UtcNow.AddSeconds(3);
+            Assert.True(player.WaitUntil(() => player.Show().Contains("まもなくライドを開始します。準備完了ボタンを押してください。")), player.Show());
+            Assert.False(player.Find("joinSRPanel/btnReady").GetComponent<UnityEngine.UI.Button>().interactable);
+            Assert.True(player.WaitUntil(() => !RoomManager.Instance.LobbyRoom.IsJoined && !UnityEngine.Object.FindObjectOfType<JoinShareRideController>(true).gameObject.activeSelf), player.Show());
+            player.Wait(2);
+            Assert.Equal(1, RoomManager.mode);
+            Assert.False(RoomManager.Instance.GameRoom.IsJoined);
+        }
+
+        [Fact]
+        public void HomeCountsDownToTheBookedRideForAPremiumRiderAndNeverShowsSixtySeconds()
+        {
+            using var server = ServerFixture.Start();
+            Book(server);
+            // 600.9 s ahead: the first second shown passes 599.5..600, which the slip showed as "09:60".
+            server.Store.List("shareRides").OfType<JsonObject>().First()["startInSeconds"] = 600.9;
+            Rider(server)["subscription"] = new JsonObject { ["id"] = 1, ["status"] = (int)SubscriptionStatus.Active };
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+
+            Assert.True(player.WaitUntil(() => player.Show().Contains("SharerideCountdown/btnCountdown")), player.Show());
+            Assert.DoesNotContain("btnShareRideHider", player.Show());
+            var texts = new HashSet<string>();
+            player.WaitUntil(() => texts.Add(player.Find("btnCountdown/countdownText").GetComponent<UnityEngine.UI.Text>().text) && false, 2f);
+            Assert.Contains("シェアライド予約中     09:59", texts);
+            Assert.DoesNotContain(texts, t => t.EndsWith(":60"));
+        }
+
+        [Fact]
+        public void WithoutPremiumTheHiderStaysAndOffersTheSubscription()
+        {
+            using var server = ServerFixture.Start();
+            Book(server);
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+
+            Assert.True(player.WaitUntil(() => player.Show().Contains("SharerideCountdown/btnShareRideHider")), player.Show());
+            player.Execute("click btnShareRideHider");
+            Assert.Contains("サブスクリプション購入により", player.Show());
+            Assert.DoesNotContain("btnCountdown", player.Show());
+        }
+
+        static JsonObject Rider(GameServer.Server server) => server.Store.List("riders").OfType<JsonObject>().First(r => (int)r["userId"] == 1);
+
+        /// <summary>Rider 1 books ride 1 (hosted by rider 2).</summary>
+        static void Book(GameServer.Server server) =>
+            server.Store.List("shareRides").OfType<JsonObject>().First()["players"].AsArray()
+                .Add(new JsonObject { ["playerId"] = 1, ["registerAt"] = "2024-06-02T09:00:00.000Z" });
+
+        /// <summary>The lobby as btnJoinSR enters it (MapFreeRideScreen): ride 1 focused, its lobby room joined with
+        /// the rider's id, and the lobby panel opened once it is.</summary>
+        static ShareRideLobbyHandler EnterLobby(Host.Player player)
+        {
+            // A lobby left open by an earlier player of this process.
+            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "SHARE_RIDE_LOBBY_1").ToList()) room.Disconnect();
+            RuntimeData.currentFocusShareRide = new ShareRideCourse
+            {
+                id = 1, title = "湖畔シェアライド", hostId = 2, maxPlayer = 10, startAt = DateTime.UtcNow.AddMinutes(10).ToString("o"),
+                course = new Course { id = 1, name = "湖畔コース" },
+            };
+            RuntimeData.courseInfo = new CourseInfo { ID = "1" };
+            // The free-ride map screen (mode 1) holds the list the lobby is entered from.
+            RoomManager.mode = 1;
+            var controller = UnityEngine.Object.FindObjectOfType<JoinShareRideController>(true);
+            Action ready = controller.ShowPanelJoinSR;
+            RoomManager.OnLobbyRoomReady += ready;
+            RoomManager.QuickConnect("SHARE_RIDE_LOBBY_1", new Dictionary<string, object> { { "userId", RuntimeData.user.info.userId } }, Room.LOBBY_ROOM);
+            Assert.True(player.WaitUntil(() => controller.gameObject.activeInHierarchy), player.Show());
+            RoomManager.OnLobbyRoomReady -= ready;
+            return (ShareRideLobbyHandler)RoomServer.Rooms.Single(r => r.RoomName == "SHARE_RIDE_LOBBY_1");
+        }
+    }
+}
