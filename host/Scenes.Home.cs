@@ -23,6 +23,7 @@ namespace Host
             HomeProfile(canvas);
             HomeOption(canvas);
             HomeEventMaps(canvas);
+            HomeShareLobby(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the
