@@ -28,7 +28,7 @@ namespace jp.co.galvivio.Application.RoomManagement
     /// </summary>
     public static class RoomMode
     {
-        public const int MULTIPLY = 6;
+        public const int MULTIPLY = 1;
 
         public static class Mode
         {
