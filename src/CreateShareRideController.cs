@@ -197,7 +197,7 @@ public class CreateShareRideController : MonoBehaviour
             // before the server answers.
             OnEditComplete?.Invoke();
         });
-        btnCreateCourse.GetComponentInChildren<Text>().text = "シェアライド編集";
+        btnCreateCourse.GetComponentInChildren<Text>(true).text = "シェアライド編集";
         mainPanel.SetActive(true);
     }
 
@@ -213,7 +213,7 @@ public class CreateShareRideController : MonoBehaviour
         {
             CreateNewSRCourse().Forget();
         });
-        btnCreateCourse.GetComponentInChildren<Text>().text = "シェアライド作成";
+        btnCreateCourse.GetComponentInChildren<Text>(true).text = "シェアライド作成";
         mainPanel.SetActive(true);
     }
 

@@ -65,7 +65,7 @@ public class DatePicker : MonoBehaviour
 
             // Bad input falls back to now plus 30 minutes, e.g. 14:10 gives 880.
             int curTime = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
-            curTime += 30;
+            curTime = (curTime + 30) % (24 * 60);
             CurrentValue = curTime;
             txtCurrentValue.text = TimeFormat(CurrentValue);
         }

@@ -81,12 +81,11 @@ public class SRCourseSettingController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Index 0 means voice chat is off here, but SetupDataSR writes 0 when it is on, so the two
-	/// methods read the dropdown in opposite ways.
+	/// Index 0 means voice chat is on, as SetupDataSR writes it.
 	/// </summary>
 	public bool GetVoiceChatStt()
 	{
-		if (voiceChat.value == 0)
+		if (voiceChat.value == 1)
 		{
 			return false;
 		}
@@ -179,12 +178,11 @@ public class SRCourseSettingController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Accepts a start time from now up to 30 days later. The date is parsed as it stands and
-	/// compared to UTC, so a date without a zone is off by the local offset.
+	/// Accepts a start time from now up to 30 days later.
 	/// </summary>
 	public bool StartTimeCheck()
 	{
-		DateTime setupTime = DateTime.Parse(GetStartDate());
+		DateTime setupTime = DateTime.Parse(GetStartDate()).ToUniversalTime();
 		DateTime currentTime = DateTime.UtcNow;
 
 		double val = setupTime.Subtract(currentTime).TotalDays;

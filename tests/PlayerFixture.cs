@@ -38,6 +38,10 @@ namespace Tests
             // The program builds one ErrorResolver, which stays subscribed; so does one per earlier start here.
             typeof(Networking.RequestBase).GetField("OnServerError", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(null, null);
+            // UniRx's dispatcher of an earlier start is gone (or quitting): it starts no coroutine, so a new one is made.
+            foreach (var field in new[] { "isQuitting", "initialized" })
+                typeof(UniRx.MainThreadDispatcher).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                    .SetValue(null, false);
             var player = new Player(output);
             player.Start();
             return player;

@@ -1,5 +1,5 @@
 // Stands in for the game's REST server: share rides (the list, one ride, create, edit, delete), their booked riders
-// (the list, join, leave) and the free-ride courses a ride is made on.
+// (the list, join, leave), the free-ride courses a ride is made on, and the voice chat domain's room of a new ride.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -150,6 +150,16 @@ namespace GameServer
                 return Json(new JsonObject { ["shareRideId"] = id, ["playerId"] = userId }, 201);
             });
 
+            // The voice chat domain's room for a new ride (this server stands in for it too): the room, empty.
+            app.MapPost("/rooms", async (HttpRequest request) =>
+            {
+                if (store.RiderOf(request) == null) return Unauthorized();
+                var body = await Body(request);
+                if (body?["id"] == null) return Error(400, "Bad Request");
+                return Json(new JsonObject { ["message"] = "created", ["data"] = new JsonArray(new JsonObject
+                    { ["clients"] = 0, ["maxClients"] = body["visitorNumber"]?.DeepClone(), ["name"] = "voice", ["roomId"] = "SHARE_RIDE_" + body["id"] }) }, 201);
+            });
+
             // The free-ride courses (type 0).
             app.MapGet("/api/course/freeride", (HttpRequest request) =>
             {
@@ -191,7 +201,7 @@ namespace GameServer
             if (max < 2 || max > 99 || min < 1 || min > max) return Error(400, "Bad Request");
             foreach (var key in new[] { "title", "description", "thumbnailUrl", "startAt", "maxPlayer", "minPlayer", "isActiveVoiceChat" })
                 if (body[key] != null) ride[key] = body[key].DeepClone();
-            ride["finishAt"] = start.AddSeconds((double)(Course(store, (int)ride["courseId"])?["videoTime"] ?? 3600)).ToString(DateFormat, CultureInfo.InvariantCulture);
+            ride["finishAt"] = start.AddSeconds((double?)Course(store, (int)ride["courseId"])?["videoTime"] ?? 3600).ToString(DateFormat, CultureInfo.InvariantCulture);
             return null;
         }
 
