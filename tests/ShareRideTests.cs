@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Tests
@@ -42,6 +44,52 @@ namespace Tests
             Assert.True(player.WaitUntil(() => !player.Show().Contains("ItemListPlayer(Clone)/Nickname \"ライダー1\"")), player.Show());
             Assert.True(player.WaitUntil(() => player.Show().Contains("txtBtnRegisterSR \"予約\"")), player.Show());
             Assert.Contains("templateScreen/txtRegistedCount \"0\"", player.Show());
+        }
+
+        [Fact]
+        public void AHostCreatesARideOnceEveryFieldIsFilledThenEditsAndDeletesIt()
+        {
+            using var server = ServerFixture.Start();
+            server.Store.Rider(1)["isTest"] = 1;
+            server.Store.Rider(1)["isHost"] = true;
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+            player.Execute("click btnFreeRideMode");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("freerideScreen/btnCreateSR [button]")), player.Show());
+            player.Execute("click btnCreateSR");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("courseScroll/content/ItemListCourse(Clone)")), player.Show());
+            player.Execute("click btnSelectedCourse");
+
+            // An empty field is refused on the screen; nothing reaches the server.
+            player.Execute("click btnCreateCourse");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("すべてのフィールドに入力してください。")), player.Show());
+            player.Execute("click PopupOnlyOK(Clone)/buttonYes");
+            var tomorrow = System.DateTime.Now.AddDays(1);
+            foreach (var (field, text) in new[] { ("title", "朝練ライド"), ("description", "一緒に走りましょう"), ("thumbnail", "images/course1.png"),
+                ("maxParticipant", "5"), ("minParticipant", "2"), ("startDate/Year/value", tomorrow.Year.ToString()), ("startDate/Month/value", tomorrow.Month.ToString()), ("startDate/Day/value", tomorrow.Day.ToString()) })
+                player.Execute($"type settingPanel/{field} {text}");
+            player.Execute("click btnCreateCourse");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("シェアライドを作成に成功しました。")), player.Show());
+            var ride = server.Store.List("shareRides").OfType<JsonObject>().Single(r => (string)r["title"] == "朝練ライド");
+            // The dropdown's first option (オン) books a voice chat.
+            Assert.True((bool)ride["isActiveVoiceChat"]);
+
+            player.Execute("click PopupOnlyOK(Clone)/buttonYes");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("freerideScreen/btnEditSR [button]")), player.Show());
+            player.Execute("click btnEditSR");
+            Assert.Contains("settingPanel/voiceChat [dropdown 0]", player.Show());
+            player.Execute("type settingPanel/title 朝練ライド改");
+            player.Execute("click btnCreateCourse");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("シェアライドを編集に成功しました。")), player.Show());
+            Assert.Equal("朝練ライド改", (string)ride["title"]);
+            Assert.True((bool)ride["isActiveVoiceChat"]);
+
+            player.Execute("click PopupOnlyOK(Clone)/buttonYes");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("srScroll/content/ItemListCourse(Clone)/text \"朝練ライド改\"")), player.Show());
+            player.Execute("click btnEditSR");
+            player.Execute("click btnCancelCreate");
+            player.Execute("click PopupYesNo(Clone)/buttonYes");
+            Assert.True(player.WaitUntil(() => !server.Store.List("shareRides").OfType<JsonObject>().Contains(ride)));
+            Assert.True(player.WaitUntil(() => !player.Show().Contains("朝練ライド改")), player.Show());
         }
     }
 }
