@@ -24,6 +24,7 @@ namespace Host
             HomeOption(canvas);
             HomeEventMaps(canvas);
             HomeShareLobby(canvas);
+            HomeShareRide(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the

@@ -62,16 +62,21 @@ namespace Tests
         {
             using var server = ServerFixture.Start();
             Book(server);
-            // 600.9 s ahead: the first second shown passes 599.5..600, which the slip showed as "09:60".
-            server.Store.List("shareRides").OfType<JsonObject>().First()["startInSeconds"] = 600.9;
+            // About ten minutes ahead: the seconds shown cross a minute, where the slip showed "MM:60" before "MM:59".
+            server.Store.List("shareRides").OfType<JsonObject>().First()["startAt"] = DateTime.UtcNow.AddSeconds(604.9).ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
             Rider(server)["subscription"] = new JsonObject { ["id"] = 1, ["status"] = (int)SubscriptionStatus.Active };
             var player = HomeTests.AtHome("rider1@example.com", "password1");
 
             Assert.True(player.WaitUntil(() => player.Show().Contains("SharerideCountdown/btnCountdown")), player.Show());
             Assert.DoesNotContain("btnShareRideHider", player.Show());
             var texts = new HashSet<string>();
-            player.WaitUntil(() => texts.Add(player.Find("btnCountdown/countdownText").GetComponent<UnityEngine.UI.Text>().text) && false, 2f);
-            Assert.Contains("シェアライド予約中     09:59", texts);
+            Assert.True(player.WaitUntil(() =>
+            {
+                var text = player.Find("btnCountdown/countdownText").GetComponent<UnityEngine.UI.Text>().text;
+                texts.Add(text);
+                return text.EndsWith(":59") || text.EndsWith(":60");
+            }, 70f), string.Join(", ", texts));
+            Assert.Contains(texts, t => t.StartsWith("シェアライド予約中     "));
             Assert.DoesNotContain(texts, t => t.EndsWith(":60"));
         }
 

@@ -1,8 +1,6 @@
 // Stands in for the game's servers' shared knowledge of a share ride: the room server's lobby asks this server when
-// the ride starts (GET lobby/share-rides/{id} → {startAt}, the UTC date of a start the data gives in seconds from
-// now), as the real room server reads it from the game's database. 404 for an unknown ride.
-using System;
-using System.Globalization;
+// the ride starts (GET lobby/share-rides/{id} → {startAt}), as the real room server reads it from the game's database.
+// 404 for an unknown ride.
 using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -19,11 +17,8 @@ namespace GameServer
             {
                 var ride = store.List("shareRides").OfType<JsonObject>().FirstOrDefault(r => (int)r["id"] == id);
                 if (ride == null) return Error(404, "Not Found");
-                return Json(new JsonObject { ["startAt"] = ShareRideStart(ride) });
+                return Json(new JsonObject { ["startAt"] = ride["startAt"]?.DeepClone() });
             });
         }
-
-        static string ShareRideStart(JsonObject ride) =>
-            (string)ride["startAt"] ?? DateTime.UtcNow.AddSeconds((double)ride["startInSeconds"]).ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", CultureInfo.InvariantCulture);
     }
 }
