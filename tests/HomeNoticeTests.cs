@@ -120,11 +120,13 @@ namespace Tests
             using var server = ServerFixture.Start();
             RuntimeData.courseCount = 0;
             var player = AtHomeInTheWorldRoom();
-            Assert.True(player.WaitUntil(() => RuntimeData.courseCount == 5), player.Show());
+            var courses = server.Store.List("courses");
+            var count = courses.Count;
+            Assert.True(player.WaitUntil(() => RuntimeData.courseCount == count), player.Show());
 
-            server.Store.List("courses").Add(new JsonObject { ["id"] = 6, ["name"] = "新しいコース", ["type"] = 0 });
-            Notify("COURSE_CREATE", new JsonObject { ["id"] = 6, ["name"] = "新しいコース" }.ToJsonString());
-            Assert.True(player.WaitUntil(() => RuntimeData.courseCount == 6), player.Show());
+            courses.Add(new JsonObject { ["id"] = 100, ["name"] = "新しいコース", ["type"] = 0 });
+            Notify("COURSE_CREATE", new JsonObject { ["id"] = 100, ["name"] = "新しいコース" }.ToJsonString());
+            Assert.True(player.WaitUntil(() => RuntimeData.courseCount == count + 1), player.Show());
         }
 
         /// <summary>rider1 signed in on the login panel, at the top screen; the registered lists and the focused course
