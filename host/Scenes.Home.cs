@@ -22,6 +22,7 @@ namespace Host
             HomeSocial(canvas);
             HomeProfile(canvas);
             HomeOption(canvas);
+            HomeSubscription(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the

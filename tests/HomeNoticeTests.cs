@@ -120,11 +120,11 @@ namespace Tests
             using var server = ServerFixture.Start();
             RuntimeData.courseCount = 0;
             var player = AtHomeInTheWorldRoom();
-            Assert.True(player.WaitUntil(() => RuntimeData.courseCount == 5), player.Show());
-
-            server.Store.List("courses").Add(new JsonObject { ["id"] = 6, ["name"] = "新しいコース", ["type"] = 0 });
-            Notify("COURSE_CREATE", new JsonObject { ["id"] = 6, ["name"] = "新しいコース" }.ToJsonString());
             Assert.True(player.WaitUntil(() => RuntimeData.courseCount == 6), player.Show());
+
+            server.Store.List("courses").Add(new JsonObject { ["id"] = 7, ["name"] = "新しいコース", ["type"] = 0 });
+            Notify("COURSE_CREATE", new JsonObject { ["id"] = 7, ["name"] = "新しいコース" }.ToJsonString());
+            Assert.True(player.WaitUntil(() => RuntimeData.courseCount == 7), player.Show());
         }
 
         /// <summary>rider1 signed in on the login panel, at the top screen; the registered lists and the focused course
@@ -139,7 +139,8 @@ namespace Tests
             player.Execute("type inputUserID rider1@example.com");
             player.Execute("type inputPassword password1");
             player.Execute("click loginPanel/btnLogin");
-            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "TopScene"), player.Show());
+            // The top screen shows the rider from its Start on, which is where Ride starts listening.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Top/playerName \"")), player.Show());
             return player;
         }
 

@@ -38,7 +38,8 @@ namespace Tests
 
             // In full screen at 720 lines, a focused field's IME window stands inside the 720-line screen: the fixer
             // reads the chosen resolution (VIDEO_RESOLUTION), not a 1080-line one.
-            var field = player.Find("optionScreen/giftCodeInputField").GetComponent<InputField>();
+            player.Execute("click btnGiftCode");
+            var field = player.Find("giftcodePanel/giftCodeInputField").GetComponent<InputField>();
             var ime = EventSystem.current.currentInputModule.input;
             field.ActivateInputField();
             Assert.True(player.WaitUntil(() => ime.compositionCursorPos != Vector2.zero));

@@ -90,6 +90,8 @@ namespace UnityEngine
 				try { s.updateDelegate(); } catch (Exception e) { Debug.LogException(e); }
 			var t = s.type;
 			if (t == typeof(PL.EarlyUpdate.ExecuteMainThreadJobs)) Poll();
+			// Behaviours enabled since the last frame's Update start here, as in Unity, before the Update phase's awaits resume.
+			else if (t == typeof(PL.EarlyUpdate.ScriptRunDelayedStartupFrame)) Engine.RunStarts();
 			else if (t == typeof(PL.FixedUpdate.ScriptRunBehaviourFixedUpdate)) RunFixed();
 			else if (t == typeof(PL.Update.ScriptRunBehaviourUpdate)) { Engine.RunStarts(); Engine.RunUpdate("Update"); }
 			else if (t == typeof(PL.Update.ScriptRunDelayedTasks)) s_Context.Run();

@@ -27,7 +27,7 @@ namespace UnityEngine.LowLevel
 				{
 					Top(typeof(UnityEngine.PlayerLoop.TimeUpdate), typeof(UnityEngine.PlayerLoop.TimeUpdate.WaitForLastPresentationAndUpdateTime)),
 					Top(typeof(UnityEngine.PlayerLoop.Initialization), typeof(UnityEngine.PlayerLoop.Initialization.PlayerUpdateTime)),
-					Top(typeof(UnityEngine.PlayerLoop.EarlyUpdate), typeof(UnityEngine.PlayerLoop.EarlyUpdate.UpdateInputManager), typeof(UnityEngine.PlayerLoop.EarlyUpdate.ExecuteMainThreadJobs)),
+					Top(typeof(UnityEngine.PlayerLoop.EarlyUpdate), typeof(UnityEngine.PlayerLoop.EarlyUpdate.UpdateInputManager), typeof(UnityEngine.PlayerLoop.EarlyUpdate.ExecuteMainThreadJobs), typeof(UnityEngine.PlayerLoop.EarlyUpdate.ScriptRunDelayedStartupFrame)),
 					Top(typeof(UnityEngine.PlayerLoop.FixedUpdate), typeof(UnityEngine.PlayerLoop.FixedUpdate.ScriptRunBehaviourFixedUpdate)),
 					Top(typeof(UnityEngine.PlayerLoop.PreUpdate), typeof(UnityEngine.PlayerLoop.PreUpdate.SendMouseEvents)),
 					Top(typeof(UnityEngine.PlayerLoop.Update), typeof(UnityEngine.PlayerLoop.Update.ScriptRunBehaviourUpdate), typeof(UnityEngine.PlayerLoop.Update.ScriptRunDelayedTasks), typeof(UnityEngine.PlayerLoop.Update.ScriptRunDelayedDynamicFrameRate)),
@@ -45,7 +45,7 @@ namespace UnityEngine.PlayerLoop
 {
 	public struct TimeUpdate { public struct WaitForLastPresentationAndUpdateTime { } }
 	public struct Initialization { public struct PlayerUpdateTime { } }
-	public struct EarlyUpdate { public struct UpdateInputManager { } public struct ExecuteMainThreadJobs { } }
+	public struct EarlyUpdate { public struct UpdateInputManager { } public struct ExecuteMainThreadJobs { } public struct ScriptRunDelayedStartupFrame { } }
 	public struct FixedUpdate { public struct ScriptRunBehaviourFixedUpdate { } }
 	public struct PreUpdate { public struct SendMouseEvents { } }
 	public struct Update { public struct ScriptRunBehaviourUpdate { } public struct ScriptRunDelayedTasks { } public struct ScriptRunDelayedDynamicFrameRate { } }

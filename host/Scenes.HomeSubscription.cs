@@ -1,0 +1,71 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        /// <summary>The subscription of HomeScene: IAPManager with the card page of the desktop payment (GMOPaymentController
+        /// on a child: its web view, shown once its page has loaded, the close button and the loading cover); the gate of the
+        /// training list (MapTrainningScreen), which home's training button opens, with its course rows; and the option
+        /// screen's gift-code panel, which its gift-code button opens.</summary>
+        static void HomeSubscription(GameObject canvas)
+        {
+            var iap = Node("IAPManager", canvas, typeof(IAPManager));
+            var loadingPanel = Node("loadingPanel", iap);
+            loadingPanel.SetActive(false);
+            Set(iap.GetComponent<IAPManager>(), "loadingPanel", loadingPanel);
+            var payment = Node("GMOPayment", iap, typeof(GMOPaymentController)).GetComponent<GMOPaymentController>();
+            Set(payment, "paymentCanvasWebViewPrefab", Node("paymentWebView", payment.gameObject, typeof(Vuplex.WebView.CanvasWebViewPrefab)).GetComponent<Vuplex.WebView.CanvasWebViewPrefab>());
+            var view = Node("paymentCanvasWebView", payment.gameObject, typeof(RawImage)).GetComponent<RawImage>();
+            view.enabled = false;
+            Set(payment, "paymentCanvasWebView", view);
+            var close = Label(Node("btnClosePaymentWebView", payment.gameObject, typeof(Button)), "閉じる");
+            close.SetActive(false);
+            Set(payment, "btnClosePaymentWebView", close);
+            var loading = Node("paymentLoading", payment.gameObject);
+            loading.SetActive(false);
+            Set(payment, "paymentLoading", loading);
+
+            // Home's training button opens the list (ScreenManager only switches the header to it).
+            var screens = canvas.GetComponentInChildren<ScreenManager>(true);
+            var training = canvas.transform.Find("trainingScreen").gameObject;
+            var list = Node("scroll", training, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
+            Set(list, "content", Node("content", list.gameObject).transform);
+            Set(list, "itemPrefab", CourseRowPrefab());
+            Set(training.GetComponent<MapTrainningScreen>(), "scroll", list);
+            // The riders of a ride (kept across scenes), which the list clears as it opens.
+            Node("PlayerManager", null, typeof(PlayerManager));
+            var home = canvas.transform.Find("homeScreen").gameObject;
+            var open = Label(Node("btnTraining", home, typeof(Button)), "トレーニング").GetComponent<Button>();
+            Set(home.GetComponent<HomeScreen>(), "btnTraining", open);
+            EngineHost.AddPersistentListener(open.onClick, training, nameof(GameObject.SetActive), true);
+            EngineHost.AddPersistentListener(open.onClick, screens, nameof(ScreenManager.OpenMapTrainningScreen), true);
+
+            // The gift-code panel holds the code field and its confirm button, closed until the gift-code button opens it.
+            var option = canvas.transform.Find("optionScreen");
+            var panel = Node("giftcodePanel", option.gameObject);
+            option.Find("giftCodeInputField").SetParent(panel.transform, false);
+            Set(option.GetComponent<OptionCanvas>(), "btnConfirmGiftCode", Label(Node("btnConfirmGiftCode", panel, typeof(Button)), "OK").GetComponent<Button>());
+            panel.SetActive(false);
+            Set(option.GetComponent<OptionCanvas>(), "giftcodePanel", panel);
+            EngineHost.AddPersistentListener(option.Find("btnGiftCode").GetComponent<Button>().onClick, panel, nameof(GameObject.SetActive), true);
+        }
+
+        /// <summary>The course row prefab (UIItemListCourse): the course's name, tag and time, and the button that picks it.</summary>
+        static UIScrollItemBase CourseRowPrefab()
+        {
+            EngineHost.RegisterPrefab("UI/UIItemListCourse", () =>
+            {
+                var item = Node("UIItemListCourse", null, typeof(UIItemListCourse));
+                var row = item.GetComponent<UIItemListCourse>();
+                // Each text is named: with one Text in the row, the fill would point every Text field at it.
+                foreach (var text in new[] { "text", "tagTime", "Time" })
+                    Set(row, text, Node(text, item, typeof(Text)).GetComponent<Text>());
+                Set(row, "btnClick", Node("btnClick", item, typeof(Image), typeof(Button)).GetComponent<Button>());
+                return item;
+            });
+            return Resources.Load<GameObject>("UI/UIItemListCourse").GetComponent<UIItemListCourse>();
+        }
+    }
+}
