@@ -25,6 +25,7 @@ namespace Host
             HomeEventMaps(canvas);
             HomeShareLobby(canvas);
             HomeShareRide(canvas);
+            HomeSubscription(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the

@@ -119,6 +119,8 @@ namespace Host
                 item.GetComponent<Button>().image = item.GetComponent<Image>();
                 Set(row, "text", Node("text", item, typeof(Text)).GetComponent<Text>());
                 row.Time = Node("Time", item, typeof(Text)).GetComponent<Text>();
+                // The tag's text sits in its own box, which HideTag hides.
+                Set(row, "tagTime", Node("tagTime", Node("tag", item), typeof(Text)).GetComponent<Text>());
                 row.startTime = Node("startTime", item, typeof(Text)).GetComponent<Text>();
                 var highlighter = Node("highlighter", item);
                 highlighter.SetActive(false);
