@@ -25,24 +25,23 @@ public class DetailCalendarController : MonoBehaviour
 		// startDate is split on 'T'; the time part keeps its first five characters, e.g. "09:30".
 		txtContent.text = content + "イベント名前: " + info.name + "\n   ○ 開催日時: " + info.startDate.Split('T')[0]+ "   " + info.startDate.Split('T')[1].Substring(0, 5) + "\n";
 
-		foreach (var item in RuntimeData.registeredEvents)
-		{
-			if (info.id == item.id)
-			{
-				txtContent.text += "   ○ 予約: 予約済み\n";
-				// Booked events return early, so the detail button keeps whatever listener it had
-				// before.
-				return;
-			}
-		}
-
-		txtContent.text += "   ○ 予約: 未予約\n";
 		var infoDate = new DateTime(info.year, info.month, info.day);
 		btnDataDetail.onClick.RemoveAllListeners();
 		btnDataDetail.onClick.AddListener(() =>
 		{
 			OpenDetailData(infoDate);
 		});
+
+		foreach (var item in RuntimeData.registeredEvents)
+		{
+			if (info.id == item.id)
+			{
+				txtContent.text += "   ○ 予約: 予約済み\n";
+				return;
+			}
+		}
+
+		txtContent.text += "   ○ 予約: 未予約\n";
 	}
 
 	public void SetupNoEvent(Vector3 info)

@@ -31,6 +31,9 @@ namespace Tests
             player.Execute($"click {day}/content");
             Assert.True(player.WaitUntil(() => player.Show().Contains("予約済み")), player.Show());
             Assert.Contains("朝のイベントライド", player.Find("detailCalendar/txtContent").GetComponent<Text>().text);
+            // The detail button of a registered event's day, too, opens that day's ride data.
+            player.Execute("click btnDataDetail");
+            Assert.True(player.Find("Canvas/checkDataScreen").activeSelf);
         }
     }
 }
