@@ -1,7 +1,6 @@
 // Stands in for the game's REST server: sign-in (api/login checks the password of a seeded or registered
 // rider and gives new tokens; a newer sign-in of the same rider makes the older token answer 401).
 using System;
-using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -22,8 +21,7 @@ namespace GameServer
             {
                 var body = await Body(request);
                 var email = (string)body?["email"];
-                var rider = store.List("riders").OfType<JsonObject>()
-                    .FirstOrDefault(r => string.Equals((string)r["email"], email, StringComparison.OrdinalIgnoreCase));
+                var rider = store.RiderByEmail(email);
                 if (rider == null) return Error(400, UserNotExists);
                 if ((string)rider["password"] != (string)body["password"]) return Error(400, WrongPassword);
                 return Json(new JsonObject

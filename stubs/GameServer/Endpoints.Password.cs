@@ -2,9 +2,7 @@
 // address; api/reset-password-verify-game?token&email checks that code, which then serves as the reset token;
 // PUT api/reset-password?token sets the rider's new password, refused when it is the old one). Pending reset
 // tokens and the changed passwords are kept in memory.
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -18,13 +16,11 @@ namespace GameServer
         {
             // Verified code -> the address it was mailed to.
             var resetTokens = new Dictionary<string, string>();
-            JsonObject RiderOfEmail(string email) => store.List("riders").OfType<JsonObject>()
-                .FirstOrDefault(r => string.Equals((string)r["email"], email, StringComparison.OrdinalIgnoreCase));
 
             app.MapPost("/api/forgot-password", async (HttpRequest request) =>
             {
                 var email = (string)(await Body(request))?["email"];
-                if (RiderOfEmail(email) == null) return Error(400, UserNotExists);
+                if (store.RiderByEmail(email) == null) return Error(400, UserNotExists);
                 store.MailCode(email);
                 return Json(new JsonObject(), 201);
             });
@@ -39,7 +35,7 @@ namespace GameServer
             app.MapPut("/api/reset-password", async (HttpRequest request, string token) =>
             {
                 var password = (string)(await Body(request))?["newPassword"];
-                var rider = token != null && resetTokens.TryGetValue(token, out var email) ? RiderOfEmail(email) : null;
+                var rider = token != null && resetTokens.TryGetValue(token, out var email) ? store.RiderByEmail(email) : null;
                 if (rider == null || password == null || (string)rider["password"] == password)
                     return Json(new JsonObject { ["success"] = false });
                 rider["password"] = password;

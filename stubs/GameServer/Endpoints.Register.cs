@@ -29,7 +29,7 @@ namespace GameServer
             {
                 var email = (string)(await Body(request))?["email"];
                 if (string.IsNullOrEmpty(email)) return Error(400, "email should not be empty");
-                var rider = RiderByEmail(store, email);
+                var rider = store.RiderByEmail(email);
                 if (rider != null) return Json(new JsonObject { ["id"] = rider["userId"].ToString() }, 201);
                 store.MailCode(email);
                 return Json(new JsonObject(), 201);
@@ -51,7 +51,7 @@ namespace GameServer
                 var body = await Body(request);
                 var email = (string)body?["email"];
                 // Refusals answer 403, whose message the client reads.
-                if (string.IsNullOrEmpty(email) || RiderByEmail(store, email) != null) return Error(403, "This email is already registered");
+                if (string.IsNullOrEmpty(email) || store.RiderByEmail(email) != null) return Error(403, "This email is already registered");
                 if (((string)body["nickname"] ?? "").Length > 16) return Error(403, "nickname must be shorter than or equal to 16 characters");
                 var riders = store.List("riders");
                 var rider = new JsonObject
@@ -74,8 +74,5 @@ namespace GameServer
                 return Json(new JsonObject { ["access_token"] = store.IssueToken(rider) }, 201);
             });
         }
-
-        static JsonObject RiderByEmail(Store store, string email) => store.List("riders").OfType<JsonObject>()
-            .FirstOrDefault(r => string.Equals((string)r["email"], email, StringComparison.OrdinalIgnoreCase));
     }
 }

@@ -92,6 +92,10 @@ namespace GameServer
         /// <summary>The rider with that userId; null when there is none.</summary>
         public JsonObject Rider(int id) => List("riders").OfType<JsonObject>().FirstOrDefault(r => (int)r["userId"] == id);
 
+        /// <summary>The rider with that e-mail address (any case); null when there is none.</summary>
+        public JsonObject RiderByEmail(string email) => List("riders").OfType<JsonObject>()
+            .FirstOrDefault(r => string.Equals((string)r["email"], email, StringComparison.OrdinalIgnoreCase));
+
         /// <summary>
         /// "Mails" a new six-digit code to an address: no mail is sent; the server's log shows it and
         /// MailedCode keeps it for the page that checks it.
