@@ -148,9 +148,7 @@ namespace Host
             var screen = popup.GetComponent<ConnectDeviceScreen>();
             Set(screen, "btnFinishScreen", Label(Node("btnFinishScreen", popup, typeof(Button)), "btnFinishScreen").GetComponent<Button>());
             Set(screen, "btnScan", Label(Node("btnScan", popup, typeof(Button)), "btnScan").GetComponent<Button>());
-            var scroll = Node("deviceScroll", popup, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
-            Set(scroll, "content", Node("content", scroll.gameObject).transform);
-            Set(scroll, "itemPrefab", DeviceItemPrefab());
+            var scroll = Scroll<UIScrollBase>("deviceScroll", popup, DeviceItemPrefab());
             // Rows are named after their device so that `click NAME/btnClick` reaches each one (the
             // clones of one prefab share a name).
             scroll.OnCreateOneItem = item => item.name = ((ConnectedDeviceData)item.CurrentData).deviceName;

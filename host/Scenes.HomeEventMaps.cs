@@ -43,9 +43,7 @@ namespace Host
         {
             screen.AddComponent<Canvas>();
             var component = screen.GetComponent<EventMapScreen>();
-            var list = Node("list", screen, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
-            Set(list, "content", Node("content", list.gameObject).transform);
-            Set(list, "itemPrefab", rowPrefab);
+            var list = Scroll<UIScrollBase>("list", screen, rowPrefab);
             Set(component, "scroll", list);
             foreach (var (button, text) in new[] { ("btnRegister", "参加登録"), ("btnCancelRegister", "登録取消"), ("btnSpectator", "観戦"), ("BackToHome", "ホームへ") })
                 Set(component, button, Label(Node(button, screen, typeof(Image), typeof(Button)), text).GetComponent<Button>());

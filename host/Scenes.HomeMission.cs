@@ -12,9 +12,7 @@ namespace Host
         {
             var screen = canvas.transform.Find("missionScreen").gameObject;
             var missions = screen.GetComponent<MissionScreen>();
-            var list = Node("scrollDaily", screen, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
-            Set(list, "content", Node("content", list.gameObject).transform);
-            Set(list, "itemPrefab", MissionRowPrefab());
+            var list = Scroll<UIScrollBase>("scrollDaily", screen, MissionRowPrefab());
             Set(missions, "scrollDaily", list);
             Set(missions, "btnClaimAllReward", Label(Node("btnClaimAllReward", screen, typeof(Button)), "一括受け取り").GetComponent<Button>());
 

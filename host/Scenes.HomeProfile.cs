@@ -26,9 +26,7 @@ namespace Host
             // The gender options are the inspector's: their index is the profile's gender (1 male).
             profileScreen.transform.Find("gender").GetComponent<Dropdown>().AddOptions(new System.Collections.Generic.List<string> { "女性", "男性" });
             Set(profile, "applyChange", Label(Node("applyChange", profileScreen, typeof(Button)), "保存").GetComponent<Button>());
-            var grid = Node("scrollIcon", profileScreen, typeof(UIScrollGrid)).GetComponent<UIScrollGrid>();
-            Set(grid, "content", Node("content", grid.gameObject).transform);
-            Set(grid, "itemPrefab", IconRowPrefab());
+            var grid = Scroll<UIScrollGrid>("scrollIcon", profileScreen, IconRowPrefab());
             Set(profile, "scrollIcon", grid);
         }
 

@@ -18,9 +18,7 @@ namespace Host
             var main = Node("mainPanel", screen);
             Set(ranking, "mainPanel", main);
             Set(ranking, "_myRankInfo", RankingRow(Node("myRankInfo", main, typeof(RankingItem))));
-            var list = Node("list", main, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
-            Set(list, "content", Node("content", list.gameObject).transform);
-            Set(list, "itemPrefab", RankingRowPrefab());
+            var list = Scroll<UIScrollBase>("list", main, RankingRowPrefab());
             Set(ranking, "_scroll", list);
             var card = Node("playerInfo", screen, typeof(PlayerInforSR));
             Set(card.GetComponent<PlayerInforSR>(), "btnBack", Label(Node("btnBack", card, typeof(Button)), "戻る").GetComponent<Button>());

@@ -20,9 +20,7 @@ namespace Host
             var loading = Node("loading", panel);
             loading.SetActive(false);
             Set(lobby, "loading", loading);
-            var list = Node("playerList", panel, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
-            Set(list, "content", Node("content", list.gameObject).transform);
-            Set(list, "itemPrefab", LobbyRowPrefab());
+            var list = Scroll<UIScrollBase>("playerList", panel, LobbyRowPrefab());
             Set(lobby, "scroll", list);
 
             var home = canvas.transform.Find("homeScreen").gameObject;

@@ -19,8 +19,8 @@ namespace Host
             EngineHost.AddPersistentListener(open, screen, nameof(GameObject.SetActive), true);
             EngineHost.AddPersistentListener(open, screens, nameof(ScreenManager.OpenMapFreeRideScreen), true);
 
-            Set(freeRide, "scroll", Scroll("srScroll", screen, CourseRowPrefab()));
-            Set(freeRide, "scrollGhost", Scroll("playerScroll", screen, PlayerRowPrefab()));
+            Set(freeRide, "scroll", Scroll<UIScrollBase>("srScroll", screen, CourseRowPrefab()));
+            Set(freeRide, "scrollGhost", Scroll<UIScrollBase>("playerScroll", screen, PlayerRowPrefab()));
             foreach (var text in new[] { "textName", "textHostName", "textStartTime", "textVideoTime", "textDistance", "txtPlayerCount", "txtBtnRegisterSR" })
                 Set(freeRide, text, Node(text, screen, typeof(Text)).GetComponent<Text>());
             foreach (var (button, label) in new[] { ("btnCreateSR", "シェアライド作成"), ("btnEditSR", "編集"), ("btnJoinSR", "参加"), ("btnBack", "戻る") })
@@ -61,7 +61,7 @@ namespace Host
             setting.transform.SetParent(panel.transform, false);
             select.SetActive(true);
             var courses = select.AddComponent<SRCourseSelectController>();
-            Set(courses, "scroll", Scroll("courseScroll", select, CourseRowPrefab()));
+            Set(courses, "scroll", Scroll<UIScrollBase>("courseScroll", select, CourseRowPrefab()));
             Set(courses, "txtCourseTitle", Node("txtCourseTitle", select, typeof(Text)).GetComponent<Text>());
             Set(controller, "_srCourseSelectController", courses);
             Set(controller, "_srCourseSettingController", Form(setting));
@@ -98,14 +98,6 @@ namespace Host
             }
             setting.SetActive(false);
             return form;
-        }
-
-        static UIScrollBase Scroll(string name, GameObject parent, UIScrollItemBase prefab)
-        {
-            var scroll = Node(name, parent, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
-            Set(scroll, "content", Node("content", scroll.gameObject).transform);
-            Set(scroll, "itemPrefab", prefab);
-            return scroll;
         }
 
         /// <summary>A course or ride row (UIItemListCourse): its name, video time and start, its booked highlight.</summary>

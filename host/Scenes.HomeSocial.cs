@@ -15,7 +15,7 @@ namespace Host
             // The friend list: a row per friend; back home, search, sent requests and received invites.
             var friendScreen = canvas.transform.Find("friendScreen").gameObject;
             var friends = friendScreen.GetComponent<FriendScreen>();
-            Set(friends, "friendList", SocialList("friendList", friendScreen, SocialRowPrefab(typeof(UIItemListFriend), "nickname", "avatar")));
+            Set(friends, "friendList", Scroll<UIScrollBase>("friendList", friendScreen, SocialRowPrefab(typeof(UIItemListFriend), "nickname", "avatar")));
             foreach (var (button, text, method) in new[]
             {
                 ("btnBack", "戻る", nameof(FriendScreen.OpenHome)),
@@ -34,7 +34,7 @@ namespace Host
             // Sent requests and received invites: a row each; the detail, whose Yes and No answer an invite.
             var requestScreen = canvas.transform.Find("requestFriendScreen").gameObject;
             var requests = requestScreen.GetComponent<RequestFriendScreen>();
-            Set(requests, "scroll", SocialList("requestList", requestScreen, SocialRowPrefab(typeof(UIItemListFriendMail), "Nickname", "SendDate", "Icon")));
+            Set(requests, "scroll", Scroll<UIScrollBase>("requestList", requestScreen, SocialRowPrefab(typeof(UIItemListFriendMail), "Nickname", "SendDate", "Icon")));
             EngineHost.AddPersistentListener(Label(Node("btnBack", requestScreen, typeof(Button)), "戻る").GetComponent<Button>().onClick, requests, nameof(RequestFriendScreen.OpenFriend));
             var requestDetail = Node("requestDetail", requestScreen, typeof(DetailRequestFriend));
             var detail = requestDetail.GetComponent<DetailRequestFriend>();
@@ -56,7 +56,7 @@ namespace Host
             // The player search: the keyword box, the search button, the result rows and the no-result text.
             var searchScreen = canvas.transform.Find("searchPlayerScreen").gameObject;
             var search = searchScreen.GetComponent<SearchPlayerScreen>();
-            Set(search, "scroll", SocialList("playerList", searchScreen, SocialRowPrefab(typeof(UIItemListPlayer), "Nickname", "Avatar")));
+            Set(search, "scroll", Scroll<UIScrollBase>("playerList", searchScreen, SocialRowPrefab(typeof(UIItemListPlayer), "Nickname", "Avatar")));
             Set(search, "searchBox", Node("searchBox", searchScreen, typeof(InputField)).GetComponent<InputField>());
             Set(search, "btnSearch", Label(Node("btnSearch", searchScreen, typeof(Button)), "検索").GetComponent<Button>());
             var none = Label(Node("NoneText", searchScreen), "プレイヤーが見つかりません。");
@@ -75,7 +75,7 @@ namespace Host
             // The mailbox: a row per mail, the page text and buttons, receive-all, the notice and the loading cover.
             var mailScreen = canvas.transform.Find("mailScreen").gameObject;
             var mail = mailScreen.GetComponent<MailScreen>();
-            Set(mail, "scroll", SocialList("mailList", mailScreen, SocialRowPrefab(typeof(UIItemListMail), "mailName", "mailTime", "checker")));
+            Set(mail, "scroll", Scroll<UIScrollBase>("mailList", mailScreen, SocialRowPrefab(typeof(UIItemListMail), "mailName", "mailTime", "checker")));
             Set(mail, "PageText", Node("PageText", mailScreen, typeof(Text)).GetComponent<Text>());
             foreach (var (button, text, forward) in new[] { ("Prev", "前へ", false), ("Next", "次へ", true) })
             {
@@ -109,15 +109,6 @@ namespace Host
             EngineHost.AddPersistentListener(Label(Node("btnClose", mailDetail, typeof(Button)), "閉じる").GetComponent<Button>().onClick, mailDetail, nameof(GameObject.SetActive), false);
             mailDetail.SetActive(false);
             Set(mail, "MailDetail", mailDetail);
-        }
-
-        /// <summary>A list (UIScrollBase) under the screen, its rows made from the prefab under its content.</summary>
-        static UIScrollBase SocialList(string name, GameObject screen, UIScrollItemBase prefab)
-        {
-            var list = Node(name, screen, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
-            Set(list, "content", Node("content", list.gameObject).transform);
-            Set(list, "itemPrefab", prefab);
-            return list;
         }
 
         /// <summary>A notice panel, closed, with its text.</summary>

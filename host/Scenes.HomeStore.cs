@@ -33,9 +33,7 @@ namespace Host
                 var category = panel.GetComponent<ControllCateItemStore>();
                 Set(category, "_storeScreen", store);
                 Set(category, "btnBack", Label(Node("btnBack", panel, typeof(Button)), "戻る").GetComponent<Button>());
-                var list = Node("list", panel, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
-                Set(list, "content", Node("content", list.gameObject).transform);
-                Set(list, "itemPrefab", StoreRowPrefab(row));
+                var list = Scroll<UIScrollBase>("list", panel, StoreRowPrefab(row));
                 Set(store, scroll, list);
                 Set(store, buy, Label(Node("btnBuy", panel, typeof(Button)), "購入").GetComponent<Button>());
                 Set(store, price, Node("price", panel, typeof(Text)).GetComponent<Text>());
@@ -82,9 +80,7 @@ namespace Host
                 var panel = Node(panelName, screen);
                 var back = Label(Node("btnBack", panel, typeof(Button)), "戻る");
                 Set(garage, tab + "Back", back.GetComponent<Button>());
-                var list = Node("list", panel, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
-                Set(list, "content", Node("content", list.gameObject).transform);
-                Set(list, "itemPrefab", StoreRowPrefab(row));
+                var list = Scroll<UIScrollBase>("list", panel, StoreRowPrefab(row));
                 Set(garage, scroll, list);
                 panel.SetActive(false);
                 EngineHost.AddPersistentListener(button.GetComponent<Button>().onClick, panel, nameof(GameObject.SetActive), true);

@@ -30,9 +30,7 @@ namespace Host
             // Home's training button opens the list (ScreenManager only switches the header to it).
             var screens = canvas.GetComponentInChildren<ScreenManager>(true);
             var training = canvas.transform.Find("trainingScreen").gameObject;
-            var list = Node("scroll", training, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
-            Set(list, "content", Node("content", list.gameObject).transform);
-            Set(list, "itemPrefab", CourseRowPrefab());
+            var list = Scroll<UIScrollBase>("scroll", training, CourseRowPrefab());
             Set(training.GetComponent<MapTrainningScreen>(), "scroll", list);
             var home = canvas.transform.Find("homeScreen").gameObject;
             var open = Label(Node("btnTraining", home, typeof(Button)), "トレーニング").GetComponent<Button>();

@@ -42,9 +42,7 @@ namespace Host
             foreach (var date in new[] { "dpYear", "dpMonth", "dpDay" })
                 Set(steps[4].GetComponent<NewAccount2Screen>(), date, Node(date, steps[4], typeof(Image), typeof(Dropdown)).GetComponent<Dropdown>());
 
-            var icons = Node("scrollIcon", steps[6], typeof(UIScrollGrid)).GetComponent<UIScrollGrid>();
-            Set(icons, "content", Node("content", icons.gameObject).transform);
-            Set(icons, "itemPrefab", IconRowPrefab());
+            var icons = Scroll<UIScrollGrid>("scrollIcon", steps[6], IconRowPrefab());
             Set(steps[6].GetComponent<NewAccount3Screen>(), "scrollIcon", icons);
 
             foreach (var (step, row) in new[] { (steps[7], typeof(ShirtItemStore)), (steps[8], typeof(BicycleItemStore)) })
@@ -52,9 +50,7 @@ namespace Host
                 var free = step.GetComponent<NewAccount4Screen>();
                 free.isChangeAvatar = row == typeof(ShirtItemStore);
                 Set(free, "parentModel", model);
-                var list = Node("list", step, typeof(UIScrollBase)).GetComponent<UIScrollBase>();
-                Set(list, "content", Node("content", list.gameObject).transform);
-                Set(list, "itemPrefab", StoreRowPrefab(row));
+                var list = Scroll<UIScrollBase>("list", step, StoreRowPrefab(row));
                 Set(free, "m_storeScroll", list);
             }
             // The hue bar's background strip, which the bike step draws.
