@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -34,6 +35,47 @@ namespace Tests
             // The detail button of a registered event's day, too, opens that day's ride data.
             player.Execute("click btnDataDetail");
             Assert.True(player.Find("Canvas/checkDataScreen").activeSelf);
+        }
+
+        [Fact]
+        public void ARiderRegistersForTheShownRaceAndCancels()
+        {
+            using var server = ServerFixture.Start();
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click btnRace");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("raceScreen/textNumberPlayer \"<size=12><color=#C8C8C8>現在のプレイヤー数</color></size> 0 ")), player.Show());
+
+            player.Execute("click raceScreen/btnRegister");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("raceScreen/btnCancelRegister [button]")), player.Show());
+            Assert.Contains(server.Store.List("reservations").OfType<JsonObject>(), r => (int)r["courseId"] == 6 && (int)r["userId"] == 2);
+
+            player.Execute("click raceScreen/btnCancelRegister");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("raceScreen/btnRegister [button]")), player.Show());
+            Assert.DoesNotContain(server.Store.List("reservations").OfType<JsonObject>(), r => (int)r["courseId"] == 6);
+        }
+
+        [Fact]
+        public void AFullRaceClosesRegistrationAndAStartedEventOffersOnlySpectating()
+        {
+            using var server = ServerFixture.Start();
+            foreach (var userId in new[] { 1, 3 })
+                server.Store.List("reservations").Add(new JsonObject { ["courseId"] = 6, ["userId"] = userId });
+            server.Store.List("courses").OfType<JsonObject>().Single(c => (int)c["id"] == 3)["startInSeconds"] = -60.0;
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click btnRace");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("raceScreen/btnRegister [button disabled]")), player.Show());
+
+            player.Execute("click templateScreen/btnBackToHome");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("homeScreen/btnEvent [button]")), player.Show());
+            player.Execute("wait 1");
+            player.Execute("click btnEvent");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("eventScreen/btnSpectator [button]")), player.Show());
+            var shown = player.Show();
+            Assert.DoesNotContain("eventScreen/btnRegister [", shown);
+            Assert.DoesNotContain("eventScreen/btnCancelRegister [", shown);
+            player.Execute("click eventScreen/btnSpectator");
+            Assert.Equal(5, jp.co.galvivio.Application.RoomManagement.RoomManager.mode);
+            Assert.True(player.Find("eventScreen/loading").activeSelf);
         }
     }
 }
