@@ -24,6 +24,7 @@ namespace Host
             var vimeo = Node("VimeoVideoController", manager, typeof(VimeoVideoController)).GetComponent<VimeoVideoController>();
             vimeo.manager = Node("VimeoManager", manager, typeof(VimeoManager)).GetComponent<VimeoManager>();
             Set(manager.GetComponent<TopSceneManager>(), "VimeoController", vimeo);
+            UpdateSoundPopup(canvas);
         }
     }
 }

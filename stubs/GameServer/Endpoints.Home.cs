@@ -142,7 +142,7 @@ namespace GameServer
             body?["courseId"] is JsonValue value && value.TryGetValue<int>(out var id) ? id : null;
 
         /// <summary>
-        /// A course as the client's Course reads it: its image as this server's address, and a start or end the data
+        /// A course as the client's Course reads it: its image and its videos as this server's addresses, and a start or end the data
         /// gives in seconds from now (startInSeconds, endInSeconds) as the server's UTC date (2024-01-01T09:30:00.000Z).
         /// </summary>
         static JsonObject CourseAnswer(HttpRequest request, JsonObject course)
@@ -150,6 +150,7 @@ namespace GameServer
             var answer = course.DeepClone().AsObject();
             answer["imageUrl"] = Absolute(request, (string)course["imageUrl"]);
             answer["mapUrl"] = Absolute(request, "courses/" + (int)course["id"] + "/map.json");
+            if (answer["resolutions"] != null) answer["resolutions"] = WithAddresses(request, answer["resolutions"].AsArray(), "url");
             answer.Remove("points");
             var now = DateTime.UtcNow;
             foreach (var (offset, date) in new[] { ("startInSeconds", "startDate"), ("endInSeconds", "endDate") })

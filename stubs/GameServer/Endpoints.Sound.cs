@@ -17,6 +17,12 @@ namespace GameServer
                 if (store.RiderOf(request) == null) return Unauthorized();
                 return Json(WithAddresses(request, store.List("music"), "path"));
             });
+
+            // A listed track's file: bytes of a two-second clip (one byte a sample at 44100 Hz).
+            app.MapGet("/music/{name}", (string name) =>
+                store.List("music").OfType<JsonObject>().Any(m => (string)m["path"] == "music/" + name)
+                    ? Results.Bytes(new byte[88200], "audio/mpeg")
+                    : Error(404, "Music not found"));
         }
     }
 }

@@ -166,13 +166,13 @@ namespace UnityEngine.Networking
 					if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) continue;
 					if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value)) req.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
 				}
-				using (var resp = await s_Client.SendAsync(req, ct).ConfigureAwait(false))
+				using (var resp = await s_Client.SendAsync(req, HttpCompletionOption.ResponseHeadersRead, ct).ConfigureAwait(false))
 				{
 					o.code = (long)resp.StatusCode;
 					o.reason = resp.ReasonPhrase;
 					o.headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 					foreach (var h in resp.Headers.Concat(resp.Content.Headers)) o.headers[h.Key] = string.Join(", ", h.Value);
-					o.body = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					o.body = await ReadBody(resp.Content, ct).ConfigureAwait(false);
 					if (o.code >= 400) { o.result = Result.ProtocolError; o.error = "HTTP/1.1 " + o.code + " " + (string.IsNullOrEmpty(o.reason) ? ((HttpStatusCode)o.code).ToString() : o.reason); }
 					else o.result = Result.Success;
 				}
@@ -182,6 +182,24 @@ namespace UnityEngine.Networking
 			catch (HttpRequestException) { o.result = Result.ConnectionError; o.error = "Cannot connect to destination host"; }
 			catch (IOException) { o.result = Result.ConnectionError; o.error = "Cannot connect to destination host"; }
 			return o;
+		}
+
+		// The body in pieces, so that the operation's progress follows the bytes as they arrive.
+		async Task<byte[]> ReadBody(HttpContent content, CancellationToken ct)
+		{
+			long total = content.Headers.ContentLength ?? 0;
+			var body = new MemoryStream();
+			using (var stream = await content.ReadAsStreamAsync(ct).ConfigureAwait(false))
+			{
+				var buffer = new byte[16384];
+				int n;
+				while ((n = await stream.ReadAsync(buffer, 0, buffer.Length, ct).ConfigureAwait(false)) > 0)
+				{
+					body.Write(buffer, 0, n);
+					if (total > 0) m_Op.m_Progress = (float)body.Length / total;
+				}
+			}
+			return body.ToArray();
 		}
 
 		void Finish(Task<Outcome> task)

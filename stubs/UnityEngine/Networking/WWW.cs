@@ -26,7 +26,8 @@ namespace UnityEngine
 		public Dictionary<string, string> responseHeaders => m_Request.GetResponseHeaders() ?? new Dictionary<string, string>();
 		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
 		public AudioClip GetAudioClip() => GetAudioClip(true);
-		public AudioClip GetAudioClip(bool threeD) => AudioClip.Create(System.IO.Path.GetFileNameWithoutExtension(url ?? ""), 0, 1, 44100, false);
+		// The file's bytes taken as samples at 44100 Hz: a clip as long as the file is big; nothing is decoded.
+		public AudioClip GetAudioClip(bool threeD) => AudioClip.Create(System.IO.Path.GetFileNameWithoutExtension(url ?? ""), bytes.Length, 1, 44100, false);
 		public AudioClip GetAudioClip(bool threeD, bool stream) => GetAudioClip(threeD);
 		public static string EscapeURL(string s) => UnityWebRequest.EscapeURL(s);
 		public static string UnEscapeURL(string s) => UnityWebRequest.UnEscapeURL(s);
