@@ -88,14 +88,14 @@ public class DownloadImageManager : SingletonMonoBehaviour<DownloadImageManager>
             yield break;
         }
 
-        // Resize reads width and height as boxed ints at parameters[1] and [2]. For example:
-        // LoadImage(url, cb, ImageAction.Resize, 256, 256, CacheType.Temp).
+        // CROP (which every caller passes) and Resize read width and height as boxed ints at parameters[1] and [2].
+        // For example: LoadImage(url, cb, ImageAction.CROP, 256, 256, CacheType.Temp).
         foreach (object o in parameters)
         {
             if (o is ImageAction)
             {
                 ImageAction action = (ImageAction)o;
-                if (action == ImageAction.Resize)
+                if (action == ImageAction.CROP || action == ImageAction.Resize)
                 {
                     tex = TextureTools.ResampleAndCrop(tex, (int)parameters[1], (int)parameters[2]);
                 }

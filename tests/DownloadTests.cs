@@ -15,6 +15,10 @@ namespace Tests
             using var server = ServerFixture.Start();
             var player = AtDownloadScreen();
             Assert.Contains("downloadScreen(Clone)/textName \"山岳コース\"", player.Show());
+            // The map's course image (1920x1080 on the server) is cropped to the size its caller asks (CROP, 580x370).
+            var overview = player.Find("freerideScreen/overviewImage").GetComponent<UnityEngine.UI.Image>();
+            Assert.True(player.WaitUntil(() => overview.sprite != null && overview.sprite.texture.width == 580));
+            Assert.Equal(370, overview.sprite.texture.height);
             Assert.True(player.WaitUntil(() => player.Show().Contains("DownloadItem(Clone)/sizeVid \"585.94 KB\"")), player.Show());
             Assert.Contains("DownloadItem(Clone)/sizeVid \"1.43 MB\"", player.Show());
 
