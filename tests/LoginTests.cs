@@ -118,8 +118,7 @@ namespace Tests
             player = PlayerFixture.Relaunch(player);
             Assert.True(player.WaitUntil(() => player.Show().Contains("rememberMePanel/txtNickName \"ライダー2\"")), player.Show());
             player.Execute("click btnStart");
-            Assert.True(player.WaitUntil(() => Scene() == "TopScene"), player.Show());
-            Assert.Contains("Canvas/Top/playerName \"ライダー2\"", player.Show());
+            Assert.True(player.WaitUntil(() => Scene() == "TopScene" && player.Show().Contains("Canvas/Top/playerName \"ライダー2\"")), player.Show());
             var session = RoomManager.Instance.WorldRoom.GetSessionId();
             var world = RoomServer.Rooms.Single(r => r.RoomName == "WORLDROOM" && r.Clients.Any(c => c.SessionId == session));
             Assert.Contains(session, ((WorldRoomState)world.State).players.Keys);
