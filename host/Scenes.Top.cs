@@ -20,10 +20,17 @@ namespace Host
             transit.btnRide = Label(Node("btnRide", top, typeof(Button)), "Ride").GetComponent<Button>();
             transit.btnExit = Label(Node("btnExit", top, typeof(Button)), "Exit").GetComponent<Button>();
 
+            TopSceneManagerNode();
+        }
+
+        /// <summary>TopSceneManager with its archive video list (VimeoVideoController and its player).</summary>
+        static GameObject TopSceneManagerNode()
+        {
             var manager = Node("TopSceneManager", null, typeof(TopSceneManager));
             var vimeo = Node("VimeoVideoController", manager, typeof(VimeoVideoController)).GetComponent<VimeoVideoController>();
             vimeo.manager = Node("VimeoManager", manager, typeof(VimeoManager)).GetComponent<VimeoManager>();
             Set(manager.GetComponent<TopSceneManager>(), "VimeoController", vimeo);
+            return manager;
         }
     }
 }

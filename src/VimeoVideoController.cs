@@ -8,7 +8,7 @@ using Vimeo;
 /// <summary>
 /// Loads the archive video list into RuntimeData (videos and their thumbnails, index-aligned) and
 /// plays a chosen video through the manager. The list is the account's published videos; it ships
-/// as StreamingAssets/vimeo_archive.json.
+/// as StreamingAssets/vimeo_archive.json, whose thumbnails are paths on the game server (this machine).
 /// </summary>
 public class VimeoVideoController : MonoBehaviour
 {
@@ -35,7 +35,7 @@ public class VimeoVideoController : MonoBehaviour
             ? JsonConvert.DeserializeObject<List<ArchiveVideo>>(File.ReadAllText(path)) ?? new List<ArchiveVideo>()
             : new List<ArchiveVideo>();
         RuntimeData.ArchiveVideos = videos.ConvertAll<VimeoVideo>(x => x);
-        RuntimeData.ArchiveThumbnail = videos.ConvertAll(x => x.thumbnail ?? "");
+        RuntimeData.ArchiveThumbnail = videos.ConvertAll(x => string.IsNullOrEmpty(x.thumbnail) ? "" : Networking.ApiStreamingAssetsConfig.Get("domain") + x.thumbnail);
         manager.OnGotData?.Invoke();
     }
 

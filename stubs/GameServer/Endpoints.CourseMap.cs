@@ -1,5 +1,6 @@
 // Stands in for the game's REST server: each course's map file (a course's mapUrl), the CourseData the map screens
-// and the ride read, made from the course's points ([latitude, longitude, altitude]) and its places.
+// and the ride read, made from the course's points ([latitude, longitude, altitude]) and its places (those with a 360
+// image, "image360", are also its PointList, which the VR courses download).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -17,7 +18,7 @@ namespace GameServer
 
         static void MapCourseMap(IEndpointRouteBuilder app, Store store)
         {
-            app.MapGet("/courses/{id:int}/map.json", (int id) =>
+            app.MapGet("/courses/{id:int}/map.json", (HttpRequest request, int id) =>
             {
                 var course = Course(store, id);
                 if (course == null) return Error(404, "Not Found");
@@ -34,7 +35,8 @@ namespace GameServer
                     });
                     last = point;
                 }
-                var places = new JsonArray(store.List("places").OfType<JsonObject>().Where(p => (int)p["courseId"] == id).Select(p => new JsonObject
+                var own = store.List("places").OfType<JsonObject>().Where(p => (int)p["courseId"] == id).ToList();
+                var places = new JsonArray(own.Select(p => new JsonObject
                 {
                     ["Name"] = (string)p["name"], ["Description"] = (string)p["description"],
                     ["Latitude"] = double.Parse((string)p["latitude"], CultureInfo.InvariantCulture),
@@ -42,12 +44,18 @@ namespace GameServer
                     ["Altitude"] = double.Parse((string)p["altitude"], CultureInfo.InvariantCulture),
                     ["VideoTime"] = (double)p["videoTime"],
                 }).ToArray());
+                var points = new JsonArray(own.Select((p, i) => (p, i)).Where(x => x.p["image360"] != null).Select(x =>
+                {
+                    var point = places[x.i].DeepClone().AsObject();
+                    point["ImageUrl"] = Absolute(request, (string)x.p["image360"]);
+                    return (JsonNode)point;
+                }).ToArray());
                 return Json(new JsonObject
                 {
                     ["CourseInfo"] = new JsonObject
                     {
                         ["ID"] = id.ToString(), ["Name"] = (string)course["name"], ["Overview"] = (string)course["overview"],
-                        ["StreamVideo"] = "", ["GeometryList"] = geometry, ["PlaceList"] = places, ["PointList"] = new JsonArray(),
+                        ["StreamVideo"] = "", ["GeometryList"] = geometry, ["PlaceList"] = places, ["PointList"] = points,
                     },
                 });
             });

@@ -19,6 +19,7 @@ namespace Colyseus.Server
 		{
 			["WORLDROOM"] = () => new WorldRoomHandler(),
 			[ShareRideLobbyHandler.Prefix + "*"] = () => new ShareRideLobbyHandler(),
+			[LiveChatRoomHandler.Name] = () => new LiveChatRoomHandler(),
 		};
 		private static readonly List<RoomHandler> rooms = new List<RoomHandler>();
 		private static int nextId;
