@@ -13,6 +13,26 @@ namespace Host
         static void HomeOption(GameObject canvas)
         {
             var screen = canvas.transform.Find("optionScreen").gameObject;
+            var option = OptionScreen(screen);
+            var ok = Label(Node("btnOK", screen, typeof(Button)), "OK").GetComponent<Button>();
+            EngineHost.AddPersistentListener(ok.onClick, canvas.GetComponentInChildren<ScreenManager>(true), nameof(ScreenManager.OpenOptionScreen), false);
+            Set(option, "btnOK", ok);
+
+            var license = canvas.transform.Find("license").gameObject;
+            EngineHost.AddPersistentListener(Label(Node("btnClose", license, typeof(Button)), "閉じる").GetComponent<Button>().onClick,
+                option, nameof(OptionCanvas.OpenLicense), true);
+            void LeaveEmpty(UnityEngine.SceneManagement.Scene scene)
+            {
+                EngineHost.SceneBuilt -= LeaveEmpty;
+                Set(option, "screenLicense", null);
+            }
+            EngineHost.SceneBuilt += LeaveEmpty;
+        }
+
+        /// <summary>The option screen's own controls (HomeScene's and LiveStreamScene's): the sliders, the resolution list,
+        /// the screen mode toggles, the code field, the licence, end-game and log-out buttons.</summary>
+        static OptionCanvas OptionScreen(GameObject screen)
+        {
             var option = screen.GetComponent<OptionCanvas>();
             foreach (var slider in new[] { "musicSlider", "soundSlider" })
                 Set(option, slider, Node(slider, screen, typeof(Slider)).GetComponent<Slider>());
@@ -29,25 +49,13 @@ namespace Host
             Set(option, "fullScreenToggle", fullScreen);
             Set(option, "giftCodeInputField", Node("giftCodeInputField", screen, typeof(InputField), typeof(IMEFixer)).GetComponent<InputField>());
 
-            var ok = Label(Node("btnOK", screen, typeof(Button)), "OK").GetComponent<Button>();
-            EngineHost.AddPersistentListener(ok.onClick, canvas.GetComponentInChildren<ScreenManager>(true), nameof(ScreenManager.OpenOptionScreen), false);
-            Set(option, "btnOK", ok);
             EngineHost.AddPersistentListener(Label(Node("btnLicense", screen, typeof(Button)), "ライセンス").GetComponent<Button>().onClick,
                 option, nameof(OptionCanvas.OpenLicense), false);
             EngineHost.AddPersistentListener(Label(Node("btnEndGame", screen, typeof(Button)), "ゲーム終了").GetComponent<Button>().onClick,
                 option, nameof(OptionCanvas.EndGameClick));
             var logout = Label(Node("btnLogout", screen, typeof(Button), typeof(WELVOVEX_quit)), "ログアウト");
             EngineHost.AddPersistentListener(logout.GetComponent<Button>().onClick, logout.GetComponent<WELVOVEX_quit>(), nameof(WELVOVEX_quit.Logout));
-
-            var license = canvas.transform.Find("license").gameObject;
-            EngineHost.AddPersistentListener(Label(Node("btnClose", license, typeof(Button)), "閉じる").GetComponent<Button>().onClick,
-                option, nameof(OptionCanvas.OpenLicense), true);
-            void LeaveEmpty(UnityEngine.SceneManagement.Scene scene)
-            {
-                EngineHost.SceneBuilt -= LeaveEmpty;
-                Set(option, "screenLicense", null);
-            }
-            EngineHost.SceneBuilt += LeaveEmpty;
+            return option;
         }
     }
 }

@@ -10,12 +10,7 @@ namespace Host
         /// dropdowns, weight, and the preset icon grid (UIScrollGrid) whose rows (UIScrollItem) show each icon.</summary>
         static void HomeProfile(GameObject canvas)
         {
-            var passwordScreen = canvas.transform.Find("changePasswordScreen").gameObject;
-            var password = passwordScreen.GetComponent<ChangePasswordScreen>();
-            foreach (var input in new[] { "inputCurrentPassword", "inputNewPassword", "inputConfirmPassword" })
-                Set(password, input, Node(input, passwordScreen, typeof(InputField)).GetComponent<InputField>());
-            foreach (var (button, text) in new[] { ("btnBack", "戻る"), ("btnChange", "変更") })
-                Set(password, button, Label(Node(button, passwordScreen, typeof(Button)), text).GetComponent<Button>());
+            PasswordScreen(canvas.transform.Find("changePasswordScreen").gameObject);
 
             var profileScreen = canvas.transform.Find("profileScreen").gameObject;
             var profile = profileScreen.GetComponent<ProfileScreen>();
@@ -28,6 +23,16 @@ namespace Host
             Set(profile, "applyChange", Label(Node("applyChange", profileScreen, typeof(Button)), "保存").GetComponent<Button>());
             var grid = Scroll<UIScrollGrid>("scrollIcon", profileScreen, IconRowPrefab());
             Set(profile, "scrollIcon", grid);
+        }
+
+        /// <summary>The change-password screen's fields and buttons (HomeScene's and LiveStreamScene's).</summary>
+        static void PasswordScreen(GameObject passwordScreen)
+        {
+            var password = passwordScreen.GetComponent<ChangePasswordScreen>();
+            foreach (var input in new[] { "inputCurrentPassword", "inputNewPassword", "inputConfirmPassword" })
+                Set(password, input, Node(input, passwordScreen, typeof(InputField)).GetComponent<InputField>());
+            foreach (var (button, text) in new[] { ("btnBack", "戻る"), ("btnChange", "変更") })
+                Set(password, button, Label(Node(button, passwordScreen, typeof(Button)), text).GetComponent<Button>());
         }
 
         /// <summary>An icon row: its button, whose own image shows the selection, and the icon image.</summary>

@@ -11,6 +11,25 @@ namespace Host
         /// screen's gift-code panel, which its gift-code button opens.</summary>
         static void HomeSubscription(GameObject canvas)
         {
+            Payment(canvas);
+
+            // Home's training button opens the list (ScreenManager only switches the header to it).
+            var screens = canvas.GetComponentInChildren<ScreenManager>(true);
+            var training = canvas.transform.Find("trainingScreen").gameObject;
+            var list = Scroll<UIScrollBase>("scroll", training, CourseRowPrefab());
+            Set(training.GetComponent<MapTrainningScreen>(), "scroll", list);
+            var home = canvas.transform.Find("homeScreen").gameObject;
+            var open = Label(Node("btnTraining", home, typeof(Button)), "トレーニング").GetComponent<Button>();
+            Set(home.GetComponent<HomeScreen>(), "btnTraining", open);
+            EngineHost.AddPersistentListener(open.onClick, training, nameof(GameObject.SetActive), true);
+            EngineHost.AddPersistentListener(open.onClick, screens, nameof(ScreenManager.OpenMapTrainningScreen), true);
+
+            GiftCodePanel(canvas.transform.Find("optionScreen"));
+        }
+
+        /// <summary>IAPManager with the card page of the desktop payment (HomeScene's and LiveStreamScene's).</summary>
+        static void Payment(GameObject canvas)
+        {
             var iap = Node("IAPManager", canvas, typeof(IAPManager));
             var loadingPanel = Node("loadingPanel", iap);
             loadingPanel.SetActive(false);
@@ -26,20 +45,12 @@ namespace Host
             var loading = Node("paymentLoading", payment.gameObject);
             loading.SetActive(false);
             Set(payment, "paymentLoading", loading);
+        }
 
-            // Home's training button opens the list (ScreenManager only switches the header to it).
-            var screens = canvas.GetComponentInChildren<ScreenManager>(true);
-            var training = canvas.transform.Find("trainingScreen").gameObject;
-            var list = Scroll<UIScrollBase>("scroll", training, CourseRowPrefab());
-            Set(training.GetComponent<MapTrainningScreen>(), "scroll", list);
-            var home = canvas.transform.Find("homeScreen").gameObject;
-            var open = Label(Node("btnTraining", home, typeof(Button)), "トレーニング").GetComponent<Button>();
-            Set(home.GetComponent<HomeScreen>(), "btnTraining", open);
-            EngineHost.AddPersistentListener(open.onClick, training, nameof(GameObject.SetActive), true);
-            EngineHost.AddPersistentListener(open.onClick, screens, nameof(ScreenManager.OpenMapTrainningScreen), true);
-
-            // The gift-code panel holds the code field and its confirm button, closed until the gift-code button opens it.
-            var option = canvas.transform.Find("optionScreen");
+        /// <summary>The gift-code panel holds the code field and its confirm button, closed until the gift-code button opens
+        /// it (the option screens of HomeScene and LiveStreamScene).</summary>
+        static void GiftCodePanel(Transform option)
+        {
             var panel = Node("giftcodePanel", option.gameObject);
             option.Find("giftCodeInputField").SetParent(panel.transform, false);
             Set(option.GetComponent<OptionCanvas>(), "btnConfirmGiftCode", Label(Node("btnConfirmGiftCode", panel, typeof(Button)), "OK").GetComponent<Button>());

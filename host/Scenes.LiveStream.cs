@@ -108,6 +108,10 @@ namespace Host
             Set(live, "BtnStopWatching", stop);
             watch.SetActive(false);
 
+            // The subscription offer's purchase (IAPManager) and the option screen.
+            Payment(canvas);
+            LiveStreamOption(canvas, screen);
+
             Set(live, "VimeoControl", manager.GetComponentInChildren<VimeoVideoController>());
             // The download button's screen (DownloadScreen) is not in this list yet: the field stays empty (the fill's
             // blank one, kept closed, goes before it ever wakes).
@@ -121,6 +125,33 @@ namespace Host
                 Set(live, "downloadScreen", null);
             }
             EngineHost.SceneBuilt += LeaveEmpty;
+        }
+
+        /// <summary>The option screen of this scene (OptionCanvas), opened by the menu's setting button: OK closes it;
+        /// its licence screen (LicenseControl) and change-password screen (ChangePasswordScreen) are its own here (no
+        /// ScreenManager), each closed by its own button, the licence's giving the option screen back.</summary>
+        static void LiveStreamOption(GameObject canvas, GameObject menu)
+        {
+            var screen = Node("optionScreen", canvas, typeof(OptionCanvas));
+            var option = OptionScreen(screen);
+            EngineHost.AddPersistentListener(Label(Node("btnSetting", menu, typeof(Button)), "設定").GetComponent<Button>().onClick, screen, nameof(GameObject.SetActive), true);
+            var ok = Label(Node("btnOK", screen, typeof(Button)), "OK").GetComponent<Button>();
+            EngineHost.AddPersistentListener(ok.onClick, screen, nameof(GameObject.SetActive), false);
+            Set(option, "btnOK", ok);
+            Set(option, "btnGiftCode", Label(Node("btnGiftCode", screen, typeof(Button)), "招待コード").GetComponent<Button>());
+            GiftCodePanel(screen.transform);
+            EngineHost.AddPersistentListener(Label(Node("btnChangePassword", screen, typeof(Button)), "パスワード変更").GetComponent<Button>().onClick,
+                option, nameof(OptionCanvas.OpenChangePassword));
+
+            var license = Node("license", canvas, typeof(LicenseControl));
+            var close = Label(Node("btnClose", license, typeof(Button)), "閉じる").GetComponent<Button>();
+            EngineHost.AddPersistentListener(close.onClick, license, nameof(GameObject.SetActive), false);
+            EngineHost.AddPersistentListener(close.onClick, screen, nameof(GameObject.SetActive), true);
+            Set(option, "screenLicense", license);
+            var password = Node("changePasswordScreen", canvas, typeof(ChangePasswordScreen));
+            PasswordScreen(password);
+            Set(option, "screenChangePW", password);
+            foreach (var closed in new[] { screen, license, password }) closed.SetActive(false);
         }
 
         /// <summary>A video row (ItemListVimeo): its thumbnail, title and button.</summary>

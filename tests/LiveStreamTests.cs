@@ -142,6 +142,38 @@ namespace Tests
             Assert.True(File.Exists(Path.Combine(images, "vr1-1.png")));
         }
 
+        [Fact]
+        public void TheOptionScreenOpensItsOwnLicenceAndPasswordScreensWhileItWaitsForThemToClose()
+        {
+            using var server = ServerFixture.Start();
+            var player = Watching("rider1@example.com", "password1");
+            var faults = new List<string>();
+            UnityEngine.Application.LogCallback heard = (message, trace, type) => { if (type == UnityEngine.LogType.Exception) faults.Add(message + trace); };
+            UnityEngine.Application.logMessageReceived += heard;
+            try
+            {
+                player.Execute("click LiveStream/btnSetting");
+                Assert.Contains("Canvas/optionScreen/btnLicense [button]", player.Show());
+                player.Execute("click btnLicense");
+                Assert.Contains("Canvas/license/btnClose [button]", player.Show());
+                Assert.DoesNotContain("Canvas/optionScreen/", player.Show());
+                player.Execute("click license/btnClose");
+                player.Execute("click optionScreen/btnChangePassword");
+                Assert.Contains("Canvas/changePasswordScreen/btnBack [button]", player.Show());
+                player.Execute("click changePasswordScreen/btnBack");
+                player.Execute("click optionScreen/btnOK");
+                player.Execute("wait 0.3");
+                var shown = player.Show();
+                Assert.DoesNotContain("Canvas/optionScreen/", shown);
+                Assert.DoesNotContain("Canvas/license/", shown);
+                Assert.True(faults.Count == 0, string.Join("\n", faults));
+            }
+            finally
+            {
+                UnityEngine.Application.logMessageReceived -= heard;
+            }
+        }
+
         static void Subscribe(GameServer.Server server) =>
             GameServer.Endpoints.Subscribe(server.Store.List("riders").OfType<JsonObject>().First(r => (int)r["userId"] == 1), server.Store.List("plans")[0].AsObject());
 
