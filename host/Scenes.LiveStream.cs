@@ -39,7 +39,8 @@ namespace Host
 
             // Live: the upcoming one and the one on air, each block shown or hidden through its texts' parents.
             var videos = Node("videos", sections[0]);
-            Set(live, "NovideoPlaceholder", Node("NovideoPlaceholder", sections[0]));
+            var noVideo = Node("NovideoPlaceholder", sections[0]);
+            Set(live, "NovideoPlaceholder", noVideo);
             Set(live, "ThumbnailImage", Node("ThumbnailImage", Node("thumbnail", videos), typeof(Image)).GetComponent<Image>());
             Set(live, "OverviewText", Node("OverviewText", Node("overview", videos), typeof(Text)).GetComponent<Text>());
             var upcoming = Node("upcoming", videos);
@@ -48,11 +49,15 @@ namespace Host
                 Set(live, text, Node(text, upcoming, typeof(Text)).GetComponent<Text>());
             var onAir = Node("onAir", videos);
             var info = Node("info", Node("frame", Node("panel", onAir)));
-            Set(live, "LiveTitle", Node("LiveTitle", Node("title", info), typeof(Text)).GetComponent<Text>());
+            Set(live, "LiveTitle", Node("LiveTitle", info, typeof(Text)).GetComponent<Text>());
             Set(live, "LiveDes", Node("LiveDes", info, typeof(Text)).GetComponent<Text>());
             Set(live, "LiveThumbnail", Node("LiveThumbnail", onAir, typeof(Image), typeof(LoadOnlineImageToCanvas)).GetComponent<Image>());
             Set(live, "btnWatchLive", Label(Node("btnWatchLive", onAir, typeof(Button)), "視聴する").GetComponent<Button>());
-            Set(live, "ListLivePlaceHolder", Node("ListLivePlaceHolder", sections[0]));
+            var noLive = Node("ListLivePlaceHolder", sections[0]);
+            Set(live, "ListLivePlaceHolder", noLive);
+            // The placeholders show only once the list says so.
+            noVideo.SetActive(false);
+            noLive.SetActive(false);
             Set(live, "scrollLive", Scroll<UIScrollBase>("scrollLive", sections[0], VimeoRowPrefab()));
 
             // Archive: a category row (CateVimeo) for each category, made by ControllCateVimeo.

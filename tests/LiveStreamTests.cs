@@ -25,7 +25,7 @@ namespace Tests
             using var server = ServerFixture.Start();
             Subscribe(server);
             var player = Watching("rider1@example.com", "password1");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("onAir/panel/frame/info/title/LiveTitle \"朝のライブライド\"")), player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("onAir/panel/frame/info/LiveTitle \"朝のライブライド\"")), player.Show());
             var shown = player.Show();
             Assert.Contains("onAir/panel/frame/info/LiveDes \"湖畔コースをコーチと一緒に走る生配信\"", shown);
             Assert.Contains("upcoming/upcomingTitle \"週末ヒルクライム配信\"", shown);
@@ -71,6 +71,29 @@ namespace Tests
             Assert.DoesNotContain("WatchVideoScreen", shown);
             Assert.Contains("MainMenu/liveSection/videos/onAir/btnWatchLive [button]", shown);
             other.Leave();
+        }
+
+        [Fact]
+        public void OnlyALiveBetweenItsStartAndEndIsOnAirAndOnlyOneBetweenItsNoticeAndStartIsUpcoming()
+        {
+            using var server = ServerFixture.Start();
+            var lives = server.Store.List("lives");
+            // The one on air has ended; the upcoming one is not announced yet.
+            lives[0]["endInSeconds"] = -60.0;
+            lives[1]["notifyInSeconds"] = 60.0;
+            var player = Watching("rider1@example.com", "password1");
+            Assert.True(player.WaitUntil(() => UnityEngine.GameObject.Find("ListLivePlaceHolder") != null), player.Show());
+            var shown = player.Show();
+            Assert.DoesNotContain("onAir/", shown);
+            Assert.DoesNotContain("upcoming/", shown);
+            Assert.DoesNotContain("scrollLive/content/ItemListVimeo(Clone)", shown);
+            Assert.Null(UnityEngine.GameObject.Find("NovideoPlaceholder"));
+
+            // With no lives at all, the section shows its empty placeholder only.
+            lives.Clear();
+            player.Execute("click liveButton");
+            Assert.True(player.WaitUntil(() => UnityEngine.GameObject.Find("NovideoPlaceholder") != null), player.Show());
+            Assert.Null(UnityEngine.GameObject.Find("videos"));
         }
 
         [Fact]
