@@ -17,7 +17,6 @@ namespace Host
 
             var screen = Node("LiveStream", canvas, typeof(LivestreamController), typeof(UIZoomScreen), typeof(LivechatManager));
             var live = screen.GetComponent<LivestreamController>();
-            Set(live, "_fullScreenScript", new TextAsset("document.documentElement.requestFullscreen();"));
             var loading = Node("LoadingPanel", screen);
             loading.SetActive(false);
             Set(live, "LoadingPanel", loading);
