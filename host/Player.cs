@@ -12,7 +12,7 @@ namespace Host
 {
     /// <summary>
     /// Plays the Unity player's part: builds the first scene, runs the frame loop and carries out the
-    /// user's typed actions (show, click, type, select, key, wait, quit).
+    /// user's typed actions (show, click, type, select, key, scroll, drag, wait, quit).
     /// </summary>
     public class Player
     {
@@ -111,6 +111,29 @@ namespace Host
                 case "key":
                     EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
                     break;
+                case "scroll":
+                {
+                    var (path, notches) = SplitLast(rest);
+                    PointAt(path);
+                    EngineHost.MovePointer(pointer, false, float.Parse(notches, System.Globalization.CultureInfo.InvariantCulture));
+                    break;
+                }
+                case "drag":
+                {
+                    var (path, by) = SplitLast(rest);
+                    var d = by.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    PointAt(path);
+                    // Pressed where the pointer is, moved by DX, DY pixels over ten frames, released there.
+                    var from = pointer;
+                    for (var i = 0; i <= DragFrames; i++)
+                    {
+                        pointer = from + new Vector3(d[0], d[1]) * i / DragFrames;
+                        EngineHost.MovePointer(pointer, true);
+                        Frame();
+                    }
+                    EngineHost.MovePointer(pointer, false);
+                    break;
+                }
                 case "wait":
                     Wait(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture));
                     return;
@@ -120,9 +143,28 @@ namespace Host
                     return;
                 default:
                     throw new InvalidOperationException("unknown command: " + parts[0] +
-                        " (show, click PATH, type PATH TEXT, select PATH INDEX, key KEYCODE, wait SECONDS, quit)");
+                        " (show, click PATH, type PATH TEXT, select PATH INDEX, key KEYCODE, scroll PATH NOTCHES, drag PATH DX DY, wait SECONDS, quit)");
             }
             Wait(SettleSeconds);
+        }
+
+        const int DragFrames = 10;
+        GameObject hovered;
+        Vector3 pointer;
+
+        /// <summary>Moves the pointer onto the object (its centre taken as the screen's): the object it leaves gets
+        /// pointer exit, this one pointer enter, as the input module sends them.</summary>
+        void PointAt(string path)
+        {
+            var target = Find(path);
+            if (target == hovered) return;
+            var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerEnter = target };
+            if (hovered != null) UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(hovered, data, UnityEngine.EventSystems.ExecuteEvents.pointerExitHandler);
+            hovered = target;
+            UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(target, data, UnityEngine.EventSystems.ExecuteEvents.pointerEnterHandler);
+            pointer = new Vector3(Screen.width / 2f, Screen.height / 2f);
+            EngineHost.MovePointer(pointer, false);
+            Frame();
         }
 
         static (string, string) SplitLast(string rest)

@@ -26,6 +26,7 @@ namespace Host
             HomeShareLobby(canvas);
             HomeShareRide(canvas);
             HomeSubscription(canvas);
+            HomeTraining(canvas);
         }
 
         /// <summary>The screens ScreenManager, BottomHomeManager, TemplateScreen and Menu open: home open, the

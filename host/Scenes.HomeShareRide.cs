@@ -38,14 +38,21 @@ namespace Host
             // The map of the selected ride: the Mapbox view with its pan and point spawner, the screen's map control.
             var map = Node("mapbox", screen, typeof(MapboxComponent));
             Set(map.GetComponent<MapboxComponent>(), "course", freeRide);
-            Set(map.GetComponent<MapboxComponent>(), "mapbox", Node("map", map, typeof(Mapbox.Unity.Map.AbstractMap), typeof(MapBoxPan), typeof(MapBoxDisplayPointSpawner)).GetComponent<Mapbox.Unity.Map.AbstractMap>());
+            var view = Node("map", map, typeof(Mapbox.Unity.Map.AbstractMap), typeof(MapBoxPan), typeof(MapBoxDisplayPointSpawner)).GetComponent<Mapbox.Unity.Map.AbstractMap>();
+            Set(map.GetComponent<MapboxComponent>(), "mapbox", view);
+            Set(view.GetComponent<MapBoxPan>(), "_mapManager", view);
+            Set(view.GetComponent<MapBoxDisplayPointSpawner>(), "_map", view);
             Set(freeRide, "mapbox", map.GetComponent<MapboxComponent>());
             // A marker is a UI object; the route is drawn by a line with its tube.
             Set(map.GetComponent<MapboxComponent>(), "prefab", Asset("UI/MapMarker", typeof(RectTransform)));
             Set(map.GetComponent<MapboxComponent>(), "textures", new[] { BlankSprite("start"), BlankSprite("finish"), BlankSprite("startFinish") });
             Set(map.GetComponent<MapboxComponent>(), "CPPrefab", Asset("UI/Checkpoint", typeof(Checkpoint)));
             Set(map.GetComponent<MapboxComponent>(), "LinesOnMap", Node("LinesOnMap", map, typeof(LineRenderer), typeof(TubeRenderer)).GetComponent<LineRenderer>());
-            screen.AddComponent<MapControl>();
+            // The start and finish points are made from CPPrefab when the line is first drawn; the MapboxComponent
+            // hands itself to the pan and the control.
+            LeaveEmpty(map.GetComponent<MapboxComponent>(), "STPoint", "FSPoint");
+            LeaveEmpty(view.GetComponent<MapBoxPan>(), "mapboxComponent");
+            LeaveEmpty(screen.AddComponent<MapControl>(), "mapboxComponent");
             Node("mapCamera", screen, typeof(Camera), typeof(IsCameraMap));
 
             // The header's panel: the controller open on the map screens, its panel closed until create or edit.

@@ -498,6 +498,8 @@ public class MapTrainningScreen : CourseMapScreen
 
     private async UniTask GetTrainingInfos()
     {
+        // The list's page size is the course count, fetched first as the event and race lists do.
+        await FindObjectOfType<InitData>().GetCourseCount();
         var data = await PlayMode.GetTrainingMode();
         if (data != null)
         {

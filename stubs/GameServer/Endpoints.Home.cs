@@ -31,28 +31,11 @@ namespace GameServer
                 var signedIn = store.RiderOf(request);
                 if (signedIn == null) return Unauthorized();
                 var id = userId ?? (int)signedIn["userId"];
-                var rider = store.Rider(id);
-                var results = new JsonArray();
-                foreach (var result in store.List("results").OfType<JsonObject>()
+                return Json(new JsonArray(store.List("results").OfType<JsonObject>()
                     .Where(r => (int)r["userId"] == id && (courseId == null || (int)r["courseId"] == courseId))
                     .OrderByDescending(r => (string)r["createdAt"], StringComparer.Ordinal)
-                    .Take(take ?? int.MaxValue))
-                {
-                    var answer = result.DeepClone().AsObject();
-                    var course = Course(store, (int)result["courseId"]);
-                    answer["course"] = course == null ? null : CourseAnswer(request, course);
-                    if (rider != null)
-                    {
-                        answer["playerName"] = rider["nickname"]?.DeepClone();
-                        answer["iconId"] = rider["iconId"]?.DeepClone();
-                        answer["iconUrl"] = rider["iconUrl"]?.DeepClone();
-                        answer["avatarId"] = rider["avatarId"]?.DeepClone();
-                        answer["bicycleId"] = rider["bicycleId"]?.DeepClone();
-                        answer["bicycleFrameColor"] = rider["bicycleFrameColor"]?.DeepClone();
-                    }
-                    results.Add(answer);
-                }
-                return Json(results);
+                    .Take(take ?? int.MaxValue)
+                    .Select(r => ResultAnswer(request, store, r)).ToArray()));
             });
 
             // The home banners, their images as this server's addresses.
@@ -145,6 +128,25 @@ namespace GameServer
         /// A course as the client's Course reads it: its image as this server's address, and a start or end the data
         /// gives in seconds from now (startInSeconds, endInSeconds) as the server's UTC date (2024-01-01T09:30:00.000Z).
         /// </summary>
+        /// <summary>A ride result with its course and its rider's name, icon and gear.</summary>
+        static JsonObject ResultAnswer(HttpRequest request, Store store, JsonObject result)
+        {
+            var answer = result.DeepClone().AsObject();
+            var course = Course(store, (int)result["courseId"]);
+            answer["course"] = course == null ? null : CourseAnswer(request, course);
+            var rider = store.Rider((int)result["userId"]);
+            if (rider != null)
+            {
+                answer["playerName"] = rider["nickname"]?.DeepClone();
+                answer["iconId"] = rider["iconId"]?.DeepClone();
+                answer["iconUrl"] = rider["iconUrl"]?.DeepClone();
+                answer["avatarId"] = rider["avatarId"]?.DeepClone();
+                answer["bicycleId"] = rider["bicycleId"]?.DeepClone();
+                answer["bicycleFrameColor"] = rider["bicycleFrameColor"]?.DeepClone();
+            }
+            return answer;
+        }
+
         static JsonObject CourseAnswer(HttpRequest request, JsonObject course)
         {
             var answer = course.DeepClone().AsObject();

@@ -36,6 +36,7 @@ namespace UnityEngine
 		public static void FillSerializedFields(GameObject root) => Engine.FillSerializedFields(root, root.m_IsAsset ? null : Engine.LiveObjects());
 		public static IEnumerable<GameObject> AllLiveObjects() => Engine.LiveObjects();
 		public static void PressKey(KeyCode key) => Input.Press(key);
+		public static void MovePointer(Vector3 position, bool held, float scroll = 0) => Input.Pointer(position, held, scroll);
 		// Inspector-wired callback (a persistent listener): survives Instantiate, its target remapped into the clone.
 		public static void AddPersistentListener(UnityEventBase ev, Object target, string methodName, object argument = null) => ev.AddPersistent(target, methodName, argument);
 

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Input and KeyCode: keys the host types; mouse and touch stay at rest.
+// Stand-in for UnityEngine.Input and KeyCode: keys the host types; the mouse the host moves (its position, left button
+// and wheel, one frame's worth at a time); touch stays at rest.
 using System;
 using System.Collections.Generic;
 
@@ -43,10 +44,21 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> s_Queued = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
 		internal static void Press(KeyCode key) { lock (s_Queued) s_Queued.Add(key); }
+		static Vector3 s_Mouse, s_MouseNext, s_MouseDelta;
+		static bool s_Held, s_HeldNext, s_WasHeld;
+		static float s_Scroll, s_ScrollNext;
+		// The mouse for the next frame: where it is, whether the left button is held, wheel notches turned.
+		internal static void Pointer(Vector3 position, bool held, float scroll) { lock (s_Queued) { s_MouseNext = position; s_HeldNext = held; s_ScrollNext += scroll; } }
 		internal static void BeginFrame()
 		{
 			s_Up.Clear(); s_Up.UnionWith(s_Down); s_Down.Clear();
-			lock (s_Queued) { s_Down.UnionWith(s_Queued); s_Queued.Clear(); }
+			lock (s_Queued)
+			{
+				s_Down.UnionWith(s_Queued); s_Queued.Clear();
+				s_WasHeld = s_Held; s_Held = s_HeldNext;
+				s_MouseDelta = s_MouseNext - s_Mouse; s_Mouse = s_MouseNext;
+				s_Scroll = s_ScrollNext; s_ScrollNext = 0;
+			}
 			s_Up.ExceptWith(s_Down);
 		}
 		public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
@@ -76,18 +88,31 @@ namespace UnityEngine
 		public static bool anyKey => s_Down.Count > 0;
 		public static bool anyKeyDown => s_Down.Count > 0;
 		public static string inputString => "";
-		public static bool GetMouseButton(int button) => false;
-		public static bool GetMouseButtonDown(int button) => false;
-		public static bool GetMouseButtonUp(int button) => false;
-		public static Vector3 mousePosition => Vector3.zero;
-		public static Vector2 mouseScrollDelta => Vector2.zero;
+		public static bool GetMouseButton(int button) => button == 0 && s_Held;
+		public static bool GetMouseButtonDown(int button) => button == 0 && s_Held && !s_WasHeld;
+		public static bool GetMouseButtonUp(int button) => button == 0 && !s_Held && s_WasHeld;
+		public static Vector3 mousePosition => s_Mouse;
+		public static Vector2 mouseScrollDelta => new Vector2(0, s_Scroll);
 		public static bool mousePresent => true;
 		public static int touchCount => 0;
 		public static Touch[] touches => new Touch[0];
 		public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
 		public static bool touchSupported => false;
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static float GetAxis(string axisName) => 0f;
+		// The default axes: the wheel and the mouse's movement at their sensitivity 0.1, the arrow (and WASD) keys as -1..1.
+		public static float GetAxis(string axisName)
+		{
+			switch (axisName)
+			{
+				case "Mouse ScrollWheel": return s_Scroll * 0.1f;
+				case "Mouse X": return s_MouseDelta.x * 0.1f;
+				case "Mouse Y": return s_MouseDelta.y * 0.1f;
+				case "Horizontal": return Axis(KeyCode.RightArrow, KeyCode.D) - Axis(KeyCode.LeftArrow, KeyCode.A);
+				case "Vertical": return Axis(KeyCode.UpArrow, KeyCode.W) - Axis(KeyCode.DownArrow, KeyCode.S);
+				default: return 0f;
+			}
+		}
+		static float Axis(KeyCode key, KeyCode alt) => GetKey(key) || GetKey(alt) ? 1f : 0f;
 		public static float GetAxisRaw(string axisName) => 0f;
 		public static bool GetButton(string buttonName) => false;
 		public static bool GetButtonDown(string buttonName) => false;
