@@ -1,0 +1,83 @@
+using System.IO;
+using Mapbox.Unity.Map;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The course map of the map screens: the Mapbox view (MapBoxPan zooms on the wheel and pans on the arrow
+    /// keys, MapControl moves the camera pivot on a drag, both only while the pointer is on the map image, and the route
+    /// is drawn again), the Online Maps view that app_config's USE_MAP_BOX false picks, and the share-ride map's start
+    /// point.</summary>
+    [Collection("player")]
+    public class MapViewTests
+    {
+        [Fact]
+        public void OnTheMapTheWheelZoomsWithinSevenToEighteenTheKeysPanAndADragMovesTheCamera()
+        {
+            using var server = ServerFixture.Start();
+            var player = TrainingTests.AtCourse("rider1@example.com", "password1", 1);
+            var map = player.Find("trainingScreen/mapbox/map").GetComponent<AbstractMap>();
+            var line = player.Find("trainingScreen/mapbox/LinesOnMap").GetComponent<LineRenderer>();
+            var center = map.CenterLatitudeLongitude;
+            Assert.Equal(4, line.positionCount);
+
+            // Off the map the keys do nothing.
+            player.Execute("key RightArrow");
+            Assert.Equal(center, map.CenterLatitudeLongitude);
+
+            var second = line.GetPosition(1);
+            player.Execute("scroll mapImage 1");
+            Assert.Equal(7f, map.Zoom);
+            Assert.NotEqual(second, line.GetPosition(1));
+            player.Execute("scroll mapImage 1000");
+            Assert.Equal(18f, map.Zoom);
+            player.Execute("scroll mapImage -1000");
+            Assert.Equal(7f, map.Zoom);
+
+            second = line.GetPosition(1);
+            player.Execute("key RightArrow");
+            Assert.True(map.CenterLatitudeLongitude.y < center.y);
+            Assert.Equal(center.x, map.CenterLatitudeLongitude.x);
+            player.Execute("key UpArrow");
+            Assert.True(map.CenterLatitudeLongitude.x < center.x);
+            Assert.NotEqual(second, line.GetPosition(1));
+
+            var pivot = player.Find("trainingScreen/camPivot").transform;
+            player.Execute("drag mapImage 40 -20");
+            Assert.True(pivot.localPosition.x < 0 && pivot.localPosition.z > 0, pivot.localPosition.ToString());
+        }
+
+        [Fact]
+        public void WithoutMapboxTheOnlineMapsViewDrawsTheRouteAndItsAltitudes()
+        {
+            var config = Path.Combine(Application.streamingAssetsPath, "app_config.cfg");
+            var shipped = File.ReadAllText(config);
+            try
+            {
+                File.WriteAllText(config, shipped.Replace("USE_MAP_BOX:true", "USE_MAP_BOX:false"));
+                using var server = ServerFixture.Start();
+                var player = TrainingTests.AtCourse("rider1@example.com", "password1", 1);
+                var shown = player.Show();
+                Assert.Contains("trainingScreen/onlineMap/container//Population \"905m\"", shown);
+                Assert.DoesNotContain("trainingScreen/mapbox/container//Population", shown);
+                Assert.Equal(4, player.Find("trainingScreen/onlineMap/LinesOnMap").GetComponent<LineRenderer>().positionCount);
+            }
+            finally
+            {
+                File.WriteAllText(config, shipped);
+                AppConfig.USE_MAP_BOX = true;
+            }
+        }
+
+        [Fact]
+        public void TheShareRideMapMakesItsStartPointFromTheCheckpointPrefab()
+        {
+            using var server = ServerFixture.Start();
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click btnFreeRideMode");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("freerideScreen/txtPlayerCount \"参加予約者一覧 (1/")), player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Checkpoint(Clone)/_image [image start")), player.Show());
+        }
+    }
+}
