@@ -152,8 +152,8 @@ namespace Host
         GameObject hovered;
         Vector3 pointer;
 
-        /// <summary>Moves the pointer onto the object (its centre taken as the screen's): the object it leaves gets
-        /// pointer exit, this one pointer enter, as the input module sends them.</summary>
+        /// <summary>Moves the pointer onto the object (its position, in pixels on an overlay canvas): the object it
+        /// leaves gets pointer exit, this one pointer enter, as the input module sends them.</summary>
         void PointAt(string path)
         {
             var target = Find(path);
@@ -162,7 +162,7 @@ namespace Host
             if (hovered != null) UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(hovered, data, UnityEngine.EventSystems.ExecuteEvents.pointerExitHandler);
             hovered = target;
             UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(target, data, UnityEngine.EventSystems.ExecuteEvents.pointerEnterHandler);
-            pointer = new Vector3(Screen.width / 2f, Screen.height / 2f);
+            pointer = new Vector3(target.transform.position.x, target.transform.position.y);
             EngineHost.MovePointer(pointer, false);
             Frame();
         }

@@ -11,7 +11,8 @@ namespace Host
         /// race buttons (the ghost one tinted through its icon and label), the loading overlay, and both course maps: the
         /// Mapbox view (MapboxComponent, the map with its pan and point spawner, the screen's MapControl over the camera
         /// pivot, the map image whose pointer enter and exit let them drag) and the Online Maps one (OnlineMapsComponent
-        /// over the scene's Online Maps object); app_config's USE_MAP_BOX picks which one draws.</summary>
+        /// over the scene's Online Maps object, zooming while the pointer is over the map image, a MouseTargetUI);
+        /// app_config's USE_MAP_BOX picks which one draws.</summary>
         static void HomeTraining(GameObject canvas)
         {
             var screen = canvas.transform.Find("trainingScreen").gameObject;
@@ -50,7 +51,7 @@ namespace Host
             Set(mapbox, "CPPrefab", Asset("UI/Checkpoint", typeof(Checkpoint)));
             Set(mapbox, "LinesOnMap", Node("LinesOnMap", mapbox.gameObject, typeof(LineRenderer), typeof(TubeRenderer)).GetComponent<LineRenderer>());
             Set(training, "mapbox", mapbox);
-            var image = Node("mapImage", screen, typeof(RawImage), typeof(MapboxRawImageTouchForwarder));
+            var image = Node("mapImage", screen, typeof(RawImage), typeof(MapboxRawImageTouchForwarder), typeof(MouseTargetUI));
             Set(image.GetComponent<MapboxRawImageTouchForwarder>(), "mapboxPan", pan);
             Set(image.GetComponent<MapboxRawImageTouchForwarder>(), "mapControl", control);
 

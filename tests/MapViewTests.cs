@@ -7,8 +7,8 @@ namespace Tests
 {
     /// <summary>The course map of the map screens: the Mapbox view (MapBoxPan zooms on the wheel and pans on the arrow
     /// keys, MapControl moves the camera pivot on a drag, both only while the pointer is on the map image, and the route
-    /// is drawn again), the Online Maps view that app_config's USE_MAP_BOX false picks, and the share-ride map's start
-    /// point.</summary>
+    /// is drawn again), the Online Maps view that app_config's USE_MAP_BOX false picks (its wheel zoom over the map), and
+    /// the share-ride map's start point.</summary>
     [Collection("player")]
     public class MapViewTests
     {
@@ -61,7 +61,16 @@ namespace Tests
                 var shown = player.Show();
                 Assert.Contains("trainingScreen/onlineMap/container//Population \"905m\"", shown);
                 Assert.DoesNotContain("trainingScreen/mapbox/container//Population", shown);
-                Assert.Equal(4, player.Find("trainingScreen/onlineMap/LinesOnMap").GetComponent<LineRenderer>().positionCount);
+                var line = player.Find("trainingScreen/onlineMap/LinesOnMap").GetComponent<LineRenderer>();
+                Assert.Equal(4, line.positionCount);
+
+                // Over the map image the wheel zooms a level a notch, and the route is drawn again.
+                var map = Object.FindObjectOfType<OnlineMaps>();
+                var zoom = map.floatZoom;
+                var second = line.GetPosition(1);
+                player.Execute("scroll mapImage 2");
+                Assert.Equal(zoom + 2, map.floatZoom);
+                Assert.NotEqual(second, line.GetPosition(1));
             }
             finally
             {
