@@ -26,6 +26,7 @@ namespace Host
             HomeShareLobby(canvas);
             HomeShareRide(canvas);
             HomeSubscription(canvas);
+            HomeTraining(canvas);
             HomeDownload(canvas);
         }
 
