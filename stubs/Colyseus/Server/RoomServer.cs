@@ -19,6 +19,8 @@ namespace Colyseus.Server
 		{
 			["WORLDROOM"] = () => new WorldRoomHandler(),
 			[ShareRideLobbyHandler.Prefix + "*"] = () => new ShareRideLobbyHandler(),
+			["TRAINING_*"] = () => new GameRoomHandler(),
+			["FREERIDE_*"] = () => new GameRoomHandler(),
 		};
 		private static readonly List<RoomHandler> rooms = new List<RoomHandler>();
 		private static int nextId;
