@@ -50,9 +50,9 @@ namespace Host
             var stats = Node("newStatsComponent", canvas, typeof(NewStatsComponent)).GetComponent<NewStatsComponent>();
             Set(stats, "BGImage", Node("BGImage", stats.gameObject, typeof(Image)));
             Set(game, "newStatsComponent", stats);
-            // The riders' list: its first child holds the list mark, its rows come from the row prefab; no row is
+            // The riders' list (its own canvas, hidden for a lone rider): its first child holds the list mark, its rows come from the row prefab; no row is
             // selected until a rider joins.
-            var list = Node("listPlayerPanel", canvas, typeof(ListPlayerPanel)).GetComponent<ListPlayerPanel>();
+            var list = Node("listPlayerPanel", canvas, typeof(Canvas), typeof(ListPlayerPanel)).GetComponent<ListPlayerPanel>();
             Node("mark", Node("listPlayerMark", list.gameObject));
             Set(list, "container", Node("container", list.gameObject).transform);
             Set(list, "prefab", PlayerRowPrefab("Prefabs/PlayerItem"));
@@ -65,14 +65,69 @@ namespace Host
                 Set(list, "currentPlayer", null);
             }
             EngineHost.SceneBuilt += NoRowSelected;
+            // The demo buttons (shown to a test rider with no device) and the menu: its button (first child), the
+            // panel's end button and the confirmation that ends the ride.
+            var demo = Node("groupControllerDemo", canvas);
+            EngineHost.AddPersistentListener(Label(Node("btnSpeedUp", demo, typeof(Button)), "+").GetComponent<Button>().onClick, game, nameof(GameController.SpeedUp));
+            EngineHost.AddPersistentListener(Label(Node("btnSpeedDown", demo, typeof(Button)), "-").GetComponent<Button>().onClick, game, nameof(GameController.SpeedDown));
+            Set(game, "groupControllerDemo", demo);
+            var menu = Node("Menu", canvas, typeof(Menu)).GetComponent<Menu>();
+            EngineHost.AddPersistentListener(Label(Node("btnMenu", menu.gameObject, typeof(Button)), "メニュー").GetComponent<Button>().onClick, menu, nameof(Menu.OpenMenu));
+            var panel = Node("menu", menu.gameObject);
+            panel.SetActive(false);
+            Set(menu, "menu", panel);
+            EngineHost.AddPersistentListener(Label(Node("btnEnd", panel, typeof(Button)), "終了").GetComponent<Button>().onClick, menu, nameof(Menu.showConfirmEnd));
+            var confirm = Node("popupEnd", menu.gameObject);
+            confirm.SetActive(false);
+            Set(menu, "popupEnd", confirm);
+            EngineHost.AddPersistentListener(Label(Node("btnYes", confirm, typeof(Button)), "はい").GetComponent<Button>().onClick, menu, nameof(Menu.EndGame));
+            Set(game, "gameMenu", menu);
             foreach (var field in new[] { "canvasResult", "canvasResultShareRide" })
             {
                 var result = Node(field, canvas, typeof(Canvas), typeof(ResultScreen));
                 result.SetActive(false);
+                var screen = result.GetComponent<ResultScreen>();
+                Set(screen, "btnBack", Label(Node("btnBack", result, typeof(Button)), "ホームへ").GetComponent<Button>());
+                // The share page's web view with its close button; the places seen on the ride over the video's clock.
+                var web = Node("WebviewObj", result);
+                Node("btnCloseWebView", web, typeof(Button));
+                Set(screen, "WebviewObj", web);
+                // A result row's rider is set by the screen.
+                var slot = Asset("Prefabs/PlayerResultSlot", typeof(PlayerResultSlot));
+                LeaveUnset(slot.GetComponent<PlayerResultSlot>(), "bikePlayer");
+                Set(screen, "playerResultSlot", slot);
+                Set(screen, "famousPlace", Node("famousPlace", result, typeof(VideoTimeService), typeof(FamousPlaceViewModel)).GetComponent<FamousPlaceViewModel>());
                 Set(game, field, result.GetComponent<Canvas>());
             }
         }
     
+
+        /// <summary>The ride's rider (PlayerManager's prefab): its controller, bike, model, map marker and wind; the model's
+        /// name anchor holds the plane under the rider.</summary>
+        static PlayerController RiderPrefab()
+        {
+            EngineHost.RegisterPrefab("Prefabs/Player", () =>
+            {
+                var rider = Node("Player", null, typeof(PlayerController), typeof(BikePlayer), typeof(ModelPlayerComponent),
+                    typeof(PositionPlayerOnMapComponent), typeof(PlayerWindComponent));
+                var anchor = Node("posPlayer", rider);
+                Node("Plane", anchor);
+                Set(rider.GetComponent<ModelPlayerComponent>(), "posPlayer", anchor.transform);
+                return rider;
+            });
+            var prefab = Resources.Load<GameObject>("Prefabs/Player");
+            // The rider's name label is made for it on the ride (BikePlayer.SetDataInit), not in the prefab.
+            LeaveUnset(prefab.GetComponent<BikePlayer>(), "info");
+            return prefab.GetComponent<PlayerController>();
+        }
+
+        /// <summary>A prefab's field the inspector leaves empty: the blank object the field rule made for it is removed.</summary>
+        static void LeaveUnset(Component component, string field)
+        {
+            var value = (Component)component.GetType().GetField(field).GetValue(component);
+            if (value) Object.DestroyImmediate(value.gameObject);
+            Set(component, field, null);
+        }
 
         /// <summary>A row of the riders' list: a button with its image, the rider's texts and the like button.</summary>
         static GameObject PlayerRowPrefab(string path)

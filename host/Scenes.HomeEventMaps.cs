@@ -15,9 +15,9 @@ namespace Host
             // The map the screens' OnlineMapsComponent reads through the Online Maps instances.
             Node("OnlineMaps", null, typeof(OnlineMaps), typeof(OnlineMapsTileSetControl), typeof(OnlineMapsCameraOrbit));
             // The riders' keeper, which the map screens clear on opening; it lives on across scenes (its own
-            // Awake), its rider prefab an asset.
+            // Awake), its rider prefab an asset (Scenes.Game.cs).
             var riders = Node("PlayerManager", null, typeof(PlayerManager));
-            Set(riders.GetComponent<PlayerManager>(), "playerPrefab", Asset("Prefabs/Player", typeof(PlayerController)).GetComponent<PlayerController>());
+            Set(riders.GetComponent<PlayerManager>(), "playerPrefab", RiderPrefab().GetComponent<PlayerController>());
             var screens = canvas.GetComponentInChildren<ScreenManager>(true);
             var home = canvas.transform.Find("homeScreen").gameObject;
             // The home buttons' inspector listeners: the ScreenManager call (which hides the home screen and sets

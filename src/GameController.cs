@@ -305,7 +305,9 @@ public class GameController : SingletonMonoBehaviour<GameController>
         }
 
         // Each ghost entry takes the BikePlayer at the same index. bikePlayers is filled only in
-        // OnStartRacing, so this needs that array to be set and as long as ghostRankingList.
+        // OnStartRacing, so this waits for it; it needs to be as long as ghostRankingList.
+        if (RuntimeData.ghostRankingList.Count > 0)
+            await UniTask.WaitUntil(() => bikePlayers != null);
         for (int i = 0; i < RuntimeData.ghostRankingList.Count; i ++)
         {
             RuntimeData.ghostRankingList[i].bikePlayer = GetBikePlayer(i);

@@ -108,6 +108,14 @@ public class PlayerController : MonoBehaviour
 			if (timeSendSyncData >= stepTimeSendSyncData)
 			{
 				timeSendSyncData -= stepTimeSendSyncData;
+				// The trainer's readings are the local rider's stats; in demo mode the demo buttons set the speed.
+				if (!BLEManager.Instance.IsDemo)
+				{
+					GameController.playerStats.Speed = BLEManager.Instance.GetCycleSpeed();
+					GameController.playerStats.Cadence = BLEManager.Instance.GetCadence();
+					GameController.playerStats.HeartRate = BLEManager.Instance.GetHeartRate();
+					GameController.playerStats.power = BLEManager.Instance.GetWatt() ?? 0;
+				}
 				// Energy is updated before the state is sent, so the Watt value read in
 				// UpdatePlayerState already reflects this tick's kcal.
 				m_energyConvert.Update(GameController.Instance.TimeCount, player.speed, player.cadence, BLEManager.Instance.IsDemo);

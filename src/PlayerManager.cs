@@ -136,7 +136,8 @@ public class PlayerManager : SingletonMonoBehaviour<PlayerManager>
         int indexInList = riders.Count;
         CountAllBiker++;
 
-        var rider = Instantiate(playerPrefab);
+        // Through the scene's container, so the rider's model gets its injected settings.
+        var rider = GameController.Instance.InstantiatePrefab(playerPrefab.gameObject).GetComponent<PlayerController>();
         riders[player.sessionId] = rider;
         rider.SetPlayer(player);
         if (!player.isLocalPlayer)

@@ -536,6 +536,7 @@ public class ResultScreen : SingletonMonoBehaviour<ResultScreen>
                 if (mockList[index].rank > result.ranking) break;
                 var obj = Instantiate(playerResultSlot, rightPanelEvent.transform);
                 var slot = obj.GetComponent<PlayerResultSlot>();
+                slot.bikePlayer = PlayerManager.Instance.GetPlayerController(mockList[index].sessionId)?.CurrentBikePlayer;
                 slot.SetupSlot(mockList[index].rank, mockList[index].iconUrl,
                                mockList[index].name,
                                MyUtils.ConvertSecoundToTime(((int)mockList[index].time / 1000), true));
@@ -569,6 +570,7 @@ public class ResultScreen : SingletonMonoBehaviour<ResultScreen>
             if (player.rank == myRank)
             {
                 var obj = Instantiate(playerResultSlot, rightPanelEvent.transform);
+                obj.GetComponent<PlayerResultSlot>().bikePlayer = PlayerManager.Instance.GetPlayerController(player.sessionId)?.CurrentBikePlayer;
                 obj.GetComponent<PlayerResultSlot>().SetupSlot(player.rank, player.iconUrl, player.name,
                                MyUtils.ConvertSecoundToTime((int)player.time / 1000, true));
                 Debug.Log("set up slot 3");

@@ -14,24 +14,71 @@ namespace Tests
     public class RideTests
     {
         [Fact]
-        public void TheTrainingListJoinsTheGameRoomAndLoadsGameScene()
+        public void WithNoDeviceTheRiderStaysUntilTheDemoButtonsAndTheMenuLeavesThroughTheResult()
         {
             using var server = ServerFixture.Start();
-            var player = AtTraining(server);
-            Assert.True(player.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "GameScene", 10f), player.Show());
-            Assert.True(player.WaitUntil(() => GameController.Instance != null && GameController.Instance.IsRacing, 15f), player.Show());
+            var player = AtTraining(server, "rider2@example.com", "password2");
+            Assert.True(player.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "GameScene"), player.Show());
+            // The count-down, then the ride: the clock runs and the rider (a test rider) has the demo buttons.
+            Assert.True(player.WaitUntil(() => GameController.Instance.IsRacing, 15f), player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("textCountTime \"2s\"")), player.Show());
+            Assert.Equal(0f, Local().distance);
+            Assert.Contains("groupControllerDemo/btnSpeedUp [button]", player.Show());
+            for (var i = 0; i < 20; i++) player.Execute("click btnSpeedUp");
+            Assert.True(player.WaitUntil(() => Local().speed == 20f && Local().distance > 0), player.Show());
+            Assert.InRange(Local().indexRoad, 0, 1);
+
+            // Mode 4's quick leave: the room is left and the result shows the ride so far; back goes home.
+            player.Execute("click btnMenu");
+            player.Execute("click btnEnd");
+            player.Execute("click btnYes");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("canvasResult/btnBack [button]")), player.Show());
+            Assert.False(RoomManager.Instance.GameRoom.IsJoined);
+            player.Execute("click canvasResult/btnBack");
+            Assert.True(player.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeScene"), player.Show());
+            Assert.Empty(server.Store.List("results").OfType<JsonObject>().Where(r => (int)r["userId"] == 2 && (int)r["courseId"] == 7));
         }
 
-        /// <summary>rider1 with a subscription at the training list, course 7 shortened and picked, the game room
+        static jp.co.galvivio.Application.RoomManagement.Player Local() =>
+            PlayerManager.Instance.GetPlayerController(RoomManager.Instance.GameRoom.GetSessionId()).Player;
+
+        [Fact]
+        public void TheBikesSpeedRidesToTheFinishWhoseResultIsRecordedAndBackHome()
+        {
+            using var server = ServerFixture.Start();
+            var player = AtTraining(server, "rider1@example.com", "password1", bike: true);
+            Assert.True(player.WaitUntil(() => GameController.Instance != null && GameController.Instance.IsRacing, 20f), player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("canvasResult/"), 30f), player.Show());
+            var results = server.Store.List("results").OfType<JsonObject>().Where(r => (int)r["userId"] == 1 && (int)r["courseId"] == 7).ToList();
+            Assert.Single(results);
+            Assert.Equal(44.5, (double)results[0]["mileages"], 1);
+            // The bike's 25.5 km/h, sent rounded.
+            Assert.Contains(26.0, results[0]["speed"].AsArray().Select(v => (double)v));
+            Assert.Contains("canvasResult/Bestrecord \"ベストレコード： 00:00:06\"", player.Show());
+            player.Execute("click canvasResult/btnBack");
+            Assert.True(player.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeScene", 10f), player.Show());
+        }
+
+        /// <summary>A rider with a subscription at the training list, course 7 shortened and picked, the game room
         /// joined as the list's joinRoom does.</summary>
-        static Player AtTraining(GameServer.Server server)
+        static Player AtTraining(GameServer.Server server, string email, string password, bool bike = false)
         {
             var course = server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 7);
             course["points"] = JsonNode.Parse("[[35.3, 138.7, 500], [35.3002, 138.7, 501], [35.3004, 138.7, 503]]");
-            GameServer.Endpoints.Subscribe(server.Store.List("riders").OfType<JsonObject>().First(r => (int)r["userId"] == 1), server.Store.List("plans")[0].AsObject());
+            GameServer.Endpoints.Subscribe(server.Store.List("riders").OfType<JsonObject>().First(r => (string)r["email"] == email), server.Store.List("plans")[0].AsObject());
             if (System.Environment.GetEnvironmentVariable("HJ_LOG") is string log) System.Console.SetOut(new System.IO.StreamWriter(log) { AutoFlush = true });
-            var player = HomeTests.AtHome("rider1@example.com", "password1");
+            var player = HomeTests.AtHome(email, password);
             Assert.True(player.WaitUntil(() => RuntimeData.courseCount > 0));
+            if (bike)
+            {
+                BleAdapter.Adapter.Load(System.IO.Path.Combine(System.AppContext.BaseDirectory, "devices.json"));
+                player.Execute("click btnMenu");
+                player.Execute("click btnSettingDevice");
+                Assert.True(player.WaitUntil(() => player.Show().Contains("FTMS Indoor Bike/btnClick/Text \"接続\"")), player.Show());
+                player.Execute("click FTMS Indoor Bike/btnClick");
+                Assert.True(player.WaitUntil(() => player.Show().Contains("FTMS Indoor Bike/btnClick/Text \"接続済\"")), player.Show());
+                Assert.True(player.WaitUntil(() => BLEManager.Instance.GetCycleSpeed() > 0, 15f));
+            }
             player.Execute("wait 0.5");
             player.Execute("click homeScreen/btnTraining");
             Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"峠ヒルクライムトレーニング\"")), player.Show());

@@ -75,7 +75,6 @@ namespace Colyseus.Server
 		{
 			riders.Remove(client.SessionId);
 			Collection("players").Remove(client.SessionId);
-			Collection("ranking").Remove(client.SessionId);
 			Collection("entities").Remove("Player_" + client.SessionId);
 		}
 
@@ -147,17 +146,14 @@ namespace Colyseus.Server
 			Rank();
 		}
 
-		// Finished riders keep their finishing rank; the others follow by distance.
+		// Finished riders keep their finishing rank; the others follow by distance. (Each rider is one object of
+		// "players", which the client reads; the state's "ranking" map stays empty.)
 		private void Rank()
 		{
-			var ranking = Collection("ranking");
 			var rank = finished;
 			foreach (var pair in riders.Where(r => (string)GetField(r.Value.Player, "state") != "finish")
 				.OrderByDescending(r => (float)GetField(r.Value.Player, "distance")))
-			{
 				SetField(pair.Value.Player, "rank", ++rank);
-				if (!ranking.Entries.Any(e => (string)e.Key == pair.Key)) ranking.Set(pair.Key, pair.Value.Player);
-			}
 		}
 
 		private void Finish(string sessionId, Rider rider)
