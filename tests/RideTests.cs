@@ -66,7 +66,6 @@ namespace Tests
             var course = server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 7);
             course["points"] = JsonNode.Parse("[[35.3, 138.7, 500], [35.3002, 138.7, 501], [35.3004, 138.7, 503]]");
             GameServer.Endpoints.Subscribe(server.Store.List("riders").OfType<JsonObject>().First(r => (string)r["email"] == email), server.Store.List("plans")[0].AsObject());
-            if (System.Environment.GetEnvironmentVariable("HJ_LOG") is string log) System.Console.SetOut(new System.IO.StreamWriter(log) { AutoFlush = true });
             var player = HomeTests.AtHome(email, password);
             Assert.True(player.WaitUntil(() => RuntimeData.courseCount > 0));
             if (bike)
