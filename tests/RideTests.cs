@@ -46,15 +46,21 @@ namespace Tests
         public void TheBikesSpeedRidesToTheFinishWhoseResultIsRecordedAndBackHome()
         {
             using var server = ServerFixture.Start();
+            // An earlier, faster ride of the course: the result screen's best record is that one.
+            server.Store.List("results").Add(JsonNode.Parse("{\"id\": 90, \"userId\": 1, \"courseId\": 7, \"time\": 3000, \"mileages\": 44.5, \"createdAt\": \"2024-04-03T09:00:00.000Z\"}"));
             var player = AtTraining(server, "rider1@example.com", "password1", bike: true);
             Assert.True(player.WaitUntil(() => GameController.Instance != null && GameController.Instance.IsRacing, 20f), player.Show());
+            // The stats panel follows the local rider's echoed speed.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("newStatsComponent/SpeedValue \"26\""), 15f), player.Show());
             Assert.True(player.WaitUntil(() => player.Show().Contains("canvasResult/"), 30f), player.Show());
             var results = server.Store.List("results").OfType<JsonObject>().Where(r => (int)r["userId"] == 1 && (int)r["courseId"] == 7).ToList();
-            Assert.Single(results);
-            Assert.Equal(44.5, (double)results[0]["mileages"], 1);
+            Assert.Equal(2, results.Count);
+            var ride = results.Last();
+            Assert.Equal(44.5, (double)ride["mileages"], 1);
+            Assert.InRange((double)ride["time"], 5000, 8000);
             // The bike's 25.5 km/h, sent rounded.
-            Assert.Contains(26.0, results[0]["speed"].AsArray().Select(v => (double)v));
-            Assert.Contains("canvasResult/Bestrecord \"ベストレコード： 00:00:06\"", player.Show());
+            Assert.Contains(26.0, ride["speed"].AsArray().Select(v => (double)v));
+            Assert.Contains("canvasResult/Bestrecord \"ベストレコード： 00:00:03\"", player.Show());
             player.Execute("click canvasResult/btnBack");
             Assert.True(player.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeScene", 10f), player.Show());
         }
