@@ -65,8 +65,7 @@ namespace Tests
             Assert.True(player.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeScene", 10f), player.Show());
         }
 
-        /// <summary>A rider with a subscription at the training list, course 7 shortened and picked, the game room
-        /// joined as the list's joinRoom does.</summary>
+        /// <summary>A rider with a subscription at the training list, course 7 shortened and picked, the ride started.</summary>
         static Player AtTraining(GameServer.Server server, string email, string password, bool bike = false)
         {
             var course = server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 7);
@@ -87,18 +86,15 @@ namespace Tests
             player.Execute("wait 0.5");
             player.Execute("click homeScreen/btnTraining");
             Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"峠ヒルクライムトレーニング\"")), player.Show());
-            player.Execute("click ItemListCourse(Clone)");
+            var row = player.Show().Split('\n').Where(l => l.Contains("ItemListCourse(Clone)/text")).ToList().FindIndex(l => l.Contains("峠ヒルクライムトレーニング")) + 1;
+            player.Execute($"click ItemListCourse(Clone)#{row}");
             Assert.True(player.WaitUntil(() => RuntimeData.courseInfo?.ID == "7"), player.Show());
             player.Execute("click btnRace");
             // With no device: ride anyway; then the download offer: ride start (ライドスタート).
             if (player.WaitUntil(() => player.Show().Contains("デバイスが接続されていないため"), 2f)) player.Execute("click buttonYes");
             Assert.True(player.WaitUntil(() => player.Show().Contains("ライドスタート")), player.Show());
-            // joinRoom stops at the map's camera before it joins (the map screens' join is mended apart): the room
-            // is joined as its last line does, and the screen's OnGameRoomReady goes on from there.
-            try { player.Execute("click buttonYes"); } catch (System.NullReferenceException) { }
+            player.Execute("click buttonYes");
             Assert.Equal(4, RoomManager.mode);
-            RoomManager.QuickConnect("TRAINING_7", new System.Collections.Generic.Dictionary<string, object>
-                { { "name", RuntimeData.user.info.nickname }, { "userId", RuntimeData.user.info.userId }, { "clientType", "PLAYER" } }, Room.GAME_ROOM);
             return player;
         }
     }
