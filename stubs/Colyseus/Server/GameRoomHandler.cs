@@ -1,4 +1,4 @@
-// Stands in for the game's room server: the ride's game room ("TRAINING_<courseId>", "FREERIDE_<courseId>"). When made
+// Stands in for the game's room server: the ride's game room ("TRAINING_", "FREERIDE_", "EVENT_", "RACE_", "SHARE_RIDE_", "VR_" + id). When made
 // it reads the course's map file from the game server stand-in (GET courses/{id}/map.json at the "domain" of the game's
 // server settings) and lays its points out in metres from the first point (x east, y up, z north), sent as JSON in the
 // state's gameData, one per GeometryList point. It keeps the options, each rider in "players" by session id (name,
@@ -18,7 +18,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Colyseus.Server
 {
-	public class GameRoomHandler : RoomHandler
+	public partial class GameRoomHandler : RoomHandler
 	{
 		private class Rider
 		{

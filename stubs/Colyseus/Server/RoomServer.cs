@@ -22,6 +22,10 @@ namespace Colyseus.Server
 			[LiveChatRoomHandler.Name] = () => new LiveChatRoomHandler(),
 			["TRAINING_*"] = () => new GameRoomHandler(),
 			["FREERIDE_*"] = () => new GameRoomHandler(),
+			["EVENT_*"] = () => new GameRoomHandler(),
+			["RACE_*"] = () => new GameRoomHandler(),
+			["SHARE_RIDE_*"] = () => new GameRoomHandler(),
+			["VR_*"] = () => new GameRoomHandler(),
 		};
 		private static readonly List<RoomHandler> rooms = new List<RoomHandler>();
 		private static int nextId;
