@@ -25,7 +25,7 @@ namespace Tests
 
             LogIn(player, "rider1@example.com", "password1");
             Assert.True(player.WaitUntil(() => Scene() == "TopScene"), player.Show());
-            Assert.Contains("Canvas/Top/playerName \"ライダー1\"", player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Top/playerName \"ライダー1\"")), player.Show());
             // The icon of the rider's iconId (an index into the icon list), from this sign-in.
             Assert.Contains("Canvas/Top/imgIcon [image UserIcon/icon_02]", player.Show());
             Assert.Equal("rider1@example.com", PlayerPrefs.GetString("USER_ID"));
@@ -104,7 +104,7 @@ namespace Tests
             LogIn(player, "rider2@example.com", "password2");
             Assert.True(player.WaitUntil(() => Scene() == "TopScene"), player.Show());
             Assert.Equal("[1,2]", PlayerPrefs.GetString("BicycleStoreItemContainer"));
-            Assert.Contains("Canvas/Top/playerName \"ライダー2\"", player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Top/playerName \"ライダー2\"")), player.Show());
         }
 
         [Fact]

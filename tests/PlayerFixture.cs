@@ -35,6 +35,7 @@ namespace Tests
         {
             // Also makes this thread the main thread: the frame loop runs the game's continuations, not xunit.
             UnityEngine.EngineHost.Reset();
+            Colyseus.Server.RoomServer.Reset();
             // The program builds one ErrorResolver, which stays subscribed; so does one per earlier start here.
             typeof(Networking.RequestBase).GetField("OnServerError", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(null, null);

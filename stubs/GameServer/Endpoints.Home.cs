@@ -60,6 +60,11 @@ namespace GameServer
                 return Json(courses);
             });
 
+            // One course by its id (the result screen's); 404 for none.
+            app.MapGet("/api/course/{id:int}", (HttpRequest request, int id) =>
+                store.RiderOf(request) == null ? Unauthorized()
+                    : Course(store, id) is JsonObject course ? Json(CourseAnswer(request, course)) : Error(404, "Course not found"));
+
             // The courses of a type (1 events, 2 races) the signed-in rider registered for, soonest first.
             foreach (var type in new[] { 1, 2 })
             {

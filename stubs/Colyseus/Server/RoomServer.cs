@@ -39,6 +39,13 @@ namespace Colyseus.Server
 		// definition gets a plain RoomHandler.
 		public static void Define(string roomName, Func<RoomHandler> factory) => definitions[roomName] = factory;
 
+		// A new start of the program: the rooms of the one before are gone with its connections.
+		public static void Reset()
+		{
+			rooms.Clear();
+			Closing.Clear();
+		}
+
 		internal static RoomHandler Find(string roomName, string roomId) =>
 			rooms.FirstOrDefault(r => roomId != null ? r.RoomId == roomId : r.RoomName == roomName && !r.Locked);
 
