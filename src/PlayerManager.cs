@@ -118,6 +118,15 @@ public class PlayerManager : SingletonMonoBehaviour<PlayerManager>
                 continue;
             if (riders.TryGetValue(player.sessionId, out var rider))
             {
+                // A rejoined room's state (after a drop) holds new player objects: the rider follows its own.
+                if (rider.Player != player)
+                {
+                    player.isLocalPlayer = rider.Player.isLocalPlayer;
+                    player.selected = rider.Player.selected;
+                    rider.SetPlayer(player);
+                    if (player.isLocalPlayer)
+                        processVideo?.TakePlayer(player);
+                }
                 if (!rider.HasEntity() && !player.isLocalPlayer)
                     rider.SetEntity(FindEntity(player.sessionId));
                 continue;

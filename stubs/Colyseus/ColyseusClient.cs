@@ -77,7 +77,9 @@ namespace Colyseus
 
 		public string Id { get; }
 		public string Name { get; }
-		public string SessionId => Connection?.SessionId;
+		// A dropped room keeps its session id, which a reconnection gives back.
+		public string SessionId => Connection?.SessionId ?? droppedSessionId;
+		private string droppedSessionId;
 		public T State { get; }
 
 		internal ColyseusRoom(RoomHandler handler)
@@ -121,6 +123,7 @@ namespace Colyseus
 
 		void IClientRoom.Closed(int code)
 		{
+			droppedSessionId = Connection?.SessionId;
 			Connection = null;
 			OnLeave?.Invoke(code);
 		}

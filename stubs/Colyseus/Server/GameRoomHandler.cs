@@ -57,6 +57,7 @@ namespace Colyseus.Server
 
 		public override void OnJoin(RoomClient client, JObject options)
 		{
+			if (Rejoin(client)) return;
 			var players = Collection("players");
 			var player = Activator.CreateInstance(players.ItemType);
 			SetField(player, "sessionId", client.SessionId);
@@ -73,6 +74,7 @@ namespace Colyseus.Server
 
 		public override void OnLeave(RoomClient client, bool consented)
 		{
+			if (KeepDropped(client, consented)) return;
 			riders.Remove(client.SessionId);
 			Collection("players").Remove(client.SessionId);
 			Collection("entities").Remove("Player_" + client.SessionId);

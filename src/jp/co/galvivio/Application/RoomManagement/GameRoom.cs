@@ -33,7 +33,14 @@ namespace jp.co.galvivio.Application.RoomManagement
 
         protected override void OnRegisterRoomHandlers()
         {
-            _room.OnLeave += code => LSLog.Log($"GAME ROOM : ON LEAVE =- Reason: {WebSocketHelpers.ParseCloseCodeEnum(code)} ({code})");
+            // The scene's DisconnectScreen shows while the room is dropped (any close but a consented
+            // leave) and hides once it is joined again.
+            ShowDisconnectScreen(false);
+            _room.OnLeave += code =>
+            {
+                LSLog.Log($"GAME ROOM : ON LEAVE =- Reason: {WebSocketHelpers.ParseCloseCodeEnum(code)} ({code})");
+                if (code != (int)WebSocketCloseCode.Normal) ShowDisconnectScreen(true);
+            };
             _room.OnError += (code, message) => LSLog.Log($"GAME ROOM : ON ERROR =- {message} ({code})");
             _room.OnMessage<object>(RoomConfig.SyncMessage.START.ToString(), _ => OnStartRacing?.Invoke(_room.State));
             _room.OnMessage<RankingMessage>("RANKING", res => OnRankingChange?.Invoke(res.rank, res.sessionId));
@@ -47,6 +54,12 @@ namespace jp.co.galvivio.Application.RoomManagement
             _room.OnMessage<string>("REMOVE_PLAYER", res => OnPublisherRemovePlayer?.Invoke(res));
             _room.OnMessage<ChallengeDto>("CHALLENGE_START", res => ChallengeStartEventReceived?.Invoke(res));
             _room.OnMessage<ChallengeDto>("CHALLENGE_FINISH", res => ChallengeFinishEventReceived?.Invoke(res));
+        }
+
+        private static void ShowDisconnectScreen(bool show)
+        {
+            var screen = UnityEngine.Object.FindObjectOfType<DisconnectScreen>(true);
+            if (screen) screen.gameObject.SetActive(show);
         }
 
         /// <summary>

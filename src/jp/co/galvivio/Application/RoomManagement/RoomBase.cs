@@ -37,6 +37,17 @@ namespace jp.co.galvivio.Application.RoomManagement
             OnRegisterRoomHandlers();
         }
 
+        /// <summary>
+        /// Joins the room again under the session it was dropped from (the server keeps a dropped
+        /// rider's place); the handlers are registered on the new connection.
+        /// </summary>
+        public async UniTask Reconnect()
+        {
+            var client = new ColyseusClient(string.IsNullOrEmpty(_endpoint) ? RoomManager.Endpoint : _endpoint);
+            _room = await client.Reconnect<TState>(_room.Id, _room.SessionId);
+            OnRegisterRoomHandlers();
+        }
+
         protected virtual void OnRegisterRoomHandlers()
         {
         }

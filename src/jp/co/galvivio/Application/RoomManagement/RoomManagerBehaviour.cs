@@ -113,17 +113,26 @@ namespace jp.co.galvivio.Application.RoomManagement
         }
 
         /// <summary>
-        /// Joins the last game room again with the options it was joined with.
+        /// Joins the dropped game room again under its session, so the rider keeps its place; the
+        /// ready action fires on success.
         /// </summary>
         public static async UniTask ReconnectGameRoomAsync()
         {
             var room = Instance.GameRoom;
-            if (string.IsNullOrEmpty(room.RoomName))
+            if (!room.IsJoined)
             {
                 Debug.LogError("RECONNECT: no game room was joined");
                 return;
             }
-            await Instance.ConnectAsync(room.RoomName, room.Options, Room.GAME_ROOM);
+            try
+            {
+                await room.Reconnect();
+                OnGameRoomReady?.Invoke();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError($"RECONNECT {room.RoomName} FAILED: {e.Message}");
+            }
         }
     }
 }
