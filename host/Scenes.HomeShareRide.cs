@@ -52,8 +52,12 @@ namespace Host
             // hands itself to the pan and the control.
             LeaveEmpty(map.GetComponent<MapboxComponent>(), "STPoint", "FSPoint");
             LeaveEmpty(view.GetComponent<MapBoxPan>(), "mapboxComponent");
-            LeaveEmpty(screen.AddComponent<MapControl>(), "mapboxComponent");
-            Node("mapCamera", screen, typeof(Camera), typeof(IsCameraMap));
+            // The map camera on the pivot that the race button's start focus moves and zooms.
+            var pivot = Node("camPivot", screen);
+            Node("mapCamera", pivot, typeof(Camera), typeof(IsCameraMap));
+            var control = screen.AddComponent<MapControl>();
+            LeaveEmpty(control, "mapboxComponent");
+            control.camPivot = pivot.transform;
 
             // The header's panel: the controller open on the map screens, its panel closed until create or edit.
             var template = canvas.GetComponentInChildren<TemplateScreen>(true);

@@ -40,7 +40,7 @@ namespace Colyseus.Server
 		public override void OnCreate(JObject options)
 		{
 			Options = options;
-			courseId = int.Parse(RoomName.Substring(RoomName.LastIndexOf('_') + 1));
+			courseId = CourseIdOf(RoomName.Substring(RoomName.LastIndexOf('_') + 1));
 			var geometry = (JArray)Get("courses/" + courseId + "/map.json")["CourseInfo"]["GeometryList"];
 			var first = geometry[0];
 			double lat0 = (double)first["Latitude"], lon0 = (double)first["Longitude"], alt0 = (double)first["Altitude"];
@@ -53,10 +53,12 @@ namespace Colyseus.Server
 			SetField(State, "name", RoomName);
 			SetField(State, "mode", RoomName.Substring(0, RoomName.LastIndexOf('_')));
 			SetField(State, "gameData", new JArray(points.Select(p => new JObject { ["x"] = p.x, ["y"] = p.y, ["z"] = p.z })).ToString());
+			WaitForTheStart();
 		}
 
 		public override void OnJoin(RoomClient client, JObject options)
 		{
+			if (JoinSpectator(client, options)) return;
 			var players = Collection("players");
 			var player = Activator.CreateInstance(players.ItemType);
 			SetField(player, "sessionId", client.SessionId);
@@ -76,11 +78,12 @@ namespace Colyseus.Server
 			riders.Remove(client.SessionId);
 			Collection("players").Remove(client.SessionId);
 			Collection("entities").Remove("Player_" + client.SessionId);
+			Collection("spectators").Remove(client.SessionId);
 		}
 
 		public override void OnMessage(RoomClient client, string type, JToken payload)
 		{
-			if (!riders.TryGetValue(client.SessionId, out var rider)) return;
+			if (SpectatorMessage(client, type) || !riders.TryGetValue(client.SessionId, out var rider)) return;
 			switch (type)
 			{
 				case "READY":
@@ -121,6 +124,7 @@ namespace Colyseus.Server
 
 		public override void OnUpdate(float deltaTime)
 		{
+			SendWaitingTime(deltaTime);
 			if (!racing) return;
 			foreach (var pair in riders.ToArray())
 			{
