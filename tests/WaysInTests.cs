@@ -32,6 +32,53 @@ namespace Tests
             Rides(player);
         }
 
+        [Fact]
+        public void AtTheLobbysCountdownTheReadyHostRidesTheShareRidesCourse()
+        {
+            using var server = ServerFixture.Start();
+            // Ride 1 on course 2: the room's course is the ride's, not the one its id names.
+            server.Store.List("shareRides").OfType<JsonObject>().First(r => (int)r["id"] == 1)["courseId"] = 2;
+            Shorten(server, 2);
+            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "SHARE_RIDE_LOBBY_1").ToList()) room.Disconnect();
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click btnFreeRideMode");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"湖畔シェアライド\"")), player.Show());
+            player.Execute($"click ItemListCourse(Clone)#{Row(player, "湖畔シェアライド")}");
+            Assert.True(player.WaitUntil(() => RuntimeData.currentFocusShareRide?.id == 1 && player.Show().Contains("freerideScreen/btnJoinSR [button]")), player.Show());
+            player.Execute("click btnJoinSR");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("joinSRPanel/btnReady [button]")), player.Show());
+            player.Execute("click btnReady");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備完了\"")), player.Show());
+            ((ShareRideLobbyHandler)RoomServer.Rooms.Single(r => r.RoomName == "SHARE_RIDE_LOBBY_1")).StartAt = System.DateTime.UtcNow.AddSeconds(1);
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene", 15f), player.Show());
+            Assert.Equal("SHARE_RIDE_1", RoomManager.Instance.GameRoom.RoomName);
+            Assert.Equal(6, RoomManager.mode);
+            Rides(player);
+            Assert.Equal(3, RoomManager.Instance.GameRoom.GetMapPoints().Length);
+        }
+
+        [Fact]
+        public void HomesDemoButtonJoinsTheRegisteredEventWhichWaitsForItsStart()
+        {
+            using var server = ServerFixture.Start();
+            Shorten(server, 3);
+            server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 3)["startInSeconds"] = 12.0;
+            server.Store.List("reservations").Add(new JsonObject { ["courseId"] = 3, ["userId"] = 2 });
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            // The event list reads the registered events; back home, the join buttons offer the one about to start.
+            player.Execute("click btnEvent");
+            Assert.True(player.WaitUntil(() => RuntimeData.registeredEvents?.Length == 1), player.Show());
+            player.Execute("click templateScreen/btnBackToHome");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("joinButtons/btnDemo [button]")), player.Show());
+            player.Execute("wait 1");
+            player.Execute("click joinButtons/btnDemo");
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
+            Assert.Equal("EVENT_3", RoomManager.Instance.GameRoom.RoomName);
+            Assert.Equal(2, RoomManager.mode);
+            Assert.True(player.WaitUntil(() => player.Show().Contains("イベント開始まで　あと 00:00:0")), player.Show());
+            Rides(player);
+        }
+
         /// <summary>The ride starts; a test rider's demo button moves it on.</summary>
         static void Rides(Player player)
         {
