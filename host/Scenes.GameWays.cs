@@ -7,7 +7,8 @@ namespace Host
     {
         /// <summary>GameScene's parts for an event or race (modes 2 and 3): the map, riders' list and meter holders that
         /// a rider's event layout moves, the intro canvas (IntroCavasManager) whose panels slide in at the start, and the
-        /// item choice that closes then, with its skill controller's three item slots.</summary>
+        /// item choice that closes then, with its skill controller's three item slots; and the minimap (an Online Maps
+        /// view) that a spectator's view centres on the course's start.</summary>
         static void GameWays(GameObject canvas, GameController game)
         {
             foreach (var holder in new[] { "MapHolder", "PlayerListHolder", "Meter" })
@@ -19,6 +20,15 @@ namespace Host
                 .Select(i => Node("itemSkill" + i, skills, typeof(UIItemSkill)).GetComponent<UIItemSkill>()).ToArray());
             Set(choose.GetComponent<ChooseItemScreen>(), "itemSkillController", skills.GetComponent<ItemSkillController>());
             Set(game, "chooseItemScreen", choose.GetComponent<ChooseItemScreen>());
+            Set(game, "Minimap", Node("Minimap", canvas, typeof(OnlineMaps)));
+        }
+
+        /// <summary>LiveStreamScene's way into the ride (the VR join): the riders' keeper that its JoinGame hands the
+        /// rider's choices to, as HomeScene holds it (Scenes.HomeEventMaps.cs) for a rider who came through Watch.</summary>
+        static void LiveStreamWays()
+        {
+            var riders = Node("PlayerManager", null, typeof(PlayerManager));
+            Set(riders.GetComponent<PlayerManager>(), "playerPrefab", RiderPrefab().GetComponent<PlayerController>());
         }
     }
 }

@@ -14,6 +14,7 @@ namespace Host
         {
             var canvas = UIScene();
             var manager = TopSceneManagerNode();
+            LiveStreamWays();
 
             var screen = Node("LiveStream", canvas, typeof(LivestreamController), typeof(UIZoomScreen), typeof(LivechatManager));
             var live = screen.GetComponent<LivestreamController>();

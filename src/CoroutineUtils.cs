@@ -72,8 +72,8 @@ public class CoroutineUtils
 
     private static IEnumerator ByTotalTime(float totalTime, int steps, Action onFinish, Action<int> onTick)
     {
-        if (steps < 1) steps = 1;
-        float step = totalTime / steps;
+        // No steps: no tick, onFinish at once (a start with no count-down).
+        float step = steps > 0 ? totalTime / steps : 0;
         for (int i = 0; i < steps; i++)
         {
             onTick?.Invoke(i);

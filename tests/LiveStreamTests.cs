@@ -201,7 +201,7 @@ namespace Tests
             GameServer.Endpoints.Subscribe(server.Store.List("riders").OfType<JsonObject>().First(r => (int)r["userId"] == 1), server.Store.List("plans")[0].AsObject());
 
         /// <summary>Logs in and opens Watch: the live section shows from the screen's first frame.</summary>
-        static Player Watching(string email, string password)
+        internal static Player Watching(string email, string password)
         {
             var player = PlayerFixture.Start(new StringWriter());
             Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Title/loginPanel/btnLogin [button]")), player.Show());

@@ -79,6 +79,51 @@ namespace Tests
             Rides(player);
         }
 
+        [Fact]
+        public void AStartedRacesSpectatorRidesNothingAndStartsWithTheRoom()
+        {
+            using var server = ServerFixture.Start();
+            Shorten(server, 6);
+            server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 6)["startInSeconds"] = -60.0;
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click btnRace");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("raceScreen/btnSpectator [button]")), player.Show());
+            player.Execute("click raceScreen/btnSpectator");
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
+            Assert.Equal("RACE_6", RoomManager.Instance.GameRoom.RoomName);
+            Assert.Equal(3, RoomManager.mode);
+            // The race began a minute ago: no time is left to wait, the count-down runs and the room starts the spectator.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("イベント開始まで　あと 00:00:00")), player.Show());
+            Assert.True(player.WaitUntil(() => GameController.Instance.TimeCount > 0, 15f), player.Show());
+            Spectates("RACE_6");
+        }
+
+        [Fact]
+        public void TheLiveScreensVRJoinSpectatesTheCourseAtOnce()
+        {
+            using var server = ServerFixture.Start();
+            Shorten(server, 1);
+            var player = LiveStreamTests.Watching("rider2@example.com", "password2");
+            player.Execute("click VRButton");
+            Assert.True(player.WaitUntil(() => player.Find("VRContent(Clone)")?.GetComponent<VRContentElement>().course != null), player.Show());
+            player.Execute("click VRContent(Clone)/join");
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
+            Assert.Equal("VR_1", RoomManager.Instance.GameRoom.RoomName);
+            Assert.Equal(5, RoomManager.mode);
+            // Mode 5 has no count-down: the spectator's START is answered at once.
+            Assert.True(player.WaitUntil(() => GameController.Instance.IsRacing && GameController.Instance.TimeCount > 0, 15f), player.Show());
+            Spectates("VR_1");
+        }
+
+        /// <summary>The client is its room's spectator, not one of its riders, and rides nothing.</summary>
+        static void Spectates(string roomName)
+        {
+            var state = (GameRoomState)RoomServer.Rooms.Single(r => r.RoomName == roomName).State;
+            Assert.Empty(state.players);
+            Assert.Equal(RoomManager.Instance.GameRoom.GetSessionId(), Assert.Single(state.spectators.Values).sessionId);
+            Assert.Null(PlayerManager.Instance.LocalBiker);
+        }
+
         /// <summary>The ride starts; a test rider's demo button moves it on.</summary>
         static void Rides(Player player)
         {
