@@ -19,6 +19,7 @@ namespace Tests
         public void TheShareRideScreensRaceButtonRidesTheFocusedRidesCourseFree()
         {
             using var server = ServerFixture.Start();
+            Fresh("FREERIDE_1");
             Shorten(server, 1);
             var player = HomeTests.AtHome("rider2@example.com", "password2");
             player.Execute("click btnFreeRideMode");
@@ -30,12 +31,14 @@ namespace Tests
             Assert.Equal("FREERIDE_1", RoomManager.Instance.GameRoom.RoomName);
             Assert.Equal(1, RoomManager.mode);
             Rides(player);
+            Fresh("FREERIDE_1");
         }
 
         [Fact]
         public void AtTheLobbysCountdownTheReadyHostRidesTheShareRidesCourse()
         {
             using var server = ServerFixture.Start();
+            Fresh("SHARE_RIDE_1");
             // Ride 1 on course 2: the room's course is the ride's, not the one its id names.
             server.Store.List("shareRides").OfType<JsonObject>().First(r => (int)r["id"] == 1)["courseId"] = 2;
             Shorten(server, 2);
@@ -55,12 +58,14 @@ namespace Tests
             Assert.Equal(6, RoomManager.mode);
             Rides(player);
             Assert.Equal(3, RoomManager.Instance.GameRoom.GetMapPoints().Length);
+            Fresh("SHARE_RIDE_1");
         }
 
         [Fact]
         public void HomesDemoButtonJoinsTheRegisteredEventWhichWaitsForItsStart()
         {
             using var server = ServerFixture.Start();
+            Fresh("EVENT_3");
             Shorten(server, 3);
             server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 3)["startInSeconds"] = 12.0;
             server.Store.List("reservations").Add(new JsonObject { ["courseId"] = 3, ["userId"] = 2 });
@@ -77,21 +82,14 @@ namespace Tests
             Assert.Equal(2, RoomManager.mode);
             Assert.True(player.WaitUntil(() => player.Show().Contains("イベント開始まで　あと 00:00:0")), player.Show());
             Rides(player);
+            Fresh("EVENT_3");
         }
 
         [Fact]
         public void AStartedRacesSpectatorRidesNothingAndStartsWithTheRoom()
         {
             using var server = ServerFixture.Start();
-            Shorten(server, 6);
-            server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 6)["startInSeconds"] = -60.0;
-            var player = HomeTests.AtHome("rider2@example.com", "password2");
-            player.Execute("click btnRace");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("raceScreen/btnSpectator [button]")), player.Show());
-            player.Execute("click raceScreen/btnSpectator");
-            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
-            Assert.Equal("RACE_6", RoomManager.Instance.GameRoom.RoomName);
-            Assert.Equal(3, RoomManager.mode);
+            var player = SpectatingTheStarted(server, 6, "raceScreen", "btnRace", "RACE_6", 3);
             // The race began a minute ago: no time is left to wait, the count-down runs and the room starts the spectator.
             Assert.True(player.WaitUntil(() => player.Show().Contains("イベント開始まで　あと 00:00:00")), player.Show());
             Assert.True(player.WaitUntil(() => GameController.Instance.TimeCount > 0, 15f), player.Show());
@@ -99,9 +97,36 @@ namespace Tests
         }
 
         [Fact]
+        public void AStartedEventsSpectateButtonSpectatesWithNoCountDown()
+        {
+            using var server = ServerFixture.Start();
+            var player = SpectatingTheStarted(server, 3, "eventScreen", "btnEvent", "EVENT_3", 5);
+            Assert.True(player.WaitUntil(() => GameController.Instance.IsRacing && GameController.Instance.TimeCount > 0, 15f), player.Show());
+            Spectates("EVENT_3");
+        }
+
+        /// <summary>rider2 at the event or race map of a course that started a minute ago, its spectate button pressed:
+        /// GameScene in the course's room.</summary>
+        static Player SpectatingTheStarted(GameServer.Server server, int courseId, string screen, string open, string roomName, int mode)
+        {
+            Fresh(roomName);
+            Shorten(server, courseId);
+            server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == courseId)["startInSeconds"] = -60.0;
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click " + open);
+            Assert.True(player.WaitUntil(() => player.Show().Contains(screen + "/btnSpectator [button]")), player.Show());
+            player.Execute($"click {screen}/btnSpectator");
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
+            Assert.Equal(roomName, RoomManager.Instance.GameRoom.RoomName);
+            Assert.Equal(mode, RoomManager.mode);
+            return player;
+        }
+
+        [Fact]
         public void TheLiveScreensVRJoinSpectatesTheCourseAtOnce()
         {
             using var server = ServerFixture.Start();
+            Fresh("VR_1");
             Shorten(server, 1);
             var player = LiveStreamTests.Watching("rider2@example.com", "password2");
             player.Execute("click VRButton");
@@ -115,13 +140,14 @@ namespace Tests
             Spectates("VR_1");
         }
 
-        /// <summary>The client is its room's spectator, not one of its riders, and rides nothing.</summary>
+        /// <summary>The client is its room's spectator, not one of its riders, and rides nothing; the room is closed.</summary>
         static void Spectates(string roomName)
         {
             var state = (GameRoomState)RoomServer.Rooms.Single(r => r.RoomName == roomName).State;
             Assert.Empty(state.players);
             Assert.Equal(RoomManager.Instance.GameRoom.GetSessionId(), Assert.Single(state.spectators.Values).sessionId);
             Assert.Null(PlayerManager.Instance.LocalBiker);
+            Fresh(roomName);
         }
 
         /// <summary>The ride starts; a test rider's demo button moves it on.</summary>
@@ -135,6 +161,12 @@ namespace Tests
 
         static jp.co.galvivio.Application.RoomManagement.Player Local() =>
             PlayerManager.Instance.GetPlayerController(RoomManager.Instance.GameRoom.GetSessionId())?.Player;
+
+        /// <summary>The room of that name is closed (a player that stops leaves its rooms open in this process).</summary>
+        static void Fresh(string roomName)
+        {
+            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == roomName).ToList()) room.Disconnect();
+        }
 
         static int Row(Player player, string name) =>
             player.Show().Split('\n').Where(l => l.Contains("ItemListCourse(Clone)/text")).ToList().FindIndex(l => l.Contains(name)) + 1;
