@@ -100,6 +100,7 @@ namespace Host
                 Set(game, field, result.GetComponent<Canvas>());
             }
             GameReconnect(canvas);
+            GameWays(canvas, game);
         }
     
 

@@ -1,0 +1,178 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using Colyseus.Server;
+using Host;
+using jp.co.galvivio.Application.RoomManagement;
+using UnityEngine.SceneManagement;
+using Player = Host.Player;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The other ways into the ride (issue 15, job 8): the free ride and the share ride from the share-ride
+    /// screen, the event and the race from home's join buttons, their spectators, the VR spectator from the live screen.
+    /// Each reaches GameScene and the ride's start on a course shortened to a few dozen metres.</summary>
+    [Collection("player")]
+    public class WaysInTests
+    {
+        [Fact]
+        public void TheShareRideScreensRaceButtonRidesTheFocusedRidesCourseFree()
+        {
+            using var server = ServerFixture.Start();
+            Fresh("FREERIDE_1");
+            Shorten(server, 1);
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click btnFreeRideMode");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"湖畔シェアライド\"")), player.Show());
+            player.Execute($"click ItemListCourse(Clone)#{Row(player, "湖畔シェアライド")}");
+            Assert.True(player.WaitUntil(() => RuntimeData.courseInfo?.ID == "1"), player.Show());
+            player.Execute("click freerideScreen/btnRace");
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
+            Assert.Equal("FREERIDE_1", RoomManager.Instance.GameRoom.RoomName);
+            Assert.Equal(1, RoomManager.mode);
+            Rides(player);
+            Fresh("FREERIDE_1");
+        }
+
+        [Fact]
+        public void AtTheLobbysCountdownTheReadyHostRidesTheShareRidesCourse()
+        {
+            using var server = ServerFixture.Start();
+            Fresh("SHARE_RIDE_1");
+            // Ride 1 on course 2: the room's course is the ride's, not the one its id names.
+            server.Store.List("shareRides").OfType<JsonObject>().First(r => (int)r["id"] == 1)["courseId"] = 2;
+            Shorten(server, 2);
+            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "SHARE_RIDE_LOBBY_1").ToList()) room.Disconnect();
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click btnFreeRideMode");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"湖畔シェアライド\"")), player.Show());
+            player.Execute($"click ItemListCourse(Clone)#{Row(player, "湖畔シェアライド")}");
+            Assert.True(player.WaitUntil(() => RuntimeData.currentFocusShareRide?.id == 1 && player.Show().Contains("freerideScreen/btnJoinSR [button]")), player.Show());
+            player.Execute("click btnJoinSR");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("joinSRPanel/btnReady [button]")), player.Show());
+            player.Execute("click btnReady");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備完了\"")), player.Show());
+            ((ShareRideLobbyHandler)RoomServer.Rooms.Single(r => r.RoomName == "SHARE_RIDE_LOBBY_1")).StartAt = System.DateTime.UtcNow.AddSeconds(1);
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene", 15f), player.Show());
+            Assert.Equal("SHARE_RIDE_1", RoomManager.Instance.GameRoom.RoomName);
+            Assert.Equal(6, RoomManager.mode);
+            Rides(player);
+            Assert.Equal(3, RoomManager.Instance.GameRoom.GetMapPoints().Length);
+            Fresh("SHARE_RIDE_1");
+        }
+
+        [Fact]
+        public void HomesDemoButtonJoinsTheRegisteredEventWhichWaitsForItsStart()
+        {
+            using var server = ServerFixture.Start();
+            Fresh("EVENT_3");
+            Shorten(server, 3);
+            server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 3)["startInSeconds"] = 12.0;
+            server.Store.List("reservations").Add(new JsonObject { ["courseId"] = 3, ["userId"] = 2 });
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            // The event list reads the registered events; back home, the join buttons offer the one about to start.
+            player.Execute("click btnEvent");
+            Assert.True(player.WaitUntil(() => RuntimeData.registeredEvents?.Length == 1), player.Show());
+            player.Execute("click templateScreen/btnBackToHome");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("joinButtons/btnDemo [button]")), player.Show());
+            player.Execute("wait 1");
+            player.Execute("click joinButtons/btnDemo");
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
+            Assert.Equal("EVENT_3", RoomManager.Instance.GameRoom.RoomName);
+            Assert.Equal(2, RoomManager.mode);
+            Assert.True(player.WaitUntil(() => player.Show().Contains("イベント開始まで　あと 00:00:0")), player.Show());
+            Rides(player);
+            Fresh("EVENT_3");
+        }
+
+        [Fact]
+        public void AStartedRacesSpectatorRidesNothingAndStartsWithTheRoom()
+        {
+            using var server = ServerFixture.Start();
+            var player = SpectatingTheStarted(server, 6, "raceScreen", "btnRace", "RACE_6", 3);
+            // The race began a minute ago: no time is left to wait, the count-down runs and the room starts the spectator.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("イベント開始まで　あと 00:00:00")), player.Show());
+            Assert.True(player.WaitUntil(() => GameController.Instance.TimeCount > 0, 15f), player.Show());
+            Spectates("RACE_6");
+        }
+
+        [Fact]
+        public void AStartedEventsSpectateButtonSpectatesWithNoCountDown()
+        {
+            using var server = ServerFixture.Start();
+            var player = SpectatingTheStarted(server, 3, "eventScreen", "btnEvent", "EVENT_3", 5);
+            Assert.True(player.WaitUntil(() => GameController.Instance.IsRacing && GameController.Instance.TimeCount > 0, 15f), player.Show());
+            Spectates("EVENT_3");
+        }
+
+        /// <summary>rider2 at the event or race map of a course that started a minute ago, its spectate button pressed:
+        /// GameScene in the course's room.</summary>
+        static Player SpectatingTheStarted(GameServer.Server server, int courseId, string screen, string open, string roomName, int mode)
+        {
+            Fresh(roomName);
+            Shorten(server, courseId);
+            server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == courseId)["startInSeconds"] = -60.0;
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click " + open);
+            Assert.True(player.WaitUntil(() => player.Show().Contains(screen + "/btnSpectator [button]")), player.Show());
+            player.Execute($"click {screen}/btnSpectator");
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
+            Assert.Equal(roomName, RoomManager.Instance.GameRoom.RoomName);
+            Assert.Equal(mode, RoomManager.mode);
+            return player;
+        }
+
+        [Fact]
+        public void TheLiveScreensVRJoinSpectatesTheCourseAtOnce()
+        {
+            using var server = ServerFixture.Start();
+            Fresh("VR_1");
+            Shorten(server, 1);
+            var player = LiveStreamTests.Watching("rider2@example.com", "password2");
+            player.Execute("click VRButton");
+            Assert.True(player.WaitUntil(() => player.Find("VRContent(Clone)")?.GetComponent<VRContentElement>().course != null), player.Show());
+            player.Execute("click VRContent(Clone)/join");
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
+            Assert.Equal("VR_1", RoomManager.Instance.GameRoom.RoomName);
+            Assert.Equal(5, RoomManager.mode);
+            // Mode 5 has no count-down: the spectator's START is answered at once.
+            Assert.True(player.WaitUntil(() => GameController.Instance.IsRacing && GameController.Instance.TimeCount > 0, 15f), player.Show());
+            Spectates("VR_1");
+        }
+
+        /// <summary>The client is its room's spectator, not one of its riders, and rides nothing; the room is closed.</summary>
+        static void Spectates(string roomName)
+        {
+            var state = (GameRoomState)RoomServer.Rooms.Single(r => r.RoomName == roomName).State;
+            Assert.Empty(state.players);
+            Assert.Equal(RoomManager.Instance.GameRoom.GetSessionId(), Assert.Single(state.spectators.Values).sessionId);
+            Assert.Null(PlayerManager.Instance.LocalBiker);
+            Fresh(roomName);
+        }
+
+        /// <summary>The ride starts; a test rider's demo button moves it on.</summary>
+        static void Rides(Player player)
+        {
+            Assert.True(player.WaitUntil(() => GameController.Instance != null && GameController.Instance.IsRacing && Local() != null, 20f), player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("groupControllerDemo/btnSpeedUp [button]")), player.Show());
+            for (var i = 0; i < 20; i++) player.Execute("click btnSpeedUp");
+            Assert.True(player.WaitUntil(() => Local().distance > 0), player.Show());
+        }
+
+        static jp.co.galvivio.Application.RoomManagement.Player Local() =>
+            PlayerManager.Instance.GetPlayerController(RoomManager.Instance.GameRoom.GetSessionId())?.Player;
+
+        /// <summary>The room of that name is closed (a player that stops leaves its rooms open in this process).</summary>
+        static void Fresh(string roomName)
+        {
+            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == roomName).ToList()) room.Disconnect();
+        }
+
+        static int Row(Player player, string name) =>
+            player.Show().Split('\n').Where(l => l.Contains("ItemListCourse(Clone)/text")).ToList().FindIndex(l => l.Contains(name)) + 1;
+
+        static void Shorten(GameServer.Server server, int courseId) =>
+            server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == courseId)["points"] =
+                JsonNode.Parse("[[35.3, 138.7, 500], [35.3002, 138.7, 501], [35.3004, 138.7, 503]]");
+    }
+}
