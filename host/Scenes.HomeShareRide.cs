@@ -59,7 +59,7 @@ namespace Host
             LeaveEmpty(control, "mapboxComponent");
             control.camPivot = pivot.transform;
 
-            // The header's panel: the controller open on the map screens, its panel closed until create or edit.
+            // The header's panel, closed until create or edit.
             var template = canvas.GetComponentInChildren<TemplateScreen>(true);
             var header = template.gameObject;
             var controller = header.transform.Find("createSRController").GetComponent<CreateShareRideController>();
@@ -78,6 +78,8 @@ namespace Host
             Set(controller, "_srCourseSettingController", Form(setting));
             foreach (var (button, label) in new[] { ("btnSelectedCourse", "次へ"), ("btnCancelCreate", "削除"), ("btnCreateCourse", "シェアライド作成"), ("btnBack", "閉じる") })
                 Set(controller, button, Label(Node(button, panel, typeof(Button)), label).GetComponent<Button>());
+            // The controller belongs to the share-ride screen (its create and edit buttons), awake only while that is open.
+            controller.transform.SetParent(screen.transform, false);
             controller.gameObject.SetActive(true);
         }
 
