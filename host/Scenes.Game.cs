@@ -92,13 +92,21 @@ namespace Host
                 var web = Node("WebviewObj", result);
                 Node("btnCloseWebView", web, typeof(Button));
                 Set(screen, "WebviewObj", web);
-                // A result row's rider is set by the screen.
-                var slot = Asset("Prefabs/PlayerResultSlot", typeof(PlayerResultSlot));
+                // A result row's rider is set by the screen; its rank, name and time are three texts.
+                EngineHost.RegisterPrefab("Prefabs/PlayerResultSlot", () =>
+                {
+                    var row = Node("PlayerResultSlot", null, typeof(PlayerResultSlot));
+                    foreach (var text in new[] { "txtRank", "txtName", "txtTime" })
+                        Set(row.GetComponent<PlayerResultSlot>(), text, Node(text, row, typeof(Text)).GetComponent<Text>());
+                    return row;
+                });
+                var slot = Resources.Load<GameObject>("Prefabs/PlayerResultSlot");
                 LeaveUnset(slot.GetComponent<PlayerResultSlot>(), "bikePlayer");
                 Set(screen, "playerResultSlot", slot);
                 Set(screen, "famousPlace", Node("famousPlace", result, typeof(VideoTimeService), typeof(FamousPlaceViewModel)).GetComponent<FamousPlaceViewModel>());
                 Set(game, field, result.GetComponent<Canvas>());
             }
+            GameGhosts(canvas, video);
         }
     
 

@@ -149,6 +149,8 @@ public class PlayerManager : SingletonMonoBehaviour<PlayerManager>
         }
         rider.Init(indexInList);
         rider.CurrentBikePlayer.PrepareModel();
+        if (player.type == PlayerType.GHOST.ToPlayerString())
+            FindObjectOfType<GhostInfoMainScreen>(true)?.LoadData(rider.CurrentBikePlayer);
         OnPlayerJoinGame?.Invoke(player);
     }
 

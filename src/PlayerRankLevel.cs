@@ -58,7 +58,7 @@ public class PlayerRecord
 /// and playerResultSlot are the objects that show it during and after the ride.
 /// </summary>
 [Serializable]
-public class GhostInfo
+public class GhostInfo : IComparable<GhostInfo>
 {
     public int id;
     public int time;
@@ -68,4 +68,7 @@ public class GhostInfo
     public string iconUrl;
     [NonSerialized] public BikePlayer bikePlayer;
     [NonSerialized] public PlayerResultSlot playerResultSlot;
+
+    // The result's ranking sorts by time, fastest first.
+    public int CompareTo(GhostInfo other) => time.CompareTo(other.time);
 }

@@ -53,6 +53,7 @@ namespace Colyseus.Server
 			SetField(State, "name", RoomName);
 			SetField(State, "mode", RoomName.Substring(0, RoomName.LastIndexOf('_')));
 			SetField(State, "gameData", new JArray(points.Select(p => new JObject { ["x"] = p.x, ["y"] = p.y, ["z"] = p.z })).ToString());
+			AddReplays(options);
 		}
 
 		public override void OnJoin(RoomClient client, JObject options)
@@ -144,6 +145,7 @@ namespace Colyseus.Server
 				if (distance >= last.distance) Finish(pair.Key, pair.Value);
 			}
 			Rank();
+			AnnouncePlaces();
 		}
 
 		// Finished riders keep their finishing rank; the others follow by distance. (Each rider is one object of
@@ -161,6 +163,7 @@ namespace Colyseus.Server
 			var player = rider.Player;
 			SetField(player, "state", "finish");
 			SetField(player, "rank", ++finished);
+			if (replays.Contains(sessionId)) return;
 			var result = new JObject
 			{
 				["userId"] = rider.UserId, ["courseId"] = courseId, ["calories"] = rider.Calories,
