@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Ghosts, NPCs, challenges and landmarks of a training ride (mode 4): the training list's chosen ghost and
+    /// <summary>Ghosts, NPCs and landmarks of a training ride (mode 4): the training list's chosen ghost and
     /// NPCs join the game room stand-in as players that replay their recorded times; GhostInfoMainScreen follows the
     /// ghost; the result ranks them by time. The tests shorten the free training course (81) to a few dozen metres and
     /// its recorded times with it.</summary>
@@ -19,28 +19,58 @@ namespace Tests
         {
             using var server = ServerFixture.Start();
             Shorten(server);
-            var player = TrainingTests.AtCourse("rider2@example.com", "password2", 1);
+            var player = AtCourse();
             player.Execute("click ItemListGhost(Clone)#4");
             player.Execute("click npcToggle");
             player.Execute("click btnRaceWithGhost");
             Ride(player);
-            Assert.True(player.WaitUntil(() => player.Show().Contains("historyStatusBoard/history/HistoryMessageItem(Clone)/Text")), player.Show());
-            System.IO.File.WriteAllText("/tmp/hP_show1.txt", player.Show());
-            Assert.True(player.WaitUntil(() => player.Show().Contains("canvasResult/"), 20f), player.Show());
-            player.Execute("wait 1");
-            System.IO.File.WriteAllText("/tmp/hP_show.txt", player.Show() + string.Join("\n", UnityEngine.Object.FindObjectsOfType<PlayerResultSlot>().Select(s =>
-                string.Join(",", new[] { "txtRank", "txtName", "txtTime" }.Select(f => { var t = (UnityEngine.UI.Text)typeof(PlayerResultSlot).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(s); return t == null ? "null" : t.name + "=" + t.text + ":" + t.gameObject.activeInHierarchy; })))));
+            // The pro ghost's panel: its name, its ridden distance and the gap to it.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("ghostInfoMainScreen/distance \"ゴーストまでの距離 ")), player.Show());
+            Assert.Contains("ghostInfoMainScreen/Name \"プロライダー\"", player.Show());
+            // Each passes the course's place, which the status board tells (the rider's own passing is not told).
+            Assert.True(player.WaitUntil(() => TrainingTests.Lines(player.Show(), "HistoryMessageItem(Clone)/Text").Length == 3), player.Show());
+            Assert.Equal(new[] { "\"ライダー1さんが湖の橋を通過しました。\"", "\"ライダー1さんが湖の橋を通過しました。\"", "\"プロライダーさんが湖の橋を通過しました。\"" },
+                TrainingTests.Lines(player.Show(), "HistoryMessageItem(Clone)/Text").OrderBy(l => l.Length));
+            Assert.True(player.WaitUntil(() => player.Show().Contains("ghostInfoMainScreen/roadPass \"44.50m\"")), player.Show());
+
+            // The result ranks the ghost, the NPCs (results 9 and 10) and the rider by time; only the rider's ride is recorded.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("canvasResult/txtEventRank \"4\""), 20f), player.Show());
+            Assert.True(player.WaitUntil(() => TrainingTests.Lines(player.Show(), "PlayerResultSlot(Clone)/txtRank").SequenceEqual(new[] { "\"1st\"", "\"2nd\"", "\"3rd\"", "\"4th\"" })), player.Show());
+            Assert.Equal(new[] { "\"プロライダー\"", "\"ライダー1\"", "\"ライダー1\"", "\"ライダー2\"" }, TrainingTests.Lines(player.Show(), "PlayerResultSlot(Clone)/txtName"));
+            Assert.Equal(new[] { "\"00:00:04\"", "\"00:00:04\"", "\"00:00:05\"" }, TrainingTests.Lines(player.Show(), "PlayerResultSlot(Clone)/txtTime").Take(3));
+            Assert.Single(server.Store.List("results").OfType<JsonObject>().Where(r => (int)r["courseId"] == 81 && (int)r["id"] > 10));
+            Assert.Equal(2, (int)server.Store.List("results").Last()["userId"]);
+            player.Execute("click canvasResult/btnBack");
+            Assert.True(player.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeScene", 10f), player.Show());
         }
 
-        /// <summary>Course 81 cut to about 44 m, its results and pro ghost two hundred times faster.</summary>
+        /// <summary>No training room of course 81 left; course 81 cut to about 44 m, its results and pro ghost two hundred times faster.</summary>
         static void Shorten(GameServer.Server server)
         {
+            // A training room an earlier test left is not joined.
+            foreach (var room in Colyseus.Server.RoomServer.Rooms.Where(r => r.RoomName == "TRAINING_81").ToList()) room.Disconnect();
             var course = server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 81);
             course["points"] = JsonNode.Parse("[[35.3, 138.7, 500], [35.3002, 138.7, 501], [35.3004, 138.7, 503]]");
             foreach (var record in server.Store.List("results").OfType<JsonObject>().Where(r => (int)r["courseId"] == 81)
                 .Concat(server.Store.List("ghosts").OfType<JsonObject>()))
                 record["time"] = JsonNode.Parse(((int)record["time"] / 200).ToString());
             server.Store.List("places").Add(JsonNode.Parse("{\"id\": 9, \"courseId\": 81, \"name\": \"湖の橋\", \"description\": \"\", \"altitude\": \"501\", \"longitude\": \"138.7\", \"latitude\": \"35.3001\", \"videoTime\": 2}"));
+        }
+
+        /// <summary>rider2 (a test rider) at the training list with course 81 picked.</summary>
+        static Player AtCourse()
+        {
+            RuntimeData.currentFocusShareRide = null;
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click homeScreen/btnTraining");
+            Assert.True(player.WaitUntil(() => TrainingTests.Lines(player.Show(), "ItemListCourse(Clone)/text").Length == 2), player.Show());
+            // A test rider's share-ride map loads its first course into the ride's course info in the background: the
+            // training course is picked after that.
+            player.WaitUntil(() => RuntimeData.currentFocusShareRide != null, 3f);
+            player.Execute("wait 1");
+            player.Execute("click ItemListCourse(Clone)#1");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListGhost(Clone)/txtName \"プロライダー\"") && RuntimeData.courseInfo?.ID == "81"), player.Show());
+            return player;
         }
 
         /// <summary>Into the ride; the demo speed up to 20 km/h.</summary>
