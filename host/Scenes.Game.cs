@@ -99,6 +99,7 @@ namespace Host
                 Set(screen, "famousPlace", Node("famousPlace", result, typeof(VideoTimeService), typeof(FamousPlaceViewModel)).GetComponent<FamousPlaceViewModel>());
                 Set(game, field, result.GetComponent<Canvas>());
             }
+            GameItems(canvas, game);
         }
     
 

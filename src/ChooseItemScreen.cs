@@ -72,9 +72,9 @@ public class ChooseItemScreen : MonoBehaviour
 
     private void OnSlotItemClick(UIChooseItemSlot item)
     {
-        // Clears the matching scroll item by master item id as well as the slot itself, so both
-        // sides stay in step.
-        itemScroll.ListItems.FirstOrDefault(x => (x.CurrentData as ChooseSkillItemData).masterItem.Id == item.MasterItem.Id).UnSelect();
+        // Clears the matching scroll item by master item id (an empty slot has none) as well as the
+        // slot itself, so both sides stay in step.
+        itemScroll.ListItems.FirstOrDefault(x => (x.CurrentData as ChooseSkillItemData).masterItem.Id == item.MasterItem.Id)?.UnSelect();
         item.UnSelect();
     }
 }

@@ -194,15 +194,15 @@ public class GameController : SingletonMonoBehaviour<GameController>
 		StartCoroutine(CreatAllPlayer());
 	}
 	/// <summary>
-	/// PrepareStart may set isRacing, so item selection opens only when the race has not started
-	/// yet.
+	/// Item selection opens only when the race has not started yet, checked before PrepareStart
+	/// (which sets isRacing at once in modes 2 and 3).
 	/// </summary>
 	private void OnVideoLoaded()
 	{
 		Debug.Log("OnVideoLoaded");
-		PrepareStart();
 		if (!isRacing)
 			OpenSelectItemView();
+		PrepareStart();
 	}
 
 	/// <summary>
@@ -609,8 +609,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
 		}
 		else
 		{
-			// In modes 2 and 3 isRacing is set here, so OnVideoLoaded does not open item selection
-			// after this point.
+			// In modes 2 and 3 isRacing is set here; OnVideoLoaded has opened item selection before.
 			timeCount = 0;
 			isRacing = true;
 			ShowTextCountTime(timeCount);

@@ -166,7 +166,7 @@ namespace Tests
         }
 
         /// <summary>The rider's world room tells its riders about a course (the body is the course as JSON).</summary>
-        static void Notify(string type, string course)
+        internal static void Notify(string type, string course)
         {
             var session = RoomManager.Instance.WorldRoom.GetSessionId();
             var world = RoomServer.Rooms.Single(r => r.RoomName == "WORLDROOM" && r.Clients.Any(c => c.SessionId == session));

@@ -2,7 +2,7 @@
 // no catalog or asset bundle: LoadAssetAsync<T>(key) reads the plain file shipped as
 // StreamingAssets/Addressables/<key> (or <key>.json): JSON into T with Newtonsoft (a ScriptableObject is
 // created and populated, public and [SerializeField] fields); a Sprite or Texture is a blank placeholder named
-// after the key; a GameObject is the prefab of that name from the host's prefab list (Resources.Load). Loads
+// after the key; a GameObject is the prefab of that name from the host's prefab list (Resources.Load), a component that prefab's. Loads
 // finish at once.
 using System;
 using System.Collections.Generic;
@@ -47,6 +47,7 @@ namespace UnityEngine.AddressableAssets
 			if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(2, 2) { name = key };
 			// A prefab comes from the host's prefab list (Resources), or is a blank one.
 			if (type == typeof(GameObject)) return Resources.Load<GameObject>(key);
+			if (typeof(Component).IsAssignableFrom(type)) return Resources.Load<GameObject>(key).GetComponent(type);
 			if (type == typeof(IList<Sprite>)) return Enumerable.Range(0, 16).Select(i => BlankSprite($"{key}_{i}")).ToList();
 			string path = Path.Combine(Application.streamingAssetsPath, "Addressables", key);
 			if (!File.Exists(path) && File.Exists(path + ".json")) path += ".json";

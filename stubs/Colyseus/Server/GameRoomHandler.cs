@@ -102,6 +102,7 @@ namespace Colyseus.Server
 					foreach (var each in riders.Values) SetField(each.Player, "state", "playing");
 					Broadcast("START");
 					break;
+				case "item": OnItem(client, payload); break;
 				case "UPDATE_POSITION":
 					if ((string)GetField(rider.Player, "state") == "finish") break;
 					foreach (var name in new[] { "speed", "power", "calories", "cadence", "heartRate", "lacticAcid", "pwr" })
