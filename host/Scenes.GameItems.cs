@@ -27,7 +27,14 @@ namespace Host
             for (var i = 0; i < slots.Length; i++)
                 slots[i] = Node("slot" + (i + 1), screen, typeof(UIChooseItemSlot)).GetComponent<UIChooseItemSlot>();
             Set(choose, "chooseItemSlot", slots);
-            EngineHost.RegisterPrefab("Prefabs/ChooseSkillItem", () => Node("ChooseSkillItem", null, typeof(UIChooseSkillItem)));
+            // A row's texts are three objects (the field rule would point them all at one Text).
+            EngineHost.RegisterPrefab("Prefabs/ChooseSkillItem", () =>
+            {
+                var row = Node("ChooseSkillItem", null, typeof(UIChooseSkillItem));
+                foreach (var field in new[] { "nameText", "descriptionText", "m_amount" })
+                    Set(row.GetComponent<UIChooseSkillItem>(), field, Node(field, row, typeof(Text)).GetComponent<Text>());
+                return row;
+            });
             Set(choose, "itemScroll", Scroll<UIScrollBase>("itemScroll", screen, Resources.Load<GameObject>("Prefabs/ChooseSkillItem").GetComponent<UIChooseSkillItem>()));
             Set(choose, "itemSkillController", controller);
             EngineHost.AddPersistentListener(Label(Node("btnClose", screen, typeof(Button)), "決定").GetComponent<Button>().onClick, choose, nameof(ChooseItemScreen.OnClose));
