@@ -9,7 +9,7 @@ namespace Host
         /// <summary>GameScene's race items: the item choice before the start (ChooseItemScreen: its three slots, the owned
         /// items' list and its close button; hidden until the game controller opens it), the ride's three item buttons
         /// (ItemSkillController's UIItemSkill, shown as items are loaded), the item effects (prefabs by the master skills'
-        /// effect paths) and the post-process volume that a blocked view turns on.</summary>
+        /// effect paths), the post-process volume that a blocked view turns on, and the race layout's holders and intro canvas.</summary>
         static void GameItems(GameObject canvas, GameController game)
         {
             var controller = Node("itemSkill", canvas, typeof(ItemSkillController)).GetComponent<ItemSkillController>();
@@ -46,6 +46,12 @@ namespace Host
             var volume = Node("PostProcessVolume", null, typeof(PostProcessVolume)).GetComponent<PostProcessVolume>();
             volume.enabled = false;
             Set(game, "postProcessVolume", volume);
+
+            // The race layout (modes 2 and 3) moves the map, the rider list and the meter as UI objects; the live start
+            // slides the intro canvas's panels in. (Helper O's GameWays part builds the same: one of the two goes at the merge.)
+            foreach (var field in new[] { "MapHolder", "PlayerListHolder", "Meter" })
+                Set(game, field, Node(field, canvas));
+            Set(game, "InfoCanvas", Node("InfoCanvas", canvas, typeof(Canvas), typeof(IntroCavasManager)));
         }
     }
 }

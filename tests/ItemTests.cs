@@ -31,6 +31,7 @@ namespace Tests
             player.Execute("click chooseItemScreen/btnClose");
             Assert.Equal(new[] { 1 }, RuntimeData.itemSelected);
             Assert.True(player.WaitUntil(() => player.Show().Contains("itemSkill1/m_amount \"2\"")), player.Show());
+            Start(player);
 
             // The boost: one taken from the stock, the sent speed up by its value.
             GameController.playerStats.Speed = 20;
@@ -56,12 +57,21 @@ namespace Tests
             Assert.True(player.WaitUntil(() => player.Show().Contains("ChooseSkillItem(Clone)/nameText \"ブースト\""), 15f), player.Show());
             player.Execute("click ChooseSkillItem(Clone)/btnClick");
             player.Execute("click chooseItemScreen/btnClose");
+            Start(player);
             // Another device of the rider used the last one: the server refuses, the stock shown stays.
             Rider(server)["items"][0]["quantity"] = 0;
             player.Execute("click itemSkill1/m_activeButton");
             player.Execute("wait 1");
             Assert.Contains("itemSkill1/m_amount \"1\"", player.Show());
             Assert.Equal(0, (int)Rider(server)["items"][0]["quantity"]);
+        }
+
+        /// <summary>The race's start time is reached: the room's waiting time (sent here as the room would once the start
+        /// is past) starts the live countdown, which keeps the chosen items and starts the ride.</summary>
+        static void Start(Player player)
+        {
+            RoomServer.Rooms.Single(r => r.RoomName == "RACE_6").Broadcast("WAITING_TIME", 0f);
+            Assert.True(player.WaitUntil(() => PlayerManager.Instance.GetPlayerController(RoomManager.Instance.GameRoom.GetSessionId()) != null, 15f), player.Show());
         }
 
         static JsonObject Rider(GameServer.Server server) =>
@@ -74,6 +84,8 @@ namespace Tests
         /// button (the race map screen read the registered races first) into GameScene.</summary>
         static Player AtRace(GameServer.Server server)
         {
+            // A race room left open by an earlier player of this process.
+            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "RACE_6").ToList()) room.Disconnect();
             // Only the race: rider1's seeded event, two minutes ahead, would take the join buttons.
             server.Store.List("reservations").Clear();
             server.Store.List("reservations").Add(new JsonObject { ["courseId"] = 6, ["userId"] = 1 });

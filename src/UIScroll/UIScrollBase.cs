@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A list of rows made from one row prefab: Initialize builds a row per data item under content,
-/// and a click on a row selects it (and unselects the one selected before).
+/// and a click on a row is reported to the owner, which selects and unselects rows itself.
 /// </summary>
 public class UIScrollBase : MonoBehaviour
 {
@@ -93,12 +93,6 @@ public class UIScrollBase : MonoBehaviour
 
     private void OnItemClicked(int index)
     {
-        foreach (var item in ListItems)
-        {
-            if (item.MyIndex != index && item.IsSelected) item.UnSelect();
-        }
-        var clicked = ListItems.FirstOrDefault(x => x.MyIndex == index);
-        if (clicked != null && !clicked.IsSelected) clicked.Select();
         OnClickOneItem?.Invoke(index);
     }
 
