@@ -100,6 +100,7 @@ namespace Host
                 Set(game, field, result.GetComponent<Canvas>());
             }
             GameItems(canvas, game);
+            GameVoice(game);
         }
     
 

@@ -26,6 +26,7 @@ namespace Colyseus.Server
 			["RACE_*"] = () => new GameRoomHandler(),
 			["SHARE_RIDE_*"] = () => new GameRoomHandler(),
 			["VR_*"] = () => new GameRoomHandler(),
+			[VoiceRoomHandler.Prefix + "*"] = () => new VoiceRoomHandler(),
 		};
 		private static readonly List<RoomHandler> rooms = new List<RoomHandler>();
 		private static int nextId;

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Colyseus;
+using Colyseus.Server;
+using jp.co.galvivio.Application.RoomManagement;
+using UnityEngine;
+using VoiceRoom.Schemas;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Voice chat in a share ride with voice on (mode 6): the game controller joins the ride's voice room, the
+    /// voice-call prefab publishes the rider and subscribes to each other publisher
+    /// until it goes (VoiceRoomHandler).</summary>
+    [Collection("player")]
+    public class VoiceTests
+    {
+        [Fact]
+        public void TwoRidersOfAShareRideHearEachOtherUntilOneLeaves()
+        {
+            using var server = ServerFixture.Start();
+            // Rooms left open by an earlier player of this process.
+            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "SHARE_RIDE_1" || r.RoomName == "SHARE_RIDE_LOBBY_1" || r.RoomName == "VOICE_Room-1").ToList()) room.Disconnect();
+            // rider2, the host of ride 1 (voice on), enters its lobby from the share-ride screen and is ready at its start.
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click btnFreeRideMode");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"湖畔シェアライド\"")), player.Show());
+            var row = player.Show().Split('\n').Where(l => l.Contains("ItemListCourse(Clone)/text")).ToList().FindIndex(l => l.Contains("湖畔シェアライド")) + 1;
+            player.Execute($"click ItemListCourse(Clone)#{row}");
+            Assert.True(player.WaitUntil(() => RuntimeData.currentFocusShareRide?.id == 1 && player.Show().Contains("freerideScreen/btnJoinSR [button]")), player.Show());
+            player.Execute("click btnJoinSR");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("joinSRPanel/btnReady [button]")), player.Show());
+            player.Execute("click btnReady");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備完了\"")), player.Show());
+            ((ShareRideLobbyHandler)RoomServer.Rooms.Single(r => r.RoomName == "SHARE_RIDE_LOBBY_1")).StartAt = DateTime.UtcNow.AddSeconds(1);
+            Assert.True(player.WaitUntil(() => Voice()?.Clients.Count == 1, 15f), player.Show());
+            var session = Voice().Clients[0].SessionId;
+
+            // A second rider of the ride publishes: the first subscribes to it and is announced to it.
+            var heard = new List<string>();
+            var rival = new ColyseusClient(RoomManager.Endpoint).Join<VoiceRoomState>("VOICE_Room-1",
+                new Dictionary<string, object> { ["userId"] = 1, ["name"] = "ライダー1", ["roomName"] = "Room-1" }).Result;
+            rival.OnMessage<Newtonsoft.Json.Linq.JObject>("NEW_PUBLISHER", m => heard.Add((string)m["publisherId"]));
+            rival.Send("publish", new Dictionary<string, object> { ["peerId"] = rival.SessionId, ["data"] = "ライダー1" });
+            Assert.True(player.WaitUntil(() => Voice().Subscriptions[session].Contains(rival.SessionId) && heard.Contains(session)), player.Show());
+
+            // The second rider leaves: its publisher goes and the first unsubscribes.
+            rival.Leave().Wait();
+            Assert.True(player.WaitUntil(() => Voice().Subscriptions[session].Count == 0), player.Show());
+        }
+
+        static VoiceRoomHandler Voice() => RoomServer.Rooms.OfType<VoiceRoomHandler>().SingleOrDefault(r => r.RoomName == "VOICE_Room-1");
+    }
+}
