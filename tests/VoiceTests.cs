@@ -48,6 +48,8 @@ namespace Tests
             // The second rider leaves: its publisher goes and the first unsubscribes.
             rival.Leave().Wait();
             Assert.True(player.WaitUntil(() => Voice().Subscriptions[session].Count == 0), player.Show());
+            // No ride room is left open for a later player of this process.
+            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "SHARE_RIDE_1" || r.RoomName == "VOICE_Room-1").ToList()) room.Disconnect();
         }
 
         static VoiceRoomHandler Voice() => RoomServer.Rooms.OfType<VoiceRoomHandler>().SingleOrDefault(r => r.RoomName == "VOICE_Room-1");
