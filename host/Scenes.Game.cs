@@ -109,6 +109,8 @@ namespace Host
             GameReconnect(canvas);
             GameWays(canvas, game);
             GameGhosts(canvas, video);
+            GameItems(canvas, game);
+            GameVoice(game);
         }
     
 
