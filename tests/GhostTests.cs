@@ -47,8 +47,6 @@ namespace Tests
         /// <summary>No training room of course 81 left; course 81 cut to about 44 m, its results and pro ghost two hundred times faster.</summary>
         static void Shorten(GameServer.Server server)
         {
-            // A training room an earlier test left is not joined.
-            foreach (var room in Colyseus.Server.RoomServer.Rooms.Where(r => r.RoomName == "TRAINING_81").ToList()) room.Disconnect();
             var course = server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 81);
             course["points"] = JsonNode.Parse("[[35.3, 138.7, 500], [35.3002, 138.7, 501], [35.3004, 138.7, 503]]");
             foreach (var record in server.Store.List("results").OfType<JsonObject>().Where(r => (int)r["courseId"] == 81)

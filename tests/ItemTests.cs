@@ -84,8 +84,6 @@ namespace Tests
         /// button (the race map screen read the registered races first) into GameScene.</summary>
         static Player AtRace(GameServer.Server server)
         {
-            // A race room left open by an earlier player of this process.
-            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "RACE_6").ToList()) room.Disconnect();
             // Only the race: rider1's seeded event, two minutes ahead, would take the join buttons.
             server.Store.List("reservations").Clear();
             server.Store.List("reservations").Add(new JsonObject { ["courseId"] = 6, ["userId"] = 1 });

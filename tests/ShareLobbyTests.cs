@@ -104,8 +104,6 @@ namespace Tests
         /// the rider's id, and the lobby panel opened once it is.</summary>
         static ShareRideLobbyHandler EnterLobby(Host.Player player)
         {
-            // A lobby left open by an earlier player of this process.
-            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "SHARE_RIDE_LOBBY_1").ToList()) room.Disconnect();
             RuntimeData.currentFocusShareRide = new ShareRideCourse
             {
                 id = 1, title = "湖畔シェアライド", hostId = 2, maxPlayer = 10, startAt = DateTime.UtcNow.AddMinutes(10).ToString("o"),

@@ -20,8 +20,6 @@ namespace Tests
         public void TwoRidersOfAShareRideHearEachOtherUntilOneLeaves()
         {
             using var server = ServerFixture.Start();
-            // Rooms left open by an earlier player of this process.
-            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "SHARE_RIDE_1" || r.RoomName == "SHARE_RIDE_LOBBY_1" || r.RoomName == "VOICE_Room-1").ToList()) room.Disconnect();
             // rider2, the host of ride 1 (voice on), enters its lobby from the share-ride screen and is ready at its start.
             var player = HomeTests.AtHome("rider2@example.com", "password2");
             player.Execute("click btnFreeRideMode");
@@ -48,8 +46,6 @@ namespace Tests
             // The second rider leaves: its publisher goes and the first unsubscribes.
             rival.Leave().Wait();
             Assert.True(player.WaitUntil(() => Voice().Subscriptions[session].Count == 0), player.Show());
-            // No ride room is left open for a later player of this process.
-            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "SHARE_RIDE_1" || r.RoomName == "VOICE_Room-1").ToList()) room.Disconnect();
         }
 
         static VoiceRoomHandler Voice() => RoomServer.Rooms.OfType<VoiceRoomHandler>().SingleOrDefault(r => r.RoomName == "VOICE_Room-1");

@@ -19,7 +19,6 @@ namespace Tests
         public void TheShareRideScreensRaceButtonRidesTheFocusedRidesCourseFree()
         {
             using var server = ServerFixture.Start();
-            Fresh("FREERIDE_1");
             Shorten(server, 1);
             var player = HomeTests.AtHome("rider2@example.com", "password2");
             player.Execute("click btnFreeRideMode");
@@ -31,18 +30,15 @@ namespace Tests
             Assert.Equal("FREERIDE_1", RoomManager.Instance.GameRoom.RoomName);
             Assert.Equal(1, RoomManager.mode);
             Rides(player);
-            Fresh("FREERIDE_1");
         }
 
         [Fact]
         public void AtTheLobbysCountdownTheReadyHostRidesTheShareRidesCourse()
         {
             using var server = ServerFixture.Start();
-            Fresh("SHARE_RIDE_1");
             // Ride 1 on course 2: the room's course is the ride's, not the one its id names.
             server.Store.List("shareRides").OfType<JsonObject>().First(r => (int)r["id"] == 1)["courseId"] = 2;
             Shorten(server, 2);
-            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "SHARE_RIDE_LOBBY_1").ToList()) room.Disconnect();
             var player = HomeTests.AtHome("rider2@example.com", "password2");
             player.Execute("click btnFreeRideMode");
             Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"湖畔シェアライド\"")), player.Show());
@@ -58,14 +54,12 @@ namespace Tests
             Assert.Equal(6, RoomManager.mode);
             Rides(player);
             Assert.Equal(3, RoomManager.Instance.GameRoom.GetMapPoints().Length);
-            Fresh("SHARE_RIDE_1");
         }
 
         [Fact]
         public void HomesDemoButtonJoinsTheRegisteredEventWhichWaitsForItsStart()
         {
             using var server = ServerFixture.Start();
-            Fresh("EVENT_3");
             Shorten(server, 3);
             server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 3)["startInSeconds"] = 12.0;
             server.Store.List("reservations").Add(new JsonObject { ["courseId"] = 3, ["userId"] = 2 });
@@ -82,7 +76,6 @@ namespace Tests
             Assert.Equal(2, RoomManager.mode);
             Assert.True(player.WaitUntil(() => player.Show().Contains("イベント開始まで　あと 00:00:0")), player.Show());
             Rides(player);
-            Fresh("EVENT_3");
         }
 
         [Fact]
@@ -109,7 +102,6 @@ namespace Tests
         /// GameScene in the course's room.</summary>
         static Player SpectatingTheStarted(GameServer.Server server, int courseId, string screen, string open, string roomName, int mode)
         {
-            Fresh(roomName);
             Shorten(server, courseId);
             server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == courseId)["startInSeconds"] = -60.0;
             var player = HomeTests.AtHome("rider2@example.com", "password2");
@@ -126,7 +118,6 @@ namespace Tests
         public void TheLiveScreensVRJoinSpectatesTheCourseAtOnce()
         {
             using var server = ServerFixture.Start();
-            Fresh("VR_1");
             Shorten(server, 1);
             var player = LiveStreamTests.Watching("rider2@example.com", "password2");
             player.Execute("click VRButton");
@@ -147,7 +138,6 @@ namespace Tests
             Assert.Empty(state.players);
             Assert.Equal(RoomManager.Instance.GameRoom.GetSessionId(), Assert.Single(state.spectators.Values).sessionId);
             Assert.Null(PlayerManager.Instance.LocalBiker);
-            Fresh(roomName);
         }
 
         /// <summary>The ride starts; a test rider's demo button moves it on.</summary>
@@ -161,12 +151,6 @@ namespace Tests
 
         static jp.co.galvivio.Application.RoomManagement.Player Local() =>
             PlayerManager.Instance.GetPlayerController(RoomManager.Instance.GameRoom.GetSessionId())?.Player;
-
-        /// <summary>The room of that name is closed (a player that stops leaves its rooms open in this process).</summary>
-        static void Fresh(string roomName)
-        {
-            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == roomName).ToList()) room.Disconnect();
-        }
 
         static int Row(Player player, string name) =>
             player.Show().Split('\n').Where(l => l.Contains("ItemListCourse(Clone)/text")).ToList().FindIndex(l => l.Contains(name)) + 1;
