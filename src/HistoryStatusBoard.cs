@@ -200,10 +200,10 @@ public class HistoryStatusBoard : MonoBehaviour
         {
             // Takes the first hidden pop-up slot; if every slot is active the message stays queued
             // and no pop-up is shown.
-            var messageObj = _messageTextList.FirstOrDefault(x => !x.gameObject.activeSelf)?.GetComponentInChildren<CanvasGroup>();
+            var messageObj = _messageTextList.FirstOrDefault(x => !x.gameObject.activeSelf)?.GetComponentInChildren<CanvasGroup>(true);
             if (messageObj != null)
             {
-                var text = messageObj.gameObject.GetComponentInChildren<Text>();
+                var text = messageObj.gameObject.GetComponentInChildren<Text>(true);
                 text.text = messageData.message;
                 messageObj.gameObject.SetActive(true);
                 

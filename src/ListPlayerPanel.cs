@@ -374,6 +374,8 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
 
     void UpdatePlayerListData()
     {
+        newStatsComponent.UpdatePower(currentPlayer.player.power);
+        newStatsComponent.UpdateAngle(CourseDataEncoder.Instance.GetCorner(currentPlayer.player.indexRoad));
         foreach (var p in playerItems)
         {
             if (p != null)

@@ -66,7 +66,7 @@ namespace Tests
         }
 
         /// <summary>A rider with a subscription at the training list, course 7 shortened and picked, the ride started.</summary>
-        static Player AtTraining(GameServer.Server server, string email, string password, bool bike = false)
+        internal static Player AtTraining(GameServer.Server server, string email, string password, bool bike = false)
         {
             var course = server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 7);
             course["points"] = JsonNode.Parse("[[35.3, 138.7, 500], [35.3002, 138.7, 501], [35.3004, 138.7, 503]]");

@@ -53,6 +53,7 @@ namespace Colyseus.Server
 			SetField(State, "name", RoomName);
 			SetField(State, "mode", RoomName.Substring(0, RoomName.LastIndexOf('_')));
 			SetField(State, "gameData", new JArray(points.Select(p => new JObject { ["x"] = p.x, ["y"] = p.y, ["z"] = p.z })).ToString());
+			ReadPlaces();
 		}
 
 		public override void OnJoin(RoomClient client, JObject options)
@@ -73,6 +74,7 @@ namespace Colyseus.Server
 
 		public override void OnLeave(RoomClient client, bool consented)
 		{
+			OnHudLeave(client.SessionId);
 			riders.Remove(client.SessionId);
 			Collection("players").Remove(client.SessionId);
 			Collection("entities").Remove("Player_" + client.SessionId);
@@ -116,6 +118,7 @@ namespace Colyseus.Server
 					rider.Calories = payload.Value<float>("calories");
 					rider.Pwr = payload.Value<float>("pwr");
 					break;
+				default: OnHudMessage(client, type, payload); break;
 			}
 		}
 
@@ -141,6 +144,7 @@ namespace Colyseus.Server
 				SetField(position, "x", from.x + (next.x - from.x) * t);
 				SetField(position, "y", from.y + (next.y - from.y) * t);
 				SetField(position, "z", from.z + (next.z - from.z) * t);
+				PassPlaces(pair.Value);
 				if (distance >= last.distance) Finish(pair.Key, pair.Value);
 			}
 			Rank();
@@ -171,6 +175,7 @@ namespace Colyseus.Server
 				["ranking"] = finished, ["point"] = 0, ["rank"] = "", ["isUpRank"] = false, ["playerName"] = (string)GetField(player, "name"),
 			};
 			var recorded = Post("rooms/results", result);
+			Announce("PLAYER_FINISH", rider);
 			Clients.FirstOrDefault(c => c.SessionId == sessionId)?.Send("FINISH_GAME", recorded);
 		}
 
