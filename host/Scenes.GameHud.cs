@@ -75,6 +75,7 @@ namespace Host
         static GameObject PlayerRow(GameObject row)
         {
             var item = row.GetComponent<PlayerItem>();
+            item.btnSelect = row.GetComponent<Button>();
             Set(item, "icon", Node("icon", row, typeof(Image)).GetComponent<Image>());
             Set(item, "nickname", Node("nickname", row, typeof(Text)).GetComponent<Text>());
             Set(item, "txtRank", Node("txtRank", row, typeof(Text)).GetComponent<Text>());

@@ -13,13 +13,16 @@ namespace Tests
     /// local rider; a second rider (a client that joins the game room directly, as another rider) shows in the riders' list, can be liked,
     /// and the status board tells of its finish, the places it passes and its leaving.</summary>
     [Collection("player")]
-    public class HudTests
+    public class HudTests : System.IDisposable
     {
+        public HudTests() => Leftover();
+
+        public void Dispose() => Leftover();
+
         [Fact]
         public void TheHudFollowsTheBikeAndASecondRiderIsListedLikedAndAnnouncedAtItsFinish()
         {
             using var server = ServerFixture.Start();
-            Leftover();
             var player = RideTests.AtTraining(server, "rider1@example.com", "password1", bike: true);
             Assert.True(player.WaitUntil(() => GameController.Instance != null && GameController.Instance.IsRacing, 20f), player.Show());
             var guest = Guest(player, 40, 2, "ライダー2");
@@ -61,7 +64,6 @@ namespace Tests
         public void TheBoardTellsOfAPlacePassedAndALeavingRiderWhoseRowGoesAndALikeReachesTheOwnRow()
         {
             using var server = ServerFixture.Start();
-            Leftover();
             server.Store.List("places").Add(JsonNode.Parse("{\"id\": 70, \"courseId\": 7, \"name\": \"峠の茶屋\", \"description\": \"\", \"latitude\": \"35.3001\", \"longitude\": \"138.7\", \"altitude\": \"500\", \"videoTime\": 2}"));
             var player = RideTests.AtTraining(server, "rider2@example.com", "password2");
             Assert.True(player.WaitUntil(() => GameController.Instance != null && GameController.Instance.IsRacing, 20f), player.Show());
@@ -83,7 +85,7 @@ namespace Tests
             Assert.DoesNotContain("nickname \"ライダー1\"", player.Show());
         }
 
-        /// <summary>A ride's room left open by an earlier player of this process.</summary>
+        /// <summary>The ride's room, which a player of this process leaves open when it ends at the result screen.</summary>
         static void Leftover()
         {
             foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "TRAINING_7").ToList()) room.Disconnect();
