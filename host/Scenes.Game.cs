@@ -133,7 +133,7 @@ namespace Host
         /// <summary>A row of the riders' list: a button with its image, the rider's texts and the like button.</summary>
         static GameObject PlayerRowPrefab(string path)
         {
-            EngineHost.RegisterPrefab(path, () => PlayerRow(Node(path.Substring(path.LastIndexOf('/') + 1), null, typeof(Image), typeof(Button), typeof(PlayerItem))));
+            EngineHost.RegisterPrefab(path, () => PlayerRow(Node(path.Substring(path.LastIndexOf('/') + 1), null, typeof(RectTransform), typeof(Image), typeof(Button), typeof(PlayerItem))));
             return Resources.Load<GameObject>(path);
         }
     }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Colyseus;
-using Colyseus.Server;
 using jp.co.galvivio.Application.RoomManagement;
 using Xunit;
 
@@ -15,9 +14,7 @@ namespace Tests
     [Collection("player")]
     public class HudTests : System.IDisposable
     {
-        public HudTests() => Leftover();
-
-        public void Dispose() => Leftover();
+        public void Dispose() => RideTests.CloseRideRoom();
 
         [Fact]
         public void TheHudFollowsTheBikeAndASecondRiderIsListedLikedAndAnnouncedAtItsFinish()
@@ -83,12 +80,6 @@ namespace Tests
             Assert.True(player.WaitUntil(() => player.Show().Contains("\"ライダー1さん が退出しました。\"")), player.Show());
             Assert.True(player.WaitUntil(() => player.Show().Contains("PlayerJoin \"<size=30>1</size> 入\"")), player.Show());
             Assert.DoesNotContain("nickname \"ライダー1\"", player.Show());
-        }
-
-        /// <summary>The ride's room, which a player of this process leaves open when it ends at the result screen.</summary>
-        static void Leftover()
-        {
-            foreach (var room in RoomServer.Rooms.Where(r => r.RoomName == "TRAINING_7").ToList()) room.Disconnect();
         }
 
         /// <summary>A second rider in the ride's room (through the Colyseus client), riding at the given speed.</summary>

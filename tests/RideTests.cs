@@ -65,9 +65,17 @@ namespace Tests
             Assert.True(player.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeScene", 10f), player.Show());
         }
 
+        /// <summary>Closes the ride's room that an earlier player of this process left open (one that ended at the result
+        /// screen or in the ride).</summary>
+        internal static void CloseRideRoom()
+        {
+            foreach (var room in Colyseus.Server.RoomServer.Rooms.Where(r => r.RoomName == "TRAINING_7").ToList()) room.Disconnect();
+        }
+
         /// <summary>A rider with a subscription at the training list, course 7 shortened and picked, the ride started.</summary>
         internal static Player AtTraining(GameServer.Server server, string email, string password, bool bike = false)
         {
+            CloseRideRoom();
             var course = server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 7);
             course["points"] = JsonNode.Parse("[[35.3, 138.7, 500], [35.3002, 138.7, 501], [35.3004, 138.7, 503]]");
             GameServer.Endpoints.Subscribe(server.Store.List("riders").OfType<JsonObject>().First(r => (string)r["email"] == email), server.Store.List("plans")[0].AsObject());
