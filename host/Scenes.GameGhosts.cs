@@ -11,7 +11,7 @@ namespace Host
     {
         /// <summary>GameScene's ghosts, challenges and landmarks: the video's clock as the places and challenges read it
         /// (a Vimeo player over the ride's VideoPlayer, with its VideoTimeService), the ghost's panel (shown by its
-        /// LoadData), the status board whose history rows tell of places passed, and the challenge list with its view
+        /// LoadData) and the challenge list with its view
         /// prefab and effects.</summary>
         static void GameGhosts(GameObject canvas, GameObject video)
         {
@@ -21,24 +21,6 @@ namespace Host
             Set(vimeo.GetComponent<VideoTimeService>(), "_videoPlayer", vimeo);
 
             Node("ghostInfoMainScreen", canvas, typeof(GhostInfoMainScreen)).SetActive(false);
-
-            // The board's pop-up slots (a text under a canvas group each) and its history rows (a text each).
-            var board = Node("historyStatusBoard", canvas, typeof(CanvasGroup), typeof(HistoryStatusBoard)).GetComponent<HistoryStatusBoard>();
-            Set(board, "_statusBoardCanvasGroup", board.GetComponent<CanvasGroup>());
-            Set(board, "_messageTextList", Enumerable.Range(1, 2).Select(i =>
-            {
-                var slot = Node("message" + i, board.gameObject, typeof(CanvasGroup));
-                Node("Text", slot, typeof(Text));
-                return slot;
-            }).ToList());
-            Set(board, "_historyTransformContainer", Node("history", board.gameObject).transform);
-            EngineHost.RegisterPrefab("Prefabs/HistoryMessageItem", () =>
-            {
-                var row = Node("HistoryMessageItem", null);
-                Node("Text", row, typeof(Text));
-                return row;
-            });
-            Set(board, "_historyMessageItem", Resources.Load<GameObject>("Prefabs/HistoryMessageItem"));
 
             // A challenge view's effects by index: success, failure, then the targets 20 to 60 (averaged, or once).
             Node("challengeList", canvas, typeof(ChallengeListViewModel), typeof(ChallengeListView));

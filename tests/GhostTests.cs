@@ -28,9 +28,9 @@ namespace Tests
             Assert.True(player.WaitUntil(() => player.Show().Contains("ghostInfoMainScreen/distance \"ゴーストまでの距離 ")), player.Show());
             Assert.Contains("ghostInfoMainScreen/Name \"プロライダー\"", player.Show());
             // Each passes the course's place, which the status board tells (the rider's own passing is not told).
-            Assert.True(player.WaitUntil(() => TrainingTests.Lines(player.Show(), "HistoryMessageItem(Clone)/Text").Length == 3), player.Show());
+            Assert.True(player.WaitUntil(() => TrainingTests.Lines(player.Show(), "HistoryMessageItem(Clone)/text").Length == 3), player.Show());
             Assert.Equal(new[] { "\"ライダー1さんが湖の橋を通過しました。\"", "\"ライダー1さんが湖の橋を通過しました。\"", "\"プロライダーさんが湖の橋を通過しました。\"" },
-                TrainingTests.Lines(player.Show(), "HistoryMessageItem(Clone)/Text").OrderBy(l => l.Length));
+                TrainingTests.Lines(player.Show(), "HistoryMessageItem(Clone)/text").OrderBy(l => l.Length));
             Assert.True(player.WaitUntil(() => player.Show().Contains("ghostInfoMainScreen/roadPass \"44.50m\"")), player.Show());
 
             // The result ranks the ghost, the NPCs (results 9 and 10) and the rider by time; only the rider's ride is recorded.

@@ -136,14 +136,7 @@ namespace Tests
             RuntimeData.registeredEvents = null;
             RuntimeData.registeredRaces = null;
             RuntimeData.curentFocusCourse = null;
-            var player = PlayerFixture.Start(new StringWriter());
-            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Title/loginPanel/btnLogin [button]")), player.Show());
-            player.Execute("type inputUserID rider1@example.com");
-            player.Execute("type inputPassword password1");
-            player.Execute("click loginPanel/btnLogin");
-            // The top screen shows the rider from its Start on, which is where Ride starts listening.
-            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Top/playerName \"")), player.Show());
-            return player;
+            return HomeTests.AtTop("rider1@example.com", "password1");
         }
 
         /// <summary>rider1 at home, in the world room that signing in joins, once home has read the registered events.</summary>

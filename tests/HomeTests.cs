@@ -108,17 +108,24 @@ namespace Tests
         /// <summary>Signs the rider in on the title and rides to HomeScene.</summary>
         internal static Player AtHome(string email, string password)
         {
+            var player = AtTop(email, password);
+            player.Execute("click btnRide");
+            Assert.Equal("HomeScene", SceneManager.GetActiveScene().name);
+            // Likewise home's buttons listen from the Starts of its first frame, in which the header shows the rider.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("templateScreen/txtNickname \"")), player.Show());
+            return player;
+        }
+
+        /// <summary>Signs the rider in on the title: the top screen.</summary>
+        internal static Player AtTop(string email, string password)
+        {
             var player = PlayerFixture.Start(new StringWriter());
             Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Title/loginPanel/btnLogin [button]")), player.Show());
             player.Execute("type inputUserID " + email);
             player.Execute("type inputPassword " + password);
             player.Execute("click loginPanel/btnLogin");
-            // The top screen shows the rider from its Start on, which is where Ride starts listening.
+            // The top screen shows the rider from its Start on, which is where Ride and Watch start listening.
             Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Top/playerName \"")), player.Show());
-            player.Execute("click btnRide");
-            Assert.Equal("HomeScene", SceneManager.GetActiveScene().name);
-            // Likewise home's buttons listen from the Starts of its first frame, in which the header shows the rider.
-            Assert.True(player.WaitUntil(() => player.Show().Contains("templateScreen/txtNickname \"")), player.Show());
             return player;
         }
     }

@@ -203,12 +203,7 @@ namespace Tests
         /// <summary>Logs in and opens Watch: the live section shows from the screen's first frame.</summary>
         internal static Player Watching(string email, string password)
         {
-            var player = PlayerFixture.Start(new StringWriter());
-            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Title/loginPanel/btnLogin [button]")), player.Show());
-            player.Execute("type inputUserID " + email);
-            player.Execute("type inputPassword " + password);
-            player.Execute("click loginPanel/btnLogin");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Top/playerName \"")), player.Show());
+            var player = HomeTests.AtTop(email, password);
             player.Execute("click btnWatch");
             Assert.Equal("LiveStreamScene", SceneManager.GetActiveScene().name);
             Assert.True(player.WaitUntil(() => player.Show().Contains("MainMenu/liveButton [button]")), player.Show());

@@ -1,9 +1,9 @@
-// Stands in for the game's room server: the game room's ghosts, NPCs and landmarks. A room made with "recordId" (a ride
+// Stands in for the game's room server: the game room's ghosts and NPCs. A room made with "recordId" (a ride
 // result: the rider's own best), "ghostId" (a pro ghost) or "npc" (result ids) in its options gets those rides as players
 // of type "ghost" / "npc" ahead of the riders (the game pairs its ghost list with the riders in that order), read from
 // the game server stand-in (GET rooms/records/{id}, rooms/ghosts/{id}); each replays its recorded time over this course
-// at an even pace, starts with the riders and finishes with a rank but no result of its own. The course's places (the
-// map file's PlaceList) are announced to all as a MESSAGE "FAMOUS_PLACE" when a rider or ghost passes one's video time.
+// at an even pace, starts with the riders and finishes with a rank but no result of its own (the places it passes are
+// announced as a rider's are, GameRoomHandler.Hud.cs).
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -13,8 +13,6 @@ namespace Colyseus.Server
 	public partial class GameRoomHandler
 	{
 		private readonly HashSet<string> replays = new HashSet<string>();
-		private readonly HashSet<(string sessionId, int place)> passed = new HashSet<(string, int)>();
-		private JArray places;
 
 		private void AddReplays(JObject options)
 		{
@@ -44,27 +42,6 @@ namespace Colyseus.Server
 			replays.Add(sessionId);
 			riders[sessionId] = new Rider { Player = player, UserId = record.Value<int?>("userId") ?? 0 };
 			players.Set(sessionId, player);
-		}
-
-		// Each rider (or ghost) that has passed a place's video time since the last frame is announced once.
-		private void AnnouncePlaces()
-		{
-			places ??= (JArray)Get("courses/" + courseId + "/map.json")["CourseInfo"]["PlaceList"];
-			foreach (var pair in riders.ToArray())
-				for (var i = 0; i < places.Count; i++)
-				{
-					var player = pair.Value.Player;
-					if ((float)GetField(player, "videoTime") < (float)places[i]["VideoTime"] || !passed.Add((pair.Key, i))) continue;
-					Broadcast("MESSAGE", new JObject
-					{
-						["type"] = "FAMOUS_PLACE", ["place"] = places[i],
-						["data"] = new JObject
-						{
-							["userId"] = (float)GetField(player, "userId"), ["name"] = (string)GetField(player, "name"),
-							["rank"] = (int)GetField(player, "rank"), ["distance"] = (float)GetField(player, "distance"),
-						},
-					});
-				}
 		}
 	}
 }

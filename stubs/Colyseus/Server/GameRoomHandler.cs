@@ -55,6 +55,7 @@ namespace Colyseus.Server
 			SetField(State, "gameData", new JArray(points.Select(p => new JObject { ["x"] = p.x, ["y"] = p.y, ["z"] = p.z })).ToString());
 			WaitForTheStart();
 			AddReplays(options);
+			ReadPlaces();
 		}
 
 		public override void OnJoin(RoomClient client, JObject options)
@@ -78,6 +79,7 @@ namespace Colyseus.Server
 		public override void OnLeave(RoomClient client, bool consented)
 		{
 			if (KeepDropped(client, consented)) return;
+			OnHudLeave(client.SessionId);
 			riders.Remove(client.SessionId);
 			Collection("players").Remove(client.SessionId);
 			Collection("entities").Remove("Player_" + client.SessionId);
@@ -123,6 +125,7 @@ namespace Colyseus.Server
 					rider.Calories = payload.Value<float>("calories");
 					rider.Pwr = payload.Value<float>("pwr");
 					break;
+				default: OnHudMessage(client, type, payload); break;
 			}
 		}
 
@@ -149,10 +152,10 @@ namespace Colyseus.Server
 				SetField(position, "x", from.x + (next.x - from.x) * t);
 				SetField(position, "y", from.y + (next.y - from.y) * t);
 				SetField(position, "z", from.z + (next.z - from.z) * t);
+				PassPlaces(pair.Value);
 				if (distance >= last.distance) Finish(pair.Key, pair.Value);
 			}
 			Rank();
-			AnnouncePlaces();
 		}
 
 		// Finished riders keep their finishing rank; the others follow by distance. (Each rider is one object of
@@ -181,6 +184,7 @@ namespace Colyseus.Server
 				["ranking"] = finished, ["point"] = 0, ["rank"] = "", ["isUpRank"] = false, ["playerName"] = (string)GetField(player, "name"),
 			};
 			var recorded = Post("rooms/results", result);
+			Announce("PLAYER_FINISH", rider);
 			Clients.FirstOrDefault(c => c.SessionId == sessionId)?.Send("FINISH_GAME", recorded);
 		}
 
