@@ -81,6 +81,9 @@ namespace Host
             if (line.Length == 0 || line.StartsWith("#")) return;
             var parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             var rest = parts.Length > 1 ? parts[1].Trim() : "";
+            // An action lands within a frame, after the Starts of what the frame before loaded or enabled (Unity's input
+            // module runs in Update): a click just after a scene load finds the listeners that its Starts add.
+            if (parts[0] != "show" && parts[0] != "wait" && parts[0] != "quit") Frame();
             switch (parts[0])
             {
                 case "show":
