@@ -41,6 +41,10 @@ namespace Tests
             Assert.True(player.WaitUntil(() => player.Show().Contains("PlayerJoin \"<size=30>2</size> 入\"")), player.Show());
             Assert.Contains("PlayerItem(Clone)/nickname \"ライダー2\"", player.Show());
             Assert.Contains("PlayerItem(Clone)/nickname \"ライダー1\"", player.Show());
+            // The guest's model rides in a lane, listed in that lane.
+            var other = PlayerManager.Instance.GetPlayerController(guest.SessionId).CurrentBikePlayer;
+            Assert.True(player.WaitUntil(() => other.GetComponentInChildren<CustomPlayer>() != null
+                && Enumerable.Range(0, 3).Any(lane => ListPlayerPanel.Instance.GetPlayerInLane(lane).Contains(other))), player.Show());
 
             // A like of the guest's row reaches the guest with the liker's session id.
             string liked = null;
@@ -88,6 +92,15 @@ namespace Tests
             guest.OnMessage<object>("START", _ => { });
             guest.OnMessage<object>("MESSAGE", _ => { });
             guest.Send("START");
+            // As a rider's PlayerController does: its entity (avatar, bicycle, colour, gender) at once, then the garage's
+            // choices, whose change gives the others its model.
+            var entity = new Entity { id = "Player_" + guest.SessionId, type = "SYNC_OBJECT" };
+            foreach (var attribute in new[] { "AVATAR", "BICYCLE", "BICYCLECOLOR", "GENDER" })
+                entity.AddAttributeValue(attribute, "STRING", attribute == "BICYCLECOLOR" ? "a" : "1");
+            guest.Send("CREATE_ENTITY", entity.OptimizeDataToSend());
+            Assert.True(player.WaitUntil(() => PlayerManager.Instance.GetPlayerController(guest.SessionId) != null), player.Show());
+            entity.UpdateAttribute("AVATAR", "2");
+            guest.Send("UPDATE_ENTITY", entity.OptimizeDataToSend());
             guest.Send("UPDATE_POSITION", new { speed });
             return guest;
         }
