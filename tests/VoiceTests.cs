@@ -34,6 +34,8 @@ namespace Tests
             ((ShareRideLobbyHandler)RoomServer.Rooms.Single(r => r.RoomName == "SHARE_RIDE_LOBBY_1")).StartAt = DateTime.UtcNow.AddSeconds(1);
             Assert.True(player.WaitUntil(() => Voice()?.Clients.Count == 1, 15f), player.Show());
             var session = Voice().Clients[0].SessionId;
+            // The ride's host (the one rider left unmuted) is the room's.
+            Assert.Equal(2, RoomManager.Instance.GameRoom.HostId);
 
             // A second rider of the ride publishes: the first subscribes to it and is announced to it.
             var heard = new List<string>();

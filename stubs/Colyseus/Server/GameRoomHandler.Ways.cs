@@ -1,5 +1,5 @@
 // Stands in for the game's room server: the other ways into the ride's game room. A share ride's room
-// ("SHARE_RIDE_" + the ride's id) rides the ride's course, which the game server tells (GET rooms/share-rides/{id}).
+// ("SHARE_RIDE_" + the ride's id) rides the ride's course and has its host, which the game server tells (GET rooms/share-rides/{id}).
 // An event's or race's room ("EVENT_", "RACE_" + the course id) waits for the course's start (GET rooms/courses/{id}):
 // once a second it sends each client WAITING_TIME, the milliseconds left (0 once the start is past, until the ride
 // starts), and the riders' START follows as in the other rooms. A client of clientType "SPECTATOR" rides nothing: it
@@ -16,8 +16,14 @@ namespace Colyseus.Server
 		private DateTime? startAt;
 		private float untilWaitingTime;
 
-		private int CourseIdOf(string id) =>
-			RoomName.StartsWith("SHARE_RIDE_") ? (int)Get("rooms/share-rides/" + id)["courseId"] : int.Parse(id);
+		// A share ride's room rides its ride's course and has its host.
+		private int CourseIdOf(string id)
+		{
+			if (!RoomName.StartsWith("SHARE_RIDE_")) return int.Parse(id);
+			var ride = Get("rooms/share-rides/" + id);
+			SetField(State, "hostId", (int)ride["hostId"]);
+			return (int)ride["courseId"];
+		}
 
 		private void WaitForTheStart()
 		{
