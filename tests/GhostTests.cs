@@ -44,6 +44,20 @@ namespace Tests
             Assert.True(player.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeScene", 10f), player.Show());
         }
 
+        [Fact]
+        public void AChallengeInItsWindowIsJudgedByTheRidersSpeedAndShowsItsSuccess()
+        {
+            using var server = ServerFixture.Start();
+            // Course 7's challenge: 20 km/h once between the video's seconds 1 and 5.
+            var challenge = server.Store.List("challenges").OfType<JsonObject>().First(c => (int)c["courseId"] == 7);
+            foreach (var (key, value) in new[] { ("target", 20), ("startTime", 1), ("endTime", 5) }) challenge[key] = value;
+            challenge["calculatorMethod"] = "ONE_TIME";
+            var player = Ride(RideTests.AtTraining(server, "rider2@example.com", "password2"));
+            Assert.True(player.WaitUntil(() => UnityEngine.GameObject.Find("ChallengeOnce20(Clone)") != null), player.Show());
+            Assert.True(player.WaitUntil(() => UnityEngine.GameObject.Find("ChallengeSuccess(Clone)") != null, 10f), player.Show());
+            Assert.Null(UnityEngine.GameObject.Find("ChallengeFail(Clone)"));
+        }
+
         /// <summary>No training room of course 81 left; course 81 cut to about 44 m, its results and pro ghost two hundred times faster.</summary>
         static void Shorten(GameServer.Server server)
         {
