@@ -43,7 +43,7 @@ namespace Host
             Set(game, "textCountStart", Node("textCountStart", countDown, typeof(Text)).GetComponent<Text>());
             Set(game, "textCountTime", Node("textCountTime", Node("countTime", canvas), typeof(Text)).GetComponent<Text>());
             Set(game, "textCurrentRank", Node("textCurrentRank", Node("currentRank", canvas), typeof(Text)).GetComponent<Text>());
-            var view = Node("viewForPlayer", null);
+            var view = Node("viewForPlayer", null, typeof(View360));
             Node("camera", view, typeof(CameraRotation));
             Set(game, "viewForPlayer", view);
             // The stats panel's background is a UI object (its size and place are set by mode).

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -13,7 +14,13 @@ namespace Host
             foreach (var holder in new[] { "MapHolder", "PlayerListHolder", "Meter" })
                 Set(game, holder, Node(holder, canvas));
             Set(game, "InfoCanvas", Node("InfoCanvas", canvas, typeof(Canvas), typeof(IntroCavasManager)));
-            Set(game, "Minimap", Node("Minimap", canvas, typeof(OnlineMaps)));
+            var minimap = Node("Minimap", canvas, typeof(OnlineMaps), typeof(OnlineMapsTileSetControl), typeof(OnlineMapsCameraOrbit));
+            Set(game, "Minimap", minimap);
+            // A VR spectator's (mode 5) 360° viewpoints on the minimap: a pin per course point with a 360 image, whose
+            // button shows that image (View360 on the riders' view, Scenes.Game.cs); the route's own markers.
+            var points = Node("observationPoints", minimap, typeof(BaseMapComponent), typeof(MiniMapObservationPoints)).GetComponent<MiniMapObservationPoints>();
+            points.prefab = Asset("Prefabs/ObservationPoint", typeof(RectTransform), typeof(Button));
+            points.GetComponent<BaseMapComponent>().prefab = Asset("Prefabs/MapMarker", typeof(RectTransform));
         }
 
         /// <summary>LiveStreamScene's way into the ride (the VR join): the riders' keeper that its JoinGame hands the

@@ -21,15 +21,17 @@ namespace Tests
         public void TheChosenItemIsUsedInTheRaceAndARivalsSlowDownSlowsTheRider()
         {
             using var server = ServerFixture.Start();
+            Rider(server)["items"].AsArray().Add(new JsonObject { ["id"] = 2, ["quantity"] = 1 });
             var player = AtRace(server);
-            // The owned item is listed; an empty slot's click changes nothing; the row fills the first slot.
-            Assert.True(player.WaitUntil(() => player.Show().Contains("ChooseSkillItem(Clone)/nameText \"ブースト\""), 15f), player.Show());
+            // The owned items are listed; an empty slot's click changes nothing; a row fills the first free slot.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("ChooseSkillItem(Clone)/nameText \"ブースト\"") && player.Show().Contains("ChooseSkillItem(Clone)/nameText \"シールド\""), 15f), player.Show());
             player.Execute("click slot2/unselectButton");
-            player.Execute("click ChooseSkillItem(Clone)/btnClick");
+            player.Execute("click ChooseSkillItem(Clone)/btnClick#1");
             Assert.True(player.WaitUntil(() => player.Show().Contains("slot1/amountText \"2\"")), player.Show());
             Assert.DoesNotContain("slot2/amountText \"", player.Show());
+            player.Execute("click ChooseSkillItem(Clone)/btnClick#2");
             player.Execute("click chooseItemScreen/btnClose");
-            Assert.Equal(new[] { 1 }, RuntimeData.itemSelected);
+            Assert.Equal(new[] { 1, 2 }, RuntimeData.itemSelected);
             Assert.True(player.WaitUntil(() => player.Show().Contains("itemSkill1/m_amount \"2\"")), player.Show());
             Start(player);
 
@@ -46,6 +48,17 @@ namespace Tests
             Assert.True(player.WaitUntil(() => rival.State.players.Count == 2));
             rival.Send("item", JsonUtility.ToJson(new ItemSkillData { id = 3, userId = 3, rank = 2, sessionId = rival.SessionId }));
             Assert.True(player.WaitUntil(() => Local().speed == 16f, 10f), $"{Local().speed}");
+
+            // A rival's block view turns the rider's post-process volume on for its time; under the rider's shield
+            // another is not taken.
+            var volume = Object.FindObjectOfType<UnityEngine.Rendering.PostProcessing.PostProcessVolume>();
+            rival.Send("item", JsonUtility.ToJson(new ItemSkillData { id = 5, userId = 3, rank = 2, sessionId = rival.SessionId }));
+            Assert.True(player.WaitUntil(() => volume.enabled, 10f));
+            player.Execute("click itemSkill2/m_activeButton");
+            Assert.True(player.WaitUntil(() => !volume.enabled, 10f));
+            rival.Send("item", JsonUtility.ToJson(new ItemSkillData { id = 5, userId = 3, rank = 2, sessionId = rival.SessionId }));
+            player.Execute("wait 1");
+            Assert.False(volume.enabled);
         }
 
         [Fact]

@@ -119,6 +119,9 @@ namespace Tests
         {
             using var server = ServerFixture.Start();
             Shorten(server, 1);
+            // The 360 image of the viewpoint 展望台 taken on the shortened course.
+            var place = server.Store.List("places").OfType<JsonObject>().First(p => (int)p["id"] == 2);
+            (place["latitude"], place["longitude"]) = ("35.3002", "138.7");
             var player = LiveStreamTests.Watching("rider2@example.com", "password2");
             player.Execute("click VRButton");
             Assert.True(player.WaitUntil(() => player.Find("VRContent(Clone)")?.GetComponent<VRContentElement>().course != null), player.Show());
@@ -129,6 +132,13 @@ namespace Tests
             // Mode 5 has no count-down: the spectator's START is answered at once.
             Assert.True(player.WaitUntil(() => GameController.Instance.IsRacing && GameController.Instance.TimeCount > 0, 15f), player.Show());
             Spectates("VR_1");
+            // The minimap's pin of a course point with a downloaded 360 image shows that image in place of the video.
+            var image = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, "Courses", "Image360", "1", "vr1-2.png");
+            Assert.True(player.WaitUntil(() => System.IO.File.Exists(image) && player.Show().Contains("observationPoints/container/展望台 [button]")), player.Show());
+            player.Execute("click observationPoints/container/展望台");
+            var view = UnityEngine.Object.FindObjectOfType<View360>().transform;
+            Assert.True(player.WaitUntil(() => view.Find("image").gameObject.activeSelf && !view.Find("video").gameObject.activeSelf), player.Show());
+            Assert.True(RoomManager.isStreetView);
         }
 
         /// <summary>The client is its room's spectator, not one of its riders, and rides nothing; the room is closed.</summary>
