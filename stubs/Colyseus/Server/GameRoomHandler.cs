@@ -9,10 +9,7 @@
 // it as FINISH_GAME. The state type is the client's (GameRoomState), so it is reached by field name.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Colyseus.Schema;
 using Newtonsoft.Json.Linq;
 
@@ -215,25 +212,5 @@ namespace Colyseus.Server
 		private static object GetField(object target, string name) => target.GetType().GetField(name).GetValue(target);
 
 		private static void SetField(object target, string name, object value) => target.GetType().GetField(name).SetValue(target, value);
-
-		private static JToken Get(string path)
-		{
-			using var http = new HttpClient();
-			return JToken.Parse(http.GetStringAsync(Domain() + path).GetAwaiter().GetResult());
-		}
-
-		private static JToken Post(string path, JObject body)
-		{
-			using var http = new HttpClient();
-			var answer = http.PostAsync(Domain() + path, new StringContent(body.ToString(), Encoding.UTF8, "application/json")).GetAwaiter().GetResult();
-			return JToken.Parse(answer.EnsureSuccessStatusCode().Content.ReadAsStringAsync().GetAwaiter().GetResult());
-		}
-
-		// The game server's address, from the game's server settings (as the lobby reads it).
-		private static string Domain()
-		{
-			var settings = Environment.GetEnvironmentVariable("GAME_API_CONFIG") ?? Path.Combine(UnityEngine.Application.streamingAssetsPath, "api_config.json");
-			return (string)JObject.Parse(File.ReadAllText(settings))["domain"];
-		}
 	}
 }

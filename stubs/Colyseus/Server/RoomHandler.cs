@@ -4,6 +4,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace Colyseus.Server
@@ -37,6 +40,27 @@ namespace Colyseus.Server
 		}
 
 		public void Disconnect() => RoomServer.Dispose(this);
+
+		// The game server stand-in, as the room server reads the game's database through it.
+		protected static JToken Get(string path)
+		{
+			using var http = new HttpClient();
+			return JToken.Parse(http.GetStringAsync(Domain() + path).GetAwaiter().GetResult());
+		}
+
+		protected static JToken Post(string path, JObject body)
+		{
+			using var http = new HttpClient();
+			var answer = http.PostAsync(Domain() + path, new StringContent(body.ToString(), Encoding.UTF8, "application/json")).GetAwaiter().GetResult();
+			return JToken.Parse(answer.EnsureSuccessStatusCode().Content.ReadAsStringAsync().GetAwaiter().GetResult());
+		}
+
+		// The game server's address, from the game's server settings.
+		private static string Domain()
+		{
+			var settings = Environment.GetEnvironmentVariable("GAME_API_CONFIG") ?? Path.Combine(UnityEngine.Application.streamingAssetsPath, "api_config.json");
+			return (string)JObject.Parse(File.ReadAllText(settings))["domain"];
+		}
 	}
 
 	public class RoomHandler<TState> : RoomHandler where TState : Schema.Schema, new()

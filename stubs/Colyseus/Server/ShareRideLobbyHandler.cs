@@ -3,12 +3,10 @@
 // who enters (PLAYER_JOIN) or leaves (PLAYER_LEAVE), hands a joiner the riders (GET_PLAYERS) with its first count,
 // a second after it entered (once its lobby panel has listed the booked riders), relays READY and
 // UNDO_READY with all riders, and sends the milliseconds left to the ride's start each second (COUNT_DOWN) down to
-// 0. The start is read once, when the room is made, from the game server stand-in (GET lobby/share-rides/{id},
-// at the "domain" of the game's server settings); a test may move StartAt.
+// 0. The start is read once, when the room is made, from the game server stand-in (GET rooms/share-rides/{id});
+// a test may move StartAt.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net.Http;
 using Newtonsoft.Json.Linq;
 
 namespace Colyseus.Server
@@ -67,13 +65,7 @@ namespace Colyseus.Server
 			counted = left == 0;
 		}
 
-		private static DateTime ReadStart(string id)
-		{
-			var settings = Environment.GetEnvironmentVariable("GAME_API_CONFIG") ?? Path.Combine(UnityEngine.Application.streamingAssetsPath, "api_config.json");
-			var domain = (string)JObject.Parse(File.ReadAllText(settings))["domain"];
-			using var http = new HttpClient();
-			var ride = JObject.Parse(http.GetStringAsync(domain + "lobby/share-rides/" + id).GetAwaiter().GetResult());
-			return ride.Value<DateTime>("startAt").ToUniversalTime();
-		}
+		private static DateTime ReadStart(string id) =>
+			Get("rooms/share-rides/" + id).Value<DateTime>("startAt").ToUniversalTime();
 	}
 }
