@@ -117,9 +117,11 @@ namespace Tests
         }
 
         /// <summary>Signs the rider in on the title: the top screen.</summary>
-        internal static Player AtTop(string email, string password)
+        internal static Player AtTop(string email, string password) => SignIn(PlayerFixture.Start(new StringWriter()), email, password);
+
+        /// <summary>Signs the rider in on the title of a started player: the top screen.</summary>
+        internal static Player SignIn(Player player, string email, string password)
         {
-            var player = PlayerFixture.Start(new StringWriter());
             Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Title/loginPanel/btnLogin [button]")), player.Show());
             player.Execute("type inputUserID " + email);
             player.Execute("type inputPassword " + password);

@@ -86,8 +86,7 @@ namespace Tests
             player.Execute("wait 0.5");
             player.Execute("click homeScreen/btnTraining");
             Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"峠ヒルクライムトレーニング\"")), player.Show());
-            var row = player.Show().Split('\n').Where(l => l.Contains("ItemListCourse(Clone)/text")).ToList().FindIndex(l => l.Contains("峠ヒルクライムトレーニング")) + 1;
-            player.Execute($"click ItemListCourse(Clone)#{row}");
+            player.Execute($"click ItemListCourse(Clone)#{Row(player, "峠ヒルクライムトレーニング")}");
             Assert.True(player.WaitUntil(() => RuntimeData.courseInfo?.ID == "7"), player.Show());
             player.Execute("click btnRace");
             // With no device: ride anyway; then the download offer: ride start (ライドスタート).
@@ -97,5 +96,9 @@ namespace Tests
             Assert.Equal(4, RoomManager.mode);
             return player;
         }
+
+        /// <summary>The number (as `PATH#N` counts) of the course row named so.</summary>
+        internal static int Row(Player player, string name) =>
+            player.Show().Split('\n').Where(l => l.Contains("ItemListCourse(Clone)/text")).ToList().FindIndex(l => l.Contains(name)) + 1;
     }
 }

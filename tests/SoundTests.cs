@@ -18,7 +18,7 @@ namespace Tests
             Directory.CreateDirectory(music);
             File.WriteAllBytes(Path.Combine(music, "1.mp3"), new byte[44100]);
             File.WriteAllBytes(Path.Combine(music, "9.mp3"), new byte[10]);
-            AtTop(player, "rider1@example.com", "password1");
+            HomeTests.SignIn(player, "rider1@example.com", "password1");
 
             Assert.True(player.WaitUntil(() => player.Show().Contains("updateSound/container/btnUpdate [button]")), player.Show());
             Assert.False(File.Exists(Path.Combine(music, "9.mp3")));
@@ -45,20 +45,11 @@ namespace Tests
             var music = Path.Combine(Application.persistentDataPath, "Music");
             Directory.CreateDirectory(music);
             foreach (var id in new[] { 1, 2 }) File.WriteAllBytes(Path.Combine(music, id + ".mp3"), new byte[44100]);
-            AtTop(player, "rider1@example.com", "password1");
+            HomeTests.SignIn(player, "rider1@example.com", "password1");
 
             var source = SoundManager.Instance.MusicSource;
             Assert.True(player.WaitUntil(() => source.isPlaying && source.clip != null && source.clip.name == "1"));
             Assert.DoesNotContain("updateSound/container", player.Show());
-        }
-
-        static void AtTop(Host.Player player, string email, string password)
-        {
-            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Title/loginPanel/btnLogin [button]")), player.Show());
-            player.Execute("type inputUserID " + email);
-            player.Execute("type inputPassword " + password);
-            player.Execute("click loginPanel/btnLogin");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Top/playerName \"")), player.Show());
         }
     }
 }

@@ -24,8 +24,7 @@ namespace Tests
             var player = HomeTests.AtHome("rider2@example.com", "password2");
             player.Execute("click btnFreeRideMode");
             Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"湖畔シェアライド\"")), player.Show());
-            var row = player.Show().Split('\n').Where(l => l.Contains("ItemListCourse(Clone)/text")).ToList().FindIndex(l => l.Contains("湖畔シェアライド")) + 1;
-            player.Execute($"click ItemListCourse(Clone)#{row}");
+            player.Execute($"click ItemListCourse(Clone)#{RideTests.Row(player, "湖畔シェアライド")}");
             Assert.True(player.WaitUntil(() => RuntimeData.currentFocusShareRide?.id == 1 && player.Show().Contains("freerideScreen/btnJoinSR [button]")), player.Show());
             player.Execute("click btnJoinSR");
             Assert.True(player.WaitUntil(() => player.Show().Contains("joinSRPanel/btnReady [button]")), player.Show());

@@ -23,7 +23,7 @@ namespace Tests
             var player = HomeTests.AtHome("rider2@example.com", "password2");
             player.Execute("click btnFreeRideMode");
             Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"湖畔シェアライド\"")), player.Show());
-            player.Execute($"click ItemListCourse(Clone)#{Row(player, "湖畔シェアライド")}");
+            player.Execute($"click ItemListCourse(Clone)#{RideTests.Row(player, "湖畔シェアライド")}");
             Assert.True(player.WaitUntil(() => RuntimeData.courseInfo?.ID == "1"), player.Show());
             player.Execute("click freerideScreen/btnRace");
             Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
@@ -42,7 +42,7 @@ namespace Tests
             var player = HomeTests.AtHome("rider2@example.com", "password2");
             player.Execute("click btnFreeRideMode");
             Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"湖畔シェアライド\"")), player.Show());
-            player.Execute($"click ItemListCourse(Clone)#{Row(player, "湖畔シェアライド")}");
+            player.Execute($"click ItemListCourse(Clone)#{RideTests.Row(player, "湖畔シェアライド")}");
             Assert.True(player.WaitUntil(() => RuntimeData.currentFocusShareRide?.id == 1 && player.Show().Contains("freerideScreen/btnJoinSR [button]")), player.Show());
             player.Execute("click btnJoinSR");
             Assert.True(player.WaitUntil(() => player.Show().Contains("joinSRPanel/btnReady [button]")), player.Show());
@@ -161,9 +161,6 @@ namespace Tests
 
         static jp.co.galvivio.Application.RoomManagement.Player Local() =>
             PlayerManager.Instance.GetPlayerController(RoomManager.Instance.GameRoom.GetSessionId())?.Player;
-
-        static int Row(Player player, string name) =>
-            player.Show().Split('\n').Where(l => l.Contains("ItemListCourse(Clone)/text")).ToList().FindIndex(l => l.Contains(name)) + 1;
 
         static void Shorten(GameServer.Server server, int courseId) =>
             server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == courseId)["points"] =
