@@ -46,6 +46,9 @@ namespace Host
             var view = Node("viewForPlayer", null, typeof(View360));
             Node("camera", view, typeof(CameraRotation));
             Set(game, "viewForPlayer", view);
+            // The free spectator's object, shown while a spectator follows no rider. The scene object that hands it over
+            // with setSpectator has no script among ours, so the scene hands it over here.
+            game.setSpectator(Node("Spectator", null));
             // The stats panel's background is a UI object (its size and place are set by mode).
             var stats = Node("newStatsComponent", canvas, typeof(NewStatsComponent)).GetComponent<NewStatsComponent>();
             Set(stats, "BGImage", Node("BGImage", stats.gameObject, typeof(Image)));
@@ -58,11 +61,14 @@ namespace Host
             Set(list, "prefab", PlayerRowPrefab("Prefabs/PlayerItem"));
             Set(list, "shareRidePrefab", PlayerRowPrefab("Prefabs/PlayerItemShareRide"));
             Set(game, "listPlayerPanel", list);
+            // No row is selected and no rider followed (the hidden currentView) until the ride sets them.
             void NoRowSelected(UnityEngine.SceneManagement.Scene scene)
             {
                 EngineHost.SceneBuilt -= NoRowSelected;
                 Object.DestroyImmediate(list.CurrentPlayerSelected.gameObject);
                 Set(list, "currentPlayer", null);
+                Object.DestroyImmediate(game.currentView);
+                game.currentView = null;
             }
             EngineHost.SceneBuilt += NoRowSelected;
             // The demo buttons (shown to a test rider with no device) and the menu: its button (first child), the

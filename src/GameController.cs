@@ -723,8 +723,8 @@ public class GameController : SingletonMonoBehaviour<GameController>
 
 	/// <summary>
 	/// A null or empty name returns to the free spectator camera. Otherwise the camera attaches to
-	/// the GameObject named "OtherPlayer_" plus the name, which must exist and have at least two
-	/// children.
+	/// the GameObject named "OtherPlayer_" plus the session id and the rider's name, as
+	/// PlayerController names it, which must exist and have at least two children.
 	/// </summary>
 	public void SpectatorViewChange(string PlayerName = null, Player player = null)
 	{
@@ -747,7 +747,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
 		else
 		{
 			Spectator.gameObject.SetActive(false);
-			GameObject foundObject = GameObject.Find("OtherPlayer_" + PlayerName);
+			GameObject foundObject = GameObject.Find("OtherPlayer_" + PlayerName + "_" + player.name);
 			// Restores the previous rider's first two children to the saved offset before
 			// switching, because the new target gets lowered by one unit.
 			if (currentView != null)

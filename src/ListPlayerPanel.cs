@@ -304,19 +304,19 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
         else
         {
             // Spectators refresh on every state change. In mode 5, distances are taken from the
-            // followed rider instead of the local one.
+            // followed rider instead of the local one; with neither, the distance stays as created.
             player.OnChange += (changes) =>
             {
                 if (itemComponent != null) itemComponent.UpdateData(0f);
-                if (!player.isLocalPlayer && RoomManager.mode != 5)
+                if (!player.isLocalPlayer && RoomManager.mode != 5 && localPlayer)
                     itemComponent.UpdateDistanceLocal(Mathf.Abs(localPlayer.player.distance - player.distance));
                 else
                 {
-                    if (RoomManager.mode == 5 && currentPlayer.player != player)
+                    if (RoomManager.mode == 5 && currentPlayer && currentPlayer.player != player)
                         itemComponent.UpdateDistanceLocal(Mathf.Abs(currentPlayer.player.distance - player.distance));
                     else
                     {
-                        if (RoomManager.mode == 5 && currentPlayer.player == player)
+                        if (RoomManager.mode == 5 && currentPlayer && currentPlayer.player == player)
                             itemComponent.playerModel.customPlayer.SetAlpha(CustomPlayer.RendererMode.Normal, 1f);
                     }
                 }

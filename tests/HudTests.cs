@@ -10,7 +10,8 @@ namespace Tests
 {
     /// <summary>The ride's HUD and the other riders: the stats panels, the graphs and the pedalling loop follow the
     /// local rider; a second rider (a client that joins the game room directly, as another rider) shows in the riders' list, can be liked,
-    /// and the status board tells of its finish, the places it passes and its leaving.</summary>
+    /// and the status board tells of its finish, the places it passes and its leaving; a race's spectator follows a
+    /// clicked rider.</summary>
     [Collection("player")]
     public class HudTests
     {
@@ -43,7 +44,7 @@ namespace Tests
             Assert.Contains("PlayerItem(Clone)/nickname \"ライダー1\"", player.Show());
             // The guest's model rides in a lane, listed in that lane.
             var other = PlayerManager.Instance.GetPlayerController(guest.SessionId).CurrentBikePlayer;
-            Assert.True(player.WaitUntil(() => other.GetComponentInChildren<CustomPlayer>() != null
+            Assert.True(player.WaitUntil(() => other.GetComponentInChildren<ModelPlayerComponent>().customPlayer.name == "BlankPlayerModel(Clone)"
                 && Enumerable.Range(0, 3).Any(lane => ListPlayerPanel.Instance.GetPlayerInLane(lane).Contains(other))), player.Show());
 
             // A like of the guest's row reaches the guest with the liker's session id.
@@ -84,10 +85,36 @@ namespace Tests
             Assert.DoesNotContain("nickname \"ライダー1\"", player.Show());
         }
 
-        /// <summary>A second rider in the ride's room (through the Colyseus client), riding at the given speed.</summary>
-        static ColyseusRoom<GameRoomState> Guest(Host.Player player, float speed, int userId, string name)
+        [Fact]
+        public void ARaceSpectatorFollowsAClickedRiderAndGoesBackToTheFreeView()
         {
-            var guest = new ColyseusClient("ws://127.0.0.1").Join<GameRoomState>("TRAINING_7",
+            using var server = ServerFixture.Start();
+            var player = WaysInTests.SpectatingTheStarted(server, 6, "raceScreen", "btnRace", "RACE_6", 3);
+            var guest = Guest(player, 2, 1, "ライダー1", "RACE_6");
+            var game = GameController.Instance;
+            var bike = PlayerManager.Instance.GetPlayerController(guest.SessionId);
+            var view = UnityEngine.Object.FindObjectOfType<View360>().transform;
+            // A slow rider's row shows and its model loads from its entity while it rides, though the spectator has no
+            // rider of its own to measure distances from.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("PlayerItem(Clone)/nickname \"ライダー1\"")
+                && bike.GetComponentInChildren<ModelPlayerComponent>().customPlayer.name == "BlankPlayerModel(Clone)"), player.Show());
+            Assert.Null(game.currentView);
+
+            // The row's click puts the camera on the rider's bike and offers the way back.
+            player.Execute("click PlayerItem(Clone)");
+            Assert.True(player.WaitUntil(() => game.currentView == bike.gameObject), player.Show());
+            Assert.True(view.IsChildOf(bike.transform));
+            Assert.Contains("btnBackMainPlayer [button]", player.Show());
+
+            player.Execute("click btnBackMainPlayer");
+            Assert.True(player.WaitUntil(() => game.currentView == null && !view.IsChildOf(bike.transform)), player.Show());
+            guest.Leave();
+        }
+
+        /// <summary>A second rider in the ride's room (through the Colyseus client), riding at the given speed.</summary>
+        internal static ColyseusRoom<GameRoomState> Guest(Host.Player player, float speed, int userId, string name, string roomName = "TRAINING_7")
+        {
+            var guest = new ColyseusClient("ws://127.0.0.1").Join<GameRoomState>(roomName,
                 new Dictionary<string, object> { { "name", name }, { "userId", userId } }).Result;
             guest.OnMessage<object>("START", _ => { });
             guest.OnMessage<object>("MESSAGE", _ => { });

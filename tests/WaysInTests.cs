@@ -100,7 +100,7 @@ namespace Tests
 
         /// <summary>rider2 at the event or race map of a course that started a minute ago, its spectate button pressed:
         /// GameScene in the course's room.</summary>
-        static Player SpectatingTheStarted(GameServer.Server server, int courseId, string screen, string open, string roomName, int mode)
+        internal static Player SpectatingTheStarted(GameServer.Server server, int courseId, string screen, string open, string roomName, int mode)
         {
             Shorten(server, courseId);
             server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == courseId)["startInSeconds"] = -60.0;
