@@ -100,6 +100,23 @@ namespace Tests
             server.Store.List("shareRides").OfType<JsonObject>().First()["players"].AsArray()
                 .Add(new JsonObject { ["playerId"] = 1, ["registerAt"] = "2024-06-02T09:00:00.000Z" });
 
+        /// <summary>rider2, the host of ride 1, enters its lobby from the share-ride screen's btnJoinSR, is ready, and the
+        /// lobby's count-down ends a second later.</summary>
+        internal static Host.Player ReadyAtTheStart()
+        {
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click btnFreeRideMode");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"湖畔シェアライド\"")), player.Show());
+            player.Execute($"click ItemListCourse(Clone)#{RideTests.Row(player, "湖畔シェアライド")}");
+            Assert.True(player.WaitUntil(() => RuntimeData.currentFocusShareRide?.id == 1 && player.Show().Contains("freerideScreen/btnJoinSR [button]")), player.Show());
+            player.Execute("click btnJoinSR");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("joinSRPanel/btnReady [button]")), player.Show());
+            player.Execute("click btnReady");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備完了\"")), player.Show());
+            ((ShareRideLobbyHandler)RoomServer.Rooms.Single(r => r.RoomName == "SHARE_RIDE_LOBBY_1")).StartAt = DateTime.UtcNow.AddSeconds(1);
+            return player;
+        }
+
         /// <summary>The lobby as btnJoinSR enters it (MapFreeRideScreen): ride 1 focused, its lobby room joined with
         /// the rider's id, and the lobby panel opened once it is.</summary>
         static ShareRideLobbyHandler EnterLobby(Host.Player player)

@@ -21,16 +21,7 @@ namespace Tests
         {
             using var server = ServerFixture.Start();
             // rider2, the host of ride 1 (voice on), enters its lobby from the share-ride screen and is ready at its start.
-            var player = HomeTests.AtHome("rider2@example.com", "password2");
-            player.Execute("click btnFreeRideMode");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"湖畔シェアライド\"")), player.Show());
-            player.Execute($"click ItemListCourse(Clone)#{RideTests.Row(player, "湖畔シェアライド")}");
-            Assert.True(player.WaitUntil(() => RuntimeData.currentFocusShareRide?.id == 1 && player.Show().Contains("freerideScreen/btnJoinSR [button]")), player.Show());
-            player.Execute("click btnJoinSR");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("joinSRPanel/btnReady [button]")), player.Show());
-            player.Execute("click btnReady");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備完了\"")), player.Show());
-            ((ShareRideLobbyHandler)RoomServer.Rooms.Single(r => r.RoomName == "SHARE_RIDE_LOBBY_1")).StartAt = DateTime.UtcNow.AddSeconds(1);
+            var player = ShareLobbyTests.ReadyAtTheStart();
             Assert.True(player.WaitUntil(() => Voice()?.Clients.Count == 1, 15f), player.Show());
             var session = Voice().Clients[0].SessionId;
             // The ride's host (the one rider left unmuted) is the room's.

@@ -39,16 +39,7 @@ namespace Tests
             // Ride 1 on course 2: the room's course is the ride's, not the one its id names.
             server.Store.List("shareRides").OfType<JsonObject>().First(r => (int)r["id"] == 1)["courseId"] = 2;
             Shorten(server, 2);
-            var player = HomeTests.AtHome("rider2@example.com", "password2");
-            player.Execute("click btnFreeRideMode");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"湖畔シェアライド\"")), player.Show());
-            player.Execute($"click ItemListCourse(Clone)#{RideTests.Row(player, "湖畔シェアライド")}");
-            Assert.True(player.WaitUntil(() => RuntimeData.currentFocusShareRide?.id == 1 && player.Show().Contains("freerideScreen/btnJoinSR [button]")), player.Show());
-            player.Execute("click btnJoinSR");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("joinSRPanel/btnReady [button]")), player.Show());
-            player.Execute("click btnReady");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備完了\"")), player.Show());
-            ((ShareRideLobbyHandler)RoomServer.Rooms.Single(r => r.RoomName == "SHARE_RIDE_LOBBY_1")).StartAt = System.DateTime.UtcNow.AddSeconds(1);
+            var player = ShareLobbyTests.ReadyAtTheStart();
             Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene", 15f), player.Show());
             Assert.Equal("SHARE_RIDE_1", RoomManager.Instance.GameRoom.RoomName);
             Assert.Equal(6, RoomManager.mode);
