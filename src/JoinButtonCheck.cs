@@ -33,7 +33,6 @@ public class JoinButtonCheck : MonoBehaviour
                         && CompareDate(item.startDate, 0) < 0)
                 {
                     Debug.Log(item.name + ": " + item.startDate);
-                    RuntimeData.curentFocusCourse = item;
                     btnDemo.gameObject.SetActive(true);
                     btnJoinEvent.gameObject.SetActive(true);
                     // Old listeners are removed so that repeated OnEnable calls do not stack click
@@ -42,11 +41,13 @@ public class JoinButtonCheck : MonoBehaviour
                     btnJoinEvent.onClick.RemoveAllListeners();
                     btnDemo.onClick.AddListener(() =>
                     {
+                        RuntimeData.curentFocusCourse = item;
                         RoomManager.mode = 2;
                         notiDetector.OnJoinEventDemo();
                     });
                     btnJoinEvent.onClick.AddListener(() =>
                     {
+                        RuntimeData.curentFocusCourse = item;
                         RoomManager.mode = 2;
                         notiDetector.OnJoinEventRoom();
                     });
@@ -66,21 +67,23 @@ public class JoinButtonCheck : MonoBehaviour
                         && CompareDate(item.startDate, 0) < 0)
                 {
                     Debug.Log(item.name + ": " + item.startDate);
-                    RuntimeData.curentFocusCourse = item;
                     btnDemo.gameObject.SetActive(true);
                     btnDemo.onClick.RemoveAllListeners();
                     btnJoinEvent.gameObject.SetActive(true);
                     btnJoinEvent.onClick.RemoveAllListeners();
                     btnDemo.onClick.AddListener(() =>
                     {
+                        RuntimeData.curentFocusCourse = item;
                         RoomManager.mode = 3;
                         notiDetector.OnJoinRaceDemo();
                     });
                     btnJoinEvent.onClick.AddListener(() =>
                     {
+                        RuntimeData.curentFocusCourse = item;
                         RoomManager.mode = 3;
                         notiDetector.OnJoinRaceRoom();
                     });
+                    btnJoinEvent.interactable = BLEManager.Instance.connectedDevices.Count > 0;
 
                     return;
                 }

@@ -43,7 +43,6 @@ public class MapEventScreen : EventMapScreen
         // Waits one second after the room is ready before sending READY and loading the race
         // scene.
         yield return new WaitForSeconds(1);
-        BLEManager.Instance.IsDemo = true;
         PlayerManager.Instance.IndexAvatarLocal = RuntimeData.user.info.garage.useAvatarId;
         PlayerManager.Instance.IndexBicycleLocal = RuntimeData.user.info.garage.useBicycleId;
         PlayerManager.Instance.BicycleColorLocal = RuntimeData.user.info.garage.bicycleFrameColor;
@@ -76,6 +75,7 @@ public class MapEventScreen : EventMapScreen
             Debug.Log(RuntimeData.user.info.userId);
             RuntimeData.user.type = Networking.Api.ClientType.SERVER;
             RoomManager.mode = (int)CourseMode.Spectator;
+            BLEManager.Instance.IsDemo = true;
             Dictionary<string, object> options = new Dictionary<string, object>();
             options.Add("name", RuntimeData.user.info.nickname);
             options.Add("userId", RuntimeData.user.info.userId);

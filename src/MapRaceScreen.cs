@@ -48,7 +48,6 @@ public class MapRaceScreen : EventMapScreen
         // READY.
         yield return new WaitForSeconds(1f);
         
-        BLEManager.Instance.IsDemo = true;
         PlayerManager.Instance.IndexAvatarLocal = RuntimeData.user.info.garage.useAvatarId;
         PlayerManager.Instance.IndexBicycleLocal = RuntimeData.user.info.garage.useBicycleId;
         PlayerManager.Instance.BicycleColorLocal = RuntimeData.user.info.garage.bicycleFrameColor;
@@ -87,6 +86,7 @@ public class MapRaceScreen : EventMapScreen
             // ready.
             RuntimeData.user.type = 1;
             RoomManager.mode = 3;
+            BLEManager.Instance.IsDemo = true;
             var createOptions = new Dictionary<string, object>
             {
                 { "name", RuntimeData.user.info.nickname },

@@ -55,6 +55,20 @@ namespace Tests
         }
 
         [Fact]
+        public void WithARegisteredEventAboutToStartTheRaceScreenRegistersTheShownRace()
+        {
+            using var server = ServerFixture.Start();
+            // rider1's event 3 starts in two minutes: home's slide shows it, the race list offers home's join buttons for it.
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("EventName \"朝のイベントライド\"")), player.Show());
+            player.Execute("click btnRace");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("raceScreen/btnRegister [button]") && player.Show().Contains("joinButtons/btnDemo [button]")), player.Show());
+
+            player.Execute("click raceScreen/btnRegister");
+            Assert.True(player.WaitUntil(() => server.Store.List("reservations").OfType<JsonObject>().Any(r => (int)r["courseId"] == 6 && (int)r["userId"] == 1)), player.Show());
+        }
+
+        [Fact]
         public void AFullRaceClosesRegistrationAndAStartedEventOffersOnlySpectating()
         {
             using var server = ServerFixture.Start();

@@ -1,8 +1,5 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
-using BleAdapter;
 using Colyseus.Server;
 using Cysharp.Threading.Tasks;
 using Host;
@@ -98,13 +95,8 @@ namespace Tests
         public void WithAConnectedDeviceTheNoticesJoinButtonJoinsWithTheDevice()
         {
             using var server = ServerFixture.Start();
-            Adapter.Load(Path.Combine(AppContext.BaseDirectory, "devices.json"));
             var player = AtHomeInTheWorldRoom();
-            player.Execute("click btnMenu");
-            player.Execute("click btnSettingDevice");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("FTMS Indoor Bike/btnClick/Text \"接続\"")), player.Show());
-            player.Execute("click FTMS Indoor Bike/btnClick");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("FTMS Indoor Bike/btnClick/Text \"接続済\"")), player.Show());
+            RideTests.ConnectBike(player);
             player.Execute("click btnFinishScreen");
 
             Notify("EVENT_OPEN", JsonUtility.ToJson(RuntimeData.registeredEvents.Single(e => e.id == 3)));
@@ -112,6 +104,22 @@ namespace Tests
             player.Execute("click joinButtons/btnJoinEvent");
             Assert.True(player.WaitUntil(() => InGameRoom("EVENT_3")), player.Show());
             Assert.False(BLEManager.Instance.IsDemo);
+        }
+
+        [Fact]
+        public void TheRacesJoinButtonNeedsADeviceAsTheEventsDoes()
+        {
+            using var server = ServerFixture.Start();
+            var reservations = server.Store.List("reservations");
+            reservations.Clear();
+            reservations.Add(new JsonObject { ["courseId"] = 6, ["userId"] = 1 });
+            server.Store.List("courses").OfType<JsonObject>().Single(c => (int)c["id"] == 6)["startInSeconds"] = 120.0;
+            var player = AtTop();
+            LoadRegisteredCourses(player);
+            player.Execute("click btnRide");
+            var shown = player.Show();
+            Assert.Contains("joinButtons/btnJoinEvent [button disabled]", shown);
+            Assert.Contains("joinButtons/btnDemo [button]", shown);
         }
 
         [Fact]

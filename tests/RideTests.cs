@@ -73,16 +73,7 @@ namespace Tests
             GameServer.Endpoints.Subscribe(server.Store.List("riders").OfType<JsonObject>().First(r => (string)r["email"] == email), server.Store.List("plans")[0].AsObject());
             var player = HomeTests.AtHome(email, password);
             Assert.True(player.WaitUntil(() => RuntimeData.courseCount > 0));
-            if (bike)
-            {
-                BleAdapter.Adapter.Load(System.IO.Path.Combine(System.AppContext.BaseDirectory, "devices.json"));
-                player.Execute("click btnMenu");
-                player.Execute("click btnSettingDevice");
-                Assert.True(player.WaitUntil(() => player.Show().Contains("FTMS Indoor Bike/btnClick/Text \"接続\"")), player.Show());
-                player.Execute("click FTMS Indoor Bike/btnClick");
-                Assert.True(player.WaitUntil(() => player.Show().Contains("FTMS Indoor Bike/btnClick/Text \"接続済\"")), player.Show());
-                Assert.True(player.WaitUntil(() => BLEManager.Instance.GetCycleSpeed() > 0, 15f));
-            }
+            if (bike) ConnectBike(player);
             player.Execute("wait 0.5");
             player.Execute("click homeScreen/btnTraining");
             Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListCourse(Clone)/text \"峠ヒルクライムトレーニング\"")), player.Show());
@@ -95,6 +86,18 @@ namespace Tests
             player.Execute("click buttonYes");
             Assert.Equal(4, RoomManager.mode);
             return player;
+        }
+
+        /// <summary>At home, the simulated FTMS bike connected through Menu → device settings, its speed read.</summary>
+        internal static void ConnectBike(Player player)
+        {
+            BleAdapter.Adapter.Load(System.IO.Path.Combine(System.AppContext.BaseDirectory, "devices.json"));
+            player.Execute("click btnMenu");
+            player.Execute("click btnSettingDevice");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("FTMS Indoor Bike/btnClick/Text \"接続\"")), player.Show());
+            player.Execute("click FTMS Indoor Bike/btnClick");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("FTMS Indoor Bike/btnClick/Text \"接続済\"")), player.Show());
+            Assert.True(player.WaitUntil(() => BLEManager.Instance.GetCycleSpeed() > 0, 15f));
         }
 
         /// <summary>The number (as `PATH#N` counts) of the course row named so.</summary>

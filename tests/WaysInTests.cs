@@ -69,6 +69,29 @@ namespace Tests
             Rides(player);
         }
 
+        [Theory]
+        [InlineData(3, "btnEvent", "EVENT_3")]
+        [InlineData(6, "btnRace", "RACE_6")]
+        public void HomesJoinButtonWithTheBikeConnectedRidesTheEventOrRaceAtTheBikesSpeed(int courseId, string open, string roomName)
+        {
+            using var server = ServerFixture.Start();
+            Shorten(server, courseId);
+            server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == courseId)["startInSeconds"] = 12.0;
+            server.Store.List("reservations").Clear();
+            server.Store.List("reservations").Add(new JsonObject { ["courseId"] = courseId, ["userId"] = 1 });
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+            RideTests.ConnectBike(player);
+            player.Execute("click btnFinishScreen");
+            player.Execute("click " + open);
+            Assert.True(player.WaitUntil(() => player.Show().Contains("joinButtons/btnJoinEvent [button]")), player.Show());
+            player.Execute("click templateScreen/btnBackToHome");
+            player.Execute("wait 1");
+            player.Execute("click joinButtons/btnJoinEvent");
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
+            Assert.Equal(roomName, RoomManager.Instance.GameRoom.RoomName);
+            Assert.True(player.WaitUntil(() => GameController.Instance.IsRacing && Local()?.speed > 0 && Local().distance > 0, 30f), player.Show());
+        }
+
         [Fact]
         public void AStartedRacesSpectatorRidesNothingAndStartsWithTheRoom()
         {
