@@ -63,6 +63,8 @@ namespace Tests
             Assert.Contains("canvasResult/Bestrecord \"ベストレコード： 00:00:03\"", player.Show());
             player.Execute("click canvasResult/btnBack");
             Assert.True(player.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeScene", 10f), player.Show());
+            // Home's today and total distances count the ride (rider 1 had none).
+            Assert.True(player.WaitUntil(() => player.Show().Contains("homeScreen/RaceCount \"0.04 Km\"") && player.Show().Contains("homeScreen/TotalRaceCount \"0.04 Km\"")), player.Show());
         }
 
         /// <summary>A rider with a subscription at the training list, course 7 shortened and picked, the ride started.</summary>
