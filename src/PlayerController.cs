@@ -289,6 +289,8 @@ public class PlayerController : MonoBehaviour
 					bikePlayer.SetBikerGender(entity.attributes[RoomConfig.EntityAttribute.GENDER.ToString()].dataValue);
 				}
 			};
+			// The handlers hear only later changes, and a rider sends the same attributes on every tick: its model loads from them now.
+			bikePlayer.SetIndexAvatar(entity.attributes[RoomConfig.EntityAttribute.AVATAR.ToString()].dataValue, entity.attributes[RoomConfig.EntityAttribute.BICYCLE.ToString()].dataValue, entity.attributes[RoomConfig.EntityAttribute.BICYCLECOLOR.ToString()].dataValue, entity.attributes[RoomConfig.EntityAttribute.GENDER.ToString()].dataValue);
 		}
 	}
 

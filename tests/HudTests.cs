@@ -119,14 +119,13 @@ namespace Tests
             guest.OnMessage<object>("START", _ => { });
             guest.OnMessage<object>("MESSAGE", _ => { });
             guest.Send("START");
-            // As a rider's PlayerController does: its entity (avatar, bicycle, colour, gender) at once, then the garage's
-            // choices, whose change gives the others its model.
+            // As a rider's PlayerController does: its entity (avatar, bicycle, colour, gender) at once, then the same again
+            // on every tick.
             var entity = new Entity { id = "Player_" + guest.SessionId, type = "SYNC_OBJECT" };
             foreach (var attribute in new[] { "AVATAR", "BICYCLE", "BICYCLECOLOR", "GENDER" })
                 entity.AddAttributeValue(attribute, "STRING", attribute == "BICYCLECOLOR" ? "a" : "1");
             guest.Send("CREATE_ENTITY", entity.OptimizeDataToSend());
             Assert.True(player.WaitUntil(() => PlayerManager.Instance.GetPlayerController(guest.SessionId) != null), player.Show());
-            entity.UpdateAttribute("AVATAR", "2");
             guest.Send("UPDATE_ENTITY", entity.OptimizeDataToSend());
             guest.Send("UPDATE_POSITION", new { speed });
             return guest;
