@@ -475,12 +475,9 @@ public class BLEManager : SingletonMonoBehaviour<BLEManager>
                 InstantaneousSpeed = 0;
             }
 
-            // Power accumulates over polls as watts / 1000 each second, so the value grows like
-            // kilojoules rather than holding watts.
             if (instantaneousPower.HasValue)
             {
-                InstantaneousPower ??= 0;
-                InstantaneousPower = InstantaneousPower + instantaneousPower  / 1000;
+                InstantaneousPower = instantaneousPower;
             }
 
             // These fall to 0 whenever no device reports them.

@@ -131,8 +131,7 @@ public class NewStatsComponent : MonoBehaviour
     /// <param name="v"></param>
     public void UpdatePower(float v)
     {
-        var power = (int)v;
-        PowerValue.text = power.ToString();
+        OnPowerChange(v);
     }
 
     private void OnSpeedChange(float s)

@@ -98,10 +98,10 @@ namespace Tests
             Assert.Equal(25.5f, ble.GetCycleSpeed(), 3);
             // Crank revolution data wins over the instantaneous cadence: an average over event times.
             Assert.InRange(ble.GetCadence(), 89.5f, 90.5f);
-            // Power adds watts / 1000 each poll.
+            // Power holds the bike's watts.
             ble.ResetData();
             Assert.True(player.WaitUntil(() => ble.GetWatt().HasValue, 3f));
-            Assert.Equal(0.2f, ble.GetWatt().Value, 4);
+            Assert.Equal(200f, ble.GetWatt().Value);
         }
 
         [Fact]

@@ -23,12 +23,14 @@ namespace Tests
             Assert.True(player.WaitUntil(() => GameController.Instance != null && GameController.Instance.IsRacing, 20f), player.Show());
             var guest = Guest(player, 40, 2, "ライダー2");
 
-            // The bike's 25.5 km/h (sent rounded), 90 rpm and 140 bpm on both stats panels, its echoed power and the
-            // slope of the rising course; the speed graph's newest point; the pedalling loop plays.
+            // The bike's 25.5 km/h (sent rounded), 90 rpm and 140 bpm on both stats panels, its echoed 200 W (3.1 W/kg of
+            // the rider's 65 kg) and the slope of the rising course; the speed graph's newest point; the pedalling loop plays.
             Assert.True(player.WaitUntil(() => Regex.IsMatch(player.Show(), "newStatsComponent/SlopePercent \"[1-9][0-9.]* °\"")
                 && Regex.IsMatch(player.Show(), "newStatsComponent/PowerValue \"[1-9]"), 15f), player.Show());
             var show = player.Show();
             Assert.Contains("newStatsComponent/SpeedValue \"26\"", show);
+            Assert.Contains("newStatsComponent/PowerValue \"200\"", show);
+            Assert.Contains("newStatsComponent/PWValue \"3.1\"", show);
             Assert.Contains("statsComponent/speed/progress \"26km/h\"", show);
             Assert.Contains("statsComponent/cadence/progress \"90rpm\"", show);
             Assert.Contains("statsComponent/heart \"140\"", show);
