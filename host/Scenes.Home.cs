@@ -47,6 +47,8 @@ namespace Host
             Set(screens, "homeScreen", home);
             Set(home.GetComponent<HomeScreen>(), "btnFreeRideMode", Label(Node("btnFreeRideMode", home, typeof(Button)), "btnFreeRideMode").GetComponent<Button>());
             home.transform.Find("btnFreeRideMode").gameObject.SetActive(false);
+            // The rider model is a showroom object outside the canvas: the store and garage find it while home is closed.
+            Set(home.GetComponent<HomeScreen>(), "parentModel", Node("parentModel", null).transform);
 
             Screen("changePasswordScreen", "changePasswordScreen", typeof(ChangePasswordScreen));
             // The player detail screen's way to the garage (PlayerDetailScreen.OpenGarage).

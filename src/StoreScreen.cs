@@ -212,7 +212,7 @@ public class StoreScreen : MonoBehaviour, IDisposable
                 // a price of 500 and exactly 500 points this stays disabled but a click enables
                 // it.
                 m_buyBicycleButton.interactable = data.config.Price < RuntimeData.user.info.point;
-                m_buyBicycleButton.GetComponentInChildren<Text>().color = data.config.Price < RuntimeData.user.info.point ? Color.white : Color.gray;
+                m_buyBicycleButton.GetComponentInChildren<Text>(true).color = data.config.Price < RuntimeData.user.info.point ? Color.white : Color.gray;
                 // The item in use is already owned, so its buy button starts hidden.
                 m_buyBicycleButton.gameObject.SetActive(false);
             }
@@ -230,7 +230,7 @@ public class StoreScreen : MonoBehaviour, IDisposable
                 m_currentAvatarItemSelected = shirtItemStore;
                 m_priceTextBuyAvatar.text = data.config.Price.ToString("N0");
                 m_buyAvatarButton.interactable = data.config.Price < RuntimeData.user.info.point;
-                m_buyAvatarButton.GetComponentInChildren<Text>().color = data.config.Price < RuntimeData.user.info.point ? Color.white : Color.gray;
+                m_buyAvatarButton.GetComponentInChildren<Text>(true).color = data.config.Price < RuntimeData.user.info.point ? Color.white : Color.gray;
                 m_buyAvatarButton.gameObject.SetActive(false);
             }
             else
@@ -247,7 +247,7 @@ public class StoreScreen : MonoBehaviour, IDisposable
                 m_currentHelmetItemSelected = helmetItemStore;
                 m_priceTextBuyHelmet.text = data.config.Price.ToString("N0");
                 m_buyHelmetButton.interactable = data.config.Price < RuntimeData.user.info.point;
-                m_buyHelmetButton.GetComponentInChildren<Text>().color = data.config.Price < RuntimeData.user.info.point ? Color.white : Color.gray;
+                m_buyHelmetButton.GetComponentInChildren<Text>(true).color = data.config.Price < RuntimeData.user.info.point ? Color.white : Color.gray;
                 m_buyHelmetButton.gameObject.SetActive(false);
             }
             else

@@ -124,7 +124,7 @@ namespace Tests
             Assert.Contains("dailyMission/MissionContent \"達成率 <size=20>100</size><size=15>%</size>\"", shown);
         }
 
-        static Player AtMissions()
+        internal static Player AtMissions()
         {
             var player = HomeTests.AtHome("rider1@example.com", "password1");
             var home = player.Find("Canvas/homeScreen");

@@ -121,6 +121,26 @@ namespace Tests
             Assert.DoesNotContain("btnClosePaymentWebView", player.Show());
         }
 
+        [Fact]
+        public void TheHelmetListOffersEveryHelmet()
+        {
+            using var server = ServerFixture.Start();
+            var player = AtStore();
+            player.Execute("click m_helmetButton");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("HelmetItemStore(Clone)/thumb [image store/helmet/helmet_03]")), player.Show());
+        }
+
+        [Fact]
+        public void TheStoreOpenedFromMissionsListsTheBicycles()
+        {
+            using var server = ServerFixture.Start();
+            var player = MissionTests.AtMissions();
+            player.Execute("click bottom/btnStore");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("mainStore/m_framButton [button]") && !FadeController.Instance.Blocker.activeSelf), player.Show());
+            player.Execute("click m_framButton");
+            Assert.True(player.WaitUntil(() => Rows(player) == 3), player.Show());
+        }
+
         /// <summary>Opens the payment page of the 550-point pack; the web view holds its address once it has loaded.</summary>
         static Vuplex.WebView.IWebView BuyPack(Player player)
         {
