@@ -71,6 +71,15 @@ namespace Host
             var sent = Label(Node("Noti", playerDetail), "フレンド申請を送信しました。");
             sent.SetActive(false);
             Set(information, "Noti", sent);
+            // A row of the card's ride history: its placing, course, date and time.
+            EngineHost.RegisterPrefab("UI/HistorySlot", () =>
+            {
+                var slot = Node("HistorySlot", null, typeof(RectTransform), typeof(HistorySlot));
+                foreach (var text in new[] { "txtRanking", "txtCourseName", "txtDate", "txtTime" })
+                    Set(slot.GetComponent<HistorySlot>(), text, Node(text, slot, typeof(Text)).GetComponent<Text>());
+                return slot;
+            });
+            Set(information, "historySlot", Resources.Load<GameObject>("UI/HistorySlot"));
 
             // The mailbox: a row per mail, the page text and buttons, receive-all, the notice and the loading cover.
             var mailScreen = canvas.transform.Find("mailScreen").gameObject;

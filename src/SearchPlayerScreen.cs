@@ -122,9 +122,9 @@ public class SearchPlayerScreen : MonoBehaviour
     public void OpenPlayerDetail(string otherNickname = null, int otherIconId = 0, float otherTotalCalories = 0.0f, float otherTotalDistance= 0.0f, string otherIntroduction = null, int otherUserId = 0,
         int otherPoint = 0, int otherPointRank = 0, int otherAvatarId = 0, int otherBicycleId = 0, string otherColor = null, int otherGender = 0)
     {
+        playerDetailScreen.SetActive(true);
         playerDetailScreen.GetComponent<PlayerInformationController>().SetupData(false, otherNickname, otherIconId, otherTotalCalories, otherTotalDistance, otherIntroduction, otherUserId, 
         otherPoint, otherPointRank, otherAvatarId,otherBicycleId, otherColor, otherGender);
-        playerDetailScreen.SetActive(true);
     }
 
     public void Close()

@@ -64,15 +64,31 @@ namespace Tests
         {
             using var server = ServerFixture.Start();
             var player = HomeTests.AtHome("rider1@example.com", "password1");
+            OpenCard(player, "rider1", "ライダー1");
+            Assert.DoesNotContain("btnSendFriendReq", player.Show());
+        }
+
+        [Fact]
+        public void ARidersCardShowsTheirIconAndRaces()
+        {
+            using var server = ServerFixture.Start();
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+            OpenCard(player, "rider2", "ライダー2");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("HistorySlot(Clone)/txtCourseName \"湖畔スプリントレース\"")), player.Show());
+            Assert.Contains("playerDetailScreen/imgIcon [image UserIcon/icon_03]", player.Show());
+        }
+
+        /// <summary>Searches the keyword from the friend list and opens the found rider's card.</summary>
+        static void OpenCard(Player player, string keyword, string nickname)
+        {
             player.Execute("click btnMenu");
             player.Execute("click menu/btnFriend");
             player.Execute("click friendScreen/btnSearch");
-            player.Execute("type searchBox rider1");
+            player.Execute("type searchBox " + keyword);
             player.Execute("click searchPlayerScreen/btnSearch");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("UIItemListPlayer(Clone)/Nickname \"ライダー1\"")), player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("UIItemListPlayer(Clone)/Nickname \"" + nickname + "\"")), player.Show());
             player.Execute("click UIItemListPlayer(Clone)");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("playerDetailScreen/txtNickname \"ライダー1\"")), player.Show());
-            Assert.DoesNotContain("btnSendFriendReq", player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("playerDetailScreen/txtNickname \"" + nickname + "\"")), player.Show());
         }
 
         [Fact]
