@@ -153,6 +153,8 @@ public class Calendar : MonoBehaviour
                     // Assumes event days are 1-based and within the month; a bad day value indexes
                     // outside the 42 cells.
                     int dayNum = info.day - 1 + startDay;
+                    if (!days[dayNum].isEvent)
+                        days[dayNum].btn.onClick.AddListener(detailCalendarController.ClearText);
                     days[dayNum].btn.onClick.AddListener(() =>
                     {
                         EventButtonClicked(info);

@@ -16,16 +16,8 @@ namespace Tests
         public void TheCalendarMarksEventDaysAndTellsWhichAreRegistered()
         {
             using var server = ServerFixture.Start();
-            var player = HomeTests.AtHome("rider1@example.com", "password1");
-            player.Execute("click btnEvent");
-            Assert.True(player.WaitUntil(() => RuntimeData.eventInfos.Length == 2 && RuntimeData.registeredEvents != null), player.Show());
-
-            player.Execute("click btnCalendar");
-            var first = new System.DateTime(System.DateTime.Now.Year, System.DateTime.Now.Month, 1);
-            var registered = RuntimeData.eventInfos.First(e => e.id == 3);
-            if (registered.month != first.Month) player.Execute("click btnNextMonth");
-            var cell = (int)new System.DateTime(registered.year, registered.month, 1).DayOfWeek + registered.day - 1;
-            var day = $"weeks/week{cell / 7}/day{cell % 7}";
+            var player = AtCalendar();
+            var day = Day(player, 3);
             // An event day carries the marker beside its content.
             Assert.Equal(2, player.Find(day).transform.childCount);
 
@@ -35,6 +27,38 @@ namespace Tests
             // The detail button of a registered event's day, too, opens that day's ride data.
             player.Execute("click btnDataDetail");
             Assert.True(player.Find("Canvas/checkDataScreen").activeSelf);
+        }
+
+        [Fact]
+        public void ADaysDetailShowsThatDaysEventsOnly()
+        {
+            using var server = ServerFixture.Start();
+            var player = AtCalendar();
+            player.Execute($"click {Day(player, 3)}/content");
+            // Event 4 starts a day after event 3.
+            player.Execute($"click {Day(player, 4)}/content");
+            var text = player.Find("detailCalendar/txtContent").GetComponent<Text>().text;
+            Assert.Contains("峠ヒルクライムイベント", text);
+            Assert.DoesNotContain("朝のイベントライド", text);
+        }
+
+        /// <summary>rider1 at the event screen's calendar, once the screen has read the events.</summary>
+        static Player AtCalendar()
+        {
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+            player.Execute("click btnEvent");
+            Assert.True(player.WaitUntil(() => RuntimeData.eventInfos.Length == 2 && RuntimeData.registeredEvents != null), player.Show());
+            player.Execute("click btnCalendar");
+            return player;
+        }
+
+        /// <summary>The calendar's cell of the event's day, the calendar turned to the event's month.</summary>
+        static string Day(Player player, int id)
+        {
+            var info = RuntimeData.eventInfos.First(e => e.id == id);
+            if (info.month != Object.FindObjectOfType<Calendar>().currDate.Month) player.Execute("click btnNextMonth");
+            var cell = (int)new System.DateTime(info.year, info.month, 1).DayOfWeek + info.day - 1;
+            return $"weeks/week{cell / 7}/day{cell % 7}";
         }
 
         [Fact]
