@@ -102,6 +102,7 @@ public class HomeScreen : MonoBehaviour
         await GetImage();
         GetHistory(RuntimeData.user.info.userId).Forget();
         FindObjectOfType<EventSlideShow>(true).Init(RuntimeData.registeredEvents = await Networking.Api.Event.GetRegisteredEvents());
+        RuntimeData.registeredRaces = await Networking.Api.Race.GetRegisteredRaces();
     }
 
     private void Start()

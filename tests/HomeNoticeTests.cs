@@ -41,6 +41,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AnOpeningNoticeOfARegisteredRaceShowsThePopup()
+        {
+            using var server = ServerFixture.Start();
+            server.Store.List("reservations").Add(new JsonObject { ["courseId"] = 6, ["userId"] = 1 });
+            var player = AtHomeInTheWorldRoom();
+            // Home reads the registered races as well as the events.
+            Assert.True(player.WaitUntil(() => RuntimeData.registeredRaces != null), player.Show());
+
+            Notify("RACE_OPEN", JsonUtility.ToJson(RuntimeData.registeredRaces.Single(r => r.id == 6)));
+            Assert.True(player.WaitUntil(() => player.Show().Contains("notificationPopup/headerText \"レースが始まる通知\"")), player.Show());
+            Assert.Contains("notificationPopup/overviewText \"峠を駆け上がるレース\"", player.Show());
+        }
+
+        [Fact]
         public void UnderMaintenanceTheHomeShowsTheMaintenancePopup()
         {
             using var server = ServerFixture.Start();
