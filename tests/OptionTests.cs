@@ -73,16 +73,17 @@ namespace Tests
         }
 
         [Fact]
-        public void LoggingOutEndsTheTokenForgetsThePasswordAndOpensTheTitle()
+        public void LoggingOutEndsTheTokenForgetsTheSignInAndOpensTheTitlesSignIn()
         {
             using var server = ServerFixture.Start();
             var player = AtOptions("rider1@example.com", "password1");
             var token = RuntimeData.user.AccessToken;
 
             player.Execute("click btnLogout");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("rememberMePanel/btnChangeAccount [button]")), player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("notRememberMePanel/btnLogin [button]")), player.Show());
+            Assert.DoesNotContain("rememberMePanel/btnStart", player.Show());
             Assert.Null(RuntimeData.user);
-            Assert.Equal("", PlayerPrefs.GetString("USER_PASSWORD"));
+            Assert.Equal(("", ""), (PlayerPrefs.GetString("USER_ID"), PlayerPrefs.GetString("USER_PASSWORD")));
             Assert.Equal(HttpStatusCode.Unauthorized, LogOut(server, token));
         }
 
@@ -107,8 +108,8 @@ namespace Tests
             Assert.Equal(HttpStatusCode.Unauthorized, LogOut(server, token));
 
             player.Execute("click buttonYes");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("rememberMePanel/btnChangeAccount [button]")), player.Show());
-            player.Execute("click btnChangeAccount");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("notRememberMePanel/btnLogin [button]")), player.Show());
+            player.Execute("click notRememberMePanel/btnLogin");
             player.Execute("type inputUserID rider2@example.com");
             player.Execute("type inputPassword password2");
             player.Execute("click loginPanel/btnLogin");
