@@ -37,6 +37,10 @@ namespace Tests
             Assert.Equal(("NewRider", 0, "1990-03-07", 2, 165, 65), ((string)rider["nickname"], (int)rider["gender"],
                 (string)rider["birthDay"], (int)rider["iconId"], (int)rider["height"], (int)rider["weight"]));
             Assert.Equal((1, 1), ((int)rider["avatarId"], (int)rider["bicycleId"]));
+
+            // Home reads the new rider's zeroed records.
+            player.Execute("click btnRide");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/homeScreen/TotalRaceCount \"0 Km\"")), player.Show());
         }
 
         [Fact]

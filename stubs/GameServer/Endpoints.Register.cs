@@ -1,6 +1,7 @@
 // Stands in for the game's REST server: sign-up (api/email_check "mails" a code to a free address, api/verify-game
 // checks it, api/avatar/free and api/bicycle/free list the free gear, api/register adds the rider).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -60,6 +61,10 @@ namespace GameServer
                     ["username"] = email, ["status"] = 1, ["rankId"] = 1, ["point"] = 0, ["pointRank"] = 0,
                     ["items"] = new JsonArray(),
                     ["totalDistance"] = 0, ["totalCalories"] = 0, ["totalTime"] = 0,
+                    // The zeroed records every seeded rider has.
+                    ["best"] = new JsonObject { ["powerMax"] = 0, ["speedMax"] = 0 },
+                    ["total"] = new JsonObject(new[] { "total", "monthly", "weekly", "today" }.Select(period =>
+                        KeyValuePair.Create(period, (JsonNode)new JsonObject { ["mileages"] = 0, ["calories"] = 0, ["time"] = 0 }))),
                     ["createdAt"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"),
                 };
                 foreach (var (key, field) in RegisterFields)
