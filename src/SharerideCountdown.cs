@@ -25,6 +25,7 @@ public class SharerideCountdown : MonoBehaviour
             return;
         }
 
+        btnShareRideHider.onClick.RemoveListener(UnlockShareRide);
         btnShareRideHider.onClick.AddListener(UnlockShareRide);
         if (RuntimeData.isPremium)
         {

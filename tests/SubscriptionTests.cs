@@ -49,6 +49,17 @@ namespace Tests
         }
 
         [Fact]
+        public void AfterTrainingAndBackOneClickOnTheShareRideHiderOffersTheSubscriptionOnce()
+        {
+            using var server = ServerFixture.Start();
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+            player.Execute("click homeScreen/btnTraining");
+            player.Execute("click trainingScreen/btnBack");
+            player.Execute("click btnShareRideHider");
+            Assert.Single(player.Show().Split('\n'), l => l.EndsWith("PopupYesNo(Clone) [popup]"));
+        }
+
+        [Fact]
         public void AGiftCodeIsRefusedUntilATestAddsIt()
         {
             using var server = ServerFixture.Start();
