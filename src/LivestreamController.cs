@@ -358,7 +358,9 @@ public class LivestreamController : MonoBehaviour
   protected virtual void ClickOneVideo(int index)
   {
     this.HideAllMenu();
-    this.OnClickVideo(index, true).Forget();
+    this.VideoTitle.text = this.ListVideos[index].title;
+    this.VideoDes.text = this.ListVideos[index].overview;
+    this.OnClickVideoLive(index, true).Forget();
     SoundManager.Instance.StopBackgroundMusic();
   }
 

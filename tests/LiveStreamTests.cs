@@ -74,6 +74,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ALiveRowOpensItsOwnLive()
+        {
+            using var server = ServerFixture.Start();
+            Subscribe(server);
+            // The server lists the upcoming live first: the row's index counts the lives on air only.
+            var lives = server.Store.List("lives");
+            var onAir = lives[0];
+            lives.RemoveAt(0);
+            lives.Add(onAir);
+            var player = Watching("rider1@example.com", "password1");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("scrollLive/content/ItemListVimeo(Clone)/btnClick")), player.Show());
+            player.Execute("click scrollLive/content/ItemListVimeo(Clone)/btnClick");
+            Assert.True(player.WaitUntil(() => WebView()?.Url == "https://live.cycle-app.example/1"), WebView()?.Url);
+            Assert.Equal("朝のライブライド", player.Find("WatchVideoScreen/VideoTitle").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        [Fact]
         public void OnlyALiveBetweenItsStartAndEndIsOnAirAndOnlyOneBetweenItsNoticeAndStartIsUpcoming()
         {
             using var server = ServerFixture.Start();
