@@ -25,13 +25,14 @@ public static class FileUtils
     }
 
     /// <summary>
-    /// Downloads url into filePath. Returns false when the request fails; a cancelled token throws
+    /// Downloads url into filePath, whose folder is made first. Returns false when the request fails; a cancelled token throws
     /// OperationCanceledException and leaves no file behind.
     /// </summary>
     public static async UniTask<bool> DownloadAndSaveFile(string filePath, string url, Action<bool> onComplete = null,
         IProgress<float> progress = null, CancellationToken ct = default)
     {
         bool result = false;
+        CreateFolderFor(filePath);
         using (var request = UnityWebRequest.Get(url))
         {
             var operation = request.SendWebRequest();
@@ -49,7 +50,6 @@ public static class FileUtils
 
             if (request.result == UnityWebRequest.Result.Success && request.downloadHandler.data != null)
             {
-                CreateFolderFor(filePath);
                 File.WriteAllBytes(filePath, request.downloadHandler.data);
                 progress?.Report(1f);
                 result = true;

@@ -47,6 +47,8 @@ namespace Tests
             player.Execute("click view/btnBack");
             player.Execute("wait 2");
             Assert.DoesNotContain("downloadScreen(Clone)/view/", player.Show());
+            // The data folder had no Courses/Videos/ before this first download: the button is offered again.
+            Assert.Contains("downloadScreen(Clone)/btnDownload [button]", player.Show());
             Assert.False(File.Exists(Video("downloading")));
             Assert.False(File.Exists(Video("2")));
         }
