@@ -106,7 +106,7 @@ public class ErrorResolver
                     })
                 .SetTitle("エラー");
         }
-        else if (code == 0)
+        else if (code == 0 && CurrentErrorCode == 0)
         {
             UIPopupManager.CreatePopupByName<UIPopupBase>("PopupOnlyOK",
                     "サーバーエラーが発生しました。\nしばらく時間をおいてからアクセスしてください。",
@@ -120,9 +120,10 @@ public class ErrorResolver
         }
 
         // JSON deserialization errors and the sign-in's own failures (LoginScreen shows those) are
-        // neither shown nor recorded. Every other error records its code.
+        // neither shown nor recorded. Every other error records its code; a connection error's 0 as -1, so
+        // that it closes the guard too.
         if (message.Contains("JsonConvert") || message.Contains(USER_NOT_EXITS) || message.Contains(USER_FAIL_PASS)) return;
-        CurrentErrorCode = code;
+        CurrentErrorCode = code == 0 ? -1 : code;
         listErrorCode.Add(CurrentErrorCode);
     }
 

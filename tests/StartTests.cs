@@ -26,6 +26,10 @@ namespace Tests
             Assert.True(title == null, "the old TitleScene is gone");
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<StartScreen>());
             Assert.Equal("TitleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            // The reloaded title's requests fail again: one popup at a time.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("[popup]")), player.Show());
+            player.Execute("wait 1");
+            Assert.Single(player.Show().Split('\n'), l => l.EndsWith("[popup]"));
         }
 
         [Fact]
