@@ -25,8 +25,8 @@ public static class FileUtils
     }
 
     /// <summary>
-    /// Downloads url into filePath, whose folder is made first. Returns false when the request fails; a cancelled token throws
-    /// OperationCanceledException and leaves no file behind.
+    /// Downloads url into filePath, whose folder is made first. Returns false when the request fails;
+    /// a cancelled token throws OperationCanceledException and leaves no file behind.
     /// </summary>
     public static async UniTask<bool> DownloadAndSaveFile(string filePath, string url, Action<bool> onComplete = null,
         IProgress<float> progress = null, CancellationToken ct = default)
