@@ -200,16 +200,6 @@ public class MapFreeRideScreen : CourseMapScreen
     {
         RoomManager.OnGameRoomReady -= OnGameRoomReady;
         RoomManager.OnLobbyRoomReady -= this.OnLobbyRoomReady;
-        //ライドトグル
-        toggleSortName.isValueChange.RemoveListener(ToggleNameChange);
-        toggleSortTime.isValueChange.RemoveListener(ToggleTimeChange);
-        // Edit-button listeners are not removed here. Start also runs only once, so the listeners
-        // added in InitUI are not added again on a later enable.
-        btnCreateSR.onClick.RemoveAllListeners();
-        btnJoinSR.onClick.RemoveAllListeners();
-        btnRegisterSR.onClick.RemoveAllListeners();
-
-
     }
 
     void OnGameRoomReady()
