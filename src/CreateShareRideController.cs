@@ -185,7 +185,6 @@ public class CreateShareRideController : MonoBehaviour
 
         _srCourseSelectController.ShowCreateInfo();
         _srCourseSelectController.SetCurrentCourseData();
-        _srCourseSettingController.SetupDataSR();
         GotoFirstPage(false);
         _srCourseSettingController.HideBackToSelectBtn();
         
@@ -199,6 +198,7 @@ public class CreateShareRideController : MonoBehaviour
         });
         btnCreateCourse.GetComponentInChildren<Text>(true).text = "シェアライド編集";
         mainPanel.SetActive(true);
+        _srCourseSettingController.SetupDataSR();
     }
 
     public void ShowPanelCreateSR()
