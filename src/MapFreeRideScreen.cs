@@ -65,7 +65,7 @@ public class MapFreeRideScreen : CourseMapScreen
     {
         // Create stays off for anyone who is not a host, and for a host who already has one ride
         // (hostCount of 1 or more).
-        if (RuntimeData.user.info.hostCount >= 1 || !RuntimeData.user.info.isHost)
+        if (hostCount >= 1 || !RuntimeData.user.info.isHost)
             btnCreateSR.interactable = false;
         else
             btnCreateSR.interactable = true;
@@ -434,6 +434,7 @@ public class MapFreeRideScreen : CourseMapScreen
         // SortShareRideSpec runs before the null check, so a null shareRideInfo makes it throw
         // first.
         var shareRideSort = SortShareRideSpec(srInfoUser, shareRideInfo);
+        UpdateUI();
         if (shareRideInfo != null)
         {
             this.shareRideInfos = shareRideSort;
