@@ -302,14 +302,12 @@ public class CourseMapScreen : MonoBehaviour
         textHostName.text = shareRideInfos[index].hostName;
         // startAt must match this exact UTC format with milliseconds and a trailing Z, or
         // ParseExact throws and the rest of the selection never runs.
-        DateTime subjectSTime = DateTime.ParseExact(shareRideInfos[index].startAt, "yyyy-MM-ddTHH:mm:ss.fffZ", null, System.Globalization.DateTimeStyles.RoundtripKind);
+        DateTime subjectSTime = DateTime.ParseExact(shareRideInfos[index].startAt, "yyyy-MM-ddTHH:mm:ss.fffZ", null, System.Globalization.DateTimeStyles.RoundtripKind).ToLocalTime();
         UnityEngine.Debug.Log("Parsed DateTime: " + subjectSTime.ToString());
         // The shown start time is fifteen minutes before startAt, e.g. 10:00 becomes 09:45.
         subjectSTime = subjectSTime.AddMinutes(-15);
 
-        // The hh pattern is a 12-hour clock with no AM/PM marker, so 13:30 and 01:30 display the
-        // same.
-        textStartTime.text = subjectSTime.ToString("MM月dd日 hh:mm") ?? "";
+        textStartTime.text = subjectSTime.ToString("MM月dd日 HH:mm") ?? "";
         if(shareRideInfos[index].course.imageUrl != null && shareRideInfos[index].course.imageUrl != "")
         {
             Debug.Log("Get image here");

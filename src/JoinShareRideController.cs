@@ -492,7 +492,7 @@ public class JoinShareRideController : MonoBehaviour
         // This is a placeholder label until GetHostName finishes. If the lookup returns no user,
         // the label stays without a name.
         txtHostName.text = "ホスト名 :";
-        txtStartTime.text = DateTime.Parse(currentCourse.startAt).ToString("MM月dd日 hh:mm") ?? "";
+        txtStartTime.text = DateTime.Parse(currentCourse.startAt).ToString("MM月dd日 HH:mm") ?? "";
         txtVideoTime.text = MyUtils.ConvertSecoundToTime(currentCourse.course.videoTime, true);
         txtDistance.text = currentCourse.course.totalDistance.ToString();
         txtSlope.text = currentCourse.course.slopeAverage.ToString();

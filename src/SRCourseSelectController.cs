@@ -115,13 +115,12 @@ public class SRCourseSelectController : MonoBehaviour
 
 	public void InitCoursesInfo()
     {
-		// The deadline shown is the current local time, formatted with a 12-hour clock and no
-		// AM/PM.
+		// The deadline shown is the current local time.
 		txtCreator.text = "ホスト名 : " + RuntimeData.user.info.nickname;
-		txtCreateDate.text = "予約締め切り : " + DateTime.Now.ToString("MM月dd日 hh:mm");
+		txtCreateDate.text = "予約締め切り : " + DateTime.Now.ToString("MM月dd日 HH:mm");
 
 		txtCreatorInfo.text = "ホスト名 : " + RuntimeData.user.info.nickname;
-		txtCreateDateInfo.text = "予約締め切り : " + DateTime.Now.ToString("MM月dd日 hh:mm");
+		txtCreateDateInfo.text = "予約締め切り : " + DateTime.Now.ToString("MM月dd日 HH:mm");
 		// Not awaited; the scroll is filled later, when the course list arrives.
 		GetFreeRideInfos().Forget();
 	}
