@@ -8,8 +8,9 @@ namespace Host
     {
         /// <summary>The share-ride list (MapFreeRideScreen, mode 1): opened by the home screen's free ride button as the
         /// inspector wires it (the screen's SetActive and ScreenManager.OpenMapFreeRideScreen, which only sets the mode);
-        /// its ride list and booked-rider list with their row prefabs and its buttons; the header's create/edit panel
-        /// (CreateShareRideController with its course list and its settings form).</summary>
+        /// its ride list and booked-rider list with their row prefabs, its buttons and sort switches, both course maps
+        /// (CourseMaps); the header's create/edit panel (CreateShareRideController with its course list, which draws on
+        /// the screen's maps, and its settings form).</summary>
         static void HomeShareRide(GameObject canvas)
         {
             var screens = canvas.GetComponentInChildren<ScreenManager>(true);
@@ -33,31 +34,10 @@ namespace Host
             mask.SetActive(false);
             Set(freeRide, "registerRedMask", mask);
             foreach (var toggle in new[] { "toggleSortName", "toggleSortTime" })
-                Set(freeRide, toggle, Node(toggle, screen, typeof(Button), typeof(OnOffToggle)).GetComponent<OnOffToggle>());
+                Set(freeRide, toggle, OnOff(toggle, screen));
             Node("Canvas", screen, typeof(Canvas));
-            // The map of the selected ride: the Mapbox view with its pan and point spawner, the screen's map control.
-            var map = Node("mapbox", screen, typeof(MapboxComponent));
-            Set(map.GetComponent<MapboxComponent>(), "course", freeRide);
-            var view = Node("map", map, typeof(Mapbox.Unity.Map.AbstractMap), typeof(MapBoxPan), typeof(MapBoxDisplayPointSpawner)).GetComponent<Mapbox.Unity.Map.AbstractMap>();
-            Set(map.GetComponent<MapboxComponent>(), "mapbox", view);
-            Set(view.GetComponent<MapBoxPan>(), "_mapManager", view);
-            Set(view.GetComponent<MapBoxDisplayPointSpawner>(), "_map", view);
-            Set(freeRide, "mapbox", map.GetComponent<MapboxComponent>());
-            // A marker is a UI object; the route is drawn by a line with its tube.
-            Set(map.GetComponent<MapboxComponent>(), "prefab", Asset("UI/MapMarker", typeof(RectTransform)));
-            Set(map.GetComponent<MapboxComponent>(), "textures", new[] { BlankSprite("start"), BlankSprite("finish"), BlankSprite("startFinish") });
-            Set(map.GetComponent<MapboxComponent>(), "CPPrefab", Asset("UI/Checkpoint", typeof(Checkpoint)));
-            Set(map.GetComponent<MapboxComponent>(), "LinesOnMap", Node("LinesOnMap", map, typeof(LineRenderer), typeof(TubeRenderer)).GetComponent<LineRenderer>());
-            // The start and finish points are made from CPPrefab when the line is first drawn; the MapboxComponent
-            // hands itself to the pan and the control.
-            LeaveEmpty(map.GetComponent<MapboxComponent>(), "STPoint", "FSPoint");
-            LeaveEmpty(view.GetComponent<MapBoxPan>(), "mapboxComponent");
-            // The map camera on the pivot that the race button's start focus moves and zooms.
-            var pivot = Node("camPivot", screen);
-            Node("mapCamera", pivot, typeof(Camera), typeof(IsCameraMap));
-            var control = screen.AddComponent<MapControl>();
-            LeaveEmpty(control, "mapboxComponent");
-            control.camPivot = pivot.transform;
+            // The selected ride's maps, which the create panel's course list draws on too.
+            var (mapbox, online) = CourseMaps(screen, freeRide);
 
             // The header's panel, closed until create or edit.
             var template = canvas.GetComponentInChildren<TemplateScreen>(true);
@@ -74,6 +54,8 @@ namespace Host
             var courses = select.AddComponent<SRCourseSelectController>();
             Set(courses, "scroll", Scroll<UIScrollBase>("courseScroll", select, CourseRowPrefab()));
             Set(courses, "txtCourseTitle", Node("txtCourseTitle", select, typeof(Text)).GetComponent<Text>());
+            Set(courses, "mapbox", mapbox);
+            Set(courses, "map", online);
             Set(controller, "_srCourseSelectController", courses);
             Set(controller, "_srCourseSettingController", Form(setting));
             foreach (var (button, label) in new[] { ("btnSelectedCourse", "次へ"), ("btnCancelCreate", "削除"), ("btnCreateCourse", "シェアライド作成"), ("btnBack", "閉じる") })

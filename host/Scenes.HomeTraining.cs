@@ -8,11 +8,8 @@ namespace Host
     {
         /// <summary>The training list's own parts (MapTrainningScreen, mode 4; its course list and home's button are in
         /// HomeSubscription): the canvas Start sorts, the ghost list with its row prefab, the sort and NPC switches, the
-        /// race buttons (the ghost one tinted through its icon and label), the loading overlay, and both course maps: the
-        /// Mapbox view (MapboxComponent, the map with its pan and point spawner, the screen's MapControl over the camera
-        /// pivot, the map image whose pointer enter and exit let them drag) and the Online Maps one (OnlineMapsComponent
-        /// over the scene's Online Maps object, zooming while the pointer is over the map image, a MouseTargetUI);
-        /// app_config's USE_MAP_BOX picks which one draws.</summary>
+        /// race buttons (the ghost one tinted through its icon and label), the loading overlay, and both course maps
+        /// (CourseMaps).</summary>
         static void HomeTraining(GameObject canvas)
         {
             var screen = canvas.transform.Find("trainingScreen").gameObject;
@@ -31,6 +28,15 @@ namespace Host
             loading.SetActive(false);
             Set(training, "loading", loading);
 
+            CourseMaps(screen, training);
+        }
+
+        /// <summary>A map screen's two course maps: the Mapbox view (MapboxComponent, the map with its pan and point
+        /// spawner, the screen's MapControl over the camera pivot, the map image whose pointer enter and exit let them
+        /// drag) and the Online Maps one (OnlineMapsComponent over the scene's Online Maps object, zooming while the
+        /// pointer is over the map image, a MouseTargetUI); app_config's USE_MAP_BOX picks which one draws.</summary>
+        static (MapboxComponent, OnlineMapsComponent) CourseMaps(GameObject screen, CourseMapScreen owner)
+        {
             // The camera the map is seen through, on the pivot that MapControl pans and the start focus moves.
             var pivot = Node("camPivot", screen);
             var camera = Node("mapCamera", pivot, typeof(Camera), typeof(IsCameraMap)).GetComponent<Camera>();
@@ -43,32 +49,33 @@ namespace Host
             Set(pan, "_mapManager", map.GetComponent<Mapbox.Unity.Map.AbstractMap>());
             pan._referenceCamera = camera;
             Set(map.GetComponent<MapBoxDisplayPointSpawner>(), "_map", map.GetComponent<Mapbox.Unity.Map.AbstractMap>());
-            Set(mapbox, "course", training);
+            Set(mapbox, "course", owner);
             Set(mapbox, "mapbox", map.GetComponent<Mapbox.Unity.Map.AbstractMap>());
             Set(mapbox, "MapCamera", camera);
             Set(mapbox, "prefab", Resources.Load<GameObject>("UI/MapMarker"));
             Set(mapbox, "textures", new[] { BlankSprite("start"), BlankSprite("finish"), BlankSprite("startFinish") });
             Set(mapbox, "CPPrefab", Asset("UI/Checkpoint", typeof(Checkpoint)));
             Set(mapbox, "LinesOnMap", Node("LinesOnMap", mapbox.gameObject, typeof(LineRenderer), typeof(TubeRenderer)).GetComponent<LineRenderer>());
-            Set(training, "mapbox", mapbox);
+            Set(owner, "mapbox", mapbox);
             var image = Node("mapImage", screen, typeof(RawImage), typeof(MapboxRawImageTouchForwarder), typeof(MouseTargetUI));
             Set(image.GetComponent<MapboxRawImageTouchForwarder>(), "mapboxPan", pan);
             Set(image.GetComponent<MapboxRawImageTouchForwarder>(), "mapControl", control);
 
             var online = Node("onlineMap", screen, typeof(OnlineMapsComponent)).GetComponent<OnlineMapsComponent>();
-            online.course = training;
+            online.course = owner;
             online.container = Node("container", online.gameObject).GetComponent<RectTransform>();
             online.lines = Node("lines", online.gameObject, typeof(UILineRenderer)).GetComponent<UILineRenderer>();
             online.lines.Points = new[] { Vector2.zero, Vector2.one };
             online.LinesOnMap = Node("LinesOnMap", online.gameObject, typeof(LineRenderer)).GetComponent<LineRenderer>();
             online.prefab = Resources.Load<GameObject>("UI/MapMarker");
-            Set(training, "map", online);
+            Set(owner, "map", online);
             // The start and finish points (MapboxComponent makes them from CPPrefab), the pan's and the control's
             // MapboxComponent (its Start hands itself on) and the Online Maps view's event screen stay empty.
             LeaveEmpty(mapbox, "STPoint", "FSPoint");
             LeaveEmpty(pan, "mapboxComponent");
             LeaveEmpty(control, "mapboxComponent");
             LeaveEmpty(online, "eventMapScreen");
+            return (mapbox, online);
         }
 
         /// <summary>Fields left empty in the inspector: once the scene is built, the blank objects the fill gave them

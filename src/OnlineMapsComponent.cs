@@ -151,7 +151,7 @@ public class OnlineMapsComponent : MonoBehaviour
     }
 
     [ContextMenu("Reload")]
-    public void OnCreateDataVideoSuccess()
+    public void OnCreateDataVideoSuccess(CourseInfo courseInfo = null)
     {
 
         if (!map) { map = OnlineMaps.instance; }
@@ -169,11 +169,13 @@ public class OnlineMapsComponent : MonoBehaviour
         double minLat = 0;
         double maxLat = 0;
         int lengthList = 0;
-        // course takes priority over eventMapScreen; if neither is set, lengthList stays 0.
+        // course takes priority over eventMapScreen (a given courseInfo is drawn in place of the course's); if
+        // neither is set, lengthList stays 0.
         if (course != null)
         {
-            lengthList = course.CourseInfoData.GeometryList.Count;
-            foreach (var item in course.CourseInfoData.GeometryList)
+            var courseInfoData = courseInfo ?? course.CourseInfoData;
+            lengthList = courseInfoData.GeometryList.Count;
+            foreach (var item in courseInfoData.GeometryList)
             {
                 var m = new MarkerData();
                 m.latitude = item.Latitude; ;
@@ -183,10 +185,10 @@ public class OnlineMapsComponent : MonoBehaviour
                 sumLat += m.latitude;
                 sumLng += m.longitude;
             }
-            minLong = course.CourseInfoData.GeometryList.Min(x => x.Longitude);
-            maxLong = course.CourseInfoData.GeometryList.Max(x => x.Longitude);
-            minLat = course.CourseInfoData.GeometryList.Min(x => x.Latitude);
-            maxLat = course.CourseInfoData.GeometryList.Max(x => x.Latitude);
+            minLong = courseInfoData.GeometryList.Min(x => x.Longitude);
+            maxLong = courseInfoData.GeometryList.Max(x => x.Longitude);
+            minLat = courseInfoData.GeometryList.Min(x => x.Latitude);
+            maxLat = courseInfoData.GeometryList.Max(x => x.Latitude);
         }
         else if (eventMapScreen != null)
         {

@@ -290,7 +290,7 @@ public class SRCourseSelectController : MonoBehaviour
 		}
 		else
 		{
-			map.OnCreateDataVideoSuccess();
+			map.OnCreateDataVideoSuccess(selectedCourse);
 		}
 	}
 
