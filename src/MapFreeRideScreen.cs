@@ -431,6 +431,7 @@ public class MapFreeRideScreen : CourseMapScreen
         Debug.Log("before highlighter");
         var srInfoUser = await Networking.Api.PlayMode.GetShareRideUserId(RuntimeData.user.info.userId);
         var shareRideInfo = await Networking.Api.PlayMode.GetShareRideMode();
+        if (this == null) return;
         // SortShareRideSpec runs before the null check, so a null shareRideInfo makes it throw
         // first.
         var shareRideSort = SortShareRideSpec(srInfoUser, shareRideInfo);
