@@ -49,28 +49,47 @@ namespace Tests
         }
 
         [Fact]
-        public void WithoutMapboxTheOnlineMapsViewDrawsTheRouteAndItsAltitudes()
+        public void WithoutMapboxTheOnlineMapsViewDrawsTheRouteAndItsAltitudes() => WithoutMapbox(() =>
+        {
+            using var server = ServerFixture.Start();
+            var player = TrainingTests.AtCourse("rider1@example.com", "password1", 1);
+            var shown = player.Show();
+            Assert.Contains("trainingScreen/onlineMap/container//Population \"905m\"", shown);
+            Assert.DoesNotContain("trainingScreen/mapbox/container//Population", shown);
+            var line = player.Find("trainingScreen/onlineMap/LinesOnMap").GetComponent<LineRenderer>();
+            Assert.Equal(4, line.positionCount);
+
+            // Over the map image the wheel zooms a level a notch, and the route is drawn again.
+            var map = Object.FindObjectOfType<OnlineMaps>();
+            var zoom = map.floatZoom;
+            var second = line.GetPosition(1);
+            player.Execute("scroll mapImage 2");
+            Assert.Equal(zoom + 2, map.floatZoom);
+            Assert.NotEqual(second, line.GetPosition(1));
+        });
+
+        [Fact]
+        public void WithoutMapboxTheShareRideMapDrawsTheRideAndThenTheCreatePanelsCourse() => WithoutMapbox(() =>
+        {
+            using var server = ServerFixture.Start();
+            server.Store.Rider(1)["isTest"] = 1;
+            server.Store.Rider(1)["isHost"] = true;
+            var player = ShareRideTests.AtList("rider1@example.com", "password1");
+            // The first ride, 週末の峠ライド, on the mountain course; the create panel picks the lake course first.
+            Assert.Contains("freerideScreen/onlineMap/container//Population \"940m\"", player.Show());
+            player.Execute("click btnCreateSR");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("freerideScreen/onlineMap/container//Population \"905m\"")), player.Show());
+        });
+
+        /// <summary>Runs the test with app_config's USE_MAP_BOX false: the Online Maps view draws.</summary>
+        static void WithoutMapbox(System.Action test)
         {
             var config = Path.Combine(Application.streamingAssetsPath, "app_config.cfg");
             var shipped = File.ReadAllText(config);
             try
             {
                 File.WriteAllText(config, shipped.Replace("USE_MAP_BOX:true", "USE_MAP_BOX:false"));
-                using var server = ServerFixture.Start();
-                var player = TrainingTests.AtCourse("rider1@example.com", "password1", 1);
-                var shown = player.Show();
-                Assert.Contains("trainingScreen/onlineMap/container//Population \"905m\"", shown);
-                Assert.DoesNotContain("trainingScreen/mapbox/container//Population", shown);
-                var line = player.Find("trainingScreen/onlineMap/LinesOnMap").GetComponent<LineRenderer>();
-                Assert.Equal(4, line.positionCount);
-
-                // Over the map image the wheel zooms a level a notch, and the route is drawn again.
-                var map = Object.FindObjectOfType<OnlineMaps>();
-                var zoom = map.floatZoom;
-                var second = line.GetPosition(1);
-                player.Execute("scroll mapImage 2");
-                Assert.Equal(zoom + 2, map.floatZoom);
-                Assert.NotEqual(second, line.GetPosition(1));
+                test();
             }
             finally
             {
@@ -83,9 +102,7 @@ namespace Tests
         public void TheShareRideMapMakesItsStartPointFromTheCheckpointPrefab()
         {
             using var server = ServerFixture.Start();
-            var player = HomeTests.AtHome("rider2@example.com", "password2");
-            player.Execute("click btnFreeRideMode");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("freerideScreen/txtPlayerCount \"参加予約者一覧 (1/")), player.Show());
+            var player = ShareRideTests.AtList("rider2@example.com", "password2");
             Assert.True(player.WaitUntil(() => player.Show().Contains("Checkpoint(Clone)/_image [image start")), player.Show());
         }
     }

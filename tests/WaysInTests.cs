@@ -30,6 +30,8 @@ namespace Tests
             Assert.Equal("FREERIDE_1", RoomManager.Instance.GameRoom.RoomName);
             Assert.Equal(1, RoomManager.mode);
             Rides(player);
+            // The share-ride list that reloads as HomeScene closes leaves the ride's course as it was.
+            Assert.Equal("湖畔コース", RuntimeData.courseInfo.Name);
         }
 
         [Fact]
