@@ -65,7 +65,7 @@ public class MapFreeRideScreen : CourseMapScreen
     {
         // Create stays off for anyone who is not a host, and for a host who already has one ride
         // (hostCount of 1 or more).
-        if (RuntimeData.user.info.hostCount >= 1 || !RuntimeData.user.info.isHost)
+        if (hostCount >= 1 || !RuntimeData.user.info.isHost)
             btnCreateSR.interactable = false;
         else
             btnCreateSR.interactable = true;
@@ -200,16 +200,6 @@ public class MapFreeRideScreen : CourseMapScreen
     {
         RoomManager.OnGameRoomReady -= OnGameRoomReady;
         RoomManager.OnLobbyRoomReady -= this.OnLobbyRoomReady;
-        //ライドトグル
-        toggleSortName.isValueChange.RemoveListener(ToggleNameChange);
-        toggleSortTime.isValueChange.RemoveListener(ToggleTimeChange);
-        // Edit-button listeners are not removed here. Start also runs only once, so the listeners
-        // added in InitUI are not added again on a later enable.
-        btnCreateSR.onClick.RemoveAllListeners();
-        btnJoinSR.onClick.RemoveAllListeners();
-        btnRegisterSR.onClick.RemoveAllListeners();
-
-
     }
 
     void OnGameRoomReady()
@@ -441,9 +431,11 @@ public class MapFreeRideScreen : CourseMapScreen
         Debug.Log("before highlighter");
         var srInfoUser = await Networking.Api.PlayMode.GetShareRideUserId(RuntimeData.user.info.userId);
         var shareRideInfo = await Networking.Api.PlayMode.GetShareRideMode();
+        if (this == null) return;
         // SortShareRideSpec runs before the null check, so a null shareRideInfo makes it throw
         // first.
         var shareRideSort = SortShareRideSpec(srInfoUser, shareRideInfo);
+        UpdateUI();
         if (shareRideInfo != null)
         {
             this.shareRideInfos = shareRideSort;
