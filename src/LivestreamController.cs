@@ -568,12 +568,8 @@ public class LivestreamController : MonoBehaviour
       }
       else
       {
-        this.HideAllMenu();
-        this.VideoTitle.text = this.ListVideos[0].title;
-        this.VideoDes.text = this.ListVideos[0].overview;
         // The watch button always plays ListVideos[0], the first on-air entry in server order.
-        this.OnClickVideoLive(0, true).Forget();
-        SoundManager.Instance.StopBackgroundMusic();
+        this.ClickOneVideo(0);
       }
     }));
     // Each row only needs a placeholder entry. CreateOneVideo reads the real data from ListVideos

@@ -63,7 +63,7 @@ namespace GameServer
                     ["totalDistance"] = 0, ["totalCalories"] = 0, ["totalTime"] = 0,
                     // The zeroed records every seeded rider has.
                     ["best"] = new JsonObject { ["powerMax"] = 0, ["speedMax"] = 0 },
-                    ["total"] = new JsonObject(new[] { "total", "monthly", "weekly", "today" }.Select(period =>
+                    ["total"] = new JsonObject(RecordPeriods.Select(period =>
                         KeyValuePair.Create(period, (JsonNode)new JsonObject { ["mileages"] = 0, ["calories"] = 0, ["time"] = 0 }))),
                     ["createdAt"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"),
                 };

@@ -14,6 +14,9 @@ namespace GameServer
 {
     public static partial class Endpoints
     {
+        /// <summary>The periods of a rider's `total` records, as the profile gives them.</summary>
+        static readonly string[] RecordPeriods = { "total", "monthly", "weekly", "today" };
+
         static void MapRide(IEndpointRouteBuilder app, Store store)
         {
             app.MapPost("/rooms/results", (JsonObject result) =>
@@ -34,7 +37,7 @@ namespace GameServer
                         rider["totalDistance"] = NumberOf(rider["totalDistance"]) + NumberOf(result["mileages"]);
                         rider["totalTime"] = NumberOf(rider["totalTime"]) + NumberOf(result["time"]);
                         rider["totalCalories"] = NumberOf(rider["totalCalories"]) + NumberOf(result["calories"]) * 1000;
-                        foreach (var sums in new[] { "total", "monthly", "weekly", "today" }.Select(p => rider["total"]?[p]).OfType<JsonObject>())
+                        foreach (var sums in RecordPeriods.Select(p => rider["total"]?[p]).OfType<JsonObject>())
                             foreach (var (name, scale) in new[] { ("mileages", 1), ("time", 1), ("calories", 1000) })
                                 sums[name] = NumberOf(sums[name]) + NumberOf(result[name]) * scale;
                     }
