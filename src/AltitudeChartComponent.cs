@@ -32,9 +32,9 @@ public class AltitudeChartComponent : SingletonMonoBehaviour<AltitudeChartCompon
         longOfRoad = longRoad;
         var heightMax = pointObject.Max(r => r.position.y);
         var heightMin = pointObject.Min(r => r.position.y);
-        // Flat routes give heightMax == heightMin, so this divides by zero and the ratio becomes
-        // infinity or NaN.
-        ratioHeight = heightChart / (heightMax - heightMin);
+        // Flat routes give heightMax == heightMin; the ratio then falls back to 1, as every
+        // relative height is zero.
+        ratioHeight = heightMax > heightMin ? heightChart / (heightMax - heightMin) : 1;
         ratioW = lengthChart / longRoad;
         // Segments are spaced evenly by point index, not by distance, so N points cover only
         // (N-1)/N of lengthChart.
