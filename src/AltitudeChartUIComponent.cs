@@ -58,9 +58,8 @@ public class AltitudeChartUIComponent : AltitudeChartComponent
         ratioHeight = heightChart / (heightMax - heightMin);
         ratioW = lengthChart / longRoad;
         addwidth = lengthChart / pointObject.Count;
-        // Adds heightMin to the first point's height, so profile y is not zero at the start unless
-        // heightMin is zero.
-        startHeight = pointObject[0].transform.position.y + heightMin;
+        // Uses heightMin as the baseline, so profile y runs from zero up to the chart height.
+        startHeight = heightMin;
         startP = Vector3.zero;
         // Shifts x so the first point's distance sits at x = 0, whatever distance the list starts
         // at.
