@@ -9,9 +9,24 @@ public static class AppConfig
     public static async UniTask Load()
     {
         var filePath = Path.Combine(UnityEngine.Application.streamingAssetsPath, "app_config.cfg");
-        if (File.Exists(filePath))
+        System.Collections.Generic.IEnumerable<string> lines = null;
+        if (filePath.Contains("://"))
         {
-            var lines = await FileEx.ReadAllLinesAsync(filePath);
+            using (var request = UnityEngine.Networking.UnityWebRequest.Get(filePath))
+            {
+                var op = request.SendWebRequest();
+                while (!op.isDone)
+                    await UniTask.Yield();
+                if (string.IsNullOrEmpty(request.error))
+                    lines = request.downloadHandler.text.Split('\n');
+            }
+        }
+        else if (File.Exists(filePath))
+        {
+            lines = await FileEx.ReadAllLinesAsync(filePath);
+        }
+        if (lines != null)
+        {
             foreach (var line in lines)
             {
                 // Format is KEY:value per line; a line with a known key and no colon throws on
