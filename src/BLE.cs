@@ -80,7 +80,7 @@ public class BLE : MonoBehaviour
     public void DisconnectBike()
     {
         Debug.Log("=============== Disconnect Bike =================");
-        helper.RemoveDevice("Wahoo KICKR 4AFA");
+        helper.RemoveDevice("AFB6119");
     }
 
     //  Connects to the heart rate sensor (partial device name match supported)
