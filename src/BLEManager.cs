@@ -125,16 +125,23 @@ public class BLEManager : SingletonMonoBehaviour<BLEManager>
         var timeoutToken = new System.Threading.CancellationTokenSource();
         // Scan stops after scanTimeInMs (two minutes) or when the caller cancels, whichever comes
         // first.
-        using (var linkedTokenSource =
-               System.Threading.CancellationTokenSource.CreateLinkedTokenSource(timeoutToken.Token, cancellationToken))
+        try
         {
-            timeoutToken.CancelAfter(scanTimeInMs);
-            await foreach (BluetoothDevice device in BluetoothHelper.ScanDevicesAsync(linkedTokenSource.Token))
+            using (var linkedTokenSource =
+                   System.Threading.CancellationTokenSource.CreateLinkedTokenSource(timeoutToken.Token, cancellationToken))
             {
-                bluetoothDevices.Add(device);
-                Debug.Log("OnScanFoundDevice: " + device.DeviceName + ", " + device.DeviceID);
-                OnScanFoundDevice(device);
+                timeoutToken.CancelAfter(scanTimeInMs);
+                await foreach (BluetoothDevice device in BluetoothHelper.ScanDevicesAsync(linkedTokenSource.Token))
+                {
+                    bluetoothDevices.Add(device);
+                    Debug.Log("OnScanFoundDevice: " + device.DeviceName + ", " + device.DeviceID);
+                    OnScanFoundDevice(device);
+                }
             }
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
         }
 
         Debug.LogError("End ScanAsync");
