@@ -325,10 +325,10 @@ public class BikePlayer : MonoBehaviour
                 {
                     if (controller.Player.userId == RuntimeData.user.info.userId)
                     {
-                        // Ghost ids are stored starting at 1 and the fields start at 0, so the
-                        // value is shifted down by one and kept at 0 or above.
-                        indexAvatar = RuntimeData.GhostInfo.avatarId - 1 < 0 ? 0 : RuntimeData.GhostInfo.avatarId - 1;
-                        indexBicycle = RuntimeData.GhostInfo.bicycleId - 1 < 0 ? 0 : RuntimeData.GhostInfo.bicycleId - 1;
+                        // Ghost ids are stored starting at 1, the same as the getters, so the
+                        // value is used as stored.
+                        indexAvatar = RuntimeData.GhostInfo.avatarId;
+                        indexBicycle = RuntimeData.GhostInfo.bicycleId;
                     }
                     else if (RuntimeData.isProRacing)
                     {
@@ -433,7 +433,7 @@ public class BikePlayer : MonoBehaviour
     {
         if (modelPlayer)
         {
-            modelPlayer.ChangeRoadLane(indexRoadStart, indexLane, isLaneLeft);
+            modelPlayer.ChangeRoadLane(indexRoad, indexLane, isLaneLeft);
         }
         switch (indexLane)
         {
