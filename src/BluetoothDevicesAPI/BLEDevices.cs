@@ -162,13 +162,13 @@ namespace BluetoothDevicesAPI
 
         public string Category
         {
-            // Category and GenericCategory both return the helper's getCategory value.
+            // Category returns the helper's getCategory value; GenericCategory returns getGenericCategory.
             get { return bleHelper.getCategory(); }
         }
 
         public string GenericCategory
         {
-            get { return bleHelper.getCategory(); }
+            get { return bleHelper.getGenericCategory(); }
         }
 
         public BluetoothDevice DeviceInfo { get; set; }
@@ -223,7 +223,7 @@ namespace BluetoothDevicesAPI
 
         /// <summary>
         /// Locks until OnScanEnded. If the platform refuses to start the scan, the lock is released
-        /// at once so the manager does not stall. If the scan call throws, the lock stays set.
+        /// at once so the manager does not stall. If the scan call throws, the lock is released too.
         /// </summary>
         public void Scan()
         {
@@ -262,6 +262,7 @@ namespace BluetoothDevicesAPI
             catch (Exception ex)
             {
                 Debug.Log(ex);
+                mlock = false;
             }
         }
 
