@@ -74,8 +74,8 @@ namespace BluetoothDevicesAPI
                 val >>= 1;
 
                 // Guards the loop against masks with high bits set. paramsList has only two
-                // entries, so index 2 would already be out of range.
-                if (index >= 16)
+                // entries, so the loop stops at the end of the list.
+                if (index >= paramsList.Length)
                 {
                     break;
                 }
