@@ -26,8 +26,8 @@ public class CameraConfig
 
     public CameraConfig(string courseId, RotationBehaviorProperties defaultProperty, TextAsset configFile, Transform cameraTransform)
     {
-        // The courseId argument is not used; the fixed id "247" is always used.
-        this.courseId = "247";
+        // The given course id selects the presets and the entries that are saved.
+        this.courseId = courseId;
         _defaultProperty = defaultProperty;
         _configFile = configFile;
         _cameraTransform = cameraTransform;
@@ -60,9 +60,9 @@ public class CameraConfig
             // Two entries with the same course and yaw make Add throw, which stops the load
             // part-way.
             _cameraConfigDictionary.Add(new KeyValuePair<string, float>(data.Value["courseID"], properties.cameraRot.y), properties);
-            // Compares the JSON node with the id string; only entries for the current course fill
-            // the per-direction slots.
-            if (data.Value["courseID"] == (object)courseId)
+            // Compares the node's string value with the id string; only entries for the current
+            // course fill the per-direction slots.
+            if (data.Value["courseID"].Value == courseId)
             {
                 // Yaw 180 counts as both the setup view and the back view.
                 if (properties.cameraRot.y == 180)
@@ -152,6 +152,7 @@ public class CameraConfig
     {
         bool needsNewEntry = false;
         bool courseFound = false;
+        bool yawFound = false;
         JSONArray array = new JSONArray();
         foreach (KeyValuePair<KeyValuePair<string, float>, RotationBehaviorProperties> entry in _cameraConfigDictionary)
         {
@@ -169,20 +170,19 @@ public class CameraConfig
                 node["viewPosition"] = _viewTransform.localPosition;
                 needsNewEntry = false;
                 courseFound = true;
+                yawFound = true;
             }
             else if (entry.Key.Key == courseId)
             {
-                // Because this flag is set again for every later entry of the course, whether a
-                // new entry is added depends on which entry was seen last, not only on whether a
-                // match was found.
+                // This flag is set again for every later entry of the course; a new entry is
+                // still added only when no entry matched the current yaw.
                 needsNewEntry = true;
                 courseFound = true;
             }
             array.Add(node);
         }
-        // If no entry exists for the current yaw, a new one is added. If it already exists, Add
-        // throws on the duplicate key.
-        if (needsNewEntry || !courseFound)
+        // If no entry exists for the current yaw, a new one is added.
+        if (!yawFound && (needsNewEntry || !courseFound))
         {
             RotationBehaviorProperties properties = new RotationBehaviorProperties();
             properties.cameraPosition = _cameraTransform.localPosition;
