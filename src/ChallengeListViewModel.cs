@@ -202,9 +202,11 @@ public class ChallengeListViewModel : MonoBehaviour
                             listSpeed.Clear();
                         }
                     }
+                    showChallengeStart = false;
+                    listSpeed.Clear();
                     cha.complete = true;
                 }
-                else
+                else if (!showChallengeStart)
                 {
                     challengeView.OnOffHeader(false);
                 }
