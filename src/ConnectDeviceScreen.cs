@@ -92,14 +92,16 @@ public class ConnectDeviceScreen : MonoBehaviour
         {
             // The scan keeps running until the clicked device reports connected; then the scan
             // token is cancelled and this subscription ends.
-            _isConnnectedPropertyDisposable = device.IsConnnectedProperty.Subscribe(
+            var subscription = new SingleAssignmentDisposable();
+            _isConnnectedPropertyDisposable = subscription;
+            subscription.Disposable = device.IsConnnectedProperty.Subscribe(
                 value =>
                 {
                     if (value && _scanCts != null)
                     {
                         _scanCts.Cancel();
                         _scanCts = null;
-                        _isConnnectedPropertyDisposable.Dispose();
+                        subscription.Dispose();
                     }
                 }).AddTo(this);
         }
