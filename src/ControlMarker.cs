@@ -30,6 +30,7 @@ public class ControlMarker : MonoBehaviour
     }
     public void SetMarker(Texture2D texture)
     {
+       if (image == null) image = GetComponentInChildren<RawImage>();
        image.texture = texture;
     }
 }
