@@ -478,7 +478,7 @@ public class CourseDataEncoder : SingletonMonoBehaviour<CourseDataEncoder>
         float y = (float)alt - preAlt;
         var _planMag = Vector3.Distance(point0, point1);
         var _deltaHeight = alt - courseInfo.GeometryList[0].Altitude;
-        var distance = Mathf.Sqrt(Mathf.Pow(_planMag, 2) - Mathf.Pow((float)_deltaHeight, 2));
+        var distance = _planMag;
         var pos = Vector3.zero + direction.normalized * distance;
         pos = new Vector3(pos.x, y, pos.z);
         return pos;
