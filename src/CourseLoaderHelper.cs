@@ -15,9 +15,9 @@ public class CourseLoaderHelper : MonoBehaviour
     public async Task DownloadListImageAsync(List<UIItemListCourse> listCourse)
     {
 
-        // A new semaphore is created on every call and stored statically, so an overlapping call
-        // replaces the one the earlier loads release into.
-        semaphore = new SemaphoreSlim(8, 8);
+        // The semaphore is created once and stored statically, so overlapping calls share the same limit.
+        if (semaphore == null)
+            semaphore = new SemaphoreSlim(8, 8);
         List<Task> tasks = new List<Task>();
         for (int i = 0; i < listCourse.Count; i++)
         {
@@ -37,17 +37,29 @@ public class CourseLoaderHelper : MonoBehaviour
     {
             // Each item holds one slot until both its avatar and thumbnail finish.
             await semaphore.WaitAsync();
+            try
+            {
             await Task.WhenAll(new List<Task>() {
             course.LoadAvatar(),
             course.LoadThumbanil()});
+            }
+            finally
+            {
             semaphore.Release(); 
+            }
     }
     public async Task LoadTrainning(UIItemListCourse course)
     {
             await semaphore.WaitAsync();
+            try
+            {
             await Task.WhenAll(new List<Task>() {
             course.LoadThumbanil()});
+            }
+            finally
+            {
             semaphore.Release(); 
+            }
 
     }
 }
