@@ -34,11 +34,17 @@ public class CreateShareRideController : MonoBehaviour
                 // create mode there is nothing saved yet, so it only closes the panel.
                 if(!isCreateSR)
                 {
-                    // Fire-and-forget: the panel closes and the list reloads without waiting for
-                    // the delete to finish.
-                    DeleteSR().Forget();
+                    // The panel closes and the list reloads only after the delete finishes.
+                    DeleteThenHide().Forget();
+                    return;
                 }
 
+                HidePanelCreateSR();
+            }
+
+            async UniTaskVoid DeleteThenHide()
+            {
+                await DeleteSR();
                 HidePanelCreateSR();
             }
 
@@ -93,18 +99,19 @@ public class CreateShareRideController : MonoBehaviour
         putObject.IsActiveVoiceChat = _srCourseSettingController.GetVoiceChatStt();
         putObject.ThumbnailUrl = _srCourseSettingController.GetThumbnail();
         
-        // The panel closes and its fields are cleared before the request, so the put object must
-        // be filled first or it would read emptied fields.
-        HidePanelCreateSR();
+        // The panel closes and its fields are cleared after the request, so the list reloads
+        // with the updated ride.
 
         // The ride id comes from RuntimeData.currentFocusShareRide, so this needs that focus set
         // before edit mode opens.
         if (await Networking.Api.ShareRide.UpdateShareRide(putObject, RuntimeData.currentFocusShareRide.id))
         {
+            HidePanelCreateSR();
             UIPopupManager.CreatePopup<UIPopupBase>($"シェアライドを編集に成功しました。").SetTitle("");
         }
         else
         {
+            HidePanelCreateSR();
             UIPopupManager.CreatePopup<UIPopupBase>($"シェアライドを編集に失敗しました。").SetTitle("");
         }
     }
