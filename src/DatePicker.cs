@@ -82,6 +82,7 @@ public class DatePicker : MonoBehaviour
         if (CurrentValue > MaxValue)
         {
             CurrentValue = MaxValue;
+            txtCurrentValue.text = CurrentValue.ToString();
         }
         else if (CurrentValue < MinValue)
         {
@@ -134,7 +135,7 @@ public class DatePicker : MonoBehaviour
             }
             else
             {
-                CurrentValue -= 30;
+                CurrentValue = Math.Max(CurrentValue - 30, MinValue);
             }
             txtCurrentValue.text = TimeFormat(CurrentValue);
 
