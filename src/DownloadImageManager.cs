@@ -137,6 +137,7 @@ public class DownloadImageManager : SingletonMonoBehaviour<DownloadImageManager>
                 Destroy(tex_url.Value);
         imageTextures.Clear();
         imageDownloadStatus.Clear();
+        Resources.UnloadUnusedAssets();
     }
 
     public void Clean(string url)
@@ -145,6 +146,7 @@ public class DownloadImageManager : SingletonMonoBehaviour<DownloadImageManager>
             Destroy(imageTextures[url]);
         imageTextures.Remove(url);
         imageDownloadStatus.Remove(url);
+        Resources.UnloadUnusedAssets();
     }
 
     public void CleanTemp()
