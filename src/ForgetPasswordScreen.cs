@@ -40,6 +40,7 @@ public class ForgetPasswordScreen : MonoBehaviour
   private string NewPassword;
   private string ValidToken;
   private int currentPanel = 0;
+  private bool isRequesting;
 
   private void Start()
   {
@@ -164,8 +165,22 @@ public class ForgetPasswordScreen : MonoBehaviour
     AutoLogin();
   }
 
+  private async UniTask RunRequest(UniTask request)
+  {
+    isRequesting = true;
+    try
+    {
+      await request;
+    }
+    finally
+    {
+      isRequesting = false;
+    }
+  }
+
   private void onClickRequest()
   {
+    if (isRequesting) return;
     if (currentPanel == (int)panelIndex.panel_0)
     {
       PW_Getmail obj = listPanel[(int)panelIndex.panel_0].GetComponent<PW_Getmail>();
@@ -183,7 +198,7 @@ public class ForgetPasswordScreen : MonoBehaviour
         return;
       }
 
-      RequestMail(obj.GetMail()).Forget();
+      RunRequest(RequestMail(obj.GetMail())).Forget();
     }
     else if (currentPanel == (int)panelIndex.panel_1)
     {
@@ -199,7 +214,7 @@ public class ForgetPasswordScreen : MonoBehaviour
 
       // The entered code is passed as the token and the stored email is URL-encoded for the
       // request.
-      VerifyToken(obj.GetMail(), WebUtility.UrlEncode(RecoveryMail)).Forget();
+      RunRequest(VerifyToken(obj.GetMail(), WebUtility.UrlEncode(RecoveryMail))).Forget();
     }
     else if (currentPanel == (int)panelIndex.panel_2)
     {
@@ -226,7 +241,7 @@ public class ForgetPasswordScreen : MonoBehaviour
         return;
       }
 
-      ChangePassword(obj.GetNewPassword()).Forget();
+      RunRequest(ChangePassword(obj.GetNewPassword())).Forget();
     }
   }
 
