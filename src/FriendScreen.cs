@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using DG.Tweening;
 using Galvivio.UI.Home;
@@ -133,7 +134,7 @@ public class FriendScreen : MonoBehaviour
         {
             // The stored colour is read as the hue passed to HSVToRGB, with full saturation and
             // value. Non-numeric text makes float.Parse throw.
-            var _color = Color.HSVToRGB(float.Parse(_bicycleFrameColor), 1f, 1f);
+            var _color = Color.HSVToRGB(float.Parse(_bicycleFrameColor, CultureInfo.InvariantCulture), 1f, 1f);
             _customPlayer.ChangeBikeColor(_color);
         }
     }
