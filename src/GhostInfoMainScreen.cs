@@ -121,6 +121,10 @@ public class GhostInfoMainScreen : MonoBehaviour
             float alpha = Mathf.Clamp01(1 - ((distance - startAlphaDistance) / (currentDistanceWithAlpha)));
             ghost.modelPlayer.SetAlpha(alpha);
         }
+        else
+        {
+            ghost.modelPlayer.SetAlpha(1);
+        }
     }
 
     /// <summary>
