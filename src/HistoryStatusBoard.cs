@@ -142,15 +142,16 @@ public class HistoryStatusBoard : MonoBehaviour
                 break;
         }
 
-        // Runs for every type, including leave and landmark, so an event that queued nothing still
-        // retriggers the board; the async method returns at once on an empty queue.
-        ShowMessage();
+        // Leave and landmark events queue nothing, so the board is only retriggered when a message
+        // is queued.
+        if (_messages.Count != 0)
+            ShowMessage();
     }
 
     /// <summary>
-    /// Returns the first inactive pooled row; when all are active, the last row in the list is
-    /// moved to the front and its text overwritten. For example, with 12 rows all shown, row 12 is
-    /// rotated to index 0 and reused.
+    /// Returns the first inactive pooled row; when all are active, the first (oldest) row in the
+    /// list is moved to the end and its text overwritten. For example, with 12 rows all shown,
+    /// row 1 is rotated to the last index and reused.
     /// </summary>
     Text SpawnNewMessage()
     {
@@ -167,9 +168,9 @@ public class HistoryStatusBoard : MonoBehaviour
 
         if (firstObject == null)
         {
-            firstObject = pooledObjects[pooledObjects.Count - 1];
-            pooledObjects.RemoveAt(pooledObjects.Count - 1);
-            pooledObjects.Insert(0, firstObject);
+            firstObject = pooledObjects[0];
+            pooledObjects.RemoveAt(0);
+            pooledObjects.Add(firstObject);
         }
 
         return firstObject.GetComponentInChildren<Text>();
@@ -189,9 +190,9 @@ public class HistoryStatusBoard : MonoBehaviour
 
     private async Task ShowMessage(CancellationToken cancellationToken)
     {
-        // Only starts when exactly one message is queued; with more queued, the running pop-up
-        // drains them through the OnComplete callback below.
-        if (_messages.Count == 0 || _messages.Count > 1)
+        // Only starts when a message is queued; messages queued while a pop-up runs are drained
+        // through the OnComplete callback below.
+        if (_messages.Count == 0)
             return;
         _canCancel = false;
         var messageData = _messages[0];
