@@ -242,7 +242,7 @@ public class HomeScreen : MonoBehaviour
         // float hue, or float.Parse throws and the rest of the setup is not reached.
         if (string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "string") != 0 && string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") != 0)
         {
-            Color bicycleColor = Color.HSVToRGB(float.Parse(bicycleColorString), 1, 1);
+            Color bicycleColor = Color.HSVToRGB(float.Parse(bicycleColorString, System.Globalization.CultureInfo.InvariantCulture), 1, 1);
             customPlayer.ChangeBikeColor(bicycleColor);
         }
 
