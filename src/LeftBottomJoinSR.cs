@@ -23,7 +23,7 @@ public class LeftBottomJoinSR : MonoBehaviour
     /// Each tab resets every tab colour before highlighting itself, so only one tab appears
     /// selected at a time.
     /// </summary>
-    void Start()
+    void Awake()
     {
         btnDevice.onClick.AddListener(() =>
         {
