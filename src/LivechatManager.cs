@@ -24,6 +24,8 @@ public class LivechatManager : MonoBehaviour
 
     List<GameObject> liveMessageList = new List<GameObject>();
 
+    Dictionary<GameObject, Sprite> downloadedAvatars = new Dictionary<GameObject, Sprite>();
+
     public void SendMessageToChat(string text)
     {
         // A MaxMessage of zero or below turns the cap off. When the list is full, the oldest line
@@ -53,7 +55,7 @@ public class LivechatManager : MonoBehaviour
         // each list can hold up to MaxMessage items.
         if (liveMessageList.Count >= MaxMessage && MaxMessage > 0)
         {
-            Destroy(liveMessageList[0].gameObject);
+            DestroyLiveItem(liveMessageList[0]);
             liveMessageList.Remove(liveMessageList[0]);
         }
 
@@ -80,7 +82,7 @@ public class LivechatManager : MonoBehaviour
 
         foreach (var item in liveMessageList)
         {
-            Destroy(item.gameObject);
+            DestroyLiveItem(item);
         }
         liveMessageList.Clear();
     }
@@ -102,8 +104,14 @@ public class LivechatManager : MonoBehaviour
         else
         {
             var myTexture = ((DownloadHandlerTexture)webRequestTexture.downloadHandler).texture;
+            if (a == null)
+            {
+                Destroy(myTexture);
+                return;
+            }
             var sprite = SpriteFromTexture2D(myTexture);
             img.sprite = sprite;
+            downloadedAvatars[a] = sprite;
         }
     }
 
@@ -113,6 +121,18 @@ public class LivechatManager : MonoBehaviour
     private Sprite SpriteFromTexture2D(Texture2D texture)
     {
         return Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100.0f);
+    }
+
+    private void DestroyLiveItem(GameObject item)
+    {
+        Sprite sprite;
+        if (downloadedAvatars.TryGetValue(item, out sprite))
+        {
+            downloadedAvatars.Remove(item);
+            Destroy(sprite.texture);
+            Destroy(sprite);
+        }
+        Destroy(item.gameObject);
     }
 
 }
