@@ -11,6 +11,8 @@ public class LoadOnlineImageToCanvas : MonoBehaviour
 {
     public string link;
 
+    private bool linkListenerAdded;
+
     public void SetImage(string imageUrl)
     {
         DownloadImage(imageUrl).Forget();
@@ -43,12 +45,17 @@ public class LoadOnlineImageToCanvas : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call adds another listener. Every listener reads the field link, so they all open the
-    /// latest url, once per listener.
+    /// Only the first call adds a listener. The listener reads the field link, so it opens the
+    /// latest url.
     /// </summary>
     public void SetUpLink(string url)
     {
         link = url;
+        if (linkListenerAdded)
+        {
+            return;
+        }
+        linkListenerAdded = true;
         gameObject.GetComponent<Button>().onClick.AddListener(() => {
             Application.OpenURL(link);
         });
