@@ -60,6 +60,7 @@ public class LoginScreen : MonoBehaviour
 
     string PageUrl;
     bool isTwitterLogin = false;
+    bool isOauthHandlerAdded = false;
 
     [SerializeField]
     RawImage WebRenderer = default;
@@ -342,6 +343,12 @@ public class LoginScreen : MonoBehaviour
 
     private void CheckOauthLogin()
     {
+        if (isOauthHandlerAdded)
+        {
+            return;
+        }
+        isOauthHandlerAdded = true;
+
         canvasWebViewPrefab.WebView.LoadProgressChanged += (sender, eventArgs) =>
         {
             if (eventArgs.Type == ProgressChangeType.Finished)
