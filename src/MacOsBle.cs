@@ -82,7 +82,7 @@ class MacOSBle
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     delegate void BlePluginMacOS_CallBackTypePollData(
             [In, MarshalAs(UnmanagedType.LPStr)] string dataEncodebase64,
-            [In, MarshalAs(UnmanagedType.LPStr)] Int16 size,
+            [In] Int16 size,
             [In, MarshalAs(UnmanagedType.LPStr)] string deviceId,
             [In, MarshalAs(UnmanagedType.LPStr)] string serviceId,
             [In, MarshalAs(UnmanagedType.LPStr)] string characteristicId
@@ -90,16 +90,16 @@ class MacOSBle
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     delegate void BlePluginMacOS_CallBackTypePollDevice(
         [In, MarshalAs(UnmanagedType.LPStr)] string id,
-        [In, MarshalAs(UnmanagedType.LPStr)] UInt16 appearance,
+        [In] UInt16 appearance,
         [In, MarshalAs(UnmanagedType.LPStr)] string name,
         [In, MarshalAs(UnmanagedType.LPStr)] string srvc,
-        [In, MarshalAs(UnmanagedType.LPStr)] int rssi,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isConnectable,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isPaired,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isConnectableUpdated,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isRssiUpdated,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isServiceUpdated,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isNameUpdated
+        [In] int rssi,
+        [In] bool isConnectable,
+        [In] bool isPaired,
+        [In] bool isConnectableUpdated,
+        [In] bool isRssiUpdated,
+        [In] bool isServiceUpdated,
+        [In] bool isNameUpdated
         );
 
     /// <summary>
@@ -115,6 +115,9 @@ class MacOSBle
     public static event Action<string> CallBackAction;
     //This action is only for updates
     public static event Action<DeviceUpdate> DeviceUpdateAction;
+    // Held in static fields so the callbacks kept by the native side stay alive.
+    static FrameworkUpdateDeviceCallback frameworkUpdateDeviceCallback = FrameworkUpdateDeviceCallbackHandler;
+    static FrameworkMessageCallback frameworkMessageCallback = FrameworkMessageCallbackHandler;
     //This actiton is a map in the framework to use with delegate due to no global variable between threads
     public static void SetDelegate()
     {
@@ -123,7 +126,13 @@ class MacOSBle
         DeviceUpdateAction += (device) =>
         {
             // Matches on id only and skips stored entries whose id is null.
-            DeviceUpdate d = listDeviceStored.Find((e) => e.id == device.id && e.id != null);
+            int i = listDeviceStored.FindIndex((e) => e.id == device.id && e.id != null);
+            if (i < 0)
+            {
+                listDeviceStored.Add(device);
+                return;
+            }
+            DeviceUpdate d = listDeviceStored[i];
             d.appearance = device.appearance;
             d.name = device.name;
             d.srvc = device.srvc;
@@ -134,6 +143,7 @@ class MacOSBle
             d.isRssiUpdated = device.isRssiUpdated;
             d.isServiceUpdated = device.isServiceUpdated;
             d.isNameUpdated = device.isNameUpdated;
+            listDeviceStored[i] = d;
         };
 
         CallBackAction += (msg) =>
@@ -143,7 +153,7 @@ class MacOSBle
 
         // The handlers are static methods marked MonoPInvokeCallback because AOT scripting
         // backends can call back only into static methods with that attribute.
-        framework_setDelegate(FrameworkUpdateDeviceCallbackHandler, FrameworkMessageCallbackHandler);
+        framework_setDelegate(frameworkUpdateDeviceCallback, frameworkMessageCallback);
     }
     //Native to callback to the delegates of scripting backends
     //see: https://support.unity3d.com/hc/en-us/articles/360039814712
@@ -215,16 +225,16 @@ class MacOSBle
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     delegate void FrameworkUpdateDeviceCallback(
         [In, MarshalAs(UnmanagedType.LPStr)] string id,
-        [In, MarshalAs(UnmanagedType.LPStr)] UInt16 appearance,
+        [In] UInt16 appearance,
         [In, MarshalAs(UnmanagedType.LPStr)] string name,
         [In, MarshalAs(UnmanagedType.LPStr)] string srvc,
-        [In, MarshalAs(UnmanagedType.LPStr)] int rssi,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isConnectable,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isPaired,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isConnectableUpdated,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isRssiUpdated,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isServiceUpdated,
-        [In, MarshalAs(UnmanagedType.LPStr)] bool isNameUpdated
+        [In] int rssi,
+        [In] bool isConnectable,
+        [In] bool isPaired,
+        [In] bool isConnectableUpdated,
+        [In] bool isRssiUpdated,
+        [In] bool isServiceUpdated,
+        [In] bool isNameUpdated
     );
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     delegate void FrameworkMessageCallback([In, MarshalAs(UnmanagedType.LPStr)] string msg);
