@@ -84,7 +84,6 @@ public class MapBoxPan : MonoBehaviour
             else
             {
                 HandleMouseAndKeyBoard();
-                _shouldDrag = false;
             }
      
         }
