@@ -432,9 +432,8 @@ public class MapFreeRideScreen : CourseMapScreen
         var srInfoUser = await Networking.Api.PlayMode.GetShareRideUserId(RuntimeData.user.info.userId);
         var shareRideInfo = await Networking.Api.PlayMode.GetShareRideMode();
         if (this == null) return;
-        // SortShareRideSpec runs before the null check, so a null shareRideInfo makes it throw
-        // first.
-        var shareRideSort = SortShareRideSpec(srInfoUser, shareRideInfo);
+        // SortShareRideSpec runs only when shareRideInfo is not null.
+        var shareRideSort = shareRideInfo != null ? SortShareRideSpec(srInfoUser, shareRideInfo) : null;
         UpdateUI();
         if (shareRideInfo != null)
         {
@@ -452,6 +451,8 @@ public class MapFreeRideScreen : CourseMapScreen
         Debug.Log("before highlighter");
         var srInfoUser = await Networking.Api.PlayMode.GetShareRideUserId(RuntimeData.user.info.userId);
         var shareRideInfo = await Networking.Api.PlayMode.GetShareRideMode();
+        registedCount = 0;
+        hostCount = 0;
         var shareRideSort = SortShareRideSpec(srInfoUser, shareRideInfo);
         if (shareRideInfo != null)
         {
