@@ -342,7 +342,7 @@ public class MapTrainningScreen : CourseMapScreen
             }
         }
 
-        btnRace.interactable = true;
+        btnRace.interactable = false;
         btnDownload.interactable = true;
         LoadTraining(index).Forget();
     }
@@ -417,6 +417,8 @@ public class MapTrainningScreen : CourseMapScreen
         {
             map.OnCreateDataVideoSuccess();
         }
+
+        btnRace.interactable = true;
     }
 
     private void CreateOneItemGhost(UIScrollItemBase item)
