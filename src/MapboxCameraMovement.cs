@@ -92,6 +92,7 @@ public class MapboxCameraMovement : MonoBehaviour
         {
             Vector3 targetPos = _origin - _delta;
             targetPos.y = transform.localPosition.y;
+            transform.localPosition = targetPos;
         }
         else
         {
