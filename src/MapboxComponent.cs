@@ -379,6 +379,10 @@ public class MapboxComponent : MonoBehaviour
                         // The textures array must hold at least three sprites: start, finish and
                         // combined.
                         STPoint.GetComponent<Checkpoint>().SetImage(textures[2]);
+                        if (FSPoint)
+                        {
+                            FSPoint.SetActive(false);
+                        }
                     }
                     else
                     {
@@ -388,6 +392,7 @@ public class MapboxComponent : MonoBehaviour
                             FSPoint = Instantiate(CPPrefab);
                         }
 
+                        FSPoint.SetActive(true);
                         FSPoint.transform.position = worldPosition;
                         FSPoint.GetComponent<Checkpoint>().SetImage(textures[1]);
                     }
