@@ -75,7 +75,7 @@ public class MarkerFollowPlayer : MonoBehaviour
     {
         BikePlayer newplayer = Player.CurrentBikePlayer;
         //ゴールじゃなかったら
-        if (newplayer.DataCourse.courseInfo.GeometryList[newplayer.IndexRoad].Latitude != newplayer.DataCourse.courseInfo.GeometryList[newplayer.DataCourse.courseInfo.GeometryList.Count - 1].Latitude)
+        if (newplayer.IndexRoad < newplayer.DataCourse.courseInfo.GeometryList.Count - 1)
         {
             //直線道路の終点格納
             if (targetLat != newplayer.DataCourse.courseInfo.GeometryList[newplayer.IndexRoad + 1].Latitude)
