@@ -11,6 +11,9 @@ public class MinimapRacingPath : MonoBehaviour
 {
     List<GeometryInfo> markers = new List<GeometryInfo>();
     List<GeometryInfo> overviewPathMarkers = new List<GeometryInfo>();
+    bool hasRiderPosition;
+    double riderLng;
+    double riderLat;
     [SerializeField] BaseMapComponent baseMapComponent;
     OnlineMaps map;
     OnlineMapsTileSetControl control;
@@ -47,6 +50,11 @@ public class MinimapRacingPath : MonoBehaviour
             // Y is fixed at 5 so the lines sit above the map tiles.
             markerpositions.Add(new Vector3(wordPosition.x, 5, wordPosition.z));
         }
+        if (hasRiderPosition && markerpositions.Count > 0)
+        {
+            Vector3 riderPosition = control.GetWorldPosition(riderLng, riderLat);
+            markerpositions[markerpositions.Count - 1] = new Vector3(riderPosition.x, 5, riderPosition.z);
+        }
         baseMapComponent.LinesOnMap.positionCount = markerpositions.Count;
         baseMapComponent.LinesOnMap.SetPositions(markerpositions.ToArray());
 
@@ -68,6 +76,7 @@ public class MinimapRacingPath : MonoBehaviour
         if (paths != null)
         {
             markers = paths;
+            hasRiderPosition = false;
             List<Vector3> markerpositions = new List<Vector3>();
             foreach (var m in markers)
             {
@@ -103,7 +112,11 @@ public class MinimapRacingPath : MonoBehaviour
 
     public void UpdatePath(double lng, double lat)
     {
-        Vector3 wordPosition = control.GetWorldPosition(lng, lat);
+        Vector3 worldPoint = control.GetWorldPosition(lng, lat);
+        Vector3 wordPosition = new Vector3(worldPoint.x, 5, worldPoint.z);
+        riderLng = lng;
+        riderLat = lat;
+        hasRiderPosition = true;
         // With one point or fewer, this writes at index positionCount, which is past the last
         // point.
         if (baseMapComponent.LinesOnMap.positionCount <= 1)
