@@ -191,7 +191,8 @@ public static class MyUtils
         List<GameObject> units = new List<GameObject>();
         foreach (var hitCollider in hitColliders)
         {
-            var item = hitCollider.collider.GetComponentInParent<GameObject>();
+            var item = hitCollider.collider.gameObject;
+            units.Add(item);
         }
         return units;
     }
@@ -299,7 +300,7 @@ public static class MyUtils
         float deltaX = end.x - start.x;
         velocity.y = Mathf.Sqrt((deltaY - f1) * 2 * gravity);
         velocity.x = deltaX / (velocity.y / gravity + Mathf.Sqrt(2 * (start.y >= end.y ? deltaY : maxY) / gravity));
-        velocity.z = deltaX / (velocity.y / gravity + Mathf.Sqrt(2 * (start.y >= end.y ? deltaY : maxY) / gravity));
+        velocity.z = (end.z - start.z) / (velocity.y / gravity + Mathf.Sqrt(2 * (start.y >= end.y ? deltaY : maxY) / gravity));
     }
 
     public static int RandomInt(int from, int to)
