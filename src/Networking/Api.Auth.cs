@@ -22,6 +22,16 @@ namespace Networking
 				[JsonProperty ("message")]
 				public string Message { get; set; }
 			}
+
+			private static string ReadServerMessage (string data, string fallback)
+			{
+				if (data == null) return null;
+				try {
+					return JsonConvert.DeserializeObject<ForbiddenStatusCode> (data)?.Message;
+				} catch (JsonException) {
+					return fallback;
+				}
+			}
 			/// <summary>
 			/// Returns (true, null) after the tokens are stored and the profile is loaded, or
 			/// (false, message) on failure.
@@ -45,8 +55,8 @@ namespace Networking
 					return new Tuple<bool, string> (true, null);
 				} else {
 					// On an error with a body, the server message is read from JSON; a body that
-					// is not that JSON makes this line throw.
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					// is not that JSON yields the transport error instead.
+					string forbiddenMsg = ReadServerMessage (req.Data, req.ErrorMessage);
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					// For 400 as well as 403 the server message replaces the transport error, so
 					// it can be null when there is no body.
@@ -97,7 +107,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return new Tuple<bool, string> (true, null);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = ReadServerMessage (req.Data, req.ErrorMessage);
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					return new Tuple<bool, string> (false, message);
 				}
