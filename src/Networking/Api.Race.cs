@@ -20,8 +20,12 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return new Tuple<bool, string> (true, null);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
-					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
+					string forbiddenMsg = null;
+					try {
+						forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data)?.Message : null;
+					} catch (JsonException) {
+					}
+					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? (forbiddenMsg ?? req.ErrorMessage) : req.ErrorMessage;
 					return new Tuple<bool, string> (false, message);
 				}
 			}
