@@ -21,7 +21,7 @@ namespace Networking
 					// On failure the id is 0, so check the bool first.
 					return new Tuple<bool, int> (true, req.ResponseData.Id);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					// Unlike the other modules, share ride errors are shown to the user in a popup
 					// here, and the caller also gets false.
