@@ -189,8 +189,8 @@ namespace Networking
 			public static async UniTask<UserInfo []> SearchPlayerId(int id)
 			{
 				SearchPlayer req = Api.CreateRequest<SearchPlayer> ("GET");
-				// Sends a fixed id header and does not use the id argument.
-				req.AddHeader ("id", "394");
+				// Sends the id argument as the id header.
+				req.AddHeader ("id", $"{id}");
 
 				await req.Send ();
 
