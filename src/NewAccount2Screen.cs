@@ -57,8 +57,9 @@ public class NewAccount2Screen : MonoBehaviour
                 // selected the parse fails and the day list is not resized.
                 List<int> days = Enumerable.Range(1, DateTime.DaysInMonth(yearNew, month)).ToList();
                 
-                // Rebuilding the day list can clear or shift the chosen day.
+                // Rebuilding the day list keeps the chosen day, or the month's last day past it.
                 MyUtils.AddDataDropdown(dpDay, 1, days.Count + 1, false);
+                dpDay.value = Math.Min(dpDay.value, days.Count);
             }
         }
         CheckDate();
@@ -70,7 +71,7 @@ public class NewAccount2Screen : MonoBehaviour
 
     private void OnYearChange(int year)
     {
-        CheckDate();
+        OnMonthChange(dpMonth.value);
     }
     /// <summary>
     /// Turns all three dropdowns red when the date is in the future; does nothing until all three
