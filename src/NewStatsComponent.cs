@@ -198,8 +198,8 @@ public class NewStatsComponent : MonoBehaviour
             PWProgression.fillAmount = 0;
             return;
         }
-        // Fill is PWR / 50 * 0.0075; for example a PWR of 4 gives 0.0006.
+        // Fill is PWR / 50; for example a PWR of 4 gives 0.08.
         float r = PWR / 50f;
-        PWProgression.fillAmount = r * 0.0075f;
+        PWProgression.fillAmount = r;
     }
 }
