@@ -18,11 +18,13 @@ public class NotiCanvasManager : MonoBehaviour {
 
 		public void DisplayNotiContent ()
 		{
+			StopAllCoroutines ();
 			StartCoroutine (scoll(NotiBoard, NotiMoveDis));
 		}
 	
 		public void HideNotiContent ()
 		{
+			StopAllCoroutines ();
 			StartCoroutine (scoll(NotiBoard, NotiHideDis));		
 		}
 
