@@ -247,7 +247,11 @@ public class OnlineMapsComponent : MonoBehaviour
 
         UpdateMarkers();
         if (markers.Count > 0)
-            OnlineMapsMarkerManager.CreateItem(markers[0].data.longitude, markers[0].data.latitude, startPointTexture).rotation = 1 - OnlineMapsUtils.Angle2D(lines.Points[0], lines.Points[1]) / 360; //lines.Points[0] - position
+        {
+            var startMarker = OnlineMapsMarkerManager.CreateItem(markers[0].data.longitude, markers[0].data.latitude, startPointTexture);
+            if (markers.Count > 1)
+                startMarker.rotation = 1 - OnlineMapsUtils.Angle2D(new Vector2((float)markers[0].data.longitude, (float)markers[0].data.latitude), new Vector2((float)markers[1].data.longitude, (float)markers[1].data.latitude)) / 360; //markers[0] - position
+        }
     }
 
     private float GetZoomLevel(float range)
