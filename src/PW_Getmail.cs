@@ -7,10 +7,10 @@ public class PW_Getmail : MonoBehaviour
     [SerializeField] private InputField inputMail;
 
     /// <summary>
-    /// The character classes are lowercase only and no IgnoreCase option is set, so an address
-    /// containing capitals fails.
+    /// The character classes are lowercase only, but the IgnoreCase option is set, so an address
+    /// containing capitals still matches.
     /// </summary>
-    private Regex mailFormat = new Regex(@"^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?$");
+    private Regex mailFormat = new Regex(@"^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?$", RegexOptions.IgnoreCase);
 
 
     public string GetMail()
