@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UniRx;
 using UniRx.Async;
 using jp.co.galvivio.Application.RoomManagement;
@@ -235,8 +236,8 @@ public class PlayerInformationController : MonoBehaviour
 
       // Shown divided by 1000 with two decimals; any ',' is turned into '.', e.g. 12340 gives
       // "12.34".
-      txtCaloriesValue.text = (RuntimeData.user.info.totalCalories / 1000f).ToString("N2").Replace(',', '.') + "<size=25> kcal</size>";
-      txtDistanceValue.text = (RuntimeData.user.info.totalDistance / 1000f).ToString("N2").Replace(',', '.') +
+      txtCaloriesValue.text = (RuntimeData.user.info.totalCalories / 1000f).ToString("F2", CultureInfo.InvariantCulture).Replace(',', '.') + "<size=25> kcal</size>";
+      txtDistanceValue.text = (RuntimeData.user.info.totalDistance / 1000f).ToString("F2", CultureInfo.InvariantCulture).Replace(',', '.') +
                               "<size=25> km</size>";
 
       txtIntroduction.text = RuntimeData.user.info.introduction;
@@ -290,7 +291,7 @@ public class PlayerInformationController : MonoBehaviour
       // otherIconId indexes UserIconList directly, so it must be within its range.
       imgIcon.sprite = AssetModels.Instance.UserIconList[otherIconId];
       txtCaloriesValue.text = otherTotalCalories.ToString().Replace(',', '.') + "<size=25> k cal</size>";
-      txtDistanceValue.text = (otherTotalDistance / 1000f).ToString("N2").Replace(',', '.') + "<size=25> km</size>";
+      txtDistanceValue.text = (otherTotalDistance / 1000f).ToString("F2", CultureInfo.InvariantCulture).Replace(',', '.') + "<size=25> km</size>";
       txtIntroduction.text = otherIntroduction;
 
       ChangeModel(false, otherAvatarId, otherBicycleId, otherColor, otherGender);
