@@ -238,7 +238,7 @@ public class PlayerItem : MonoBehaviour
     public void UpdateData(float deltaTime = 0)
     {
         // After the finish, only speed is reset. Time, power and rank keep their last values.
-        if(playerModel.IsFinishRoad)
+        if(playerModel != null && playerModel.IsFinishRoad)
         {
             if (speed != null)
             {
