@@ -506,7 +506,7 @@ public class ProfileScreen : MonoBehaviour
         {
             Nickname = this.Nickname.text,
             Birthday = month.value == 0 || day.value == 0 || year.value == 0 ? null : new DateTime(int.Parse(year.captionText.text), int.Parse(month.captionText.text), int.Parse(day.captionText.text)).ToString("yyyy-MM-dd"),
-            Weight = float.Parse(weight.text.Replace(',', '.')),
+            Weight = float.TryParse(weight.text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var parsedWeight) ? parsedWeight : (float)RuntimeData.user.info.weight,
             Height = int.Parse(height.captionText.text),
             Introduction = PR.text,
             Gender = gender.captionText.text == "男性" ? 1 : 0,
