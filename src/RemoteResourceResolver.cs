@@ -179,9 +179,8 @@ public class RemoteResourceResolver : IResourceResolver
         if (_avatarPreviewIconProperty.Value != null)
         {
             _avatarIconProperty.Value = _avatarPreviewIconProperty.Value;
-            // The property is disposed once the preview is applied, so it cannot publish another
-            // preview afterwards.
-            _avatarPreviewIconProperty.Dispose();
+            // The preview is cleared once applied, so the next preview is published afresh.
+            _avatarPreviewIconProperty.Value = null;
         }
     }
 
