@@ -379,7 +379,7 @@ public class SRCourseDetail : MonoBehaviour
     private void SortListPlayer()
     {
         var comparer = new SortRegistedTime();
-        m_sharePlayerList.Select(x => x.shareRideInfo).ToList().Sort(comparer);
+        m_sharePlayerList.Sort((a, b) => comparer.Compare(a.shareRideInfo, b.shareRideInfo));
     }
 
     private void OnClickItemPlayer(UIScrollItemBase item)
