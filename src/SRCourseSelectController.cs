@@ -75,8 +75,8 @@ public class SRCourseSelectController : MonoBehaviour
 		btnShowPopupDescription.onClick.AddListener(() =>
 		{
 			// selectedCourse stays null until the first LoadCourse finishes, so a click before
-			// then fails here.
-			if (string.IsNullOrEmpty(selectedCourse.Overview))
+			// then does nothing.
+			if (selectedCourse == null || string.IsNullOrEmpty(selectedCourse.Overview))
 			{
 				return;
 			}
@@ -86,7 +86,7 @@ public class SRCourseSelectController : MonoBehaviour
 
 		btnShowPopupDescriptionInfo.onClick.AddListener(() =>
 		{
-			if (string.IsNullOrEmpty(selectedCourse.Overview))
+			if (selectedCourse == null || string.IsNullOrEmpty(selectedCourse.Overview))
 			{
 				return;
 			}
@@ -144,7 +144,7 @@ public class SRCourseSelectController : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs freeRideInfos to be set; LoadCourse(0) then fails on an empty list, because index 0
+    /// Needs freeRideInfos to be set; LoadCourse(0) is skipped on an empty list, because index 0
     /// does not exist.
     /// </summary>
     public void InitData()
@@ -161,7 +161,8 @@ public class SRCourseSelectController : MonoBehaviour
 		}
 		scroll.Initialize(rideInfos);
 		// Always selects the first course after a rebuild, so any earlier selection is lost.
-		LoadCourse(0).Forget();
+		if (freeRideInfos.Count > 0)
+			LoadCourse(0).Forget();
     }
 
 	/// <summary>
@@ -218,7 +219,13 @@ public class SRCourseSelectController : MonoBehaviour
 
 		// Only map data comes from mapUrl; name, overview, id and video are then copied in from
 		// the list entry.
-		var obj = await DownloadCourseInfo(freeRideInfos[index].mapUrl);
+		var course = freeRideInfos[index];
+		var obj = await DownloadCourseInfo(course.mapUrl);
+		index = freeRideInfos.IndexOf(course);
+		if (index < 0)
+		{
+			return;
+		}
 		selectedCourse = obj;
 
 		Debug.LogError("mapurl: " + freeRideInfos[index].mapUrl);
