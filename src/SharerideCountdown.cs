@@ -45,7 +45,7 @@ public class SharerideCountdown : MonoBehaviour
     async UniTask GetRemainTime()
     {
         ShareRideCourse[] shareRideCourses = await Courses.GetNearestShareRide();
-        DateTime targetTime = DateTime.Now; // set a default datetime
+        DateTime targetTime = DateTime.UtcNow; // set a default datetime
 
         if (shareRideCourses != null && shareRideCourses.Length > 0)
         {
