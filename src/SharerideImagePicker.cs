@@ -171,7 +171,7 @@ public class SharerideImagePicker : MonoBehaviour
             case ExifOrientation.TopLeft:
                 break;
 
-            case ExifOrientation.TopRight:
+            case ExifOrientation.RightTop:
                 tex = RotateTexture(tex, true);
                 break;
 
@@ -181,7 +181,7 @@ public class SharerideImagePicker : MonoBehaviour
                 tex = RotateTexture(tex, true);
                 break;
 
-            case ExifOrientation.BottomLeft:
+            case ExifOrientation.LeftBottom:
                 tex = RotateTexture(tex, false);
                 break;
         }
