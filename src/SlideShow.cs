@@ -31,6 +31,7 @@ public class SlideShow : MonoBehaviour
     {
         totalItem = data.Length;
         allItems = data;
+        currentIndex = 0;
 
         // Show 1st item
         if (totalItem > 0)
