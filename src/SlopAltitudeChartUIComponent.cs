@@ -76,7 +76,7 @@ public class SlopAltitudeChartUIComponent : MonoBehaviour
         ratioW = lengthChart / longRoad;
         addwidth = (lengthChart / pointObject.Count);
 
-        startHeight = pointObject[0].transform.position.y + minHeight;
+        startHeight = minHeight;
 
         startP = Vector2.zero;
         // Moves the origin left by the first point's distance so the first point lands at x = 0.
