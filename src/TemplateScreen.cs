@@ -299,7 +299,7 @@ public class TemplateScreen : MonoBehaviour
         {
             if (btnBackToHome == null)
             {
-                btnBackToTop.onClick.Invoke();
+                if (btnBackToTop != null) btnBackToTop.onClick.Invoke();
             }
             else if (btnBackToHome.gameObject.activeInHierarchy)
             {
@@ -307,7 +307,7 @@ public class TemplateScreen : MonoBehaviour
             }
             else
             {
-                btnBackToTop.onClick.Invoke();
+                if (btnBackToTop != null) btnBackToTop.onClick.Invoke();
             }
         }
     
