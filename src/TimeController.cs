@@ -103,7 +103,7 @@ public class TimeController : SingletonMonoBehaviour<TimeController>
     {
         // Local time is stored through a UTC file-time conversion.
         LastTimeKillApp = DateTime.Now;
-        FileUtils.SetString(keyLastTime, JsonUtility.ToJson(LastTimeKillApp));
+        FileUtils.SetString(keyLastTime, JsonUtility.ToJson(timeKillAppData));
     }
 
     #endregion
@@ -174,7 +174,7 @@ public class TimeController : SingletonMonoBehaviour<TimeController>
         // so both compare alike.
         var now = (DateTime) (JsonDateTime) DateTime.Now;
         // Only dates are compared, so 23:59 to 00:01 counts as one day.
-        return now.Date - old.Date;
+        return now.ToLocalTime().Date - old.ToLocalTime().Date;
     }
 
     public static int GetTimeToEndDay(DateTime now)
