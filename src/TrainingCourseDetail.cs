@@ -237,17 +237,16 @@ public class TrainingCourseDetail : MonoBehaviour
         {
             for (int i = 0; i < m_bestResultList.Count; i++)
             {
-                // The "as" cast gives null for any entry that is not a GhostData<ResultGame>, and
-                // reading id on it then throws. So this loop assumes every entry is a ResultGame
-                // ghost whenever GhostPriorityId is set.
+                // The "as" cast gives null for any entry that is not a GhostData<ResultGame>; such
+                // entries are passed over.
                 var ghostData = m_bestResultList[i] as GhostData<ResultGame>;
-                if (ghostData.id == GhostPriorityId)
+                if (ghostData != null && ghostData.id == GhostPriorityId)
                 {
                     // The priority ghost is already first, so nothing is swapped.
                     if (i == 0)
                         break;
 
-                    var firstData = m_bestResultList[0] as GhostData<ResultGame>;
+                    var firstData = m_bestResultList[0];
                     m_bestResultList[0] = ghostData;
                     m_bestResultList[i] = firstData;
                     break;
@@ -283,8 +282,8 @@ public class TrainingCourseDetail : MonoBehaviour
                 Debug.Log("init record here 4");
                 listTop3[i].SetData(listRecord[i], i);
                 // Each avatar load that finishes raises loadedRecord. The quick-load overlay hides
-                // only once this count equals listRecord.Count, so a skipped entry keeps the two
-                // from ever matching.
+                // only once this count equals the shown records (at most ten), so a skipped entry
+                // keeps the two from ever matching.
                 listTop3[i].SetGhostData(data.data, () =>
                 {
                     loadedRecord++;
@@ -802,7 +801,7 @@ public class TrainingCourseDetail : MonoBehaviour
         Debug.Log($"<color=cyan>loaded record: {loadedRecord}-{listRecord.Count}, loaded ghost: {loadedGhost}-{m_bestResultList.Count}</color>");
         // Hides the overlay only when both the record avatars and the ghost avatars have all
         // reported back.
-        if (loadedRecord == listRecord.Count && loadedGhost == m_bestResultList.Count)
+        if (loadedRecord == Math.Min(listRecord.Count, 10) && loadedGhost == m_bestResultList.Count)
         {
             StartCoroutine(trainingController.HideQuickLoad());
         }
