@@ -79,9 +79,9 @@ public class UIItemSkill : MonoBehaviour
 
     public void UpdateUI()
     {
-        // This throws if the garage has no entry with this item's id, because FirstOrDefault then
-        // returns null.
-        m_amount.text = RuntimeData.user.info.garage.items.FirstOrDefault(x => x.id == m_masterItem.Id).quantity.ToString();
+        // If the garage has no entry with this item's id, FirstOrDefault returns null and the stock
+        // shows as zero.
+        m_amount.text = RuntimeData.user.info.garage.items.FirstOrDefault(x => x.id == m_masterItem.Id)?.quantity.ToString() ?? "0";
         Debug.Log($"UpdateUIItem: {m_masterItem.Name}");
     }
 
