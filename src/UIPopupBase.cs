@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,6 +11,8 @@ public class UIPopupBase : MonoBehaviour
 {
     // =============== Event =================
     public Action OnClickYesCB;
+
+    private static readonly List<UIPopupBase> _openPopups = new List<UIPopupBase>();
 
     // =================UI element =============
     [SerializeField] protected Button buttonYes;
@@ -32,8 +35,10 @@ public class UIPopupBase : MonoBehaviour
 
     void Update()
     {
-        // Bắt sự kiện enter, kick hoạt động khi chỉ có 1 popup
-        if (UIPopupManager._isShowPopup && Input.GetKeyDown(KeyCode.Return))
+        _openPopups.RemoveAll(p => p == null || !p.isActiveAndEnabled);
+        if (!_openPopups.Contains(this)) _openPopups.Add(this);
+        // Catch Enter; only the most recently shown popup reacts
+        if (UIPopupManager._isShowPopup && Input.GetKeyDown(KeyCode.Return) && _openPopups[_openPopups.Count - 1] == this)
         {
             OnClickButtonYes();
         }
@@ -118,7 +123,9 @@ public class UIPopupBase : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Clears the global flag on any popup destroy, even if others remain.
-        UIPopupManager._isShowPopup = false;
+        // Clears the global flag only when no other popup remains.
+        _openPopups.Remove(this);
+        if (!Array.Exists(FindObjectsOfType<UIPopupBase>(), p => p != this))
+            UIPopupManager._isShowPopup = false;
     }
 }
