@@ -49,7 +49,7 @@ public class UIScrollUp : MonoBehaviour {
 
 	private IEnumerator Scroll()
 	{
-		Vector2 Target = isShow ? Vector2.zero : Vector2.up * this.ScrollDistance;
+		Vector2 Target = isShow ? Vector2.up * this.ScrollDistance : Vector2.zero;
 		// Moves at most ScrollSpeed units per frame, e.g. 300 units at speed 20 takes 15 frames.
 		// Repeated clicks can start overlapping coroutines.
 		while(!Mathf.Approximately(ScrollBox.anchoredPosition.y, Target.y))
