@@ -125,6 +125,15 @@ public class UpdateScreen : MonoBehaviour
             }
             await DownloadFileAsync(assetBundleInfo, m_cancellationTokenSource.Token);
         }
+        if (!IsValidAsset())
+        {
+            Debug.LogError("Asset update did not complete.");
+            m_currentSizeDownloaded = 0;
+            m_totalDownloadSize = RuntimeData.appVersion.AssetBundleInfos.Where(x => IsNeedDownload(x)).Sum(x => x.size);
+            downloadPanel.SetActive(false);
+            container.SetActive(true);
+            return;
+        }
         SetProgress(1);
         await UniTask.Delay(TimeSpan.FromSeconds(0.5));
         downloadPanel.SetActive(false);
@@ -242,6 +251,15 @@ public class UpdateScreen : MonoBehaviour
 
     private string GetTargetPath()
     {
+        switch (RuntimeData.RuntimePlatform)
+        {
+            case Platforms.Mac:
+                return "StandaloneOSX";
+            case Platforms.Android:
+                return "Android";
+            case Platforms.iOS:
+                return "iOS";
+        }
         return "StandaloneWindows64";       
       
     }
