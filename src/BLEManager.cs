@@ -155,7 +155,7 @@ public class BLEManager : SingletonMonoBehaviour<BLEManager>
         OnGetConnectionStatus?.Invoke(deviceName, connStatus);
         // Status 2 counts as connected, matching AddOrRemoveConnectedDevice.
         Debug.Log("OnConnectionChanged: " + deviceName + " - connected:   " + (connStatus == 2) +
-                  " - category: " + device.Category + " - GenericCategory: " + device.Category);
+                  " - category: " + device.Category + " - GenericCategory: " + device.GenericCategory);
     }
 
     private void OnScanEnded(List<BluetoothDevice> devices)
