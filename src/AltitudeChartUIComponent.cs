@@ -55,7 +55,7 @@ public class AltitudeChartUIComponent : AltitudeChartComponent
         var heightMax = pointObject.Max(r => r.position.y);
         var heightMin = pointObject.Min(r => r.position.y);
 
-        ratioHeight = heightChart / (heightMax - heightMin);
+        ratioHeight = heightMax > heightMin ? heightChart / (heightMax - heightMin) : 1;
         ratioW = lengthChart / longRoad;
         addwidth = lengthChart / pointObject.Count;
         // Uses heightMin as the baseline, so profile y runs from zero up to the chart height.
