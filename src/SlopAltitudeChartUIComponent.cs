@@ -69,8 +69,8 @@ public class SlopAltitudeChartUIComponent : MonoBehaviour
         var maxHeight = pointObject.Max(r => r.position.y);
         var minHeight = pointObject.Min(r => r.position.y);
 
-        // Equal heights at every point make this a division by zero.
-        ratioHeight = heightChart / (maxHeight - minHeight);
+        // Equal heights at every point give a ratio of 1, as every relative height is zero.
+        ratioHeight = maxHeight > minHeight ? heightChart / (maxHeight - minHeight) : 1;
 
         // Chart units per unit of road distance, e.g. width 1000 over road 5000 gives 0.2.
         ratioW = lengthChart / longRoad;
