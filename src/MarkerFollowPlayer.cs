@@ -146,7 +146,7 @@ public class MarkerFollowPlayer : MonoBehaviour
     //初期位置
     private void CurrentPosition(BikePlayer newplayer)
     {
-        if (newplayer.DataCourse.courseInfo.GeometryList[newplayer.IndexRoad].Latitude != newplayer.DataCourse.courseInfo.GeometryList[newplayer.DataCourse.courseInfo.GeometryList.Count - 1].Latitude)
+        if (newplayer.IndexRoad < newplayer.DataCourse.courseInfo.GeometryList.Count - 1)
         {
             //初期距離算出
             float distance = (newplayer.CurrentLength - newplayer.DataCourse.courseInfo.GeometryList[newplayer.IndexRoad].Distance) / 1000f;
