@@ -201,9 +201,8 @@ public class MapFollowLocalPlayer : MonoBehaviour
                 }
                 else
                 {
-                    // The final point is detected by latitude alone. When it matches, speed is set
-                    // to zero and no IndexRoad + 1 lookup happens.
-                    if (CurrentBikePlayer.DataCourse.courseInfo.GeometryList[CurrentBikePlayer.IndexRoad].Latitude != CurrentBikePlayer.DataCourse.courseInfo.GeometryList[CurrentBikePlayer.DataCourse.courseInfo.GeometryList.Count - 1].Latitude)
+                    // At the final point speed is set to zero and no IndexRoad + 1 lookup happens.
+                    if (CurrentBikePlayer.IndexRoad < CurrentBikePlayer.DataCourse.courseInfo.GeometryList.Count - 1)
                     {
                         // Both paths are reloaded only when the next point's latitude changes.
                         if (targetLat != CurrentBikePlayer.DataCourse.courseInfo.GeometryList[CurrentBikePlayer.IndexRoad + 1].Latitude)
