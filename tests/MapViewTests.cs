@@ -105,5 +105,17 @@ namespace Tests
             var player = ShareRideTests.AtList("rider2@example.com", "password2");
             Assert.True(player.WaitUntil(() => player.Show().Contains("Checkpoint(Clone)/_image [image start")), player.Show());
         }
+
+        [Fact]
+        public void TheShareRideMapHidesTheFinishPointWhenTheNextCourseEndsWhereItStarts()
+        {
+            using var server = ServerFixture.Start();
+            var player = ShareRideTests.AtList("rider2@example.com", "password2");
+            // The first ride's mountain course has its own finish; the lake course ends at its start.
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Checkpoint(Clone)/_image [image finish]")), player.Show());
+            player.Execute($"click ItemListCourse(Clone)#{RideTests.Row(player, "湖畔シェアライド")}");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Checkpoint(Clone)/_image [image startFinish]")), player.Show());
+            Assert.DoesNotContain("[image finish]", player.Show());
+        }
     }
 }
