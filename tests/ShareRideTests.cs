@@ -125,6 +125,22 @@ namespace Tests
         }
 
         [Fact]
+        public void OpenedASecondTimeTheBookButtonBooksOnceWithoutAsking()
+        {
+            using var server = ServerFixture.Start();
+            server.Store.Rider(1)["isTest"] = 1;
+            var player = AtList("rider1@example.com", "password1");
+            player.Execute("click freerideScreen/btnBack");
+            player.Execute("click btnFreeRideMode");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("freerideScreen/btnRegisterSR [button]")), player.Show());
+
+            player.Execute("click btnRegisterSR");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("ItemListPlayer(Clone)/Nickname \"ライダー1\"")), player.Show());
+            Assert.Contains("templateScreen/txtRegistedCount \"1\"", player.Show());
+            Assert.DoesNotContain("PopupYesNo(Clone)", player.Show());
+        }
+
+        [Fact]
         public void AHostCreatesARideOnceEveryFieldIsFilledThenEditsAndDeletesIt()
         {
             using var server = ServerFixture.Start();
