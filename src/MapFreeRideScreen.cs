@@ -292,14 +292,14 @@ public class MapFreeRideScreen : CourseMapScreen
     }
 
     /// <summary>
-    /// Picking a course turns on the race and download buttons. The panel itself loads in the
-    /// background.
+    /// Picking a course turns on the download button, and the race button once the course has
+    /// loaded.
     /// </summary>
     protected override void OnClickItem(int index)
     {
-        btnRace.interactable = true;
+        btnRace.interactable = false;
         btnDownload.interactable = true;
-        LoadShareRideCourse(index).Forget();
+        LoadShareRideCourse(index).ContinueWith(() => btnRace.interactable = true).Forget();
     }
 
 
