@@ -203,13 +203,13 @@ public class ImagePicker : MonoBehaviour
                 tex2d = RotateTexture(tex2d, true);
                 break;
 
-            case ExifLib.ExifOrientation.TopRight:
+            case ExifLib.ExifOrientation.RightTop:
 
                 tex2d = RotateTexture(tex2d, true);
 
                 break;
 
-            case ExifLib.ExifOrientation.BottomLeft:
+            case ExifLib.ExifOrientation.LeftBottom:
                 tex2d = RotateTexture(tex2d, false);
                 break;
 
