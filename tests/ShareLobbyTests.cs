@@ -81,6 +81,26 @@ namespace Tests
         }
 
         [Fact]
+        public void UnderAJapaneseClockAPremiumRiderWithNoBookedRideSeesNoCountdown()
+        {
+            using var server = ServerFixture.Start();
+            Rider(server)["subscription"] = new JsonObject { ["id"] = 1, ["status"] = (int)SubscriptionStatus.Active };
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            try
+            {
+                Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+                TimeZoneInfo.ClearCachedData();
+                var player = HomeTests.AtHome("rider1@example.com", "password1");
+                Assert.False(player.WaitUntil(() => player.Show().Contains("SharerideCountdown/btnCountdown"), 3f), player.Show());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        [Fact]
         public void WithoutPremiumTheHiderStaysAndOffersTheSubscription()
         {
             using var server = ServerFixture.Start();
