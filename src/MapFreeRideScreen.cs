@@ -453,7 +453,7 @@ public class MapFreeRideScreen : CourseMapScreen
         var shareRideInfo = await Networking.Api.PlayMode.GetShareRideMode();
         registedCount = 0;
         hostCount = 0;
-        var shareRideSort = SortShareRideSpec(srInfoUser, shareRideInfo);
+        var shareRideSort = shareRideInfo != null ? SortShareRideSpec(srInfoUser, shareRideInfo) : null;
         if (shareRideInfo != null)
         {
             this.shareRideInfos = shareRideSort;
