@@ -267,7 +267,7 @@ public class FriendScreen : MonoBehaviour
             string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "string") != 0 &&
             string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") != 0)
         {
-            Color _color = Color.HSVToRGB(float.Parse(_bicycleFrameColor), 1f, 1f);
+            Color _color = Color.HSVToRGB(float.Parse(_bicycleFrameColor, CultureInfo.InvariantCulture), 1f, 1f);
             _customPlayer.ChangeBikeColor(_color);
         }
     }
