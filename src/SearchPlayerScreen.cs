@@ -146,7 +146,7 @@ public class SearchPlayerScreen : MonoBehaviour
         // "string" and "a" are skipped as frame-color values. Any other value must parse as a
         // float hue for HSVToRGB, or float.Parse throws.
         if (string.Compare(RuntimeData.user.info.garage.bicycleFrameColor,"string")!=0 && string.Compare(RuntimeData.user.info.garage.bicycleFrameColor,"a")!=0 ){
-            Color test = Color.HSVToRGB(float.Parse(head), 1, 1);
+            Color test = Color.HSVToRGB(float.Parse(head, System.Globalization.CultureInfo.InvariantCulture), 1, 1);
             player.ChangeBikeColor(test);
         }
     }
