@@ -194,7 +194,7 @@ public class ModelPlayerComponent : MonoBehaviour
         // HSVToRGB, for example "0.5" gives cyan.
         if (string.Compare(currentBicycleColor, "string") != 0 && string.Compare(currentBicycleColor, "a") != 0)
         {
-            var color = Color.HSVToRGB(float.Parse(currentBicycleColor), 1, 1);
+            var color = Color.HSVToRGB(float.Parse(currentBicycleColor, System.Globalization.CultureInfo.InvariantCulture), 1, 1);
             customPlayer.ChangeBikeColor(color);
         }
        
@@ -240,7 +240,7 @@ public class ModelPlayerComponent : MonoBehaviour
 
             if (string.Compare(currentBicycleColor, "string") != 0 && string.Compare(currentBicycleColor, "a") != 0)
             {
-                var color = Color.HSVToRGB(float.Parse(currentBicycleColor), 1, 1);
+                var color = Color.HSVToRGB(float.Parse(currentBicycleColor, System.Globalization.CultureInfo.InvariantCulture), 1, 1);
                 customPlayer.ChangeBikeColor(color);
             }
         }
