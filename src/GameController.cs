@@ -891,7 +891,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
 		// float hue from 0 to 1 for HSVToRGB.
 		if (String.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "string") != 0 && String.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") != 0)
 		{
-			Color color = Color.HSVToRGB(float.Parse(colorFrame), 1f, 1f);
+			Color color = Color.HSVToRGB(float.Parse(colorFrame, System.Globalization.CultureInfo.InvariantCulture), 1f, 1f);
 			customPlayer.ChangeBikeColor(color);
 		}
 		// This scale is overwritten by the one below, so the model ends at unit scale.
