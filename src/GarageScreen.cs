@@ -441,7 +441,7 @@ public class GarageScreen : MonoBehaviour
                     {
                         Id = storeBicycle.id,
                         FrameChangeState = 0, 
-                        FrameColor = currentBikeColor == -1 ? RuntimeData.user.info.garage.bicycleFrameColor : currentBikeColor.ToString()
+                        FrameColor = currentBikeColor == -1 ? RuntimeData.user.info.garage.bicycleFrameColor : currentBikeColor.ToString(System.Globalization.CultureInfo.InvariantCulture)
                     })).Item1)
                     Debug.Log("Change Bicycle Successfully");
                 else Debug.Log("Change Bicycle Failed");
@@ -452,7 +452,7 @@ public class GarageScreen : MonoBehaviour
                     {
                         Id = storeBicycle.id,
                         FrameChangeState = 0, 
-                        FrameColor = currentBikeColor == -1 ? RuntimeData.user.info.garage.bicycleFrameColor : currentBikeColor.ToString()
+                        FrameColor = currentBikeColor == -1 ? RuntimeData.user.info.garage.bicycleFrameColor : currentBikeColor.ToString(System.Globalization.CultureInfo.InvariantCulture)
                     })).Item1)
                     Debug.Log("Change Bicycle Successfully");
                 else Debug.Log("Change Bicycle Failed");
