@@ -231,7 +231,7 @@ public class NewAccount4Screen : MonoBehaviour
         // choice.
         if (!isColorChange)
             return "string";
-        return CurrentColor.ToString();
+        return CurrentColor.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
     private void OnItemClick(UIScrollItemBase item)
     {
