@@ -58,6 +58,20 @@ namespace Tests
             Assert.Null(UnityEngine.GameObject.Find("ChallengeFail(Clone)"));
         }
 
+        [Fact]
+        public void AChallengeAfterOneOnAnotherFieldStillShowsItsStart()
+        {
+            using var server = ServerFixture.Start();
+            // Course 7's challenge on a time field (seconds 1 to 2), then a 20 km/h one (seconds 3 to 6).
+            var challenge = server.Store.List("challenges").OfType<JsonObject>().First(c => (int)c["courseId"] == 7);
+            foreach (var (key, value) in new[] { ("target", 30), ("startTime", 1), ("endTime", 2) }) challenge[key] = value;
+            challenge["field"] = "time";
+            server.Store.List("challenges").Add(JsonNode.Parse("{\"id\": 4, \"courseId\": 7, \"name\": \"20km/hチャレンジ\", \"field\": \"speed\", \"target\": 20, \"startTime\": 3, \"endTime\": 6, \"calculatorMethod\": \"ONE_TIME\"}"));
+            var player = Ride(RideTests.AtTraining(server, "rider2@example.com", "password2"));
+            Assert.True(player.WaitUntil(() => UnityEngine.GameObject.Find("ChallengeAverage30(Clone)") != null), player.Show());
+            Assert.True(player.WaitUntil(() => UnityEngine.GameObject.Find("ChallengeOnce20(Clone)") != null, 10f), player.Show());
+        }
+
         /// <summary>No training room of course 81 left; course 81 cut to about 44 m, its results and pro ghost two hundred times faster.</summary>
         static void Shorten(GameServer.Server server)
         {
