@@ -4,6 +4,7 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Colyseus;
 using jp.co.galvivio.Application.RoomManagement;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests
@@ -85,6 +86,27 @@ namespace Tests
             Assert.True(player.WaitUntil(() => player.Show().Contains("\"ライダー1さん が退出しました。\"")), player.Show());
             Assert.True(player.WaitUntil(() => player.Show().Contains("PlayerJoin \"<size=30>1</size> 入\"")), player.Show());
             Assert.DoesNotContain("nickname \"ライダー1\"", player.Show());
+        }
+
+        [Fact]
+        public void FinishesToldTogetherShowOneAfterAnotherOnTheBoard()
+        {
+            using var server = ServerFixture.Start();
+            var player = RideTests.AtTraining(server, "rider2@example.com", "password2");
+            Assert.True(player.WaitUntil(() => GameController.Instance != null && GameController.Instance.IsRacing, 20f), player.Show());
+
+            // Three other riders finish at once: the first pop-up shows, the other two wait for it and follow, each
+            // going on to the history.
+            var room = Colyseus.Server.RoomServer.Rooms.Single(r => r.RoomName == "TRAINING_7");
+            foreach (var (userId, name) in new[] { (11, "A"), (12, "B"), (13, "C") })
+                room.Broadcast("MESSAGE", new JObject
+                {
+                    ["type"] = "PLAYER_FINISH",
+                    ["data"] = new JObject { ["userId"] = userId, ["name"] = name, ["rank"] = userId - 10, ["distance"] = 100000f },
+                });
+            Assert.True(player.WaitUntil(() => player.Show().Contains("\"Cさんが3位でゴールしました！\""), 15f), player.Show());
+            Assert.Equal(new[] { "\"Aさんが1位でゴールしました！\"", "\"Bさんが2位でゴールしました！\"" },
+                TrainingTests.Lines(player.Show(), "HistoryMessageItem(Clone)/text").OrderBy(l => l));
         }
 
         [Fact]
