@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Text.Json.Nodes;
 using Host;
@@ -34,6 +35,23 @@ namespace Tests
             Assert.Contains("templateScreen/pointTemplate \"300\"", shown);
             Assert.Contains("templateScreen/txtNumberMail/count \"1\"", shown);
             Assert.DoesNotContain("txtNumberFriend/", shown);
+        }
+
+        [Fact]
+        public void UnderACommaDecimalLocaleHomeShowsTheRiderInItsFrameColour()
+        {
+            using var server = ServerFixture.Start();
+            // A device whose locale writes decimals with a comma; rider1's stored hue is "0.55".
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+            try
+            {
+                AtHome("rider1@example.com", "password1");
+                var model = UnityEngine.GameObject.Find("parentModel").GetComponentInChildren<CustomPlayer>();
+                Assert.Equal(UnityEngine.Color.HSVToRGB(0.55f, 1, 1), model.GetBikeColor());
+                Assert.Equal(UnityEngine.Vector3.one * .6f, model.transform.localScale);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]
