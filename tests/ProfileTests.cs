@@ -121,5 +121,22 @@ namespace Tests
             Assert.True(player.WaitUntil(() => (double)server.Store.Rider(1)["weight"] == 70), player.Show());
             Assert.Equal(1, (int)server.Store.Rider(1)["iconId"]);
         }
+
+        [Fact]
+        public void AnEmptyWeightKeepsTheRidersWeightAndTheRestIsSaved()
+        {
+            using var server = ServerFixture.Start();
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+            var weight = (double)server.Store.Rider(1)["weight"];
+            player.Execute("click btnMenu");
+            player.Execute("click menu/btnProfile");
+            player.Execute("type Nickname ライダーY");
+            player.Execute("type weight");
+            player.Execute("click applyChange");
+
+            Assert.True(player.WaitUntil(() => player.Show().Contains("templateScreen/txtNickname \"ライダーY\"")), player.Show());
+            Assert.Equal("ライダーY", (string)server.Store.Rider(1)["nickname"]);
+            Assert.Equal(weight, (double)server.Store.Rider(1)["weight"]);
+        }
     }
 }
