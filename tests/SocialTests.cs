@@ -78,6 +78,17 @@ namespace Tests
             Assert.Contains("playerDetailScreen/imgIcon [image UserIcon/icon_03]", player.Show());
         }
 
+        [Fact]
+        public void TheRidersOwnCardShowsItsTotalsWithADecimalPoint()
+        {
+            using var server = ServerFixture.Start();
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click btnPlayer");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("playerDetailScreen/txtNickname \"ライダー2\"")), player.Show());
+            Assert.Contains("playerDetailScreen/txtCaloriesValue \"3200.00<size=25> kcal</size>\"", player.Show());
+            Assert.Contains("playerDetailScreen/txtDistanceValue \"120.50<size=25> km</size>\"", player.Show());
+        }
+
         /// <summary>Searches the keyword from the friend list and opens the found rider's card.</summary>
         static void OpenCard(Player player, string keyword, string nickname)
         {
