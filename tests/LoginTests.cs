@@ -183,6 +183,31 @@ namespace Tests
             Assert.DoesNotContain("rememberMePanel/btnStart", player.Show());
         }
 
+        [Fact]
+        public void EnterConfirmsOnlyTheTopPopupAndAPopupItsYesOpensKeepsFurtherOnesOut()
+        {
+            using var server = ServerFixture.Start();
+            var player = AtLoginPanel();
+            var confirmed = new System.Collections.Generic.List<string>();
+            UIPopupManager.CreatePopup<UIPopupBase>("first", () => confirmed.Add("first"));
+            player.Wait(0.1f);
+            UIPopupYesNo.Open("second", () =>
+            {
+                confirmed.Add("second");
+                UIPopupManager.CreatePopupByName<UIPopupBase>("PopupOnlyOK", "third");
+            });
+            player.Wait(0.1f);
+
+            player.Execute("key Return");
+            player.Wait(0.1f);
+            Assert.Equal(new[] { "second" }, confirmed);
+            var shown = player.Show();
+            Assert.Contains("PopupOnlyOK(Clone)/message \"first\"", shown);
+            Assert.Contains("PopupOnlyOK(Clone)/message \"third\"", shown);
+            Assert.DoesNotContain("message \"second\"", shown);
+            Assert.Null(UIPopupManager.CreatePopup<UIPopupBase>("fourth"));
+        }
+
         static Player AtLoginPanel()
         {
             var player = PlayerFixture.Start(new StringWriter());
