@@ -30,7 +30,8 @@ public class UIScrollUp : MonoBehaviour {
 	{
 		Debug.Log("OnScrollBtnClick");
 		// The arrow points up while shown and down while hidden; the scroll target is read from
-		// the state before the flip below.
+		// the state before the flip below. A scroll still running is stopped first.
+		StopAllCoroutines();
 		if (isShow)
 		{
 			ImageArrow.localEulerAngles = Vector3.forward * 0;
@@ -51,7 +52,6 @@ public class UIScrollUp : MonoBehaviour {
 	{
 		Vector2 Target = isShow ? Vector2.up * this.ScrollDistance : Vector2.zero;
 		// Moves at most ScrollSpeed units per frame, e.g. 300 units at speed 20 takes 15 frames.
-		// Repeated clicks can start overlapping coroutines.
 		while(!Mathf.Approximately(ScrollBox.anchoredPosition.y, Target.y))
 		{
 			yield return new WaitForEndOfFrame();
