@@ -94,6 +94,24 @@ namespace Tests
         }
 
         [Fact]
+        public void BackOnHomeTheSlideStartsAgainAtTheFirstEventWithItsButtons()
+        {
+            using var server = ServerFixture.Start();
+            server.Store.List("reservations").Add(new JsonObject { ["courseId"] = 4, ["userId"] = 1 });
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("EventSlideShow/btnNext [button]")), player.Show());
+            player.Execute("click EventSlideShow/btnNext");
+            Assert.True(player.WaitUntil(() => player.Show().Contains(Slide + "EventName \"峠ヒルクライムイベント\"")), player.Show());
+
+            player.Execute("click bottom/btnStore");
+            Assert.True(player.WaitUntil(() => !player.Show().Contains("Canvas/homeScreen/")), player.Show());
+            player.Execute("click bottom/btnHome");
+            Assert.True(player.WaitUntil(() => player.Show().Contains(Slide + "EventName \"朝のイベントライド\"")), player.Show());
+            Assert.Contains("EventSlideShow/btnBack [button disabled]", player.Show());
+            Assert.Contains("EventSlideShow/btnNext [button]", player.Show());
+        }
+
+        [Fact]
         public void JoiningClosesWhenTheStartCountdownEnds()
         {
             using var server = ServerFixture.Start();
