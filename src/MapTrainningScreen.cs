@@ -218,9 +218,9 @@ public class MapTrainningScreen : CourseMapScreen
                 FamousPlaceInfo newInfo = new FamousPlaceInfo();
                 newInfo.Name = place.name;
                 newInfo.Description = place.description;
-                newInfo.Longitude = float.Parse(place.longitude);
-                newInfo.Latitude = float.Parse(place.latitude);
-                newInfo.Altitude = float.Parse(place.altitude);
+                newInfo.Longitude = float.Parse(place.longitude, System.Globalization.CultureInfo.InvariantCulture);
+                newInfo.Latitude = float.Parse(place.latitude, System.Globalization.CultureInfo.InvariantCulture);
+                newInfo.Altitude = float.Parse(place.altitude, System.Globalization.CultureInfo.InvariantCulture);
                 newInfo.VideoTime = place.videoTime;
                 temp.Add(newInfo);
             }

@@ -347,7 +347,7 @@ public class PlayerInformationController : MonoBehaviour
     // or non-numeric text makes float.Parse throw.
     if (String.Compare(color, "string") != 0 && String.Compare(color, "a") != 0)
     {
-      var colorbike = Color.HSVToRGB(float.Parse(color), 1f, 1f);
+      var colorbike = Color.HSVToRGB(float.Parse(color, CultureInfo.InvariantCulture), 1f, 1f);
       player.ChangeBikeColor(colorbike);
     }
   }
