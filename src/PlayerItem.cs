@@ -374,6 +374,10 @@ public class PlayerItem : MonoBehaviour
             float value = 1 - ((distance - fadeDistance) / minimizeDistance);
             playerModel.SetAlpha(Mathf.Clamp01(value));
         }
+        else
+        {
+            playerModel.SetAlpha(1);
+        }
 
         this.distance = distance;
         // The distance field is always stored, but the label only updates while the object is
