@@ -14,6 +14,7 @@ public class ImagePicker : MonoBehaviour
     
     
     [Inject] private readonly RemoteResourceResolver remoteResourceResolver;
+    System.IDisposable previewSubscription;
 
 
     void Start()
@@ -36,7 +37,7 @@ public class ImagePicker : MonoBehaviour
 
         // Shows the preview once the resolver loads it; a null icon or a missing imgLogo is
         // ignored.
-        remoteResourceResolver.AvatarPreviewIconProperty.Subscribe(icon =>
+        previewSubscription = remoteResourceResolver.AvatarPreviewIconProperty.Subscribe(icon =>
         {
             if (icon != null && imgLogo != null)
             {
@@ -53,7 +54,7 @@ public class ImagePicker : MonoBehaviour
         PickerEventListener.onError -= OnError;
         PickerEventListener.onCancel -= OnCancel;
 
-        remoteResourceResolver.Dispose();
+        previewSubscription.Dispose();
     }
 
 
