@@ -33,9 +33,10 @@ public class NewAccount0Screen : MonoBehaviour
         return true;
     }
     /// <summary>
-    /// Only lowercase letters are allowed, so an address with capitals fails the format check.
+    /// The character classes are lowercase only, but the IgnoreCase option is set, so an address
+    /// containing capitals still matches.
     /// </summary>
-    Regex mailFormat = new Regex(@"^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?$");
+    Regex mailFormat = new Regex(@"^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?$", RegexOptions.IgnoreCase);
 
 
     public bool CheckMailFormat()
