@@ -34,7 +34,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return new Tuple<bool, string> (true, null);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					return new Tuple<bool, string> (false, message);
 				}
@@ -48,7 +48,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return new Tuple<bool, string> (true, null);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					return new Tuple<bool, string> (false, message);
 				}
@@ -62,7 +62,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return new Tuple<bool, string> (true, null);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					return new Tuple<bool, string> (false, message);
 				}
@@ -76,7 +76,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return new Tuple<bool, string> (true, null);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					return new Tuple<bool, string> (false, message);
 				}
@@ -90,7 +90,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return new Tuple<bool, string> (true, null);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					return new Tuple<bool, string> (false, message);
 				}
@@ -104,7 +104,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return new Tuple<bool, string> (true, null);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					return new Tuple<bool, string> (false, message);
 				}
@@ -118,7 +118,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return new Tuple<bool, string> (true, null);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					return new Tuple<bool, string> (false, message);
 				}
