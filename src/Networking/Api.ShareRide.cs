@@ -39,7 +39,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return true;
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					UIPopupManager.CreatePopup<UIPopupBase>(message).SetTitle("");
 					return false;
@@ -55,7 +55,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return true;
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					UIPopupManager.CreatePopup<UIPopupBase>(message).SetTitle("");
 					return false;
@@ -70,7 +70,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return true;
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					UIPopupManager.CreatePopup<UIPopupBase>(message).SetTitle("");
 					return false;
@@ -85,7 +85,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return true;
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					UIPopupManager.CreatePopup<UIPopupBase>(message).SetTitle("");
 					return false;
