@@ -24,7 +24,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return new Tuple<bool, string> (true, null);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					return new Tuple<bool, string> (false, message);
 				}
@@ -38,7 +38,7 @@ namespace Networking
 				if (req.ErrorMessage == null) {
 					return new Tuple<bool, string> (true, null);
 				} else {
-					string forbiddenMsg = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
+					string forbiddenMsg = req.StatusCode == System.Net.HttpStatusCode.Forbidden && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode> (req.Data).Message : null;
 					string message = req.StatusCode == System.Net.HttpStatusCode.Forbidden ? forbiddenMsg : req.ErrorMessage;
 					return new Tuple<bool, string> (false, message);
 				}
