@@ -40,7 +40,7 @@ namespace Tests
             var player = AtResetPanel();
 
             Refused(player, "click SendRequest", "すべてのフィールドに入力してください。");
-            player.Execute("type inputMail Rider2@example.com");
+            player.Execute("type inputMail rider2@example");
             Refused(player, "key Return", "メールアドレスの形式が正しくありません");
             player.Execute("type inputMail nobody@example.com");
             Refused(player, "click SendRequest", "入力されたメールアドレスは正しくないか存在しません");
@@ -65,6 +65,34 @@ namespace Tests
             Refused(player, "click SendRequest", "新しいパスワードを既存のパスワードと同じにすることはできません。");
             Assert.Equal("TitleScene", Scene());
             Assert.Contains("panel_2/newPW", player.Show());
+        }
+
+        [Fact]
+        public void AnAddressWithCapitalsIsAcceptedAndGetsItsCode()
+        {
+            using var server = ServerFixture.Start();
+            var player = AtResetPanel();
+
+            player.Execute("type inputMail Rider1@example.com");
+            player.Execute("click SendRequest");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("panel_1/inputMail")), player.Show());
+            Assert.NotNull(server.Store.MailedCode("rider1@example.com"));
+        }
+
+        [Fact]
+        public void ASecondClickWhileTheAddressIsSentDoesNotSkipTheCodeStep()
+        {
+            using var server = ServerFixture.Start();
+            var player = AtResetPanel();
+
+            player.Execute("type inputMail rider1@example.com");
+            var send = player.Find("SendRequest").GetComponent<UnityEngine.UI.Button>();
+            send.Press();
+            send.Press();
+            Assert.True(player.WaitUntil(() => player.Show().Contains("panel_1/inputMail")), player.Show());
+            player.Execute("wait 1");
+            Assert.Contains("panel_1/inputMail", player.Show());
+            Assert.DoesNotContain("panel_2/newPW", player.Show());
         }
 
         static void Refused(Player player, string action, string message)
