@@ -52,9 +52,12 @@ namespace Tests
             player.Execute("type inputEmail taken@example.com");
             player.Execute("type inputConfirmEmail other@example.com");
             Refused(player, "click btnNext", StringManager.EMAIL_NOT_MATCH);
+            player.Execute("type inputEmail rider1@example");
+            player.Execute("type inputConfirmEmail rider1@example");
+            Refused(player, "click btnNext", "メールアドレスの形式が正しくありません");
             player.Execute("type inputEmail Rider1@example.com");
             player.Execute("type inputConfirmEmail Rider1@example.com");
-            Refused(player, "click btnNext", "メールアドレスの形式が正しくありません");
+            Refused(player, "click btnNext", "入力されたメールアドレスは既に使用されているか存在しません");
             // A taken address: the server answers its rider's id, and no code is mailed.
             player.Execute("type inputEmail rider1@example.com");
             player.Execute("type inputConfirmEmail rider1@example.com");
@@ -101,6 +104,29 @@ namespace Tests
             player.Execute("click buttonYes");
             Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Top/playerName \"Social\"")), player.Show());
             Assert.Equal("social@example.com", PlayerPrefs.GetString("USER_EMAIL"));
+        }
+
+        [Fact]
+        public void AYearWithoutTheChosenDayMovesItToTheMonthsLastDay()
+        {
+            using var server = ServerFixture.Start();
+            var player = AtRegister();
+            RuntimeData.isOauthRegister = true;
+            RuntimeData.OauthMail = "social@example.com";
+            SceneManager.LoadScene("Register");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("newAccount1/inputPassword")), player.Show());
+            player.Execute("type inputPassword Abcdef1!");
+            player.Execute("type inputConfirmPassword Abcdef1!");
+            player.Execute("click btnNext");
+            player.Execute("click female");
+            player.Execute("click btnNext");
+            // 2000-02-29, then 2001, which has no 29 February.
+            player.Execute("select dpYear 82");
+            player.Execute("select dpMonth 2");
+            player.Execute("select dpDay 29");
+            player.Execute("select dpYear 83");
+            Assert.Contains("newAccount2/dpDay [dropdown 28] \"28\"", player.Show());
+            Assert.Equal("2001-02-28", UnityEngine.Object.FindObjectOfType<NewAccount2Screen>().GetBirthDay());
         }
 
         static Player AtRegister()
