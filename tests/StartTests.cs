@@ -92,6 +92,31 @@ namespace Tests
         }
 
         [Fact]
+        public void AFailedAssetDownloadAsksAgainAndARetryGoesOn()
+        {
+            using var server = ServerFixture.Start();
+            var release = server.Store.List("appVersions")[0].AsObject();
+            release["assetHash"] = "local-0002";
+            var player = PlayerFixture.Start(new StringWriter());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("updatePanel/container/btnUpdate [button]")), player.Show());
+            player.Execute("click btnUpdate");
+
+            // The asset server no longer has the release's bundles: the download fails and the question comes back.
+            var bundles = release["AssetBundleInfos"];
+            release.Remove("AssetBundleInfos");
+            player.Execute("click btnUpdate");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("updatePanel/container/btnUpdate [button]")), player.Show());
+            Assert.DoesNotContain("loginPanel", player.Show());
+
+            release["AssetBundleInfos"] = bundles;
+            player.Execute("click btnUpdate");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("Canvas/Title/loginPanel/btnLogin [button]")), player.Show());
+            var assets = Path.Combine(Application.persistentDataPath, "Assets");
+            foreach (var bundle in bundles.AsArray())
+                Assert.Equal((long)bundle["size"], new FileInfo(Path.Combine(assets, (string)bundle["path"])).Length);
+        }
+
+        [Fact]
         public void ANewerApplicationReleaseOffersTheStoreOrQuits()
         {
             using var server = ServerFixture.Start();
