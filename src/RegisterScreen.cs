@@ -39,6 +39,7 @@ public class RegisterScreen : MonoBehaviour
     private string registerMail;
 
     private int currentScreen = 0;
+    private bool isRequesting;
 
     private Bicycle[] m_bicycleStores;
     private Avatar[] m_avatarStores;
@@ -279,8 +280,22 @@ public class RegisterScreen : MonoBehaviour
         m_bicycleStores = bicycles;
     }
     
+    private async UniTask RunRequest(UniTask request)
+    {
+        isRequesting = true;
+        try
+        {
+            await request;
+        }
+        finally
+        {
+            isRequesting = false;
+        }
+    }
+
     public void OnNextScreen()
     {
+        if (isRequesting) return;
 
         if (currentScreen >= listScreenNewAccount.Count - 1)
         {
@@ -316,7 +331,7 @@ public class RegisterScreen : MonoBehaviour
                 return;
             }
 
-            EmailCheck(newAccount0.GetNewEmail()).Forget();
+            RunRequest(EmailCheck(newAccount0.GetNewEmail())).Forget();
             return;
         }
         else if (currentScreen == 1)
@@ -328,7 +343,7 @@ public class RegisterScreen : MonoBehaviour
                     .SetTitle(StringManager.TOKEN_VERIFY_FAIL);
                 return;
             }
-            TokenCheck(newAccount1.GetToken(), WebUtility.UrlEncode(registerMail)).Forget();
+            RunRequest(TokenCheck(newAccount1.GetToken(), WebUtility.UrlEncode(registerMail))).Forget();
             return;
         }
         else if (currentScreen == 2)
