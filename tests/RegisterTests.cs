@@ -107,6 +107,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ASecondNextWhileTheAddressIsCheckedDoesNotSkipTheCodeStep()
+        {
+            using var server = ServerFixture.Start();
+            var player = AtRegister();
+            player.Execute("type inputEmail new@example.com");
+            player.Execute("type inputConfirmEmail new@example.com");
+            var next = player.Find("btnNext").GetComponent<UnityEngine.UI.Button>();
+            next.Press();
+            next.Press();
+            Assert.True(player.WaitUntil(() => player.Show().Contains("newAccount0_1/inputToken")), player.Show());
+            player.Execute("wait 1");
+            Assert.Contains("newAccount0_1/inputToken", player.Show());
+            Assert.DoesNotContain("newAccount1/inputPassword", player.Show());
+        }
+
+        [Fact]
         public void AYearWithoutTheChosenDayMovesItToTheMonthsLastDay()
         {
             using var server = ServerFixture.Start();
