@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The other ways into the ride (issue 15, job 8): the free ride and the share ride from the share-ride
+    /// <summary>The other ways into the ride: the free ride and the share ride from the share-ride
     /// screen, the event and the race from home's join buttons, their spectators, the VR spectator from the live screen.
     /// Each reaches GameScene and the ride's start on a course shortened to a few dozen metres.</summary>
     [Collection("player")]
