@@ -176,22 +176,22 @@ public class LivestreamController : MonoBehaviour
     this._roomManager.LiveRoom.OnReceivedChat += new System.Action<jp.co.galvivio.Application.RoomManagement.ChatMessage>(this.OnReceivedLiveChat);
     this.BtnSendChat.onClick.AddListener(new UnityAction(this.SendChatToServer));
     // Hiding chat centres the video between anchors 0.13 and 0.87, which is 74% of the width.
-    this.btnCloseChat.onClick.AddListener((UnityAction) (() =>
+    this.btnCloseChat.onClick.AddListener(() =>
     {
-      Debug.Log((object) ("Execute javascript: Request full screen : " + this._fullScreenScript.text));
+      Debug.Log("Execute javascript: Request full screen : " + this._fullScreenScript.text);
       this.ChatBox.gameObject.SetActive(false);
       this.VideoBox.anchorMin = new Vector2(0.13f, 0.0f);
       this.VideoBox.anchorMax = new Vector2(0.87f, 1f);
       this.btnShowChat.gameObject.SetActive(true);
-    }));
-    this.btnShowChat.onClick.AddListener((UnityAction) (() =>
+    });
+    this.btnShowChat.onClick.AddListener(() =>
     {
       this.ChatBox.gameObject.SetActive(true);
       this.VideoBox.anchorMin = new Vector2(0.0f, 0.0f);
       this.VideoBox.anchorMax = new Vector2(0.76f, 1f);
       this.btnShowChat.gameObject.SetActive(false);
-    }));
-    this.btnHideChat.onClick.AddListener((UnityAction) (() => this.btnCloseChat.onClick.Invoke()));
+    });
+    this.btnHideChat.onClick.AddListener(() => this.btnCloseChat.onClick.Invoke());
     this.BtnStopWatching.onClick.AddListener(new UnityAction(this.BackToMainMenu));
     SoundManager.Instance.PlayBackgroundMusic(4);
     this.detailVimeo.live = this;
@@ -205,40 +205,40 @@ public class LivestreamController : MonoBehaviour
     this.scrollLive.OnClickOneItem = new System.Action<int>(this.ClickOneVideo);
     // Live and archive buttons both call ShowDetail(false, ...), which only closes the detail
     // view.
-    this.liveButton.onClick.AddListener((UnityAction) (() => this.ShowDetail(false, (List<VimeoVideo>) null, (string) null, (List<KeyValuePair<VimeoVideo, string>>) null)));
-    this.ArchiveButton.onClick.AddListener((UnityAction) (() => this.ShowDetail(false, (List<VimeoVideo>) null, (string) null, (List<KeyValuePair<VimeoVideo, string>>) null)));
+    this.liveButton.onClick.AddListener(() => this.ShowDetail(false, null, null, null));
+    this.ArchiveButton.onClick.AddListener(() => this.ShowDetail(false, null, null, null));
     this.txtNickname.text = RuntimeData.user.info.nickname;
-    this.remoteResourceResolver.AvatarIconProperty.Subscribe<Sprite>((Action<Sprite>) (icon =>
+    this.remoteResourceResolver.AvatarIconProperty.Subscribe<Sprite>(icon =>
     {
-      if ((UnityEngine.Object) icon != (UnityEngine.Object) null && (UnityEngine.Object) this.imgIcon != (UnityEngine.Object) null)
+      if (icon != null && this.imgIcon != null)
         this.imgIcon.sprite = icon;
-    }), true);
+    }, true);
     this.point.text = RuntimeData.user.info.point.ToString();
     // Invoked once at start so the screen opens with the detail view closed.
     this.liveButton.onClick?.Invoke();
     this.LoadingPanel.GetComponent<RectTransform>().sizeDelta = this.loadingPanelPlaceHolder.sizeDelta;
     this.initWebViewListener().Forget();
-    this.moreEvent.onClick.AddListener((UnityAction) (() =>
+    this.moreEvent.onClick.AddListener(() =>
     {
-      this.detailVimeo.uIScroll.OnCreateOneItem = (System.Action<UIScrollItemBase>) null;
-      this.detailVimeo.uIScroll.OnClickOneItem = (System.Action<int>) null;
+      this.detailVimeo.uIScroll.OnCreateOneItem = null;
+      this.detailVimeo.uIScroll.OnClickOneItem = null;
       this.detailVimeo.uIScroll.OnCreateOneItem = new System.Action<UIScrollItemBase>(this.CreateOneVimeoDetailEventVideo);
       this.detailVimeo.uIScroll.OnClickOneItem = new System.Action<int>(this.ClickOneVimeoEventVideo);
       this.ShowDetail(true, this.EventVideos, "レース動画", this.dicEventVideos);
-    }));
-    this.moreDocument.onClick.AddListener((UnityAction) (() =>
+    });
+    this.moreDocument.onClick.AddListener(() =>
     {
-      this.detailVimeo.uIScroll.OnCreateOneItem = (System.Action<UIScrollItemBase>) null;
-      this.detailVimeo.uIScroll.OnClickOneItem = (System.Action<int>) null;
+      this.detailVimeo.uIScroll.OnCreateOneItem = null;
+      this.detailVimeo.uIScroll.OnClickOneItem = null;
       this.detailVimeo.uIScroll.OnCreateOneItem = new System.Action<UIScrollItemBase>(this.CreateOneVimeoDetailDocVideo);
       this.detailVimeo.uIScroll.OnClickOneItem = new System.Action<int>(this.ClickOneVimeoDocVideo);
       this.ShowDetail(true, this.DocumentaryVideos, "ドキュメンタリー", this.dicDocVideos);
-    }));
+    });
     // The VR section is shown only to users whose isTest equals 1.
     if (RuntimeData.user.info.isTest != 1)
       this.VRButton.gameObject.SetActive(false);
-    this._archiveVideos = RuntimeData.ArchiveVideos.ConvertAll<VimeoVideo>((Converter<VimeoVideo, VimeoVideo>) (x => x));
-    this._archiveThumbnail = RuntimeData.ArchiveThumbnail.ConvertAll<string>((Converter<string, string>) (x => x));
+    this._archiveVideos = RuntimeData.ArchiveVideos.ConvertAll<VimeoVideo>(x => x);
+    this._archiveThumbnail = RuntimeData.ArchiveThumbnail.ConvertAll<string>(x => x);
     // Fetches Vimeo videos only if TopSceneManager has already finished loading them.
     if (!SingletonMonoBehaviour<TopSceneManager>.Instance.IsVideoLoaded)
       return;
@@ -374,14 +374,14 @@ public class LivestreamController : MonoBehaviour
     this.VideoBox.anchorMin = Vector2.zero;
     this.VideoBox.anchorMax = Vector2.one;
     this.ChatBox.gameObject.SetActive(false);
-    ((object) this.VimeoControl.manager as VimeoPlayer).controller.videoPlayer.prepareCompleted += (UnityEngine.Video.VideoPlayer.EventHandler) (source =>
+    ((object) this.VimeoControl.manager as VimeoPlayer).controller.videoPlayer.prepareCompleted += source =>
     {
       // Hides the panel only if it is still shown. Each call adds another handler to
       // prepareCompleted, so handlers pile up.
       if (!this.LoadingPanel.activeSelf)
         return;
       this.LoadingPanel.SetActive(false);
-    });
+    };
   }
 
   protected virtual async UniTask StopWebview()
@@ -395,7 +395,7 @@ public class LivestreamController : MonoBehaviour
   {
     this.GetComponent<UIZoomScreen>().isZoomOut = true;
     await this.canvasWebViewPrefab.WaitUntilInitialized();
-    this.canvasWebViewPrefab.WebView.MessageEmitted += (EventHandler<Vuplex.WebView.EventArgs<string>>) ((sender, eventArgs) =>
+    this.canvasWebViewPrefab.WebView.MessageEmitted += (sender, eventArgs) =>
     {
       if (eventArgs.Value == "fullScreenChanged")
       {
@@ -410,7 +410,7 @@ public class LivestreamController : MonoBehaviour
         this.isFirstFullScreen = false;
         this.GetComponent<UIZoomScreen>().ZoomScreen();
       }
-    });
+    };
   }
 
   /// <summary>
@@ -480,7 +480,7 @@ public class LivestreamController : MonoBehaviour
     {
       validUrl = $"https://player.vimeo.com/video/{videoIndex.ToString()}";
     }
-    Debug.Log((object) ("Loading: " + validUrl));
+    Debug.Log("Loading: " + validUrl);
     Uri result;
     if (!(!Uri.TryCreate(validUrl, UriKind.Absolute, out result) ? false : result.Scheme == Uri.UriSchemeHttp || result.Scheme == Uri.UriSchemeHttps))
       validUrl = "about:blank";
@@ -503,7 +503,7 @@ public class LivestreamController : MonoBehaviour
 
   protected async UniTask InitVideoData()
   {
-    Debug.Log((object) "Get live videos from server");
+    Debug.Log("Get live videos from server");
     List<ItemDataBase> itemDataBaseList;
     this.Videos = await Live.GetLiveVideos();
     // Nothing else runs when the list is empty; only the placeholder is shown.
@@ -541,15 +541,15 @@ public class LivestreamController : MonoBehaviour
     this.ListVideos.Clear();
     for (int index = 0; index < this.Videos.data.Length; ++index)
     {
-      Debug.LogWarning((object) string.Format("Video: {0}, Status: {1}, con: {2} , test {3} {4} {5} ", (object) this.Videos.data[index].title, (object) this.Videos.data[index].status, string.Compare(this.Videos.data[index].status, VideoStatus.LIVE) == 0 ? (object) true : (object) false, (object) WorldTimeAPI.Instance.GetCurrentDateTime(), (object) this.Videos.data[index].startTime, (object) this.Videos.data[index].endTime));
-      Debug.LogWarning((object) string.Format("Test{0} {1}", (object) this.Videos.data[index].id, (object) System.DateTime.Parse(this.Videos.data[index].notifyTime)));
+      Debug.LogWarning(string.Format("Video: {0}, Status: {1}, con: {2} , test {3} {4} {5} ", this.Videos.data[index].title, this.Videos.data[index].status, string.Compare(this.Videos.data[index].status, VideoStatus.LIVE) == 0 ? true : false, WorldTimeAPI.Instance.GetCurrentDateTime(), this.Videos.data[index].startTime, this.Videos.data[index].endTime));
+      Debug.LogWarning(string.Format("Test{0} {1}", this.Videos.data[index].id, System.DateTime.Parse(this.Videos.data[index].notifyTime)));
       // On air means the start time has passed and the end time has not. A video can be both
       // upcoming and on air only if its notify time falls after its start time.
       if (System.DateTime.Compare(WorldTimeAPI.Instance.ParseDateTime(this.Videos.data[index].startTime), WorldTimeAPI.Instance.GetCurrentDateTime()) < 0 && System.DateTime.Compare(WorldTimeAPI.Instance.GetCurrentDateTime(), WorldTimeAPI.Instance.ParseDateTime(this.Videos.data[index].endTime)) < 0)
         this.ListVideos.Add(this.Videos.data[index]);
     }
     foreach (videoLive listVideo in this.ListVideos)
-      Debug.LogWarning((object) ("Video: " + listVideo.url));
+      Debug.LogWarning("Video: " + listVideo.url);
     this.ListLivePlaceHolder.SetActive(this.ListVideos.Count == 0);
     this.LiveTitle.transform.parent.parent.parent.parent.gameObject.SetActive(this.ListVideos.Count != 0);
     if (this.ListVideos.Count == 0)
@@ -560,7 +560,7 @@ public class LivestreamController : MonoBehaviour
     // Listeners are cleared first because InitVideoData runs every time section 0 opens; otherwise
     // each visit would add one more handler per click.
     this.btnWatchLive.onClick.RemoveAllListeners();
-    this.btnWatchLive.onClick.AddListener((UnityAction) (() =>
+    this.btnWatchLive.onClick.AddListener(() =>
     {
       if (!RuntimeData.isPremium)
       {
@@ -571,13 +571,13 @@ public class LivestreamController : MonoBehaviour
         // The watch button always plays ListVideos[0], the first on-air entry in server order.
         this.ClickOneVideo(0);
       }
-    }));
+    });
     // Each row only needs a placeholder entry. CreateOneVideo reads the real data from ListVideos
     // by MyIndex, so the count here must match ListVideos.
     itemDataBaseList = new List<ItemDataBase>();
     foreach (videoLive listVideo in this.ListVideos)
       itemDataBaseList.Add(new ItemDataBase());
-    this.scrollLive.Initialize(itemDataBaseList, (System.Action) null, 0.0f);
+    this.scrollLive.Initialize(itemDataBaseList, null, 0.0f);
   }
 
   /// <summary>
@@ -589,7 +589,7 @@ public class LivestreamController : MonoBehaviour
     if (this.IsVideoVimeoDataLoaded)
       return;
     this.LoadingPanel.SetActive(true);
-    Func<bool> func = (Func<bool>) (() => SingletonMonoBehaviour<TopSceneManager>.Instance.IsVideoLoaded);
+    Func<bool> func = () => SingletonMonoBehaviour<TopSceneManager>.Instance.IsVideoLoaded;
     await UniTask.WaitUntil(func, PlayerLoopTiming.Update, new System.Threading.CancellationToken());
     // The copies taken in Start may be empty if loading had not finished by then, so it reads
     // RuntimeData again after the wait.
@@ -604,7 +604,7 @@ public class LivestreamController : MonoBehaviour
 
   private void GenData()
   {
-    Debug.Log((object) string.Format("GenData {0}", (object) this._archiveVideos.Count));
+    Debug.Log(string.Format("GenData {0}", this._archiveVideos.Count));
     // With no archive videos it returns early, so the loading panel shown by InitVideoVimeoData
     // stays visible.
     if (this._archiveVideos.Count == 0)
@@ -628,9 +628,9 @@ public class LivestreamController : MonoBehaviour
     foreach (UnityEngine.Object @object in this.listContent)
       UnityEngine.Object.Destroy(@object);
     this.listContent.Clear();
-    Debug.Log((object) "Get live videos from server");
+    Debug.Log("Get live videos from server");
     Course[] courses = await Networking.Api.PlayMode.GetVRCourse();
-    this.listCourse = courses != null ? new List<Course>((IEnumerable<Course>) courses) : new List<Course>();
+    this.listCourse = courses != null ? new List<Course>(courses) : new List<Course>();
     foreach (Course i in this.listCourse)
     {
       this.listContent.Add(UnityEngine.Object.Instantiate<GameObject>(this.prefabVRContent, this.content.transform));
@@ -641,12 +641,12 @@ public class LivestreamController : MonoBehaviour
       vrc.SetInfor(i.name + "\n" + i.overview);
       // Captures vrc rather than the loop variable and reads vrc.index at click time. The index is
       // only assigned in the loop below, after every card exists.
-      vrc.downloadSource.onClick.AddListener((UnityAction) (() => this.ShowDownLoad(vrc.index)));
-      vrc.join.onClick.AddListener((UnityAction) (() =>
+      vrc.downloadSource.onClick.AddListener(() => this.ShowDownLoad(vrc.index));
+      vrc.join.onClick.AddListener(() =>
       {
         RuntimeData.courseInfo = vrc.course;
         this.joinRoom();
-      }));
+      });
     }
     // Indexes follow creation order, so listContent[i] matches listCourse[i]. ShowDownLoad relies
     // on this pairing.
@@ -666,12 +666,12 @@ public class LivestreamController : MonoBehaviour
   {
     // Once the purchase succeeds, clicking liveButton again runs ShowDetail(false), which hides
     // the detail view and refreshes the screen.
-    UIPopupManager.CreatePopupByName<UIPopupYesNo>("PopupYesNo", "サブスクリプション購入により、Live映像・全ての動画の閲覧および全てのコースのライドが可能となります。購入しますか？", (System.Action) (() => SingletonMonoBehaviour<IAPManager>.Instance.BuySubscription(RuntimeData.subscriptionPlans[0], (System.Action<string>) (subscriptionId => this.liveButton.onClick?.Invoke())))).SetTitle("課金　¥ 1,000円/月（サブスク）");
+    UIPopupManager.CreatePopupByName<UIPopupYesNo>("PopupYesNo", "サブスクリプション購入により、Live映像・全ての動画の閲覧および全てのコースのライドが可能となります。購入しますか？", () => SingletonMonoBehaviour<IAPManager>.Instance.BuySubscription(RuntimeData.subscriptionPlans[0], subscriptionId => this.liveButton.onClick?.Invoke())).SetTitle("課金　¥ 1,000円/月（サブスク）");
   }
 
   private void UnlockVideoFeature()
   {
-    UIPopupManager.CreatePopupByName<UIPopupYesNo>("PopupYesNo", "サブスクリプション購入により、Live映像・全ての動画の閲覧および全てのコースのライドが可能となります。購入しますか？", (System.Action) (() => SingletonMonoBehaviour<IAPManager>.Instance.BuySubscription(RuntimeData.subscriptionPlans[0], (System.Action<string>) (subscriptionId => this.ArchiveButton.onClick?.Invoke())))).SetTitle("課金　¥ 1,000円/月（サブスク）");
+    UIPopupManager.CreatePopupByName<UIPopupYesNo>("PopupYesNo", "サブスクリプション購入により、Live映像・全ての動画の閲覧および全てのコースのライドが可能となります。購入しますか？", () => SingletonMonoBehaviour<IAPManager>.Instance.BuySubscription(RuntimeData.subscriptionPlans[0], subscriptionId => this.ArchiveButton.onClick?.Invoke())).SetTitle("課金　¥ 1,000円/月（サブスク）");
   }
 
   /// <summary>
@@ -681,7 +681,7 @@ public class LivestreamController : MonoBehaviour
   protected async UniTask<CourseInfo> LoadCourse(int index)
   {
     RuntimeData.courseInfo = await this.DownloadCourseInfoVR(this.listCourse[index].mapUrl);
-    Debug.LogError((object) JsonUtility.ToJson((object) RuntimeData.courseInfo));
+    Debug.LogError(JsonUtility.ToJson(RuntimeData.courseInfo));
     RuntimeData.courseInfo.Name = this.listCourse[index].name;
     RuntimeData.courseInfo.Overview = this.listCourse[index].overview;
     RuntimeData.courseInfo.ID = this.listCourse[index].id.ToString();
@@ -691,10 +691,10 @@ public class LivestreamController : MonoBehaviour
 
   protected async UniTask<CourseInfo> DownloadCourseInfoVR(string url)
   {
-    CourseData courseData = JsonUtility.FromJson<CourseData>(await ObservableUnityWebRequest.GetAsObservable(url, (IDictionary<string, string>) null, (IProgress<float>) null));
+    CourseData courseData = JsonUtility.FromJson<CourseData>(await ObservableUnityWebRequest.GetAsObservable(url, null, null));
     // Returns null when the JSON parses to nothing; LoadCourse would then fail when it sets Name
     // on that null result.
-    return courseData == null ? (CourseInfo) null : courseData.CourseInfo;
+    return courseData == null ? null : courseData.CourseInfo;
   }
 
   private void ShowDownLoad(int index)
@@ -703,7 +703,7 @@ public class LivestreamController : MonoBehaviour
     CourseInfo courseInfo = this.listContent[index].GetComponent<VRContentElement>().course;
     // Resolutions come from the course list at the same index, not from the downloaded course
     // file.
-    courseInfo.listResolution = Enumerable.ToList<Resolution>((IEnumerable<Resolution>) this.listCourse[index].resolutions);
+    courseInfo.listResolution = Enumerable.ToList<Resolution>(this.listCourse[index].resolutions);
     this.downloadScreen.SetupScreen(courseInfo, null);
     this.downloadScreen.gameObject.SetActive(true);
   }
@@ -716,15 +716,15 @@ public class LivestreamController : MonoBehaviour
   private IEnumerator LoadPhoto(string url, VRContentElement vrc)
   {
     UnityWebRequest request = UnityWebRequestTexture.GetTexture(url);
-    yield return (object) request.SendWebRequest();
+    yield return request.SendWebRequest();
     if (request.result == UnityWebRequest.Result.ConnectionError || request.result == UnityWebRequest.Result.ProtocolError)
     {
-      Debug.LogError((object) request.error);
+      Debug.LogError(request.error);
     }
     else
     {
       Texture2D texture = ((DownloadHandlerTexture) request.downloadHandler).texture;
-      Debug.Log((object) ((UnityEngine.Object) texture == (UnityEngine.Object) null));
+      Debug.Log(texture == null);
       Sprite sprite = this.SpriteFromTexture2D(texture);
       vrc.SetImage(sprite);
     }
@@ -734,7 +734,7 @@ public class LivestreamController : MonoBehaviour
   {
     // Pivot is centred at 100 pixels per unit. A null texture, from a failed decode, gives a null
     // sprite.
-    return (UnityEngine.Object) texture == (UnityEngine.Object) null ? (Sprite) null : Sprite.Create(texture, new Rect(0.0f, 0.0f, (float) texture.width, (float) texture.height), new Vector2(0.5f, 0.5f), 100f);
+    return texture == null ? null : Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100f);
   }
 
   private void SetupFocusVideo(string thumbnailURL, string title, System.DateTime startDate)
@@ -743,7 +743,7 @@ public class LivestreamController : MonoBehaviour
       this.upcomingThumbnail.GetComponent<LoadOnlineImageToCanvas>().SetImage(thumbnailURL);
     this.upcomingTitle.text = title;
     // Shows the date as yyyy.MM.dd and the time as HH:mm, for example 2024.03.05 and 09:07 start.
-    this.upcomingDate.text = string.Format("{0}.{1}.{2}", (object) startDate.Year, (object) startDate.Month.ToString("00"), (object) startDate.Day.ToString("00"));
+    this.upcomingDate.text = string.Format("{0}.{1}.{2}", startDate.Year, startDate.Month.ToString("00"), startDate.Day.ToString("00"));
     this.upcomingTime.text = startDate.Hour.ToString("00") + ":" + startDate.Minute.ToString("00") + " start";
   }
 
@@ -755,7 +755,7 @@ public class LivestreamController : MonoBehaviour
   {
     if (string.IsNullOrWhiteSpace(this.ChatContents.text))
       return;
-    SingletonMonoBehaviour<jp.co.galvivio.Application.RoomManagement.RoomManager>.Instance.LiveRoom.Send("sendChat", (object) new
+    SingletonMonoBehaviour<jp.co.galvivio.Application.RoomManagement.RoomManager>.Instance.LiveRoom.Send("sendChat", new
     {
       content = this.ChatContents.text
     });
@@ -787,7 +787,7 @@ public class LivestreamController : MonoBehaviour
       this.isOnChat = false;
       UnityEngine.Object.FindObjectOfType<LivechatManager>().ClearChat();
     }
-    if ((UnityEngine.Object) SoundManager.Instance.MusicSource.clip == (UnityEngine.Object) null)
+    if (SoundManager.Instance.MusicSource.clip == null)
       SoundManager.Instance.PlayBackgroundMusic(4);
     if (SoundManager.Instance.isDefault)
       return;
@@ -797,16 +797,16 @@ public class LivestreamController : MonoBehaviour
   private void JoinChatRoom(int liveId)
   {
     Dictionary<string, object> roomArgs = new Dictionary<string, object>();
-    roomArgs.Add("name", (object) RuntimeData.user.info.nickname);
-    roomArgs.Add("userId", (object) RuntimeData.user.info.userId);
-    roomArgs.Add("iconId", (object) RuntimeData.user.info.iconId);
-    roomArgs.Add("liveId", (object) liveId);
+    roomArgs.Add("name", RuntimeData.user.info.nickname);
+    roomArgs.Add("userId", RuntimeData.user.info.userId);
+    roomArgs.Add("iconId", RuntimeData.user.info.iconId);
+    roomArgs.Add("liveId", liveId);
     jp.co.galvivio.Application.RoomManagement.RoomManager.QuickConnect("LIVE_CHAT_ROOM", roomArgs, jp.co.galvivio.Application.RoomManagement.Room.LIVE_ROOM);
   }
 
   private void OnLiveChatReady()
   {
-    Debug.Log((object) "Chat Room Joined");
+    Debug.Log("Chat Room Joined");
     this.isOnChat = true;
     this.VideoBox.pivot = new Vector2(0.5f, 0.5f);
     this.VideoBox.anchorMin = Vector2.zero;
@@ -881,14 +881,14 @@ public class LivestreamController : MonoBehaviour
 
   private void OnGameRoomReady()
   {
-    Debug.Log((object) "CONNECT SERVER SUCCESS!");
+    Debug.Log("CONNECT SERVER SUCCESS!");
     this.StartCoroutine(this.JoinGame());
   }
 
   private IEnumerator JoinGame()
   {
     // Waits one second after the room is ready before sending READY and loading GameScene.
-    yield return (object) new WaitForSeconds(1f);
+    yield return new WaitForSeconds(1f);
     SingletonMonoBehaviour<PlayerManager>.Instance.IndexAvatarLocal = RuntimeData.user.info.garage.useAvatarId;
     SingletonMonoBehaviour<PlayerManager>.Instance.IndexBicycleLocal = RuntimeData.user.info.garage.useBicycleId;
     SingletonMonoBehaviour<PlayerManager>.Instance.BicycleColorLocal = RuntimeData.user.info.garage.bicycleFrameColor;
@@ -905,7 +905,7 @@ public class LivestreamController : MonoBehaviour
   {
     jp.co.galvivio.Application.RoomManagement.RoomManager.Disconnect();
     PlayerManager instance = SingletonMonoBehaviour<PlayerManager>.Instance;
-    if (!(bool) (UnityEngine.Object) instance)
+    if (!(bool)instance)
       return;
     instance.ClearData();
   }
@@ -918,18 +918,18 @@ public class LivestreamController : MonoBehaviour
   {
     // Started without waiting, so the scene may change while the 360 images are still downloading.
     this.Download360Image().Forget();
-    string filePathAndName = string.Format(StringManager.VIDEO_DATA_PATH, (object) Application.persistentDataPath, (object) RuntimeData.courseInfo.ID);
-    string str = JsonUtility.ToJson((object) RuntimeData.courseInfo);
+    string filePathAndName = string.Format(StringManager.VIDEO_DATA_PATH, Application.persistentDataPath, RuntimeData.courseInfo.ID);
+    string str = JsonUtility.ToJson(RuntimeData.courseInfo);
     FileUtils.WriteFileByPath(filePathAndName, str);
     // Room name is "VR_" plus the course ID, for example "VR_12".
     string roomId = "VR_" + RuntimeData.courseInfo.ID;
-    Debug.Log((object) RuntimeData.user.info.nickname);
-    Debug.Log((object) RuntimeData.user.info.userId);
+    Debug.Log(RuntimeData.user.info.nickname);
+    Debug.Log(RuntimeData.user.info.userId);
     RuntimeData.user.type = 1;
     Dictionary<string, object> roomArgs = new Dictionary<string, object>();
-    roomArgs.Add("name", (object) RuntimeData.user.info.nickname);
-    roomArgs.Add("userId", (object) RuntimeData.user.info.userId);
-    roomArgs.Add("clientType", (object) "SPECTATOR");
+    roomArgs.Add("name", RuntimeData.user.info.nickname);
+    roomArgs.Add("userId", RuntimeData.user.info.userId);
+    roomArgs.Add("clientType", "SPECTATOR");
     jp.co.galvivio.Application.RoomManagement.RoomManager.mode = 5;
     jp.co.galvivio.Application.RoomManagement.RoomManager.QuickConnect(roomId, roomArgs, jp.co.galvivio.Application.RoomManagement.Room.GAME_ROOM);
     this.LoadingPanel.SetActive(true);
@@ -941,10 +941,10 @@ public class LivestreamController : MonoBehaviour
     foreach (Place point in RuntimeData.courseInfo.PointList)
     {
       string fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(point.ImageUrl);
-      string filePathAndName = string.Format(StringManager.IMAGE_360_PATH, (object) Application.persistentDataPath, (object) RuntimeData.courseInfo.ID, (object) fileNameWithoutExtension);
-      Debug.Log((object) ("Download360Image: " + filePathAndName));
+      string filePathAndName = string.Format(StringManager.IMAGE_360_PATH, Application.persistentDataPath, RuntimeData.courseInfo.ID, fileNameWithoutExtension);
+      Debug.Log("Download360Image: " + filePathAndName);
       bool saved = await FileUtils.DownloadAndSaveFile(filePathAndName, point.ImageUrl);
-      Debug.Log((object) ("Download360Image: " + saved.ToString()));
+      Debug.Log("Download360Image: " + saved.ToString());
     }
   }
 
@@ -953,7 +953,7 @@ public class LivestreamController : MonoBehaviour
     byte[] data = File.ReadAllBytes(URL);
     Texture2D tex = new Texture2D(8, 8);
     ImageConversion.LoadImage(tex, data);
-    this.imgIcon.sprite = Sprite.Create(tex, new Rect(0.0f, 0.0f, (float) tex.width, (float) tex.height), new Vector2(0.5f, 0.5f));
-    yield return (object) null;
+    this.imgIcon.sprite = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+    yield return null;
   }
 }
