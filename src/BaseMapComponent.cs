@@ -175,7 +175,7 @@ public class BaseMapComponent : MonoBehaviour
         //create new markers
         foreach (MarkerData d in datas)
         {
-            GameObject go = Instantiate(prefab) as GameObject;
+            GameObject go = Instantiate(prefab);
             go.name = d.title;
 
             RectTransform rt = go.transform as RectTransform;

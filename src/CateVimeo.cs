@@ -98,7 +98,7 @@ public class CateVimeo : MonoBehaviour
         // The string "null" is treated like a missing title and keeps the previous text.
         if (!string.IsNullOrEmpty(cateVimeoVideos[index].name) && string.Compare(cateVimeoVideos[index].name, "null") != 0)
         {
-            VideoTitle.text = (string)cateVimeoVideos[index].name;
+            VideoTitle.text = cateVimeoVideos[index].name;
         }
         if (!string.IsNullOrEmpty(cateVimeoVideos[index].description) && string.Compare(cateVimeoVideos[index].description, "null") != 0)
         {

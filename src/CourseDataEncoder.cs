@@ -156,7 +156,7 @@ public class CourseDataEncoder : SingletonMonoBehaviour<CourseDataEncoder>
         courseInfo = RuntimeData.courseInfo;
         mapPoints = RoomManager.Instance.GameRoom.GetMapPoints();
         lastPointV3 = GPSEncoder.GPSToUCS(new Vector2((float)courseInfo.GeometryList[0].Latitude, (float)courseInfo.GeometryList[0].Longitude));
-        lastDistance = (float)courseInfo.GeometryList[0].Distance;
+        lastDistance = courseInfo.GeometryList[0].Distance;
         var lastPoint = ClonePoint();
         lastPoint.transform.position = Vector3.zero;
 		 
@@ -178,7 +178,7 @@ public class CourseDataEncoder : SingletonMonoBehaviour<CourseDataEncoder>
 
             float y = courseInfo.GeometryList[i].Altitude - zeroHeight;
 
-			float distanceDown = (float)courseInfo.GeometryList[i].Distance - lastDistance;
+			float distanceDown = courseInfo.GeometryList[i].Distance - lastDistance;
 			float distance = courseInfo.GeometryList[i].Altitude - courseInfo.GeometryList[i - 1].Altitude;
 			// Horizontal run from slope length and rise: distance step 100 and rise 6 give
 			// sqrt(100² − 6²) ≈ 99.8. NaN if the rise exceeds the distance step.
@@ -193,7 +193,7 @@ public class CourseDataEncoder : SingletonMonoBehaviour<CourseDataEncoder>
             lastPoint = point;
 
             line.SetPosition(i, lastPoint.transform.position);
-            lastDistance = (float)courseInfo.GeometryList[i].Distance;
+            lastDistance = courseInfo.GeometryList[i].Distance;
         }
     }
 

@@ -271,7 +271,7 @@ public class DailyMissionProgressionController : MonoBehaviour
 
             // Ratio of progress to target, e.g. 3000 of 5000 gives 0.6, 60% and a bar 60% full;
             // the percent is truncated, not rounded.
-            float Progression = (float)missions[0].progress / (float)missions[0].completeCondition;
+            float Progression = missions[0].progress / missions[0].completeCondition;
             float percent = Progression * 100;
             MissionContent.text = string.Format("達成率 <size=20>{0}</size><size=15>%</size>", (int)percent);
             ProgressionFill.fillAmount = Progression;

@@ -95,7 +95,7 @@ public class DetailCategoryVimeo : MonoBehaviour
                 else
                 {
 
-                    var texture = ((DownloadHandlerTexture)uwr.downloadHandler).texture as Texture2D;
+                    var texture = ((DownloadHandlerTexture)uwr.downloadHandler).texture;
                     Sprite s = SpriteFromTexture2D(texture);
                     ((ItemListVimeo)uIScroll.ListItems[i]).imageThumbnail.sprite = s;
                     listDefaultObj.Add(s);

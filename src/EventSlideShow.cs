@@ -31,7 +31,7 @@ public class EventSlideShow : SlideShow
         {
             while (true)
             {
-                yield return new WaitForSeconds((float)DelayTime);
+                yield return new WaitForSeconds(DelayTime);
 
                 // Wraps to the first slide after the last, so with 3 items the order runs 0, 1, 2,
                 // 0, and so on until the coroutine is stopped.

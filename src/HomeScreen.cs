@@ -149,9 +149,9 @@ public class HomeScreen : MonoBehaviour
     /// </summary>
     public void GetTodayRecords()
     {
-        var time = ((float)RuntimeData.user.info.total.today.time);
-        var calories = ((float)RuntimeData.user.info.total.today.calories);
-        var mileages = ((float)RuntimeData.user.info.total.today.mileages);
+        var time = RuntimeData.user.info.total.today.time;
+        var calories = RuntimeData.user.info.total.today.calories;
+        var mileages = RuntimeData.user.info.total.today.mileages;
         StatsUpdate(InFormat(mileages / 1000.0f).ToString(), InFormat(calories / 1000.0f).ToString(), (InFormat(time / 60.0f / 1000.0f)).ToString());
         var totalDistance = RuntimeData.user.info.totalDistance;
         var totalTime = RuntimeData.user.info.totalTime;

@@ -202,7 +202,7 @@ public class JoinShareRideController : MonoBehaviour
         string roomName = "SHARE_RIDE_" + RuntimeData.currentFocusShareRide.id;
         Debug.Log(RuntimeData.user.info.nickname);
         Debug.Log(RuntimeData.user.info.userId);
-        RuntimeData.user.type = (int)Networking.Api.ClientType.PLAYER;
+        RuntimeData.user.type = Networking.Api.ClientType.PLAYER;
         var options = new Dictionary<string, object>() {
                     { "name", RuntimeData.user.info.nickname},
                     { "userId", RuntimeData.user.info.userId},
@@ -398,7 +398,7 @@ public class JoinShareRideController : MonoBehaviour
             Text x = scroll.ListItems[i].transform.GetChild(2).GetComponent<Text>();
             // Players are matched by userId, not sessionId. When there is no match, the default
             // pair has a null Value and the row shows waiting to enter.
-            var player = listPlayer.Where(x => x.Value.userId == m_sharePlayerList[i].userId).FirstOrDefault().Value as LobbyPlayer;
+            var player = listPlayer.Where(x => x.Value.userId == m_sharePlayerList[i].userId).FirstOrDefault().Value;
             if(player != null)
             {
                 x.text = player.isReady ? "準備完了" : "準備中";

@@ -546,7 +546,7 @@ public static class MyUtils
         if (System.IO.File.Exists(path))
         {
             var bytes = await UniRx.ObservableUnityWebRequest.GetBytesAsObservable(path, null, progress);
-            tex.LoadImage(bytes as byte[]);
+            tex.LoadImage(bytes);
         }
 
         var filename = System.IO.Path.GetFileName(path);

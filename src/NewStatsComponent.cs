@@ -176,7 +176,7 @@ public class NewStatsComponent : MonoBehaviour
     {
         rKCal = c;
         // The meter is full at 500 kcal; 250 fills half.
-        CaloMeter.fillAmount = (float)c / 500f;
+        CaloMeter.fillAmount = c / 500f;
         CaloText.text = $"<size=30>{c}</size> Kcal";
     }
 

@@ -30,7 +30,7 @@ public class StaticGraph : GraphComponent
         SettingLine(Color.green, 2);
         SettingLineAverage(Color.white, 2);
 
-        Setup(((int)valuePerSeconds.Length / 60), 0, 10, 0, 100);
+        Setup(valuePerSeconds.Length / 60, 0, 10, 0, 100);
 
         // The average line takes the base line's x positions; an average of exactly 0 leaves it
         // untouched.

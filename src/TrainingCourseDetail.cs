@@ -897,7 +897,7 @@ public class TrainingCourseDetail : MonoBehaviour
 
     void joinRoom()
     {
-        ((UnityEngine.UI.Selectable) buttonBack).interactable = false;
+        buttonBack.interactable = false;
         btnDownload.interactable = false;
         // Saves the course info, with its chosen stream and mode, to the course's data path before
         // connecting.

@@ -15,7 +15,7 @@ public class UIScrollItemMission : UIScrollItemBase
     public void SetDataMissionDaily(MissionPlayer player)
     {
         if (player.completeCondition != 0)
-            slide.value = (float) player.progress / player.completeCondition;
+            slide.value = player.progress / player.completeCondition;
         else
             slide.value = 0;
 

@@ -413,7 +413,7 @@ namespace ArduinoBluetoothAPI
 			// The low 6 bits are the subcategory, so shifting them off leaves the category number;
 			// for example 0x0341 >> 6 = 0x0D, which maps to "Heart Rate Sensor", and 0x1441 >> 6 =
 			// 0x51.
-			int key = (int)appearance >> 6;
+			int key = appearance >> 6;
 			foreach(idsMap idm in CategoryMap) {
 				if (key == idm.id) {
 					return idm.name;

@@ -90,7 +90,7 @@ namespace jp.co.galvivio.Application.RoomManagement.Lobby
         private void OnCountDown(CountTime res)
         {
             // The server sends a whole number, so 5 arrives as 5f.
-            OnLobbyCountDown?.Invoke((float)res.countDown);
+            OnLobbyCountDown?.Invoke(res.countDown);
         }
 
         private void OnGetPlayers(Dictionary<string, LobbyPlayer> res)
