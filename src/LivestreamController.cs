@@ -589,8 +589,7 @@ public class LivestreamController : MonoBehaviour
     if (this.IsVideoVimeoDataLoaded)
       return;
     this.LoadingPanel.SetActive(true);
-    Func<bool> func = () => SingletonMonoBehaviour<TopSceneManager>.Instance.IsVideoLoaded;
-    await UniTask.WaitUntil(func, PlayerLoopTiming.Update, new System.Threading.CancellationToken());
+    await UniTask.WaitUntil(() => SingletonMonoBehaviour<TopSceneManager>.Instance.IsVideoLoaded, PlayerLoopTiming.Update, new System.Threading.CancellationToken());
     // The copies taken in Start may be empty if loading had not finished by then, so it reads
     // RuntimeData again after the wait.
     if (this._archiveVideos == null || this._archiveVideos.Count == 0)
@@ -919,8 +918,7 @@ public class LivestreamController : MonoBehaviour
     // Started without waiting, so the scene may change while the 360 images are still downloading.
     this.Download360Image().Forget();
     string filePathAndName = string.Format(StringManager.VIDEO_DATA_PATH, Application.persistentDataPath, RuntimeData.courseInfo.ID);
-    string str = JsonUtility.ToJson(RuntimeData.courseInfo);
-    FileUtils.WriteFileByPath(filePathAndName, str);
+    FileUtils.WriteFileByPath(filePathAndName, JsonUtility.ToJson(RuntimeData.courseInfo));
     // Room name is "VR_" plus the course ID, for example "VR_12".
     string roomId = "VR_" + RuntimeData.courseInfo.ID;
     Debug.Log(RuntimeData.user.info.nickname);
