@@ -317,7 +317,7 @@ public class BikePlayer : MonoBehaviour
     {
         this.indexInList = indexInList;
         Prepare();
-        if (RoomManager.mode == 4 || RoomManager.mode == 1 || RoomManager.mode == 5)
+        if (RoomManager.mode == 4 || RoomManager.mode == 1 || RoomManager.mode == (int)CourseMode.Spectator)
         {
             if (modelPlayer)
             {
@@ -337,7 +337,7 @@ public class BikePlayer : MonoBehaviour
                     }
                     modelPlayer.LoadModel(IndexAvatar, IndexBicycle, BicycleColor, true, 0, true);
                 }
-                else if (controller.Player.type == PlayerType.NPC.ToPlayerString() || RoomManager.mode == 5)
+                else if (controller.Player.type == PlayerType.NPC.ToPlayerString() || RoomManager.mode == (int)CourseMode.Spectator)
                 {
                     modelPlayer.LoadModel(IndexAvatar, IndexBicycle, BicycleColor, true, 0, true);
                 }
@@ -349,7 +349,7 @@ public class BikePlayer : MonoBehaviour
             {
                 // In modes 1, 4 and 5 outside ghost racing, a ghost owned by someone else gets no
                 // info panel or map marker.
-                if (controller.Player.type == PlayerType.GHOST.ToPlayerString() && controller.Player.owner != RuntimeData.user.info.userId && RoomManager.mode != 5)
+                if (controller.Player.type == PlayerType.GHOST.ToPlayerString() && controller.Player.owner != RuntimeData.user.info.userId && RoomManager.mode != (int)CourseMode.Spectator)
                 {
                     return;
                 }
@@ -600,7 +600,7 @@ public class BikePlayer : MonoBehaviour
         info.SetData(indexInList, nameM, isLocal, IndexAvatar);
         if (posComponent)
         {
-            if (RoomManager.mode != 5) posComponent.CreatePosition();
+            if (RoomManager.mode != (int)CourseMode.Spectator) posComponent.CreatePosition();
         }
         //=====
         if (MapComponent) MapComponent.createMaker(name);

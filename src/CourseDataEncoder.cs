@@ -40,7 +40,7 @@ public class CourseDataEncoder : SingletonMonoBehaviour<CourseDataEncoder>
         var lastPoint = courseInfo.GeometryList[courseInfo.GeometryList.Count - 1];
         lengthCourse = lastPoint.Distance;
         // Mode 5 hides the altitude chart instead of building it.
-        if (RoomManager.mode == 5)
+        if (RoomManager.mode == (int)CourseMode.Spectator)
         {
             altitudeChart?.gameObject.SetActive(false);
         }

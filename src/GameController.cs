@@ -341,7 +341,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
 
 	public void ShowRank(bool isShow)
 	{
-		if (RoomManager.mode != 5)
+		if (RoomManager.mode != (int)CourseMode.Spectator)
 		{
 			textCurrentRank.transform.parent.gameObject.SetActive(isShow);
 		}
@@ -571,14 +571,14 @@ public class GameController : SingletonMonoBehaviour<GameController>
 
 			// Mode 5 skips the countdown: zero time with zero delay completes at once and never
 			// shows rank.
-			if (RoomManager.mode == 5)
+			if (RoomManager.mode == (int)CourseMode.Spectator)
 			{
 				delayTotal = 0;
 				totalTime = 0;
 			}
 			textCountStart.gameObject.SetActive(false);
 			textCountStart.transform.parent.gameObject.SetActive(true);
-			if (RoomManager.mode != 5)
+			if (RoomManager.mode != (int)CourseMode.Spectator)
 			{
 				StartRace();
 			}
@@ -613,7 +613,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
 			timeCount = 0;
 			isRacing = true;
 			ShowTextCountTime(timeCount);
-			if (RoomManager.mode != 5)
+			if (RoomManager.mode != (int)CourseMode.Spectator)
 			{
 				StartRace();
 			}
@@ -778,7 +778,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
 			CourseDataEncoder.Instance.ResetAverageSpeed(player.indexRoad);
 			processVideo.TakePlayer(player);
 			processVideo.CheckVideoTime(player.videoTime);
-			if (RoomManager.mode == 5)
+			if (RoomManager.mode == (int)CourseMode.Spectator)
 			{
 				btnBackMainPlayer.gameObject.SetActive(false);
 			}

@@ -22,7 +22,7 @@ public class GameInfo : MonoBehaviour
     void OnEnable()
     {
         // In mode 5 the selected-player text is hidden each time the panel is enabled.
-        if (jp.co.galvivio.Application.RoomManagement.RoomManager.mode == 5)
+        if (jp.co.galvivio.Application.RoomManagement.RoomManager.mode == (int)jp.co.galvivio.Application.RoomManagement.CourseMode.Spectator)
         {
             txtSelectedPlayer.gameObject.SetActive(false);
 

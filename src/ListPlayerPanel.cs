@@ -79,7 +79,7 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
             
         }
         // Mode 5 shows a participant-list header, and the other modes show a nearby-riders header.
-        header.text = RoomManager.mode == 5 ? "選手一覧" : "近くのライダー";
+        header.text = RoomManager.mode == (int)CourseMode.Spectator ? "選手一覧" : "近くのライダー";
     }
 
     bool loadData;
@@ -112,7 +112,7 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
 
     void Update()
     {
-        if (RoomManager.mode != 5)
+        if (RoomManager.mode != (int)CourseMode.Spectator)
         {
             // Outside mode 5 the distance culling needs at least two riders and does not run in
             // share-ride mode.
@@ -206,7 +206,7 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
             {
                 //仮想ライダーデータの場合
                 //自分が作成したデータではない場合HuD上には乗せない。
-                if (player.owner != RuntimeData.user.info.userId && RoomManager.mode != 5)
+                if (player.owner != RuntimeData.user.info.userId && RoomManager.mode != (int)CourseMode.Spectator)
                 {
                     return;
                 }
@@ -308,15 +308,15 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
             player.OnChange += (changes) =>
             {
                 if (itemComponent != null) itemComponent.UpdateData(0f);
-                if (!player.isLocalPlayer && RoomManager.mode != 5 && localPlayer)
+                if (!player.isLocalPlayer && RoomManager.mode != (int)CourseMode.Spectator && localPlayer)
                     itemComponent.UpdateDistanceLocal(Mathf.Abs(localPlayer.player.distance - player.distance));
                 else
                 {
-                    if (RoomManager.mode == 5 && currentPlayer && currentPlayer.player != player)
+                    if (RoomManager.mode == (int)CourseMode.Spectator && currentPlayer && currentPlayer.player != player)
                         itemComponent.UpdateDistanceLocal(Mathf.Abs(currentPlayer.player.distance - player.distance));
                     else
                     {
-                        if (RoomManager.mode == 5 && currentPlayer && currentPlayer.player == player)
+                        if (RoomManager.mode == (int)CourseMode.Spectator && currentPlayer && currentPlayer.player == player)
                             itemComponent.playerModel.customPlayer.SetAlpha(CustomPlayer.RendererMode.Normal, 1f);
                     }
                 }
@@ -325,7 +325,7 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
             itemComponent.btnSelect.onClick.AddListener(() =>
             {
                 GameController.Instance.SyncItem(itemComponent.player);
-                GameController.Instance.ShowRank(RoomManager.mode != 5);
+                GameController.Instance.ShowRank(RoomManager.mode != (int)CourseMode.Spectator);
                 ViewPlayer(itemComponent);
                 itemComponent.btnSelect.enabled = false;
                 // Mode 4 never shows the like button.
@@ -342,7 +342,7 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
         playerItems.Add(itemComponent);
         // Outside mode 5 the list is hidden while only one rider is present, since there is no one
         // to compare with.
-        if (RoomManager.mode != 5)
+        if (RoomManager.mode != (int)CourseMode.Spectator)
         {
             if (playerItems.Count == 1)
             {

@@ -928,7 +928,7 @@ public class LivestreamController : MonoBehaviour
     roomArgs.Add("name", RuntimeData.user.info.nickname);
     roomArgs.Add("userId", RuntimeData.user.info.userId);
     roomArgs.Add("clientType", "SPECTATOR");
-    jp.co.galvivio.Application.RoomManagement.RoomManager.mode = 5;
+    jp.co.galvivio.Application.RoomManagement.RoomManager.mode = (int)jp.co.galvivio.Application.RoomManagement.CourseMode.Spectator;
     jp.co.galvivio.Application.RoomManagement.RoomManager.QuickConnect(roomId, roomArgs, jp.co.galvivio.Application.RoomManagement.Room.GAME_ROOM);
     this.LoadingPanel.SetActive(true);
     SA_Extensions_RectTransform.Reset(this.LoadingPanel.GetComponent<RectTransform>());

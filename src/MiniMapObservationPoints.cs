@@ -104,7 +104,7 @@ public class MiniMapObservationPoints : MonoBehaviour
     private async void Start()
     {
         // Outside mode 5 the component only hides the expand button and subscribes to nothing.
-        if (RoomManager.mode != 5)
+        if (RoomManager.mode != (int)CourseMode.Spectator)
         {
             this.btnExpandMap.SetActive(false);
             return;

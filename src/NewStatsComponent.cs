@@ -53,7 +53,7 @@ public class NewStatsComponent : MonoBehaviour
         GameController.playerStats.OnCaloChange += OnCaloChange;
         // In mode 5 the calorie block and switch are hidden and the background shrinks from 388 to
         // 295 high, recentred at half its height.
-        if (RoomManager.mode == 5)
+        if (RoomManager.mode == (int)CourseMode.Spectator)
         {
             KcalImage.SetActive(false);
             BGImage.GetComponent<RectTransform>().sizeDelta = new Vector2(380, 295);

@@ -106,7 +106,7 @@ public class PlayerItem : MonoBehaviour
             speedGo.SetActive(true);
         }
         else
-        if (RoomManager.mode == 5)
+        if (RoomManager.mode == (int)CourseMode.Spectator)
         {
             status.SetActive(false);
         }
