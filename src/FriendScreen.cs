@@ -111,7 +111,7 @@ public class FriendScreen : MonoBehaviour
 
         // Mode 0 uses a scene CustomPlayer, found even when it is inactive. Any other mode uses
         // the showroom model.
-        var _customPlayer = jp.co.galvivio.Application.RoomManagement.RoomManager.mode == 0
+        var _customPlayer = jp.co.galvivio.Application.RoomManagement.RoomManager.mode == jp.co.galvivio.Application.RoomManagement.Define.ROOMTYPE.NEARBY
             ? FindObjectOfType<CustomPlayer>(true)
             : SingletonMonoBehaviour<GameController>.Instance.GetShowroomModel();
         
@@ -249,7 +249,7 @@ public class FriendScreen : MonoBehaviour
         var _bodyMaterial = AssetModels.Instance.GetCharacterAvatarAsset(_useAvatarId).BodyMaterial;
         var _bikeMaterial = AssetModels.Instance.GetCharacterAvatarAsset(_useBicycleId).BikeMaterial;
         
-        var _customPlayer = jp.co.galvivio.Application.RoomManagement.RoomManager.mode == 0
+        var _customPlayer = jp.co.galvivio.Application.RoomManagement.RoomManager.mode == jp.co.galvivio.Application.RoomManagement.Define.ROOMTYPE.NEARBY
             ? FindObjectOfType<CustomPlayer>(true)
             : SingletonMonoBehaviour<GameController>.Instance.GetShowroomModel();
         

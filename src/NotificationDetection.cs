@@ -43,7 +43,7 @@ public class NotificationDetection : MonoBehaviour
             }
 
             // Closing the popup clears the join mode back to 0 whatever screen was shown.
-            RoomManager.mode = 0;
+            RoomManager.mode = Define.ROOMTYPE.NEARBY;
         });
     }
 

@@ -97,7 +97,7 @@ public class ScreenManager : SingletonMonoBehaviour<ScreenManager>
             
             // RoomManager.mode records the current screen: 0 home, 1 free ride, 2 event, 3 race, 4
             // training. SearchPlayerScreen reads 0 to choose which player model to restyle.
-            RoomManager.mode = 0;
+            RoomManager.mode = Define.ROOMTYPE.NEARBY;
             templateScreen.SetupScreen(TemplateScreen.ScreenName.HOME);
             Camera.main.transform.position = new Vector3(0, 1, -10);
             Camera.main.transform.eulerAngles = Vector3.zero;    

@@ -140,7 +140,7 @@ public class SearchPlayerScreen : MonoBehaviour
         Material avatarMat = AssetModels.Instance.GetCharacterAvatarAsset(RuntimeData.user.info.garage.useAvatarId).BodyMaterial;
         Material bikeMat = AssetModels.Instance.GetCharacterAvatarAsset(RuntimeData.user.info.garage.useBicycleId).BikeMaterial;
 
-        var player = RoomManager.mode == 0 ? FindObjectOfType<CustomPlayer>(true) : GameController.Instance.GetShowroomModel();
+        var player = RoomManager.mode == Define.ROOMTYPE.NEARBY ? FindObjectOfType<CustomPlayer>(true) : GameController.Instance.GetShowroomModel();
         player.SetupPlayer(avatarMat, bikeMat);
         string head = RuntimeData.user.info.garage.bicycleFrameColor;
         // "string" and "a" are skipped as frame-color values. Any other value must parse as a

@@ -370,7 +370,7 @@ public class TemplateScreen : MonoBehaviour
     /// </summary>
     public void SetupScreen(string screenName)
     {
-        if (jp.co.galvivio.Application.RoomManagement.RoomManager.mode == 0)
+        if (jp.co.galvivio.Application.RoomManagement.RoomManager.mode == jp.co.galvivio.Application.RoomManagement.Define.ROOMTYPE.NEARBY)
         {
             btnMail.transform.parent.gameObject.SetActive(true);
             btnFriend.transform.parent.gameObject.SetActive(false);
