@@ -79,7 +79,7 @@ public class StatsComponent : MonoBehaviour {
 		// restart the sound.
 		if (value > 0 && preSpeed <= 0)
 		{
-			SoundManager.Instance.PlayBicycleRunMusic(0);
+			SoundManager.Instance.PlayBicycleRunMusic(SoundManager.SoundType.BICYCLE_RUN);
 		}
 		else if (value <= 0 && preSpeed > 0)
 		{
