@@ -31,7 +31,7 @@ namespace GameServer
                     .ThenByDescending(m => (int)m["id"])
                     .Skip(Math.Max(0, skip ?? 0))
                     .Take(Math.Max(0, take ?? int.MaxValue))
-                    .Select(m => (JsonNode)m.DeepClone());
+                    .Select(m => m.DeepClone());
                 return Json(new JsonArray(mails.ToArray()));
             });
 

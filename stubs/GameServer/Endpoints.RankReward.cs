@@ -27,7 +27,7 @@ namespace GameServer
             {
                 if (store.RiderOf(request) == null) return Unauthorized();
                 return Json(new JsonArray(store.List("rankConditions").OfType<JsonObject>()
-                    .Take(take ?? int.MaxValue).Select(c => (JsonNode)c.DeepClone()).ToArray()));
+                    .Take(take ?? int.MaxValue).Select(c => c.DeepClone()).ToArray()));
             });
 
             // One record per condition for the rider, a bare array of {id, rankingPointConditionId, userId, status}.
@@ -36,7 +36,7 @@ namespace GameServer
                 var rider = store.RiderOf(request);
                 if (rider == null) return Unauthorized();
                 return Json(new JsonArray(store.List("rankConditions").OfType<JsonObject>()
-                    .Select(c => (JsonNode)RankRecord(store, rider, (int)c["id"]).DeepClone()).ToArray()));
+                    .Select(c => RankRecord(store, rider, (int)c["id"]).DeepClone()).ToArray()));
             });
 
             // Claims the reward once, when the rider meets the condition: the reward goes to the rider's point and pointRank.

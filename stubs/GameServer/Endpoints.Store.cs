@@ -50,7 +50,7 @@ namespace GameServer
             {
                 if (store.RiderOf(request) == null) return Unauthorized();
                 var plans = new JsonArray(store.List("plans").OfType<JsonObject>()
-                    .Where(p => (int?)p["deleteFlg"] != 1).Select(p => (JsonNode)p.DeepClone()).ToArray());
+                    .Where(p => (int?)p["deleteFlg"] != 1).Select(p => p.DeepClone()).ToArray());
                 return Json(new JsonObject { ["data"] = plans });
             });
         }
