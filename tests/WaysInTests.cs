@@ -155,26 +155,10 @@ namespace Tests
             var view = UnityEngine.Object.FindObjectOfType<View360>().transform;
             Assert.True(player.WaitUntil(() => view.Find("image").gameObject.activeSelf && !view.Find("video").gameObject.activeSelf), player.Show());
             Assert.True(RoomManager.isStreetView);
-        }
-
-        [Fact]
-        public void TheVRSpectatorsViewpointStandsAtItsPlaceBesideTheCourse()
-        {
-            using var server = ServerFixture.Start();
-            Shorten(server, 1);
             // 展望台, some 22 m north of the shortened course's start and 410 m above it: the view stands there.
-            var place = server.Store.List("places").OfType<JsonObject>().First(p => (int)p["id"] == 2);
-            (place["latitude"], place["longitude"]) = ("35.3002", "138.7");
-            var player = LiveStreamTests.Watching("rider2@example.com", "password2");
-            player.Execute("click VRButton");
-            Assert.True(player.WaitUntil(() => player.Find("VRContent(Clone)")?.GetComponent<VRContentElement>().course != null), player.Show());
-            player.Execute("click VRContent(Clone)/join");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("observationPoints/container/展望台 [button]")), player.Show());
-            player.Execute("click observationPoints/container/展望台");
-            var view = UnityEngine.Object.FindObjectOfType<View360>().transform.localPosition;
-            Assert.Equal(410f, view.y, 1);
+            Assert.Equal(410f, view.localPosition.y, 1);
             var across = UnityEngine.Vector3.Distance(GPSEncoder.GPSToUCS(35.3f, 138.7f), GPSEncoder.GPSToUCS(35.3002f, 138.7f));
-            Assert.Equal(across, new UnityEngine.Vector2(view.x, view.z).magnitude, 1);
+            Assert.Equal(across, new UnityEngine.Vector2(view.localPosition.x, view.localPosition.z).magnitude, 1);
         }
 
         /// <summary>The client is its room's spectator, not one of its riders, and rides nothing; the room is closed.</summary>
