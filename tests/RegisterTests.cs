@@ -93,11 +93,7 @@ namespace Tests
         public void ASocialSignUpStartsAtThePasswordAndSignsInWithTheSocialAddress()
         {
             using var server = ServerFixture.Start();
-            var player = AtRegister();
-            RuntimeData.isOauthRegister = true;
-            RuntimeData.OauthMail = "social@example.com";
-            SceneManager.LoadScene("Register");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("newAccount1/inputPassword")), player.Show());
+            var player = AtSocialPassword();
             Profile(player, "Social");
             Assert.Contains("PopupOnlyOK(Clone)/title \"登録に成功しました。\"", player.Show());
 
@@ -126,11 +122,7 @@ namespace Tests
         public void AYearWithoutTheChosenDayMovesItToTheMonthsLastDay()
         {
             using var server = ServerFixture.Start();
-            var player = AtRegister();
-            RuntimeData.isOauthRegister = true;
-            RuntimeData.OauthMail = "social@example.com";
-            SceneManager.LoadScene("Register");
-            Assert.True(player.WaitUntil(() => player.Show().Contains("newAccount1/inputPassword")), player.Show());
+            var player = AtSocialPassword();
             player.Execute("type inputPassword Abcdef1!");
             player.Execute("type inputConfirmPassword Abcdef1!");
             player.Execute("click btnNext");
@@ -143,6 +135,17 @@ namespace Tests
             player.Execute("select dpYear 83");
             Assert.Contains("newAccount2/dpDay [dropdown 28] \"28\"", player.Show());
             Assert.Equal("2001-02-28", UnityEngine.Object.FindObjectOfType<NewAccount2Screen>().GetBirthDay());
+        }
+
+        /// <summary>A social sign-up (its address given by the provider) opened at its password step.</summary>
+        static Player AtSocialPassword()
+        {
+            var player = AtRegister();
+            RuntimeData.isOauthRegister = true;
+            RuntimeData.OauthMail = "social@example.com";
+            SceneManager.LoadScene("Register");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("newAccount1/inputPassword")), player.Show());
+            return player;
         }
 
         static Player AtRegister()
