@@ -571,7 +571,7 @@ public class LoginScreen : MonoBehaviour
         PlayerPrefs.SetInt("ICON_INDEX", RuntimeData.user.info.iconId);
         PlayerPrefs.SetString("NICKNAME", RuntimeData.user.info.nickname);
         PlayerPrefs.SetString("USER_ID", username);
-        PlayerPrefs.SetString("USER_PASSWORD", password);
+        PlayerPrefs.SetString("USER_PASSWORD", toggleRememberMe.isOn ? password : "");
         PlayerPrefs.SetInt("REMEMBER_ME", toggleRememberMe.isOn ? 1 : 0);
     }
 

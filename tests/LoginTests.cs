@@ -133,6 +133,7 @@ namespace Tests
             player.Execute("click toggleRememberMe");
             LogIn(player, "rider2@example.com", "password2");
             Assert.True(player.WaitUntil(() => Scene() == "TopScene"), player.Show());
+            Assert.Equal("", PlayerPrefs.GetString("USER_PASSWORD"));
             player = PlayerFixture.Relaunch(player);
             Assert.True(player.WaitUntil(() => player.Show().Contains("notRememberMePanel/btnLogin [button]")), player.Show());
             player.Execute("click notRememberMePanel/btnLogin");
