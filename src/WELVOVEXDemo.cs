@@ -232,7 +232,7 @@ public class WELVOVEXDemo : MonoBehaviour
             Id = Int32.Parse(_roomIdInputField.text),
         };
         var jsonString = JsonConvert.SerializeObject(roomInfo);
-        var url = "http://rooms.voice-demo.example:2600/rooms";
+        var url = "https://rooms.voice-demo.example:2600/rooms";
         var loginRequest = UnityWebRequest.Post(url, default(string));
         loginRequest.SetRequestHeader("Content-Type", "application/json");
         loginRequest.SetRequestHeader("Authorization", "Bearer " + _loginResponse.AccessToken);
