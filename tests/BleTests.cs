@@ -4,13 +4,12 @@ using System.Linq;
 using BleAdapter;
 using BluetoothDevicesAPI;
 using Host;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>The device popup of HomeScene against the stand-in adapter's simulated FTMS bike and AFB6119
-    /// (stubs/BleAdapter/devices.json). HomeScene is loaded directly, with a blank rider.</summary>
+    /// (stubs/BleAdapter/devices.json), opened from home by a signed-in rider.</summary>
     [Collection("player")]
     public class BleTests
     {
@@ -21,12 +20,8 @@ namespace Tests
 
         static Player OpenDevicePopup(bool devices = true)
         {
-            var player = PlayerFixture.Start(new StringWriter());
             Adapter.Load(devices ? Path.Combine(AppContext.BaseDirectory, "devices.json") : null);
-            // HomeScene comes after a sign-in: a blank rider stands for it (no server here).
-            RuntimeData.user = new UserData { info = new UserInfo() };
-            SceneManager.LoadScene("HomeScene");
-            player.Wait(0.5f);
+            var player = HomeTests.AtHome("rider1@example.com", "password1");
             player.Execute("click btnMenu");
             player.Execute("click btnSettingDevice");
             return player;
@@ -47,6 +42,7 @@ namespace Tests
         [Fact]
         public void ScanListsEachSimulatedDevice()
         {
+            using var server = ServerFixture.Start();
             var player = OpenDevicePopup();
             Assert.True(player.WaitUntil(() => player.Show().Contains("content/" + Afb + "/text")), player.Show());
             var shown = player.Show();
@@ -58,6 +54,7 @@ namespace Tests
         [Fact]
         public void WithNoDeviceTheEndOfTheScanShowsThePopup()
         {
+            using var server = ServerFixture.Start();
             var player = OpenDevicePopup(devices: false);
             // The scan runs two minutes or until the screen is left; leaving ends it too.
             player.Execute("click btnFinishScreen");
@@ -68,6 +65,7 @@ namespace Tests
         [Fact]
         public void ConnectGoesThroughCheckingToConnected()
         {
+            using var server = ServerFixture.Start();
             var player = OpenDevicePopup();
             Assert.True(player.WaitUntil(() => Button(player, Bike).Contains("\"接続\"")), player.Show());
             player.Execute("click " + Bike + "/btnClick");
@@ -89,6 +87,7 @@ namespace Tests
         [Fact]
         public void ReadingsComeFromTheBikesNotifications()
         {
+            using var server = ServerFixture.Start();
             var player = OpenDevicePopup();
             Connect(player, Bike);
             var ble = BLEManager.Instance;
@@ -107,6 +106,7 @@ namespace Tests
         [Fact]
         public void TrainerCommandsReachFff2AsUartFrames()
         {
+            using var server = ServerFixture.Start();
             var player = OpenDevicePopup();
             Connect(player, Afb);
             BLEManager.Instance.StartInBikeDoor();
@@ -133,6 +133,7 @@ namespace Tests
         [Fact]
         public void DisconnectLeavesTheConnectedListAndTheOtherDevice()
         {
+            using var server = ServerFixture.Start();
             var player = OpenDevicePopup();
             Connect(player, Bike);
             Connect(player, Afb);
