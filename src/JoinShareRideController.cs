@@ -348,13 +348,13 @@ public class JoinShareRideController : MonoBehaviour
     /// </summary>
     private async UniTask UpdatePlayerLeave(LobbyPlayer player)
     {
-        int itemIndex = 0;
+        UIScrollItemBase leftItem = null;
         for (int i = 0; i < m_sharePlayerList.Count; i++)
         {
             if (m_sharePlayerList[i].userId == player.userId)
             {
                 Text x = scroll.ListItems[i].transform.GetChild(2).GetComponent<Text>();
-                itemIndex = i;
+                leftItem = scroll.ListItems[i];
                 x.text = "入室待ち";
             }
         }
@@ -375,8 +375,11 @@ public class JoinShareRideController : MonoBehaviour
         if (!isMemberShare)
         {
             joinedPlayers.Remove(player.sessionId);
-            Destroy(scroll.ListItems[itemIndex].gameObject);
-            scroll.ListItems.RemoveAt(itemIndex);
+            if (leftItem != null)
+            {
+                Destroy(leftItem.gameObject);
+                scroll.ListItems.Remove(leftItem);
+            }
         }
     }
 

@@ -29,6 +29,18 @@ namespace Tests
             Assert.Contains("/state \"入室待ち\"", shown);
             Assert.Contains("joinSRPanel/btnCancel/Text \"参加取り消し\"", shown);
 
+            // A rider who has not booked comes into the lobby and goes again: each refresh of the list makes new rows,
+            // and the booked riders' rows stay.
+            var guest = new ShareRideLobbyHandler.LobbyPlayer { sessionId = "guest", userId = 3 };
+            var row = player.Find("LobbyPlayerRow(Clone)#1");
+            lobby.Broadcast("PLAYER_JOIN", guest);
+            Assert.True(player.WaitUntil(() => row == null), player.Show());
+            row = player.Find("LobbyPlayerRow(Clone)#1");
+            lobby.Broadcast("PLAYER_LEAVE", guest);
+            Assert.True(player.WaitUntil(() => row == null), player.Show());
+            Assert.Contains("LobbyPlayerRow(Clone)/Nickname \"ライダー2\"", player.Show());
+            Assert.Contains("LobbyPlayerRow(Clone)/Nickname \"ライダー1\"", player.Show());
+
             player.Execute("click btnReady");
             Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備完了\"")), player.Show());
             Assert.Contains("joinSRPanel/btnReady/Text \"解除\"", player.Show());
