@@ -52,6 +52,17 @@ namespace Tests
         }
 
         [Fact]
+        public void WhenTheRadiosScanSessionEndsTheScanStartsAgainAndHearsADeviceSwitchedOnSince()
+        {
+            using var server = ServerFixture.Start();
+            var player = OpenDevicePopup(devices: false);
+            Assert.True(player.WaitUntil(() => Adapter.Scanning), player.Show());
+            // The trainers are switched on; the reload ends the radio's scan session, as a radio ends one itself.
+            Adapter.Load(Path.Combine(AppContext.BaseDirectory, "devices.json"));
+            Assert.True(player.WaitUntil(() => player.Show().Contains("content/" + Bike + "/text")), player.Show());
+        }
+
+        [Fact]
         public void WithNoDeviceTheEndOfTheScanShowsThePopup()
         {
             using var server = ServerFixture.Start();

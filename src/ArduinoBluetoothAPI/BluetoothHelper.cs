@@ -279,9 +279,14 @@ namespace ArduinoBluetoothAPI
                         while (!cancellationToken.IsCancellationRequested)
                         {
                             DeviceUpdate res;
-                            // The out value is read even when the status is FINISHED, so only
-                            // res.id guards the body. Empty ids are ignored.
-                            if (Impl.PollDevice(out res, true) != ScanStatus.FINISHED && !String.IsNullOrEmpty(res.id))
+                            // A finished session leaves this loop, so the outer loop starts a new
+                            // one. Empty ids are ignored.
+                            if (Impl.PollDevice(out res, true) == ScanStatus.FINISHED)
+                            {
+                                break;
+                            }
+
+                            if (!String.IsNullOrEmpty(res.id))
                             {
                                 try
                                 {
@@ -382,7 +387,12 @@ namespace ArduinoBluetoothAPI
                     while (!cancellationToken.IsCancellationRequested)
                     {
                         DeviceUpdate res;
-                        if (Impl.PollDevice(out res, true) != ScanStatus.FINISHED && !String.IsNullOrEmpty(res.id))
+                        if (Impl.PollDevice(out res, true) == ScanStatus.FINISHED)
+                        {
+                            break;
+                        }
+
+                        if (!String.IsNullOrEmpty(res.id))
                         {
                             try
                             {
