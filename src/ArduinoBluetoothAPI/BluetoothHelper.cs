@@ -599,9 +599,7 @@ namespace ArduinoBluetoothAPI
                                 newDevice.GenericCategory));
                             listDevices.AddLast(newDevice);
 
-                            // Invoked without a null check, so a scan with no OnScanFoundedDevice
-                            // handler throws on the first device found.
-                            OnScanFoundedDevice.Invoke(instances[instanceIndex], newDevice);
+                            OnScanFoundedDevice?.Invoke(instances[instanceIndex], newDevice);
                         }
                     }
                 }
@@ -734,7 +732,7 @@ namespace ArduinoBluetoothAPI
                             newDevice.GenericCategory));
                         listDevices.AddLast(newDevice);
 
-                        OnScanFoundedDevice.Invoke(instances[instanceIndex], newDevice);
+                        OnScanFoundedDevice?.Invoke(instances[instanceIndex], newDevice);
                     }
                 }
             }
