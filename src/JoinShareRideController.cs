@@ -262,11 +262,11 @@ public class JoinShareRideController : MonoBehaviour
             }
         }
 
-        // One placeholder per fetched player. OnCreateItem takes the real data from
-        // m_sharePlayerList by index.
+        // One placeholder per list entry, the host's slot included. OnCreateItem takes the real
+        // data from m_sharePlayerList by index.
         var dataItems = new List<ItemDataBase>();
 
-        foreach (var item in sharePlayer)
+        foreach (var item in m_sharePlayerList)
         {
             dataItems.Add(new ItemDataBase());
         }
@@ -279,7 +279,7 @@ public class JoinShareRideController : MonoBehaviour
         scroll.ListItems.Clear();
         scroll.Initialize(dataItems);
         // The booked count shown is the number of players the server returned, against maxPlayer.
-        txtListPlayer.text = $"参加予約者一覧 ({dataItems.Count}/{RuntimeData.currentFocusShareRide.maxPlayer})";
+        txtListPlayer.text = $"参加予約者一覧 ({sharePlayer.Length}/{RuntimeData.currentFocusShareRide.maxPlayer})";
     }
 
     private void OnReturnBtnClick()
