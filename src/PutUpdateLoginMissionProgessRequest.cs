@@ -3,9 +3,10 @@ using Networking.Attributes;
 using System;
 
 /// <summary>
-/// This posts to the same path as the daily progress request but sends login fields instead.
+/// Reports login mission progress on the login mission path, with login fields instead of a
+/// progress value.
 /// </summary>
-[Path("api/mission-daily-player/")]
+[Path("api/mission-login-player/")]
 public class PutUpdateLoginMissionProgessRequest : RequestBase<PutUpdateLoginMissionProgessRequest.PutObject, PutUpdateLoginMissionProgessRequest.ResponseObject>
 {
     /// <summary>
