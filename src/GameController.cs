@@ -243,15 +243,13 @@ public class GameController : SingletonMonoBehaviour<GameController>
 
         SoundManager.Instance.StopBackgroundMusic();
 
+        await UniTask.WaitUntil(() => RuntimeData.courseInfo != null);
         string video_url = string.Format(StringManager.VIDEO_PATH, Application.persistentDataPath, RuntimeData.courseInfo.ID);
 		Debug.Log("VIDEO URL: " + video_url);
 
         // The file check must use the same formatted path as video_url. When the file is missing,
         // the course's stream URL is played instead.
         bool video_exist = File.Exists(string.Format(StringManager.VIDEO_PATH, Application.persistentDataPath, RuntimeData.courseInfo.ID));
-        // courseInfo is already dereferenced above, so this wait only holds if it was set before
-        // Start ran.
-        await UniTask.WaitUntil(() => RuntimeData.courseInfo != null);
         if (!video_exist)
 		{
 			Debug.LogError("No video with path " + string.Format(StringManager.VIDEO_PATH, Application.persistentDataPath, RuntimeData.courseInfo.ID) + " exist");

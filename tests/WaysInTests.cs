@@ -114,6 +114,26 @@ namespace Tests
             Spectates("EVENT_3");
         }
 
+        [Fact]
+        public void AnEventsSpectatorWhoseMapIsStillLoadingWhenGameSceneStartsWaitsForIt()
+        {
+            using var server = ServerFixture.Start();
+            Shorten(server, 3);
+            server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 3)["startInSeconds"] = -60.0;
+            var player = HomeTests.AtHome("rider2@example.com", "password2");
+            player.Execute("click btnEvent");
+            Assert.True(player.WaitUntil(() => RuntimeData.courseInfo?.ID == "3" && player.Show().Contains("eventScreen/btnSpectator [button]")), player.Show());
+            player.Execute("click eventScreen/btnSpectator");
+            // The event's map file is not back yet when GameScene starts (the first map of a session, on a slow line).
+            var course = RuntimeData.courseInfo;
+            RuntimeData.courseInfo = null;
+            Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
+            player.Execute("wait 0.5");
+            RuntimeData.courseInfo = course;
+            var video = UnityEngine.Object.FindObjectOfType<ProcessVideo>().GetComponent<UnityEngine.Video.VideoPlayer>();
+            Assert.True(player.WaitUntil(() => video.url == course.StreamVideo), video.url);
+        }
+
         /// <summary>rider2 at the event or race map of a course that started a minute ago, its spectate button pressed:
         /// GameScene in the course's room.</summary>
         internal static Player SpectatingTheStarted(GameServer.Server server, int courseId, string screen, string open, string roomName, int mode)
