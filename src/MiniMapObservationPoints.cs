@@ -114,11 +114,9 @@ public class MiniMapObservationPoints : MonoBehaviour
         map.OnMapUpdated += UpdateMarkers;
         OnlineMapsCameraOrbit.instance.OnCameraControl += UpdateMarkers;
         markers = new List<PointInstance>();
-        // CreateMarker reads RuntimeData.courseInfo before the wait below, so courseInfo must
-        // already be set whenever mode is 5.
-        CreateMarker();
 
         await UniTask.WaitUntil(() => RuntimeData.courseInfo != null);
+        CreateMarker();
         this.baseMapComponent.SetMapListener();
         baseMapComponent.OnCreateDataVideoSuccess(RuntimeData.courseInfo);
     }

@@ -120,6 +120,8 @@ namespace Tests
             using var server = ServerFixture.Start();
             Shorten(server, 3);
             server.Store.List("courses").OfType<JsonObject>().First(c => (int)c["id"] == 3)["startInSeconds"] = -60.0;
+            // A viewpoint with a 360 image on the shortened course: the spectator's minimap pins it.
+            server.Store.List("places").Add(JsonNode.Parse("{\"id\": 5, \"courseId\": 3, \"name\": \"展望台\", \"altitude\": \"501\", \"longitude\": \"138.7\", \"latitude\": \"35.3002\", \"videoTime\": 10, \"distance\": \"0.02\", \"image360\": \"images/vr1-2.png\"}"));
             var player = HomeTests.AtHome("rider2@example.com", "password2");
             player.Execute("click btnEvent");
             Assert.True(player.WaitUntil(() => RuntimeData.courseInfo?.ID == "3" && player.Show().Contains("eventScreen/btnSpectator [button]")), player.Show());
@@ -130,6 +132,7 @@ namespace Tests
             Assert.True(player.WaitUntil(() => SceneManager.GetActiveScene().name == "GameScene"), player.Show());
             player.Execute("wait 0.5");
             RuntimeData.courseInfo = course;
+            Assert.True(player.WaitUntil(() => player.Show().Contains("observationPoints/container/展望台 [button]")), player.Show());
             var video = UnityEngine.Object.FindObjectOfType<ProcessVideo>().GetComponent<UnityEngine.Video.VideoPlayer>();
             Assert.True(player.WaitUntil(() => video.url == course.StreamVideo), video.url);
         }
