@@ -558,7 +558,13 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
                 yield return new WaitForSeconds(0.25f);
                 foreach (var player in playerItems)
                 {
-                    if (!player.player.isLocalPlayer)
+                    if (currentPlayer == null)
+                    {
+                        // With no followed rider, only new_rank values 0 to 29 stay visible.
+                        bool isHidden = player.new_rank < 0 || player.new_rank > (30 - 1);
+                        player.gameObject.SetActive(!isHidden);
+                    }
+                    else if (!player.player.isLocalPlayer)
                     {
                         // The visible window runs from 14 ranks ahead to 15 ranks behind the
                         // followed rider, 30 rows in all.
