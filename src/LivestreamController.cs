@@ -439,10 +439,8 @@ public class LivestreamController : MonoBehaviour
     if (!(!Uri.TryCreate(validUrl, UriKind.Absolute, out result) ? false : result.Scheme == Uri.UriSchemeHttp || result.Scheme == Uri.UriSchemeHttps))
       validUrl = "about:blank";
     await this.canvasWebViewPrefab.WaitUntilInitialized();
-    // Added on every call and never checked for duplicates, so opening several videos stacks
-    // copies of this script. StopWebview removes a string with different whitespace, so the two
-    // strings do not match.
-    this.canvasWebViewPrefab.WebView.PageLoadScripts.Add("document.addEventListener('fullscreenchange', ()=>{\r\n            window.vuplex.postMessage('fullScreenChanged');\r\n        });");
+    // Added on every call and never checked for duplicates; StopWebview removes the same string.
+    this.canvasWebViewPrefab.WebView.PageLoadScripts.Add("document.addEventListener('fullscreenchange',()=>{\r\n        window.vuplex.postMessage('fullScreenChanged');\r\n        });");
     this.canvasWebViewPrefab.WebView.LoadUrl(validUrl);
     // For live videos the loading panel stays up until OnLiveChatReady fires; if the chat room
     // never connects, the panel is never hidden here.

@@ -157,6 +157,11 @@ namespace Tests
             Assert.Equal("オンラインレース 2025 決勝", player.Find("WatchVideoScreen/VideoTitle").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("年末オンラインレースの決勝アーカイブ", player.Find("WatchVideoScreen/VideoDes").GetComponent<UnityEngine.UI.Text>().text);
             Assert.DoesNotContain("ChatBox", player.Show());
+
+            // Stopping takes the video's fullscreen script off the web view again, so the next video adds no second copy.
+            player.Execute("click BtnStopWatching");
+            Assert.True(player.WaitUntil(() => WebView().Url == "about:blank"), player.Show());
+            Assert.Empty(WebView().PageLoadScripts);
         }
 
         [Fact]
