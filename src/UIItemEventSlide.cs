@@ -58,8 +58,9 @@ public class UIItemEventSlide : MonoBehaviour
 
     void CheckData()
     {
-        // Registration is closed once the reserved count reaches the course's player limit.
-        btnRegister.interactable = !(playerCount >= RuntimeData.curentFocusCourse.reservedPlayerNumber);
+        // Registration is closed once the reserved count reaches the course's player limit, and
+        // stays closed once the countdown has closed it.
+        btnRegister.interactable = btnRegister.interactable && !(playerCount >= RuntimeData.curentFocusCourse.reservedPlayerNumber);
     }
 
     /// <summary>

@@ -115,11 +115,20 @@ namespace Tests
         public void JoiningClosesWhenTheStartCountdownEnds()
         {
             using var server = ServerFixture.Start();
-            Course(server, 3)["startInSeconds"] = 5.0;
+            Course(server, 3)["startInSeconds"] = 8.0;
+            server.Store.List("reservations").Add(new JsonObject { ["courseId"] = 4, ["userId"] = 1 });
             var player = HomeTests.AtHome("rider1@example.com", "password1");
 
-            Assert.True(player.WaitUntil(() => player.Show().Contains("秒\"") && player.Show().Contains(Slide + "btnRegister [button]")), player.Show());
+            Assert.True(player.WaitUntil(() => player.Show().Contains("秒\"") && ShowsEvent(player, "朝のイベントライド", "1/20人", "やめる", "[button]")), player.Show());
+            // Left before the start, the event is not joined again once it has started: not on its card, nor on the
+            // card built again when the slide comes back to it.
+            player.Execute("click btnRegister");
+            Assert.True(player.WaitUntil(() => ShowsEvent(player, "朝のイベントライド", "0/20人", "参加する", "[button]")), player.Show());
             Assert.True(player.WaitUntil(() => player.Show().Contains(Slide + "btnRegister [button disabled]"), 10f), player.Show());
+            player.Execute("click EventSlideShow/btnNext");
+            player.Execute("click EventSlideShow/btnBack");
+            Assert.True(player.WaitUntil(() => ShowsEvent(player, "朝のイベントライド", "0/20人", "参加する", "[button")), player.Show());
+            Assert.Contains(Slide + "btnRegister [button disabled]", player.Show());
         }
 
         static LoadOnlineImageToCanvas[] Banners() =>
