@@ -239,7 +239,8 @@ public class PlayerController : MonoBehaviour
 		playerState.calories = (int)(GameController.playerStats.Watt * 0.8598452f);
 		playerState.cadence = GameController.playerStats.Cadence;
 		playerState.heartRate = GameController.playerStats.heartRate;
-		playerState.lacticAcid = GameController.playerStats.Cadence;
+		// No connected device reads lactic acid, so 0 is sent, as heart rate is without its sensor.
+		playerState.lacticAcid = 0;
 		playerState.pwr = GameController.playerStats.GetPWR(RuntimeData.user.info.weight);
 		// Item percentages are fractions added to 1, so slow-down items are expected to carry
 		// negative values. Example: speed 30 with a boost of 0.2 and a slow-down of -0.1 gives 30

@@ -60,6 +60,9 @@ namespace Tests
             Assert.InRange((double)ride["time"], 5000, 8000);
             // The bike's 25.5 km/h, sent rounded.
             Assert.Contains(26.0, ride["speed"].AsArray().Select(v => (double)v));
+            // The bike's cadence (90) is sent as cadence only; no device reads lactic acid.
+            Assert.Contains(90.0, ride["cadence"].AsArray().Select(v => (double)v));
+            Assert.All(ride["lacticAcid"].AsArray(), v => Assert.Equal(0.0, (double)v));
             Assert.Contains("canvasResult/Bestrecord \"ベストレコード： 00:00:03\"", player.Show());
             player.Execute("click canvasResult/btnBack");
             Assert.True(player.WaitUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeScene", 10f), player.Show());
