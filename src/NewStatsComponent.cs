@@ -34,7 +34,7 @@ public class NewStatsComponent : MonoBehaviour
         // Pushes the current values once so the HUD is filled before the first change event
         // arrives.
         OnSpeedChange(GameController.playerStats.Speed);
-        OnCaloChange(GameController.playerStats.Watt);
+        OnCaloChange((int)(GameController.playerStats.Watt * 0.8598452f));
         OnPowerChange(GameController.playerStats.power);
 
         btnSwitch1.onClick.AddListener(() => { OnBtnSwitchClicked(true); });

@@ -67,8 +67,8 @@ public class StatsComponent : MonoBehaviour {
 	{
 		OnSpeedChange(GameController.playerStats.Speed);
 		OnCadenceChange(GameController.playerStats.Cadence);
-		// Seeds the calorie gauge from Watt, not from the calorie event's value.
-		OnCaloChange(GameController.playerStats.Watt);
+		// Seeds the calorie gauge with the calories that Watt stands for, as the state update sends them.
+		OnCaloChange((int)(GameController.playerStats.Watt * 0.8598452f));
 		OnHeartRateChange(GameController.playerStats.HeartRate);
 	}
 
