@@ -49,12 +49,10 @@ public class ChallengeListViewModel : MonoBehaviour
 
         private void HandleChallengeStartEventReceived(ChallengeDto dto)
         {
-            // The name always comes from the first loaded challenge, not from the event, and
-            // throws if none are loaded.
             ChallengeStarted?.Invoke(new Challenge
             {
                 Id = (ChallengeId)dto.id,
-                Name = RuntimeData.challenges.data[0].name,
+                Name = dto.name,
                 EndTime = dto.endTime,
                 Current = dto.current,
             });
