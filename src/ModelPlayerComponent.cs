@@ -447,7 +447,8 @@ public class ModelPlayerComponent : MonoBehaviour
                 }
                 else
                 {
-                    result = angle;
+                    // A negative lean takes the same 0..360 form as 345 above: -12 as 348.
+                    result = angle < 0 ? 360 + angle : angle;
                 }
 
                 eulerEnd = Vector3.forward * result;
