@@ -5,8 +5,8 @@ using Networking.Attributes;
 using UnityEngine;
 
 /// <summary>
-/// This uses the same path as the join request, and the class type is the only thing that tells the
-/// two apart.
+/// Posts to the share-ride base path, to which the caller adds "{id}/players/leave" (the join request
+/// gets "{id}/players/join").
 /// </summary>
 [Path("api/share-ride/")]
 public class PostShareRidePlayerLeaveRequest : RequestBase<PostShareRidePlayerLeaveRequest.PostObject, PostShareRidePlayerLeaveRequest.ResponseObject>
