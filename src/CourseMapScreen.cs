@@ -380,7 +380,7 @@ public class CourseMapScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike the other loads, resolutions and musicId must be non-null here or ToList throws.
+    /// Unlike the other loads, musicId must be non-null here or ToList throws.
     /// </summary>
     protected virtual async UniTask LoadTraining(int index)
     {
@@ -393,7 +393,7 @@ public class CourseMapScreen : MonoBehaviour
         RuntimeData.courseInfo.Overview = trainingsInfos[index].overview;
         RuntimeData.courseInfo.ID = trainingsInfos[index].id.ToString();
         RuntimeData.courseInfo.StreamVideo = trainingsInfos[index].streamVideo;
-        RuntimeData.courseInfo.listResolution = trainingsInfos[index].resolutions.ToList();
+        RuntimeData.courseInfo.listResolution = trainingsInfos[index].resolutions != null ? trainingsInfos[index].resolutions.ToList() : new List<Resolution>();
         RuntimeData.courseInfo.listIdSound = trainingsInfos[index].musicId.ToList();
         textVideoTime.text = MyUtils.ConvertSecoundToTime(trainingsInfos[index].videoTime);
         if (selectedLogo != null)

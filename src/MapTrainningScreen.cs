@@ -392,7 +392,7 @@ public class MapTrainningScreen : CourseMapScreen
 
         RuntimeData.courseInfo.StreamVideo = trainingsInfos[index].streamVideo;
         Debug.Log(RuntimeData.courseInfo.PlaceList.Count);
-        RuntimeData.courseInfo.listResolution = trainingsInfos[index].resolutions.ToList();
+        RuntimeData.courseInfo.listResolution = trainingsInfos[index].resolutions != null ? trainingsInfos[index].resolutions.ToList() : new List<Resolution>();
         
         if (selectedLogo != null)
         {

@@ -44,6 +44,8 @@ namespace Tests
         public void WithoutOwnResultsThreeAreGhostsAndTheNextAreNpcsThatTheGhostRaceTakesWithTheChosenGhost()
         {
             using var server = ServerFixture.Start();
+            // A course without resolutions still loads.
+            server.Store.List("courses").OfType<JsonObject>().Single(c => (int)c["id"] == 81).Remove("resolutions");
             var player = AtCourse("rider2@example.com", "password2", 1);
             Assert.Equal(new[] { "\"ライダー1\"", "\"ライダー1\"", "\"ライダー1\"", "\"プロライダー\"" }, Lines(player.Show(), "ItemListGhost(Clone)/txtName"));
 
