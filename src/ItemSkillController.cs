@@ -50,8 +50,7 @@ public class ItemSkillController : MonoBehaviour, IDisposable
 
     private async void UseItem(UIItemSkill item)
     {
-        // Blocks repeat clicks while the server call is pending. It is re-enabled only after a
-        // racing use with stock left; otherwise the item stays unusable.
+        // Blocks repeat clicks while the server call is pending.
         item.CanUse = false;
         var userItem = RuntimeData.user.info.garage.items.FirstOrDefault(x => x.id == item.MasterItem.Id);
         if (userItem.quantity > 0 && GameController.Instance.IsRacing)
@@ -67,8 +66,8 @@ public class ItemSkillController : MonoBehaviour, IDisposable
                 if (userItem.quantity <= 0)
                     item.DisableItem();
             }            
-            item.CanUse = true;
         }            
+        item.CanUse = true;
     }
 
     public void Dispose()
