@@ -291,6 +291,13 @@ public class JoinShareRideController : MonoBehaviour
     {
         mainPanel.SetActive(true);
         InitCoursesInfo();
+        // Each ride shown starts not started, not reminded and not ready, with its buttons unlocked.
+        _iStarted = false;
+        _isNotify = false;
+        isReady = false;
+        btnReady.GetComponentInChildren<Text>().text = "準備完了";
+        btnReady.interactable = btnCancel.interactable = btnEdit.interactable = btnReturn.interactable = true;
+        btnPlayer.interactable = btnGarage.interactable = btnDevice.interactable = true;
 
         if(RuntimeData.user.info.userId == RuntimeData.currentFocusShareRide.hostId)
         {
@@ -453,7 +460,7 @@ public class JoinShareRideController : MonoBehaviour
             }
         }
 
-        // _isNotify limits the reminder to one popup per panel instance once 120 s or less remain.
+        // _isNotify limits the reminder to one popup per ride shown once 120 s or less remain.
         // It is skipped if the rider is already ready.
         if (f <= 120 && !_isNotify && !isReady)
         {

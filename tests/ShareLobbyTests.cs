@@ -67,6 +67,14 @@ namespace Tests
             player.Wait(2);
             Assert.Equal(1, RoomManager.mode);
             Assert.False(RoomManager.Instance.GameRoom.IsJoined);
+
+            // The rider enters the lobby again, is ready this time and rides.
+            lobby = EnterLobby(player);
+            Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備中\"")), player.Show());
+            player.Execute("click btnReady");
+            Assert.True(player.WaitUntil(() => player.Show().Contains("/state \"準備完了\"")), player.Show());
+            lobby.StartAt = DateTime.UtcNow.AddSeconds(2);
+            Assert.True(player.WaitUntil(() => RoomManager.Instance.GameRoom.RoomName == "SHARE_RIDE_1"), player.Show());
         }
 
         [Fact]
