@@ -160,11 +160,11 @@ public class PlayerInformationController : MonoBehaviour
 
   private void SetInforRaceTime()
   {
-    // Time is divided by 1000 and passed as minutes, e.g. 5400000 gives 5400, shown as "90:00".
-    Total.text = FloatToStringTime(RuntimeData.user.info.total.total.time / 1000f);
-    Monthly.text = FloatToStringTime(RuntimeData.user.info.total.monthly.time / 1000f);
-    Weekly.text = FloatToStringTime(RuntimeData.user.info.total.weekly.time / 1000f);
-    Today.text = FloatToStringTime(todayTime / 1000f);
+    // Time in milliseconds is divided by 60000 and passed as minutes, e.g. 5400000 gives 90, shown as "01:30".
+    Total.text = FloatToStringTime(RuntimeData.user.info.total.total.time / 60000f);
+    Monthly.text = FloatToStringTime(RuntimeData.user.info.total.monthly.time / 60000f);
+    Weekly.text = FloatToStringTime(RuntimeData.user.info.total.weekly.time / 60000f);
+    Today.text = FloatToStringTime(todayTime / 60000f);
   }
 
   private void SetInforRaceKcal()

@@ -87,6 +87,9 @@ namespace Tests
             Assert.True(player.WaitUntil(() => player.Show().Contains("playerDetailScreen/txtNickname \"ライダー2\"")), player.Show());
             Assert.Contains("playerDetailScreen/txtCaloriesValue \"3200.00<size=25> kcal</size>\"", player.Show());
             Assert.Contains("playerDetailScreen/txtDistanceValue \"120.50<size=25> km</size>\"", player.Show());
+            // The time tab: 18000000 ms ridden in all are five hours.
+            player.Execute("click playerDetailScreen/btnTime");
+            Assert.Contains("playerDetailScreen/Total \"05:00\"", player.Show());
         }
 
         /// <summary>Searches the keyword from the friend list and opens the found rider's card.</summary>
