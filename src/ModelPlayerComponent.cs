@@ -155,7 +155,7 @@ public class ModelPlayerComponent : MonoBehaviour
         // animation are kept.
         if (currentModel)
         {
-            UpdatePlayer(indexAvatar, indexBicycle, bikeColor, gender);
+            UpdatePlayer(indexAvatar, indexBicycle, bikeColor, gender, isLocal);
             return;
         }
         currentAvatarIndex = indexAvatar;
@@ -224,7 +224,7 @@ public class ModelPlayerComponent : MonoBehaviour
         list.AddRange(a);
     }
 
-    private void UpdatePlayer(int indexAvatar, int indexBicycle, string bikeColor, int gender)
+    private void UpdatePlayer(int indexAvatar, int indexBicycle, string bikeColor, int gender, bool isLocal)
     {
         if (currentAvatarIndex != indexAvatar || currentBicycleIndex != indexBicycle || string.Compare(currentBicycleColor, bikeColor) != 0)
         {
@@ -236,7 +236,8 @@ public class ModelPlayerComponent : MonoBehaviour
             var bikeMaterial = AssetModels.Instance.GetCharacterAvatarAsset(currentBicycleIndex).BikeMaterial;
 
 
-            customPlayer.SetupPlayer(bodyMaterial, bikeMaterial, isRegister: true, gender != 1);
+            // As in the first load, the local rider keeps the user's gender and its helmet.
+            customPlayer.SetupPlayer(bodyMaterial, bikeMaterial, isRegister: !isLocal, gender != 1, ignoreHelmet: isLocal);
 
             if (string.Compare(currentBicycleColor, "string") != 0 && string.Compare(currentBicycleColor, "a") != 0)
             {
