@@ -252,6 +252,7 @@ public class ModelPlayerComponent : MonoBehaviour
     }
 
     private float[] LANE_POSITION;
+    private bool _isLaneLeft;
     public void ChangeRoadLane(int indexRoad, int indexLane, bool isLaneLeft)
     {
         Debug.LogError(string.Format("indexRoad: {0} - indexLane: {1} - isLaneLeft: {2}", indexRoad, indexLane, isLaneLeft));
@@ -265,6 +266,7 @@ public class ModelPlayerComponent : MonoBehaviour
         LANE_POSITION = LANE_POSITION ?? new float[] { roadWidth, 0, -roadWidth };
         // With isLaneLeft false the index is mirrored, so lane 0 maps to -roadWidth.
         var posX = LANE_POSITION[isLaneLeft ? indexLane : laneAmount - indexLane - 1];
+        _isLaneLeft = isLaneLeft;
         Debug.LogError("posX: " + (laneAmount - indexLane - 1));
         var newPos = posPlayer.localPosition;
         newPos.x = posX;
@@ -301,9 +303,9 @@ public class ModelPlayerComponent : MonoBehaviour
             Debug.LogError(string.Format("{0} - MoveToLane: {1}", txtPlayerName.text, indexLane));
             _isMoveToLane = true;
             var posX = posPlayer.localPosition;
-            // The index is always mirrored here, and this needs ChangeRoadLane to have built
+            // The index is mirrored as in ChangeRoadLane, and this needs ChangeRoadLane to have built
             // LANE_POSITION first.
-            posX.x = LANE_POSITION[2 - indexLane];
+            posX.x = LANE_POSITION[_isLaneLeft ? indexLane : 2 - indexLane];
             _targetLanePos = posX + new Vector3(0, 0.12f, 0);
             if (currentModel)
             {
